@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace ALSATO
+{
+    public class CharacterColorsSet : ScriptableObject
+    {
+        public HairAndSkinColor[] colors;
+    }
+}

@@ -1,0 +1,11 @@
+/*
+ * Carries a feedback message and the delay before it disappears.
+ */
+namespace ALSATO
+{
+    public struct FeedbackSimpleText
+    {
+        public string text;
+        public int delayBeforeDisappear;
+    }
+}

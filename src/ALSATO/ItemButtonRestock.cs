@@ -1,0 +1,11 @@
+/*
+ * Pairs an item button with the number of items to restock.
+ */
+namespace ALSATO
+{
+    public struct ItemButtonRestock
+    {
+        public ItemButton button;
+        public int count;
+    }
+}

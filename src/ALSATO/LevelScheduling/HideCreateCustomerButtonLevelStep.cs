@@ -1,0 +1,17 @@
+using ELRENOR;
+using System.Collections;
+
+namespace ALSATO.LevelScheduling
+{
+    public class HideCreateCustomerButtonLevelStep : LevelStep
+    {
+        public override bool IsGamePlay => true;
+
+        public override IEnumerator Run(LevelScheduler scheduler, Level level)
+        {
+            GameEventSystem.Events.hideCreateCustomerButton();
+            yield break;
+        }
+    }
+
+}

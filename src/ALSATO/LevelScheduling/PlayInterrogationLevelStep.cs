@@ -1,0 +1,26 @@
+using ELRENOR;
+using System.Collections;
+using static ELRENOR.GameEventSystem;
+
+namespace ALSATO.LevelScheduling
+{
+    public class PlayInterrogationLevelStep : LevelStep
+    {
+        public override bool IsGamePlay => true;
+
+        public override IEnumerator Run(LevelScheduler scheduler, Level level)
+        {
+            using (var waitEndNode = new WaitForEvent(Events.onInterrogationEndNode, this))
+            {
+                Events.startInterrogationRequested();
+
+                yield return waitEndNode;
+
+                Events.closeInterrogationRequested();
+
+                yield return null;
+            }
+        }
+    }
+
+}

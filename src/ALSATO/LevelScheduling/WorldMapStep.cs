@@ -1,0 +1,9 @@
+using System.Collections;
+
+namespace ALSATO.LevelScheduling
+{
+	public abstract class WorldMapStep
+	{
+		public abstract IEnumerator Run(WorldMapScheduler scheduler);
+	}
+}

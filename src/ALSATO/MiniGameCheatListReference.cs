@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace ALSATO
+{
+    public class MiniGameCheatListReference : MonoBehaviour
+    {
+        public MiniGameCheatList miniGameList;
+    }
+}

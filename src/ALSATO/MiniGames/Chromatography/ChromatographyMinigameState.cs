@@ -1,0 +1,4 @@
+namespace ALSATO.MiniGames.Chromatography
+{
+    public abstract class ChromatographyMinigameState : BaseMinigameState<ChromatographyMinigameWindow> { }
+}

@@ -1,0 +1,4 @@
+namespace ALSATO.MiniGames.ColdReading
+{
+    public abstract class ColdReadingMinigameState : BaseMinigameState<ColdReadingMinigameWindow> { }
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+namespace ALSATO.MiniGames.ColdReading
+{
+    public class ColdReadingPlayState : ColdReadingMinigameState
+    {
+        private void TriggerVictory(Animator animator)
+        {
+            _context.StopUpdate();
+            animator.SetTrigger("victory");
+        }
+
+        public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+            var preset = _context.currentPreset;
+        }
+    }
+
+}

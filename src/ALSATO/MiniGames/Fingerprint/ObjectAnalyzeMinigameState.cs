@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace ALSATO.MiniGames.Fingerprint
+{
+    public abstract class ObjectAnalyzeMinigameState : BaseMinigameState<ObjectAnalyzeMinigameWindow>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace ALSATO.MiniGames.Footprint
+{
+	public abstract class FootprintMinigameState : BaseMinigameState<FootprintMinigameWindow>
+	{
+	}
+}

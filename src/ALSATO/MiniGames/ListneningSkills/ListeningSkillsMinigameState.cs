@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace ALSATO.MiniGames.ListneningSkills
+{
+    public abstract class ListeningSkillsMinigameState : BaseMinigameState<ListeningSkillsMinigameWindow>
+    {
+    }
+}

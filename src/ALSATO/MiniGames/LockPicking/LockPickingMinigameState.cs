@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace ALSATO.MiniGames.LockPicking
+{
+	public abstract class LockPickingMinigameState : BaseMinigameState<LockPickingMinigameWindow>
+	{
+	}
+}

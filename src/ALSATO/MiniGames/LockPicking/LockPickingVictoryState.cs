@@ -1,0 +1,17 @@
+using UnityEngine;
+
+namespace ALSATO.MiniGames.LockPicking
+{
+	public class LockPickingVictoryState : LockPickingMinigameState
+	{
+		override public void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+		{
+			_context.OnGameFinished();
+		}
+
+		override public void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+		{
+			_context.OnGameCompleted();
+		}
+	}
+}

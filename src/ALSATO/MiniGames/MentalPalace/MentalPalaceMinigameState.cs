@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace ALSATO.MiniGames.MentalPalace
+{
+    public abstract class MentalPalaceMinigameState : BaseMinigameState<MentalPalaceMinigameWindow>
+    {
+    }
+}

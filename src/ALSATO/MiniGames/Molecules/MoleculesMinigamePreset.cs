@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace ALSATO.MiniGames.Molecules
+{
+    public class MoleculesMinigamePreset : MiniGamePreset
+    {
+
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace ALSATO.MiniGames.Molecules
+{
+    public abstract class MoleculesMinigameState : BaseMinigameState<MoleculesMinigameWindow>
+    {
+    }
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+using ELRENOR.Core;
+using UnityEngine.UI;
+
+namespace ALSATO.MiniGames.Molecules
+{
+    public class MoleculesPlayState : MoleculesMinigameState
+    {
+        private void TriggerVictory(Animator animator)
+        {
+            _context.StopUpdate();
+            animator.SetTrigger("victory");
+        }
+
+        public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+
+        }
+    }
+}

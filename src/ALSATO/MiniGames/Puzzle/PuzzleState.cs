@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace ALSATO.MiniGames.Puzzle
+{
+    public abstract class PuzzleState : BaseMinigameState<PuzzleMinigameWindow>
+    {
+    }
+}

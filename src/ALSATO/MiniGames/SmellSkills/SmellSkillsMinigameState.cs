@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace ALSATO.MiniGames.SmellSkills
+{
+    public abstract class SmellSkillsMinigameState : BaseMinigameState<SmellSkillsMinigameWindow>
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using ELRENOR;
+
+namespace ALSATO {
+	public abstract class ResultGame : ScriptableObject {
+
+		public abstract int GetMaxMoodGain();
+		
+	}
+}

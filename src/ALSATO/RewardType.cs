@@ -1,0 +1,10 @@
+/*
+ * Reward kinds; the only kind defined is Score.
+ */
+namespace ALSATO
+{
+    public enum RewardType
+    {
+        Score
+    }
+}

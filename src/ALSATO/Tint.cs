@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace ALSATO
+{
+	public class Tint : ScriptableObject
+	{
+		public Color color;
+	}
+}

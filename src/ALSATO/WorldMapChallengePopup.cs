@@ -1,0 +1,11 @@
+using ELRENOR;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace ALSATO
+{
+    public class WorldMapChallengePopup : WorldMapLevelPopup
+    {
+        
+    }
+}

@@ -1,0 +1,19 @@
+using ELRENOR;
+using ELRENOR.GameEventSystem;
+using UnityEngine;
+
+public class Bath_DespawnPersistentCustomers : MonoBehaviour
+{
+    private void OnEnable() => Events.outroStarted.AddListener(DespawnCustomers, this);
+
+    private void DespawnCustomers()
+    {
+        var levelVisibilities = FindObjectsOfType<ALSATO.PersistentCustomer>();
+        foreach (var levelVisibility in levelVisibilities)
+        {
+            Destroy(levelVisibility.gameObject);
+        }
+    }
+
+    private void OnDisable() => Events.UnregisterFromAllEvents(this);
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Chromatography_TilesSet : ScriptableObject
+{
+    public Sprite[] tiles;
+    public Sprite[] resultTiles;
+}

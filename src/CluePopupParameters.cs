@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CluePopupParameters : CinePopupParameters
+{
+    public Clue clueToUnlock;
+}

@@ -1,0 +1,30 @@
+using UnityEngine;
+using UnityEngine.UI;
+using ALSATO;
+using ALSATO.MiniGames.ColdReading;
+
+public class ColdReading_ElementPosition : MonoBehaviour
+{
+    [HideInInspector]
+    public CharacterBodyType bodyType;
+
+    [HideInInspector]
+    public bool canBeDestroyed;
+
+    [HideInInspector]
+    public ColdReadingMinigameWindow context;
+
+    public void OnAnimationFinished()
+    {
+        if (canBeDestroyed)
+        {
+            Destroy(gameObject);
+        }
+    }
+
+    public void OnClicked()
+    {
+        context.ValidateElement();
+        canBeDestroyed = true;
+    }
+}

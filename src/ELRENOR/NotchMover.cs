@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace ELRENOR
+{
+    public class NotchMover : ELRENORMono
+    {
+    }
+}

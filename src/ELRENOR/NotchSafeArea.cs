@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Assertions;
+
+namespace ELRENOR
+{
+    public class NotchSafeArea :ELRENORMono
+    {
+    }
+}

@@ -1,0 +1,7 @@
+using NodeEditorFramework;
+using UnityEngine;
+
+public class InterrogationDataContainer : MonoBehaviour
+{
+  [SerializeField] public InterrogationCanvas interrogationCanvas;
+}
