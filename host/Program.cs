@@ -1,0 +1,61 @@
+// The player program: loads the first scene of the scene list and runs it, printing the game's log, and turns the
+// commands typed on standard input into game time and pointer input (see README.md).
+using System;
+using System.Globalization;
+using UnityEngine;
+
+static class Program
+{
+    static float Num(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+
+    static void Main()
+    {
+        Player.LogToConsole = true;
+        Player.Reset();
+        Player.LoadScene(0);
+        Player.Frame();
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            string[] a = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (a.Length == 0 || a[0].StartsWith("#"))
+            {
+                continue;
+            }
+            Console.WriteLine("> " + line.Trim());
+            try
+            {
+                switch (a[0])
+                {
+                    case "wait":
+                        Player.Wait(a.Length > 1 ? Num(a[1]) : Player.FrameStep);
+                        break;
+                    case "click":
+                        Player.Click(line.Trim().Substring(6));
+                        break;
+                    case "tap":
+                        Player.Tap(new Vector2(Num(a[1]), Num(a[2])));
+                        break;
+                    case "drag":
+                        Player.Drag(a[1], new Vector2(Num(a[2]), Num(a[3])));
+                        break;
+                    case "show":
+                        Console.Write(Player.Show());
+                        break;
+                    case "find":
+                        Player.FindText(a[1]).ForEach(Console.WriteLine);
+                        break;
+                    case "quit":
+                        return;
+                    default:
+                        Console.WriteLine("unknown command: " + a[0]);
+                        break;
+                }
+            }
+            catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException)
+            {
+                Console.WriteLine("bad command: " + line.Trim());
+            }
+        }
+    }
+}
