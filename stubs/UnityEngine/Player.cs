@@ -502,6 +502,10 @@ namespace UnityEngine
 
         static void Describe(Transform t, int depth, StringBuilder sb)
         {
+            if (t.m_GameObject.GetComponent<Canvas>() is Canvas canvas && !canvas.enabled)
+            {
+                return;
+            }
             sb.Append(' ', depth * 2).Append(t.m_GameObject.m_Name);
             foreach (Component c in t.m_GameObject.components)
             {
