@@ -1,0 +1,7 @@
+// Stand-in for the PathologicalGames pooling plug-in: the scripts import its namespace and call nothing in it.
+namespace PathologicalGames
+{
+    internal static class Marker
+    {
+    }
+}
