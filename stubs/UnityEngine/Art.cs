@@ -1,5 +1,6 @@
 // Stand-in for the engine's art assets (Texture, Texture2D, RenderTexture, Sprite, Font, Material): blank
 // placeholders that keep their name and size; nothing is drawn. ImageConversion.LoadImage reads a PNG's size.
+// A Material keeps the property values set on it (floats, colours, textures).
 using System;
 
 namespace UnityEngine
@@ -56,6 +57,27 @@ namespace UnityEngine
 
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false)
         {
+        }
+
+        /// <summary>Copies a rectangle of the active render target (the screen when none); nothing is drawn, so it reads blank pixels.</summary>
+        public void ReadPixels(Rect source, int destX, int destY)
+        {
+            int w = RenderTexture.active != null ? RenderTexture.active.width : Screen.width;
+            int h = RenderTexture.active != null ? RenderTexture.active.height : Screen.height;
+            if (source.xMin < 0 || source.yMin < 0 || source.xMax > w || source.yMax > h || destX < 0 || destY < 0
+                || destX + (int)source.width > m_Width || destY + (int)source.height > m_Height)
+            {
+                Debug.LogError("Trying to read pixel out of bounds");
+                return;
+            }
+            Color[] p = GetPixelsForWrite();
+            for (int y = 0; y < (int)source.height; y++)
+            {
+                for (int x = 0; x < (int)source.width; x++)
+                {
+                    p[(destY + y) * m_Width + destX + x] = Color.clear;
+                }
+            }
         }
 
         public bool Resize(int width, int height)
@@ -126,6 +148,7 @@ namespace UnityEngine
         public Rect textureRect => m_Rect;
         public Vector2 pivot => Vector2.Scale(m_Pivot, m_Rect.size);
         public float pixelsPerUnit => m_PixelsPerUnit;
+        public bool packed => false;
         public Vector4 border => Vector4.zero;
         public Bounds bounds => new Bounds((Vector2.one * 0.5f - m_Pivot) * m_Rect.size / m_PixelsPerUnit, m_Rect.size / m_PixelsPerUnit);
 
@@ -166,16 +189,31 @@ namespace UnityEngine
         public Material(Material source)
         {
             m_Name = source.name;
-            shader = source.shader;
-            color = source.color;
+            m_Shader = source.m_Shader;
+            m_Values = source.m_Values.Copy();
         }
 
         public Material()
         {
         }
 
-        public Shader shader { get; set; }
-        public Color color { get; set; } = Color.white;
-        public Texture mainTexture { get; set; }
+        [SerializeField]
+        internal Shader m_Shader;
+        // Property values by id (Shader.PropertyToID), kept in a serialized list so that Instantiate copies them.
+        [SerializeField]
+        internal ShaderValues m_Values = new ShaderValues();
+        static readonly int colorId = Shader.PropertyToID("_Color"), mainTexId = Shader.PropertyToID("_MainTex");
+
+        public Shader shader { get => m_Shader; set => m_Shader = value; }
+        public Color color { get => HasProperty(colorId) ? GetColor(colorId) : Color.white; set => SetColor(colorId, value); }
+        public Texture mainTexture { get => m_Values.GetTexture(mainTexId); set => m_Values.SetTexture(mainTexId, value); }
+
+        public bool HasProperty(int nameID) => m_Values.Has(nameID);
+        public float GetFloat(int nameID) => m_Values.Get(nameID).x;
+        public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
+        public void SetFloat(int nameID, float value) => m_Values.Set(nameID, new Vector4(value, 0f, 0f, 0f));
+        public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
+        public Color GetColor(int nameID) => m_Values.Get(nameID);
+        public void SetColor(int nameID, Color value) => m_Values.Set(nameID, value);
     }
 }
