@@ -1,0 +1,10 @@
+using System;
+using ELRENOR;
+
+namespace ALSATO
+{
+    [Serializable]
+    public class IntAndCustomerEvent : GameEvent<IntAndCustomer>
+    {
+    }
+}

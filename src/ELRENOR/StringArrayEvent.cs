@@ -1,0 +1,9 @@
+using System;
+
+namespace ELRENOR
+{
+    [Serializable]
+    public class StringArrayEvent : GameEvent<string[]>
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+using UnityEngine;
+
+namespace ELRENOR
+{
+    [Serializable]
+    public class TransformEvent : GameEvent<Transform>
+    {
+    }
+}

@@ -1,0 +1,50 @@
+using ALSATO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class StartTests : PlayerTest
+    {
+        void Start()
+        {
+            Player.LoadScene(0);
+            Player.Wait(3f);
+        }
+
+        [Fact]
+        public void FirstRunAsksConsentThenLaunchesMainFrame_SecondRunGoesStraightThere()
+        {
+            Start();
+            Assert.Equal("Splash", SceneManager.GetActiveScene().name);
+            Assert.NotNull(Player.Find("SplashCanvas/Consent/Accept"));
+            Assert.Equal(new[] { SystemLanguage.English, SystemLanguage.French }, Config.Instance.supportedLanguages);
+
+            Player.Click("SplashCanvas/Consent/Privacy");
+            Assert.Contains("OpenURL: https://example.com/privacy", Player.Logs);
+            Assert.Equal("Splash", SceneManager.GetActiveScene().name);
+
+            Player.Click("SplashCanvas/Consent/Accept");
+            Assert.Equal(1, PlayerPrefs.GetInt("GDPRAccepted"));
+            Assert.Equal("MainFrame", SceneManager.GetActiveScene().name);
+            Assert.NotNull(Player.Find("MainCanvas"));
+
+            Restart();
+            Start();
+            Assert.Equal("MainFrame", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void SplashStaysForItsDurationUnlessTapped()
+        {
+            Player.LoadScene(0);
+            Player.Wait(1f);
+            Assert.NotNull(Player.Find("SplashCanvas/Splash"));
+            Player.Tap(new Vector2(960, 540));
+            Player.Wait(0.2f);
+            Assert.Null(Player.Find("SplashCanvas/Splash"));
+            Assert.NotNull(Player.Find("SplashCanvas/Consent"));
+        }
+    }
+}
