@@ -1,5 +1,6 @@
-// Stand-in for TextMeshPro's text components (TMP_Text, TextMeshProUGUI, TextMeshPro) and font assets: they keep
-// their text and style values; nothing is laid out or drawn.
+// Stand-in for TextMeshPro's text components (TMP_Text, TextMeshProUGUI, TextMeshPro), font and sprite assets: they
+// keep their text, style and material values (fontMaterial is the text's own copy of the shared one); nothing is laid
+// out or drawn.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -15,6 +16,12 @@ namespace TMPro
 
     public class TMP_FontAsset : TMP_Asset
     {
+        public Material material;
+    }
+
+    public class TMP_SpriteAsset : TMP_Asset
+    {
+        public Texture spriteSheet;
     }
 
     public abstract class TMP_Text : MaskableGraphic
@@ -30,9 +37,40 @@ namespace TMPro
         protected FontStyles m_fontStyle;
         [SerializeField]
         protected TextAlignmentOptions m_textAlignment = TextAlignmentOptions.TopLeft;
+        [SerializeField]
+        protected Material m_sharedMaterial;
+        [SerializeField]
+        protected TMP_SpriteAsset m_spriteAsset;
+        Material m_fontMaterial;
 
         public virtual string text { get => m_text; set => m_text = value ?? ""; }
         public TMP_FontAsset font { get => m_fontAsset; set => m_fontAsset = value; }
+        public TMP_SpriteAsset spriteAsset { get => m_spriteAsset; set => m_spriteAsset = value; }
+
+        public Material fontSharedMaterial
+        {
+            get => m_sharedMaterial != null ? m_sharedMaterial : m_fontAsset != null ? m_fontAsset.material : null;
+            set
+            {
+                m_sharedMaterial = value;
+                m_fontMaterial = null;
+            }
+        }
+
+        public Material fontMaterial
+        {
+            get
+            {
+                if (m_fontMaterial == null)
+                {
+                    Material shared = fontSharedMaterial;
+                    m_fontMaterial = shared != null ? new Material(shared) : new Material();
+                    m_sharedMaterial = m_fontMaterial;
+                }
+                return m_fontMaterial;
+            }
+            set => m_sharedMaterial = m_fontMaterial = value;
+        }
         public float fontSize { get => m_fontSize; set => m_fontSize = value; }
         public FontStyles fontStyle { get => m_fontStyle; set => m_fontStyle = value; }
         public TextAlignmentOptions alignment { get => m_textAlignment; set => m_textAlignment = value; }
@@ -75,6 +113,7 @@ namespace TMPro
         {
         }
 
+        internal override float PreferredSize(int axis) => axis == 0 ? preferredWidth : preferredHeight;
         internal override string Describe() => "text=\"" + m_text + "\"";
     }
 
@@ -84,5 +123,9 @@ namespace TMPro
 
     public class TextMeshPro : TMP_Text
     {
+        [SerializeField]
+        int m_SortingOrder;
+
+        public int sortingOrder { get => m_SortingOrder; set => m_SortingOrder = value; }
     }
 }

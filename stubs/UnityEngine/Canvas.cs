@@ -27,7 +27,10 @@ namespace UnityEngine
         public float planeDistance { get => m_PlaneDistance; set => m_PlaneDistance = value; }
         public string sortingLayerName { get => m_SortingLayerName; set => m_SortingLayerName = value; }
         public int sortingLayerID { get; set; }
-        public float scaleFactor { get; set; } = 1f;
+        float m_ScaleFactor = 1f;
+
+        // Set by a CanvasScaler: a root screen canvas is then screen/scaleFactor units wide, scaled up to the screen.
+        public float scaleFactor { get => m_ScaleFactor; set { m_ScaleFactor = value > 0f ? value : 1f; FitScreen(); } }
         public float referencePixelsPerUnit { get; set; } = 100f;
         public bool pixelPerfect { get; set; }
         public AdditionalCanvasShaderChannels additionalShaderChannels { get; set; }
@@ -67,10 +70,10 @@ namespace UnityEngine
             }
             rt.m_AnchorMin = rt.m_AnchorMax = Vector2.zero;
             rt.m_Pivot = new Vector2(0.5f, 0.5f);
-            rt.m_SizeDelta = new Vector2(Screen.width, Screen.height);
+            rt.m_SizeDelta = new Vector2(Screen.width, Screen.height) / m_ScaleFactor;
             rt.m_LocalPosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
             rt.m_LocalRotation = Quaternion.identity;
-            rt.m_LocalScale = Vector3.one;
+            rt.m_LocalScale = Vector3.one * m_ScaleFactor;
         }
 
         public static void ForceUpdateCanvases()
@@ -97,12 +100,11 @@ namespace UnityEngine
 
     public sealed class CanvasRenderer : Component
     {
-        float alpha = 1f;
         Color color = Color.white;
 
         public bool cull { get; set; }
-        public float GetAlpha() => alpha;
-        public void SetAlpha(float a) => alpha = a;
+        public float GetAlpha() => color.a;
+        public void SetAlpha(float a) => color.a = a;
         public Color GetColor() => color;
         public void SetColor(Color c) => color = c;
     }

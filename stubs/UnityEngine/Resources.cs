@@ -415,7 +415,7 @@ namespace UnityEngine
                 {
                     actual = Serializer.FindType(typeName.GetString()) ?? t;
                 }
-                object o = existing != null && existing.GetType() == actual && !actual.IsValueType ? existing : Serializer.New(actual);
+                object o = existing != null && existing.GetType() == actual ? existing : Serializer.New(actual);
                 Populate(o, v);
                 Serializer.AfterDeserialize(o);
                 return o;

@@ -292,6 +292,8 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
+        public enum Axis { Horizontal, Vertical }
+
         [SerializeField]
         internal Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
         [SerializeField]
@@ -386,6 +388,14 @@ namespace UnityEngine
             {
                 corners[i] = TransformPoint(corners[i]);
             }
+        }
+
+        public void SetSizeWithCurrentAnchors(Axis axis, float size)
+        {
+            int i = (int)axis;
+            Vector2 s = m_SizeDelta;
+            s[i] = size - ParentSize()[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
+            sizeDelta = s;
         }
 
         public void ForceUpdateRectTransforms()

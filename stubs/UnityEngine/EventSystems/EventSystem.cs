@@ -451,7 +451,7 @@ namespace UnityEngine.EventSystems
                     }
                 }
                 float xMin = c.Min(v => v.x), xMax = c.Max(v => v.x), yMin = c.Min(v => v.y), yMax = c.Max(v => v.y);
-                if (p.x >= xMin && p.x <= xMax && p.y >= yMin && p.y <= yMax)
+                if (p.x >= xMin && p.x <= xMax && p.y >= yMin && p.y <= yMax && UI.Mask.Reaches(go, p))
                 {
                     int order = (root.renderMode == RenderMode.ScreenSpaceOverlay ? 1 << 20 : 0) + canvas.sortingOrder;
                     hits.Add((go, order, index));

@@ -1,5 +1,7 @@
-// Stand-in for UnityEngine.UI's Graphic, MaskableGraphic, Image and Text: they keep their colour, sprite, text and
-// fill values and take part in the pointer raycast; nothing is drawn.
+// Stand-in for UnityEngine.UI's Graphic, MaskableGraphic, Image, RawImage and Text: they keep their colour, sprite,
+// texture, text and fill values, take part in the pointer raycast and cross-fade their renderer's colour over time;
+// nothing is drawn.
+using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -45,8 +47,68 @@ namespace UnityEngine.UI
         {
         }
 
-        public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) => canvasRenderer.SetColor(targetColor);
-        public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => canvasRenderer.SetAlpha(alpha);
+        public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) =>
+            CrossFadeColor(targetColor, duration, ignoreTimeScale, useAlpha, true);
+
+        public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha, bool useRGB) =>
+            ColorFades.Start(canvasRenderer, targetColor, duration, ignoreTimeScale, useRGB, useAlpha);
+
+        public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) =>
+            ColorFades.Start(canvasRenderer, new Color(1f, 1f, 1f, alpha), duration, ignoreTimeScale, false, true);
+
+        // The size this graphic asks of a layout along an axis (0 = width, 1 = height).
+        internal virtual float PreferredSize(int axis) => 0f;
+    }
+
+    // Runs the cross-fades of canvas renderers, one per renderer, over game (or unscaled) time.
+    static class ColorFades
+    {
+        class Fade
+        {
+            public CanvasRenderer renderer;
+            public Color from, to;
+            public float time, duration;
+            public bool unscaled;
+        }
+
+        static readonly List<Fade> fades = new List<Fade>();
+
+        static ColorFades()
+        {
+            Player.Systems += Step;
+            Player.ResetHooks += fades.Clear;
+        }
+
+        internal static void Start(CanvasRenderer r, Color target, float duration, bool unscaled, bool rgb, bool alpha)
+        {
+            fades.RemoveAll(f => f.renderer == r);
+            Color from = r.GetColor();
+            Color to = new Color(rgb ? target.r : from.r, rgb ? target.g : from.g, rgb ? target.b : from.b, alpha ? target.a : from.a);
+            if (duration <= 0f)
+            {
+                r.SetColor(to);
+                return;
+            }
+            fades.Add(new Fade { renderer = r, from = from, to = to, duration = duration, unscaled = unscaled });
+        }
+
+        static void Step()
+        {
+            foreach (Fade f in fades.ToArray())
+            {
+                if (f.renderer == null)
+                {
+                    fades.Remove(f);
+                    continue;
+                }
+                f.time += f.unscaled ? Time.unscaledDeltaTime : Time.deltaTime;
+                f.renderer.SetColor(Color.Lerp(f.from, f.to, f.time / f.duration));
+                if (f.time >= f.duration)
+                {
+                    fades.Remove(f);
+                }
+            }
+        }
     }
 
     public abstract class MaskableGraphic : Graphic
@@ -106,7 +168,31 @@ namespace UnityEngine.UI
             }
         }
 
+        internal override float PreferredSize(int axis) => overrideSprite != null ? overrideSprite.rect.size[axis] : 0f;
         internal override string Describe() => overrideSprite != null ? "sprite=" + overrideSprite.name : null;
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        [SerializeField]
+        Texture m_Texture;
+        [SerializeField]
+        Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
+
+        public Texture texture { get => m_Texture; set => m_Texture = value; }
+        public Rect uvRect { get => m_UVRect; set => m_UVRect = value; }
+        public override Texture mainTexture => m_Texture;
+
+        public override void SetNativeSize()
+        {
+            if (m_Texture != null && rectTransform != null)
+            {
+                rectTransform.sizeDelta = new Vector2(m_Texture.width * m_UVRect.width, m_Texture.height * m_UVRect.height);
+            }
+        }
+
+        internal override float PreferredSize(int axis) => m_Texture == null ? 0f : axis == 0 ? m_Texture.width * m_UVRect.width : m_Texture.height * m_UVRect.height;
+        internal override string Describe() => m_Texture != null ? "texture=" + m_Texture.name : null;
     }
 
     public class Text : MaskableGraphic
@@ -136,6 +222,7 @@ namespace UnityEngine.UI
         public virtual float preferredWidth => m_Text.Length * m_FontSize * 0.5f;
         public virtual float preferredHeight => m_FontSize * 1.2f;
 
+        internal override float PreferredSize(int axis) => axis == 0 ? preferredWidth : preferredHeight;
         internal override string Describe() => "text=\"" + m_Text + "\"";
     }
 
