@@ -658,7 +658,7 @@ namespace ALSATO
                         ? Singleton<WorldMap_UI>.Instance.worldMapLevelPopup
                         : Singleton<WorldMap_UI>.Instance.worldMapChallengePopup;
                 
-                var popupWindow = PopupManager.PopWindow(chosenPopupPrefab, forceNotQueued: false, windowCanvas: null, sfxData: dataString);
+                var popupWindow = PopupManager.PopWindow(chosenPopupPrefab, strictTypeReuse: false, wantedCanvas: null, renameTo: dataString);
                 popupWindow.InitWithLevel(this.level, levelResult, isLocked);
 
                 WorldMap_UI.lastSelectedlevel = level;

@@ -30,7 +30,7 @@ namespace ALSATO
 
         public void OnButtonClicked()
         {
-            popupDialog = PopupManager.PopWindow<TMPPopupDialog>(source: PopupManager.popupList.dialogPopup);
+            popupDialog = PopupManager.PopWindow<TMPPopupDialog>(prefabPopup: PopupManager.popupList.dialogPopup);
             popupDialog.Init(new System.Action<int>(OnIntroDialogAnswer), titleKey, contentKey, new string[]{"GUI_Global_No", "GUI_Global_Yes"});
         }
     }

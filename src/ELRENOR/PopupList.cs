@@ -9,7 +9,7 @@ namespace ELRENOR
         [BaseWindow]
         public ALSATO.PauseMenu pauseMenu;
         [BaseWindow]
-        public EndOfCustomerLevelPopup endOfCustomerLevelPopup;
+        public ALSATO.EndOfCustomerLevelPopup endOfCustomerLevelPopup;
         [BaseWindow]
         public ALSATO.EndOfChallengePopup endOfChallengePopup;
         [BaseWindow]

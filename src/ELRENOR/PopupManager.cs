@@ -108,6 +108,9 @@ public static class PopupManager
         if (popupList)
         {
             GameEventSystem.Events.onClearLevel.AddListener(OnClearLevel, popupList);
+            GameEventSystem.Events.requestOpenLoadingScreen.AddListener(() => ShowLoadingScreen(), popupList);
+            GameEventSystem.Events.requestOpenLoadingScreenImmediate.AddListener(() => ShowLoadingScreen(true), popupList);
+            GameEventSystem.Events.requestCloseLoadingScreen.AddListener(HideLoadingScreen, popupList);
         }
         else
         {

@@ -192,9 +192,9 @@ namespace UnityEngine
         {
             prefabRoot = ReadNode(json, null);
             register(prefabRoot);
-            foreach (Action a in pending)
+            for (int i = 0; i < pending.Count; i++)
             {
-                a();
+                pending[i]();
             }
             foreach (Component c in prefabRoot.GetComponentsInChildren<Component>(true))
             {

@@ -1,0 +1,11 @@
+/*
+ * The language choice window (PopupList.languageWindow).
+ */
+using ELRENOR;
+
+namespace ALSATO
+{
+    public class LanguageWindow : PopupBaseWindow
+    {
+    }
+}

@@ -1,0 +1,11 @@
+/*
+ * The main menu window (PopupList.mainMenuWindow).
+ */
+using ELRENOR;
+
+namespace ALSATO
+{
+    public class MainMenuWindow : PopupBaseWindow
+    {
+    }
+}

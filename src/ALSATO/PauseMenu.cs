@@ -1,0 +1,62 @@
+/*
+ * The pause menu (PopupList.pauseMenu). The pause button opens it, or closes it when it is open; while it is open the
+ * game is paused. pauseMenuAlpha sets its opacity (0 hides it before a restart).
+ */
+using ELRENOR;
+using UnityEngine;
+
+namespace ALSATO
+{
+    public class PauseMenu : PopupBaseWindow
+    {
+        [SerializeField]
+        CanvasGroup canvasGroup;
+
+        public static void OnPauseClicked()
+        {
+            PauseMenu opened = PopupManager.GetFromStack<PauseMenu>();
+            if (opened)
+            {
+                opened.Close();
+            }
+            else
+            {
+                PopupManager.PopWindow(PopupManager.popupList.pauseMenu);
+            }
+        }
+
+        public override void OnOpening()
+        {
+            base.OnOpening();
+            SetAlpha(1);
+            GameEventSystem.Events.pauseMenuAlpha.AddListener(SetAlpha, this);
+            PauseManager.IsPaused = true;
+        }
+
+        public override void OnClosing()
+        {
+            Resume();
+            base.OnClosing();
+        }
+
+        protected override void OnDestroy()
+        {
+            Resume();
+            base.OnDestroy();
+        }
+
+        void Resume()
+        {
+            GameEventSystem.UnregisterFromAllEvents(this);
+            PauseManager.IsPaused = false;
+        }
+
+        void SetAlpha(int alpha)
+        {
+            if (canvasGroup)
+            {
+                canvasGroup.alpha = alpha;
+            }
+        }
+    }
+}
