@@ -8,6 +8,7 @@
  * seconds for the coroutines.
  */
 using System.Collections;
+using ALSATO;
 using ELRENOR;
 using UnityEngine;
 using UnityEngine.Rendering;

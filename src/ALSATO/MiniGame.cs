@@ -2,12 +2,12 @@ using System.Reflection;
 using DG.Tweening;
 using ELRENOR;
 using UnityEngine;
-using static ELRENOR.Core;
+using ELRENOR.Core;
 
 namespace ALSATO
 {
     using ALSATO.MiniGames;
-    using ELRENOR.PlayerData;
+    using static ELRENOR.PlayerData;
 
     public class MiniGame : ResultGame
     {

@@ -1,5 +1,6 @@
 /*
- * RequestReview returns immediately without doing anything.
+ * Stand-in for the platform's native store-review prompt: there is no store here, so RequestReview only counts
+ * and logs the request.
  */
 using UnityEngine;
 
@@ -7,9 +8,12 @@ namespace ALSATO
 {
     public class NativeReviewRequest
     {
+        public static int Requests { get; private set; }
+
         public static void RequestReview()
         {
-            return;
+            Requests++;
+            Debug.Log("Store review requested: not available");
         }
     }
 }

@@ -9,7 +9,7 @@ namespace ALSATO
 		[SerializeField] private bool autoOpenPlay;
 		[SerializeField] private string applicationIdentifier;
 		
-		void Start() { }
+		void Start() { ELRENOR.GameEventSystem.Events.unlockedPlayed.AddListener(OnUnlockPlayed, this); }
 
 		private void OnDisable()
 		{

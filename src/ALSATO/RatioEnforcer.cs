@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using ELRENOR;
 using static ELRENOR.GameEventSystem;
-using static ELRENOR.Core;
+using ELRENOR.Core;
 
 namespace ALSATO
 {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ELRENOR;
 using UnityEngine;
-using static ELRENOR.Core;
+using ELRENOR.Core;
 
 namespace ALSATO {
     public class SelfCookingItemButton : ItemButtonWithResult {

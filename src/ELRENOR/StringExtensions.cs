@@ -1,5 +1,5 @@
 /*
- * Wraps a text in a rich-text colour tag, for logs and labels.
+ * Wraps a text in a rich-text colour tag, for logs and labels; Localize gives the text of a localization key.
  */
 using UnityEngine;
 
@@ -15,5 +15,8 @@ namespace ELRENOR
         public static string InBlue(this string text) => InColor(text, Color.blue);
         public static string InYellow(this string text) => InColor(text, Color.yellow);
         public static string InCyan(this string text) => InColor(text, Color.cyan);
+        public static string InOrange(this string text) => InColor(text, new Color(1f, 0.5f, 0f));
+
+        public static string Localize(this string key) => Localization.Localize(key);
     }
 }

@@ -27,6 +27,10 @@ namespace UnityEngine
         /// <summary>Point test in the collider's local x-y plane.</summary>
         internal abstract bool ContainsLocal(Vector2 p);
 
+        /// <summary>Whether the shape contains the world point (x, y), taken at the depth of the collider.</summary>
+        public bool OverlapPoint(Vector2 point) =>
+            ContainsLocal(transform.InverseTransformPoint(new Vector3(point.x, point.y, transform.position.z)));
+
         // The world box flattened on z, for overlap tests in the plane.
         internal Bounds FlatBounds
         {
