@@ -1,5 +1,5 @@
 using ELRENOR;
-using ELRENOR.GameEventSystem;
+using static ELRENOR.GameEventSystem;
 using UnityEngine;
 
 public class Bath_DespawnPersistentCustomers : MonoBehaviour
@@ -15,5 +15,5 @@ public class Bath_DespawnPersistentCustomers : MonoBehaviour
         }
     }
 
-    private void OnDisable() => Events.UnregisterFromAllEvents(this);
+    private void OnDisable() => UnregisterFromAllEvents(this);
 }

@@ -55,7 +55,7 @@ namespace ALSATO
 
         void OnReward(GenericReward reward)
         {
-            if (reward.type == GenericReward.RewardType.Money)
+            if (reward.type == RewardType.Score)
             {
                 IncreaseScore(reward.value);
             }

@@ -86,7 +86,7 @@ namespace ALSATO.LevelScheduling
 
             Log(("Selected " + customer).InYellow());
 
-            GameEventSystem.Events.createCustomer(customer);
+            GameEventSystem.Events.createCustomer.Invoke(customer);
 
             return true;
         }

@@ -12,7 +12,7 @@ namespace ALSATO.LevelScheduling
         {
             var events = Events;
 
-            events.requestCloseLoadingScreen();
+            events.requestCloseLoadingScreen.Invoke();
 
             using (var waitLoadingClosed = new WaitForEvent(events.loadingScreenClosed, this))
             {

@@ -9,7 +9,7 @@ namespace ALSATO.LevelScheduling
 
         public override IEnumerator Run(LevelScheduler scheduler, Level level)
         {
-            GameEventSystem.Events.hideCreateCustomerButton();
+            GameEventSystem.Events.hideCreateCustomerButton.Invoke();
             yield break;
         }
     }

@@ -12,11 +12,11 @@ namespace ALSATO.LevelScheduling
         {
             using (var waitEndNode = new WaitForEvent(Events.onInterrogationEndNode, this))
             {
-                Events.startInterrogationRequested();
+                Events.startInterrogationRequested.Invoke();
 
                 yield return waitEndNode;
 
-                Events.closeInterrogationRequested();
+                Events.closeInterrogationRequested.Invoke();
 
                 yield return null;
             }

@@ -1,6 +1,6 @@
 using System.Collections;
 using UnityEngine;
-using static ScoreSystem;
+using static ALSATO.ScoreSystem;
 
 namespace ALSATO.LevelScheduling
 {

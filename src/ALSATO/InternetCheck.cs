@@ -1,0 +1,12 @@
+/*
+ * Tells whether the device is off line.
+ */
+using UnityEngine;
+
+namespace ALSATO
+{
+    public static class InternetCheck
+    {
+        public static bool OffLine() => Application.internetReachability == NetworkReachability.NotReachable;
+    }
+}

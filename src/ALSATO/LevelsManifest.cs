@@ -1,0 +1,50 @@
+/*
+ * Every location of the game and the world map. StartLevel loads the scene of the level's location, where the
+ * LevelScheduler plays the level; GotoLocation loads a location without a level. Leaving a level raises levelLeft
+ * and onClearLevel first.
+ */
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ALSATO.LevelScheduling;
+using ELRENOR;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace ALSATO
+{
+    public class LevelsManifest : ScriptableObjectSingleton<LevelsManifest>
+    {
+        [SerializeField] Location[] locations = new Location[0];
+        [SerializeField] Location worldMap;
+
+        // The level the next loaded scene plays.
+        public static Level LevelToStart { get; private set; }
+
+        public IEnumerable<Location> GetLocations(Func<Location, bool> filter) => filter == null ? locations : locations.Where(filter);
+
+        public Level GetLevelByName(string levelName) => locations.SelectMany(l => l.levelsInLocation).FirstOrDefault(l => l && l.name == levelName);
+
+        public static void StartLevel(Level level)
+        {
+            GameEventSystem.Events.startingLevelLoad.Invoke(level);
+            Load(level.location, level);
+        }
+
+        public static void GotoLocation(Location location) => Load(location, null);
+
+        public static void LoadWorldMap() => GotoLocation(Instance.worldMap);
+
+        static void Load(Location location, Level level)
+        {
+            if (LevelScheduler.Exists())
+            {
+                GameEventSystem.Events.levelLeft.Invoke();
+                GameEventSystem.Events.onClearLevel.Invoke();
+            }
+            LevelToStart = level;
+            GameEventSystem.Events.startingLocationLoad.Invoke(location);
+            SceneManager.LoadScene(location.sceneName);
+        }
+    }
+}
