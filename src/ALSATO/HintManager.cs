@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using ELRENOR;
-using ELRENOR.PlayerData;
+using static ELRENOR.PlayerData;
 using UnityEngine;
 
 namespace ALSATO

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ELRENOR;
 using UnityEngine;
-using static ELRENOR.Core;
 
 namespace ALSATO {
     public class SelfCookingItemButton : ItemButtonWithResult {

@@ -1,6 +1,7 @@
 /*
- * Base behaviour of the framework: caches its Transform and RectTransform.
+ * Base behaviour of the framework: caches its Transform and RectTransform, and runs its Init coroutine once it wakes.
  */
+using System.Collections;
 using UnityEngine;
 
 namespace ELRENOR
@@ -13,5 +14,15 @@ namespace ELRENOR
         public Transform transformCached => _transformCached != null ? _transformCached : (_transformCached = transform);
 
         public RectTransform rectCached => _rectCached != null ? _rectCached : (_rectCached = transform as RectTransform);
+
+        void Awake()
+        {
+            StartCoroutine(Init());
+        }
+
+        public virtual IEnumerator Init()
+        {
+            yield break;
+        }
     }
 }

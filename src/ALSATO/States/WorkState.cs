@@ -1,0 +1,53 @@
+/*
+ * A character works on a button: workStarting, then the work animation for its duration in level time, then
+ * workFinished, on which the button gives its result.
+ */
+using System.Collections;
+using ALSATO.StateParams;
+using ELRENOR;
+
+namespace ALSATO.States
+{
+    public class WorkState<T> : CharacterState where T : GameButton
+    {
+        protected WorkStateParam<T> myParam;
+
+        public override void begin()
+        {
+            base.begin();
+            myParam = baseParam as WorkStateParam<T>;
+            StartCoroutine(Work());
+        }
+
+        IEnumerator Work()
+        {
+            T button = myParam.button;
+            TimedAnimation animation = myParam.timedAnimation;
+
+            GameEventSystem.Events.workStarting.Invoke(button);
+            _context.Character.work = true;
+            if (animation != null)
+            {
+                animation.StartPlayOn(_context.Character, button.transformCached.position);
+                yield return new WaitForDurationInLevel(animation.duration);
+                yield return animation.Stop(_context.Character);
+            }
+            _context.Character.work = false;
+            GameEventSystem.Events.workFinished.Invoke(button);
+        }
+
+        public override void end()
+        {
+            base.end();
+            _context.Character.work = false;
+        }
+
+        public override void OnSelected()
+        {
+        }
+
+        public override void OnDeselected()
+        {
+        }
+    }
+}
