@@ -2,7 +2,6 @@ using System.Reflection;
 using DG.Tweening;
 using ELRENOR;
 using UnityEngine;
-using static ELRENOR.Core;
 
 namespace ALSATO
 {

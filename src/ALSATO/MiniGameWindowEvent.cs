@@ -1,5 +1,6 @@
 using System;
 using ELRENOR;
+using ALSATO.MiniGames;
 
 namespace ALSATO
 {

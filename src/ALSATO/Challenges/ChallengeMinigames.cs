@@ -34,7 +34,7 @@ namespace ALSATO.Challenges
                 {
                     // Launch a random game
                     currentGameIndex += Random.Range(1, gamesToLaunch.Length);
-                    gamesToLaunch.Modulo(currentGameIndex).Run();
+                    gamesToLaunch.Modulo(currentGameIndex).Run(null, true);
 
                     waitForEndOfGame.ResetEvent();
                     yield return waitForEndOfGame;

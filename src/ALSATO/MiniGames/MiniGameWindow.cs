@@ -513,9 +513,9 @@ namespace ALSATO.MiniGames
             GameEventSystem.Events.miniGameProgress.Invoke(owner);
         }
 
-        public virtual void OnGameCorrect(Transform vfxPosition, string vfxName, bool playSound)
+        public virtual void OnGameCorrect(Transform vfxPosition, string vfxName, bool playSound = true, bool dontAnimate = false)
         {
-            if (animatedFeedbacks)
+            if (animatedFeedbacks && !dontAnimate)
                 _animator.SetTrigger("correct");
             if (playSound)
                 SFXSingletonPlayer.StaticPlay(SoundParameters.Instance.miniGameCorrectSFX, SoundParameters.Instance.miniGameAMG);

@@ -118,7 +118,7 @@ namespace ALSATO.MiniGames.ColdReading
         {
             foreach (var element in characterData.elements)
             {
-                if (element.position == ColdReading_ElementPosition.Position.Top)
+                if (element.position == ColdReadingElement.Position.Top)
                 {
                     topElements.Add(element);
                 }

@@ -6,7 +6,7 @@ using DG.Tweening;
 using ALSATO;
 using ELRENOR;
 using ELRENOR.Core;
-using ELRENOR.GameEventSystem;
+using static ELRENOR.GameEventSystem;
 using ELRENOR.VFX;
 using TMPro;
 using TMPro.SpriteAssetUtilities;

@@ -2,7 +2,7 @@ using System.Collections;
 using DG.Tweening;
 using ELRENOR;
 using ELRENOR.Core;
-using ELRENOR.GameEventSystem;
+using static ELRENOR.GameEventSystem;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
