@@ -127,7 +127,7 @@ public class ArtefactsContainer : MonoBehaviour {
             var cristal = cristals[i];
 
             cristal.DOScale (.5f, fast ? 0.3f : 1);
-            AutoSingleton<MoveTransformWithCMR>.Instance.MoveRectTransform(cristal, cristal.anchoredPosition, cristal.switchToRectTransform (icon), movementSpeed : fast ? 300 : 1000, scale : 1, onArrival : () => {
+            AutoSingleton<MoveTransformWithCMR>.Instance.MoveRectTransform(cristal, cristal.anchoredPosition, cristal.switchToRectTransform (icon), travelDuration : fast ? 300 : 1000, OnObjectArrived : () => {
                 OnCristalArrived (cristal, golden);
             });
             yield return new WaitForSeconds (0.15f * (5f / rewardsAmount));

@@ -12,7 +12,7 @@ using TMPro;
 using DG.Tweening;
 using UnityEngine.EventSystems;
 using ELRENOR;
-using ELRENOR.GameEventSystem;
+using static ELRENOR.GameEventSystem;
 
 public class ClueUI : ELRENORMono, IDragHandler, IEndDragHandler, IBeginDragHandler, IPointerClickHandler, IPointerEnterHandler, IPointerExitHandler, IPointerUpHandler
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine;
 using NodeEditorFramework;
 using ELRENOR;
+using Character = ALSATO.Character;
 using Object = UnityEngine.Object;
 
 [Node(false, "Interrogation/SetupNode")]

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using NodeEditorFramework;
 using ELRENOR;
+using Character = ALSATO.Character;
 using UnityEngine;
 using UnityEngine.Serialization;
 

@@ -1,6 +1,8 @@
 /*
- * Base behaviour of the framework: caches its Transform and RectTransform.
+ * Base behaviour of the framework: caches its Transform and RectTransform, and runs its Init coroutine
+ * when it starts.
  */
+using System.Collections;
 using UnityEngine;
 
 namespace ELRENOR
@@ -13,5 +15,12 @@ namespace ELRENOR
         public Transform transformCached => _transformCached != null ? _transformCached : (_transformCached = transform);
 
         public RectTransform rectCached => _rectCached != null ? _rectCached : (_rectCached = transform as RectTransform);
+
+        void Start() => StartCoroutine(Init());
+
+        public virtual IEnumerator Init()
+        {
+            yield break;
+        }
     }
 }

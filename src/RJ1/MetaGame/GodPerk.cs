@@ -1,7 +1,7 @@
 using ALSATO;
 using ELRENOR;
 using ELRENOR.Core;
-using ELRENOR.PlayerData;
+using static ELRENOR.PlayerData;
 using UnityEngine;
 
 namespace RJ1.MetaGame
