@@ -1,5 +1,6 @@
 /*
- * Base behaviour of the framework: caches its Transform and RectTransform, and runs its Init coroutine once it wakes.
+ * Base behaviour of the framework: caches its Transform and RectTransform, and runs its Init coroutine
+ * when it starts.
  */
 using System.Collections;
 using UnityEngine;
@@ -15,10 +16,7 @@ namespace ELRENOR
 
         public RectTransform rectCached => _rectCached != null ? _rectCached : (_rectCached = transform as RectTransform);
 
-        void Awake()
-        {
-            StartCoroutine(Init());
-        }
+        void Start() => StartCoroutine(Init());
 
         public virtual IEnumerator Init()
         {
