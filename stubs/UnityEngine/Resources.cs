@@ -218,7 +218,7 @@ namespace UnityEngine
             }
             else
             {
-                go = new GameObject(Str(json, "name") ?? "GameObject", true, json.TryGetProperty("rect", out _));
+                go = new GameObject(Str(json, "name") ?? "GameObject", true, json.TryGetProperty("rect", out _) || NeedsRect(json));
             }
             if (parent != null)
             {
@@ -275,6 +275,12 @@ namespace UnityEngine
             }
             return go;
         }
+
+        // A node whose components require a RectTransform (UI graphics, canvases) gets one, as the editor does.
+        static bool NeedsRect(JsonElement json) =>
+            json.TryGetProperty("components", out JsonElement comps) && comps.EnumerateArray().Any(c =>
+                Serializer.FindType(c.GetProperty("$type").GetString()) is Type t
+                && t.GetCustomAttributes<RequireComponent>(true).Any(r => r.m_Type0 == typeof(RectTransform)));
 
         void ReadTransform(Transform t, JsonElement json)
         {
