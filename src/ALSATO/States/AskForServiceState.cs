@@ -144,7 +144,7 @@ namespace ALSATO.States
 
             // do customer work anim
             var service = serviceAsked as HeroService;
-            _customer.Character.PlaySFX(service.onCustomerStartWorkingSFX);
+            _customer.Character.PlaySFX(serviceAsked.onCustomerStartWorkingSFX);
             if (serviceAsked.customerWorkAnimation.duration > 0)
             {
                 GameEventSystem.Events.customerStartedWork.Invoke(new CustomerAndAnimation()
@@ -166,7 +166,7 @@ namespace ALSATO.States
 
             if (points?.Count > 1)
             {
-                yield return _context.Character.FollowPoints(points, _context.Speed);
+                yield return _context.Character.FollowPoints(points, _context.Speed, true);
             }
 
             if (increaseMoodAfterWork && !serviceAsked.specialQuickService)
