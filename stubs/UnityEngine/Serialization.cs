@@ -77,6 +77,7 @@ namespace UnityEngine
             {
                 return t;
             }
+            LoadScriptAssemblies();
             t = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(x => x != null);
             if (t == null)
             {
@@ -93,6 +94,32 @@ namespace UnityEngine
                 }).FirstOrDefault(x => x.Name == name);
             }
             return types[name] = t;
+        }
+
+        static bool scriptsLoaded;
+
+        // The engine loads every script assembly of the player; so does the stand-in, from the program's folder.
+        static void LoadScriptAssemblies()
+        {
+            if (scriptsLoaded)
+            {
+                return;
+            }
+            scriptsLoaded = true;
+            var loaded = new HashSet<string>(AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetName().Name));
+            foreach (string dll in System.IO.Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+            {
+                if (!loaded.Contains(System.IO.Path.GetFileNameWithoutExtension(dll)))
+                {
+                    try
+                    {
+                        Assembly.LoadFrom(dll);
+                    }
+                    catch (BadImageFormatException)
+                    {
+                    }
+                }
+            }
         }
 
         internal static object New(Type t)
