@@ -26,7 +26,7 @@ namespace ALSATO.States
 
             GameEventSystem.Events.workStarting.Invoke(button);
             _context.Character.work = true;
-            if (animation != null)
+            if (animation.HasClip() || animation.duration > 0)
             {
                 animation.StartPlayOn(_context.Character, button.transformCached.position);
                 yield return new WaitForDurationInLevel(animation.duration);
