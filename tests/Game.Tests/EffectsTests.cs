@@ -1,0 +1,60 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class EffectsTests : PlayerTest
+    {
+        static float Emission(Renderer r)
+        {
+            var block = new MaterialPropertyBlock();
+            r.GetPropertyBlock(block);
+            return block.GetFloat(Shader.PropertyToID("_Emission"));
+        }
+
+        [Fact]
+        public void PointedButton_FadesItsHighlightInAndOut_ErrorBlinkTintsItForItsBlinks()
+        {
+            Player.LoadScene(1);
+            GameObject go = Object.Instantiate(Resources.Load<GameObject>("Prefabs/GameButton"));
+            var sprite = go.GetComponent<SpriteRenderer>();
+            Player.Frame();
+            Player.Click(go);
+            Player.Wait(0.1f);
+            Assert.InRange(Emission(sprite), 0.2f, 0.5f);
+            Player.Wait(0.3f);
+            Assert.Equal(0.6f, Emission(sprite));
+            Player.Tap(new Vector2(100, 100));
+            Player.Wait(0.4f);
+            Assert.Equal(0f, Emission(sprite));
+
+            go.GetComponent<SimpleInstancedMaterialControl>().ErrorBlink();
+            int reds = 0;
+            bool wasRed = false;
+            for (int i = 0; i < 36; i++)
+            {
+                Player.Frame();
+                bool red = sprite.color == Color.red;
+                reds += red && !wasRed ? 1 : 0;
+                wasRed = red;
+            }
+            Assert.Equal(2, reds);
+            Assert.True(sprite.color.g > 0.99f);
+        }
+
+        [Fact]
+        public void SpritesheetAnimation_ShowsEachFrameInTurn_AndLoops()
+        {
+            var image = Object.Instantiate(Resources.Load<GameObject>("Prefabs/FX/SpritesheetAnimation")).GetComponent<Image>();
+            string frames = "";
+            for (int i = 0; i < 5; i++)
+            {
+                Player.Wait(0.1f);
+                frames += image.overrideSprite.name + " ";
+            }
+            Assert.Equal("frame_0 frame_1 frame_2 frame_0 frame_1 ", frames);
+            Assert.Equal("frame_0", image.sprite.name);
+        }
+    }
+}
