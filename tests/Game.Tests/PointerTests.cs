@@ -33,6 +33,7 @@ namespace Game.Tests
             GameEventSystem.Events.requestCloseLoadingScreen.Invoke();
             Player.Click("Counter");
             Assert.Equal(2, clicks);
+            Player.Wait(0.5f); // lets the loading screen's fade end: PopupManager keeps it across scenes
             GameEventSystem.UnregisterFromAllEvents(this);
         }
 
