@@ -71,7 +71,7 @@ namespace Game.Tests
             Player.Wait(0.9f);
             Assert.Null(Player.Find("DialogPopup(Clone)"));
             Player.Wait(0.2f);
-            Assert.Equal("GUI_RatingPrompt_Title", Player.Find("DialogPopup(Clone)/Title").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal("Enjoying the game?", Player.Find("DialogPopup(Clone)/Title").GetComponent<TextMeshProUGUI>().text);
             Player.Click("DialogPopup(Clone)/Button0");
             Player.Wait(0.1f);
             Assert.Null(Player.Find("DialogPopup(Clone)"));
@@ -79,7 +79,7 @@ namespace Game.Tests
 
             GameEventSystem.Events.unlockedPlayed.Invoke(Day(3));
             Player.Wait(1.1f);
-            Assert.Equal("GUI_RatingPrompt_Rate", Player.Find("DialogPopup(Clone)/Button1/Label").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal("Rate", Player.Find("DialogPopup(Clone)/Button1/Label").GetComponent<TextMeshProUGUI>().text);
             Player.Click("DialogPopup(Clone)/Button1");
             Assert.Equal(1, PlayerPrefs.GetInt("Rated"));
 

@@ -20,6 +20,8 @@ namespace Game.Tests
             Assert.Equal("Splash", SceneManager.GetActiveScene().name);
             Assert.NotNull(Player.Find("SplashCanvas/Consent/Accept"));
             Assert.Equal(new[] { SystemLanguage.English, SystemLanguage.French }, Config.Instance.supportedLanguages);
+            Assert.Equal(SystemLanguage.English, ELRENOR.Localization.Instance.CurrentLanguage);
+            Assert.Equal("Cancel", ELRENOR.Localization.Localize("GUI_Global_Cancel"));
 
             Player.Click("SplashCanvas/Consent/Privacy");
             Assert.Contains("OpenURL: https://example.com/privacy", Player.Logs);

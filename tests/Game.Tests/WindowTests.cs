@@ -118,7 +118,7 @@ namespace Game.Tests
             BasePopupDialog.ShowInfo("Saved", "Your game was saved.");
             Player.Frame();
             Assert.Equal("Your game was saved.", Text("DialogPopup(Clone)/Message"));
-            Assert.Equal("GUI_Global_Ok", Text("DialogPopup(Clone)/Button0/Label"));
+            Assert.Equal("OK", Text("DialogPopup(Clone)/Button0/Label"));
             Assert.Null(Player.Find("DialogPopup(Clone)/Button1"));
 
             Player.Click("DialogPopup(Clone)/Button0");
