@@ -12,6 +12,7 @@ namespace ALSATO
 
             if (!enforce) {
                 camera.enabled = false;
+                return;
             }
 
             if (NoCorrectionNeeded(out float targetRatio)) {

@@ -22,6 +22,7 @@ namespace ALSATO
 
             if (!enforce) {
                 canvasScaler.matchWidthOrHeight = freeWidthOrHeight;
+                return;
             }
 
             float realRatio = (float)Screen.width / Screen.height;
