@@ -144,26 +144,14 @@ namespace UnityEngine
             {
                 return Convert.ChangeType(v.GetDouble(), t, CultureInfo.InvariantCulture);
             }
-            if (t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            if (Serializer.ElementType(t) is Type et)
             {
-                Type et = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
                 var items = new List<object>();
                 foreach (JsonElement x in v.EnumerateArray())
                 {
                     items.Add(Read(x, et));
                 }
-                if (t.IsArray)
-                {
-                    Array a = Array.CreateInstance(et, items.Count);
-                    for (int i = 0; i < items.Count; i++)
-                    {
-                        a.SetValue(items[i], i);
-                    }
-                    return a;
-                }
-                var l = (IList)Activator.CreateInstance(t);
-                items.ForEach(x => l.Add(x));
-                return l;
+                return Serializer.NewCollection(t, items);
             }
             object o = Serializer.New(t);
             Overwrite(v, o);

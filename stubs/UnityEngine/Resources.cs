@@ -389,22 +389,9 @@ namespace UnityEngine
                 }
                 return e;
             }
-            if (t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            if (Serializer.ElementType(t) is Type et)
             {
-                Type et = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
-                var items = v.EnumerateArray().Select(x => Read(x, et)).ToList();
-                if (t.IsArray)
-                {
-                    Array a = Array.CreateInstance(et, items.Count);
-                    for (int i = 0; i < items.Count; i++)
-                    {
-                        a.SetValue(items[i], i);
-                    }
-                    return a;
-                }
-                var l = (IList)Activator.CreateInstance(t);
-                items.ForEach(x => l.Add(x));
-                return l;
+                return Serializer.NewCollection(t, v.EnumerateArray().Select(x => Read(x, et)).ToList());
             }
             if (t == typeof(AnimationCurve))
             {
@@ -430,7 +417,7 @@ namespace UnityEngine
             return t.IsValueType ? Activator.CreateInstance(t) : null;
         }
 
-        static object ReadPlain(JsonElement v)
+        internal static object ReadPlain(JsonElement v)
         {
             switch (v.ValueKind)
             {

@@ -69,6 +69,29 @@ namespace UnityEngine
             return t.IsDefined(typeof(SerializableAttribute), false);
         }
 
+        /// <summary>The element type of a serialized collection (an array or a List), else null.</summary>
+        internal static Type ElementType(Type t) =>
+            t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
+
+        /// <summary>Builds an array or a List of the given collection type from its items.</summary>
+        internal static object NewCollection(Type t, IList<object> items)
+        {
+            Type et = ElementType(t);
+            IList c = t.IsArray ? Array.CreateInstance(et, items.Count) : (IList)Activator.CreateInstance(t);
+            for (int i = 0; i < items.Count; i++)
+            {
+                if (t.IsArray)
+                {
+                    c[i] = items[i];
+                }
+                else
+                {
+                    c.Add(items[i]);
+                }
+            }
+            return c;
+        }
+
         static bool IsElement(Type t) => !t.IsArray && !(t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) && IsSerializable(t);
 
         internal static Type FindType(string name)

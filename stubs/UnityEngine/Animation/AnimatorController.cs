@@ -130,7 +130,7 @@ namespace UnityEngine
                 {
                     time = e.GetProperty("time").GetSingle(),
                     function = e.GetProperty("function").GetString(),
-                    arg = e.TryGetProperty("arg", out JsonElement a) ? Plain(a) : null,
+                    arg = e.TryGetProperty("arg", out JsonElement a) ? AssetReader.ReadPlain(a) : null,
                 }));
             }
             if (json.TryGetProperty("transitions", out JsonElement ts))
@@ -165,18 +165,6 @@ namespace UnityEngine
                 }
             }
             return t;
-        }
-
-        static object Plain(JsonElement v)
-        {
-            switch (v.ValueKind)
-            {
-                case JsonValueKind.String: return v.GetString();
-                case JsonValueKind.True: return true;
-                case JsonValueKind.False: return false;
-                case JsonValueKind.Number: return v.TryGetInt32(out int i) ? (object)i : v.GetSingle();
-                default: return null;
-            }
         }
     }
 
