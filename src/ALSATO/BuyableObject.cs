@@ -36,25 +36,7 @@ namespace ALSATO
 
         public SimpleInstancedMaterialControl GetMaterialControler() => materialControler;
 
-        public void ApplyUpgradeLevel(int upgrade)
-        {
-            if (!originalsKept)
-            {
-                originalsKept = true;
-                OriginalSprite = SpriteRenderer ? SpriteRenderer.sprite : null;
-                OriginalOutlineSprite = shopOutlineSprite;
-            }
-            ShopUpgrade shopUpgrade = availableUpgrades[upgrade];
-            if (shopUpgrade.inGameSprite && SpriteRenderer) SpriteRenderer.sprite = shopUpgrade.inGameSprite;
-            if (shopUpgrade.newShopOutlineSprite) shopOutlineSprite = shopUpgrade.newShopOutlineSprite;
-            SetChildrenActive(shopUpgrade.childrenToActivate, true);
-            SetChildrenActive(shopUpgrade.childrenToDeactivate, false);
-            if (shopUpgrade.bonuses == null) return;
-            foreach (Bonus.Bonus bonus in shopUpgrade.bonuses)
-            {
-                bonus.Apply();
-            }
-        }
+        public void ApplyUpgradeLevel(int upgrade) => Upgrades.ApplyLevel(this, SpriteRenderer, ref originalsKept, upgrade);
 
         public void DisplayUpgradable(bool display = true)
         {
@@ -64,39 +46,10 @@ namespace ALSATO
 
         public void ResetUpgrade()
         {
-            for (int i = CurrentUpgradeLevel - 1; i >= 0; i--)
-            {
-                SetChildrenActive(availableUpgrades[i].childrenToActivate, false);
-                SetChildrenActive(availableUpgrades[i].childrenToDeactivate, true);
-            }
-            CurrentUpgradeLevel = 0;
-            if (originalsKept)
-            {
-                if (SpriteRenderer) SpriteRenderer.sprite = OriginalSprite;
-                shopOutlineSprite = OriginalOutlineSprite;
-            }
+            Upgrades.Reset(this, SpriteRenderer, originalsKept);
             DisplayUpgradable(false);
         }
 
-        // The path from the root: stable between runs, without the purchase separators.
-        public string GetIdentifier()
-        {
-            string id = name;
-            for (Transform t = transformCached.parent; t; t = t.parent)
-            {
-                id = t.name + "/" + id;
-            }
-            return id.Replace(";", "").Replace(",", "");
-        }
-
-        void SetChildrenActive(List<string> childNames, bool active)
-        {
-            if (childNames == null) return;
-            foreach (string childName in childNames)
-            {
-                Transform child = transformCached.Find(childName);
-                if (child) child.gameObject.SetActive(active);
-            }
-        }
+        public string GetIdentifier() => Upgrades.Identifier(transformCached);
     }
 }

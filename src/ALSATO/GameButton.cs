@@ -180,76 +180,16 @@ namespace ALSATO
 
         public SimpleInstancedMaterialControl GetMaterialControler() => materialControler;
 
-        public virtual void ApplyUpgradeLevel(int upgrade)
-        {
-            if (!originalsKept)
-            {
-                originalsKept = true;
-                OriginalSprite = Renderer ? Renderer.sprite : null;
-                OriginalOutlineSprite = shopOutlineSprite;
-            }
-            ShopUpgrade shopUpgrade = availableUpgrades[upgrade];
-            if (shopUpgrade.inGameSprite && Renderer)
-            {
-                Renderer.sprite = shopUpgrade.inGameSprite;
-            }
-            if (shopUpgrade.newShopOutlineSprite)
-            {
-                shopOutlineSprite = shopUpgrade.newShopOutlineSprite;
-            }
-            SetChildrenActive(shopUpgrade.childrenToActivate, true);
-            SetChildrenActive(shopUpgrade.childrenToDeactivate, false);
-            foreach (Bonus.Bonus bonus in shopUpgrade.bonuses ?? new List<Bonus.Bonus>())
-            {
-                bonus.Apply();
-            }
-        }
+        public virtual void ApplyUpgradeLevel(int upgrade) => Upgrades.ApplyLevel(this, Renderer, ref originalsKept, upgrade);
 
         public void DisplayUpgradable(bool display = true)
         {
             MaterialControlerSetObjectVisibility(display);
         }
 
-        public void ResetUpgrade()
-        {
-            for (int i = CurrentUpgradeLevel - 1; i >= 0; i--)
-            {
-                SetChildrenActive(availableUpgrades[i].childrenToActivate, false);
-                SetChildrenActive(availableUpgrades[i].childrenToDeactivate, true);
-            }
-            CurrentUpgradeLevel = 0;
-            if (originalsKept)
-            {
-                if (Renderer)
-                {
-                    Renderer.sprite = OriginalSprite;
-                }
-                shopOutlineSprite = OriginalOutlineSprite;
-            }
-        }
+        public void ResetUpgrade() => Upgrades.Reset(this, Renderer, originalsKept);
 
-        // The path from the root: stable between runs, without the separators of the saved purchases.
-        public string GetIdentifier()
-        {
-            string id = name;
-            for (Transform t = transformCached.parent; t; t = t.parent)
-            {
-                id = t.name + "/" + id;
-            }
-            return id.Replace(";", "").Replace(",", "");
-        }
-
-        void SetChildrenActive(List<string> childNames, bool active)
-        {
-            foreach (string childName in childNames ?? new List<string>())
-            {
-                Transform child = transformCached.Find(childName);
-                if (child)
-                {
-                    child.gameObject.SetActive(active);
-                }
-            }
-        }
+        public string GetIdentifier() => Upgrades.Identifier(transformCached);
         #endregion
     }
 }
