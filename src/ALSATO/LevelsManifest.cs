@@ -1,7 +1,8 @@
 /*
  * Every location of the game and the world map. StartLevel loads the scene of the level's location, where the
  * LevelScheduler plays the level; GotoLocation loads a location without a level. Leaving a level raises levelLeft
- * and onClearLevel first.
+ * and onClearLevel first. MainFrame stays loaded: a location's scene is loaded beside it, in place of the location
+ * before, and becomes the active scene.
  */
 using System;
 using System.Collections.Generic;
@@ -17,6 +18,20 @@ namespace ALSATO
     {
         [SerializeField] Location[] locations = new Location[0];
         [SerializeField] Location worldMap;
+
+        const string MainFrameScene = "MainFrame";
+        static string sceneToActivate;
+
+        static LevelsManifest()
+        {
+            SceneManager.sceneLoaded += (scene, mode) =>
+            {
+                if (scene.name == sceneToActivate)
+                {
+                    SceneManager.SetActiveScene(scene);
+                }
+            };
+        }
 
         // The level the next loaded scene plays.
         public static Level LevelToStart { get; private set; }
@@ -44,7 +59,15 @@ namespace ALSATO
             }
             LevelToStart = level;
             GameEventSystem.Events.startingLocationLoad.Invoke(location);
-            SceneManager.LoadScene(location.sceneName);
+            for (int i = 0; i < SceneManager.sceneCount; i++)
+            {
+                if (SceneManager.GetSceneAt(i).name != MainFrameScene)
+                {
+                    SceneManager.UnloadSceneAsync(SceneManager.GetSceneAt(i));
+                }
+            }
+            sceneToActivate = location.sceneName;
+            SceneManager.LoadScene(location.sceneName, LoadSceneMode.Additive);
         }
     }
 }

@@ -14,6 +14,7 @@ namespace UnityEngine
         internal bool m_Active = true;
         internal bool isAsset;
         internal bool dontDestroyOnLoad;
+        internal int sceneIndex = -1;
 
         public int layer;
         public string tag = "Untagged";
@@ -49,7 +50,7 @@ namespace UnityEngine
         public bool activeSelf => m_Active;
         public bool activeInHierarchy => !destroyed && m_Active && (m_Transform.m_Parent == null || m_Transform.m_Parent.m_GameObject.activeInHierarchy);
         internal bool live => !isAsset && activeInHierarchy;
-        public SceneManagement.Scene scene => SceneManagement.SceneManager.GetActiveScene();
+        public SceneManagement.Scene scene => SceneManagement.SceneManager.SceneOf(m_Transform.root.m_GameObject);
 
         public void SetActive(bool value)
         {

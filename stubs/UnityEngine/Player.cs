@@ -30,6 +30,10 @@ namespace UnityEngine
             if (!roots.Contains(t))
             {
                 roots.Add(t);
+                if (t.m_GameObject.sceneIndex < 0)
+                {
+                    t.m_GameObject.sceneIndex = SceneManagement.SceneManager.RootScene;
+                }
             }
         }
 

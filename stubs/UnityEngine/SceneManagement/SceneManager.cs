@@ -1,6 +1,8 @@
 // Stand-in for UnityEngine.SceneManagement: a scene is the list of prefabs that Resources/BuildSettings.json gives
-// for it. Loading destroys every root object that is not DontDestroyOnLoad at the end of the frame, instantiates the
-// scene's prefabs, sends their Awake/OnEnable and raises sceneLoaded.
+// for it. At the end of the frame, loading (Single) destroys every root object that is not DontDestroyOnLoad, or
+// (Additive) keeps the loaded scenes; it instantiates the scene's prefabs, sends their Awake/OnEnable and raises
+// sceneLoaded. Each root object belongs to a scene (the one loading it, else the active one); unloading a scene
+// destroys its roots.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,11 +20,15 @@ namespace UnityEngine.SceneManagement
 
         public string name => sceneName;
         public int buildIndex => index;
-        public bool isLoaded => index >= 0;
+        public bool isLoaded => SceneManager.loaded.Contains(index);
         public bool IsValid() => index >= 0;
         public string path => sceneName;
-        public int rootCount => Player.roots.Count;
-        public GameObject[] GetRootGameObjects() => Player.roots.Select(r => r.gameObject).ToArray();
+        public int rootCount => GetRootGameObjects().Length;
+        public GameObject[] GetRootGameObjects()
+        {
+            int i = index;
+            return Player.roots.Select(r => r.gameObject).Where(g => g.sceneIndex == i).ToArray();
+        }
         public override string ToString() => sceneName;
     }
 
@@ -35,7 +41,10 @@ namespace UnityEngine.SceneManagement
         }
 
         static List<Entry> scenes;
-        static int pending = -1;
+        // Loads and unloads in the order asked, done at the end of the frame: a build index and a mode, null to unload.
+        static readonly List<(int index, LoadSceneMode? mode, AsyncOperation op)> pending = new List<(int, LoadSceneMode?, AsyncOperation)>();
+        internal static readonly List<int> loaded = new List<int>();
+        static int loadingIndex = -1;
         static Scene active = new Scene { index = -1, sceneName = "" };
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
@@ -55,12 +64,29 @@ namespace UnityEngine.SceneManagement
             }
         }
 
-        public static int sceneCount => 1;
+        // The scene that a new root object belongs to: the one being loaded while its objects wake, else the active one.
+        internal static int RootScene => loadingIndex >= 0 ? loadingIndex : active.index;
+
+        internal static Scene SceneOf(GameObject root) => GetSceneByBuildIndex(root.sceneIndex);
+
+        public static int sceneCount => loaded.Count;
         public static int sceneCountInBuildSettings => Scenes.Count;
+
+        public static Scene GetSceneAt(int index) => GetSceneByBuildIndex(loaded[index]);
 
         public static Scene GetActiveScene() => active;
 
-        public static bool SetActiveScene(Scene scene) => scene.IsValid();
+        public static bool SetActiveScene(Scene scene)
+        {
+            if (!scene.isLoaded)
+            {
+                return false;
+            }
+            Scene old = active;
+            active = scene;
+            activeSceneChanged?.Invoke(old, active);
+            return true;
+        }
 
         public static Scene GetSceneByName(string name)
         {
@@ -71,31 +97,30 @@ namespace UnityEngine.SceneManagement
         public static Scene GetSceneByBuildIndex(int buildIndex) => buildIndex >= 0 && buildIndex < Scenes.Count ? new Scene { index = buildIndex, sceneName = Scenes[buildIndex].name } : new Scene { index = -1 };
 
         public static void LoadScene(string sceneName) => LoadScene(IndexOf(sceneName));
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => LoadScene(IndexOf(sceneName));
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => LoadScene(sceneBuildIndex);
+        public static void LoadScene(string sceneName, LoadSceneMode mode) => LoadScene(IndexOf(sceneName), mode);
+        public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
 
-        public static void LoadScene(int sceneBuildIndex)
-        {
-            if (sceneBuildIndex < 0 || sceneBuildIndex >= Scenes.Count)
-            {
-                Debug.LogError("Scene with build index " + sceneBuildIndex + " couldn't be loaded because it is not in the build settings");
-                return;
-            }
-            pending = sceneBuildIndex;
-        }
+        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => Queue(sceneBuildIndex, mode);
 
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(IndexOf(sceneName));
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => LoadSceneAsync(IndexOf(sceneName));
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Queue(IndexOf(sceneName), mode);
+        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => Queue(sceneBuildIndex, LoadSceneMode.Single);
 
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
+        public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
+
+        public static AsyncOperation UnloadSceneAsync(Scene scene) => scene.isLoaded ? Queue(scene.index, null) : null;
+
+        static AsyncOperation Queue(int index, LoadSceneMode? mode)
         {
-            LoadScene(sceneBuildIndex);
+            if (index < 0 || index >= Scenes.Count)
+            {
+                Debug.LogError("Scene with build index " + index + " couldn't be loaded because it is not in the build settings");
+                return null;
+            }
             var op = new AsyncOperation { done = false };
-            loading.Add(op);
+            pending.Add((index, mode, op));
             return op;
         }
-
-        static readonly List<AsyncOperation> loading = new List<AsyncOperation>();
 
         static int IndexOf(string name)
         {
@@ -109,58 +134,96 @@ namespace UnityEngine.SceneManagement
 
         internal static void ProcessPending()
         {
-            if (pending < 0)
+            while (pending.Count > 0)
             {
-                return;
+                var (index, mode, op) = pending[0];
+                pending.RemoveAt(0);
+                if (mode == null)
+                {
+                    DestroyRoots(r => r.sceneIndex == index);
+                    Unloaded(index);
+                }
+                else
+                {
+                    if (mode == LoadSceneMode.Single)
+                    {
+                        DestroyRoots(r => true);
+                        loaded.ToList().ForEach(Unloaded);
+                    }
+                    Load(index, mode.Value);
+                }
+                op.Complete();
             }
-            int index = pending;
-            pending = -1;
-            Scene old = active;
+        }
+
+        static void DestroyRoots(Func<GameObject, bool> owned)
+        {
             foreach (Transform r in Player.roots.ToArray())
             {
-                if (!r.m_GameObject.dontDestroyOnLoad)
+                if (!r.m_GameObject.dontDestroyOnLoad && owned(r.m_GameObject))
                 {
                     Player.DestroyNow(r.m_GameObject);
                 }
             }
-            if (old.IsValid())
+        }
+
+        static void Unloaded(int index)
+        {
+            loaded.Remove(index);
+            sceneUnloaded?.Invoke(GetSceneByBuildIndex(index));
+            if (active.index == index)
             {
-                sceneUnloaded?.Invoke(old);
+                Scene old = active;
+                active = loaded.Count > 0 ? GetSceneByBuildIndex(loaded[0]) : new Scene { index = -1, sceneName = "" };
+                activeSceneChanged?.Invoke(old, active);
             }
-            active = new Scene { index = index, sceneName = Scenes[index].name };
-            var loaded = new List<GameObject>();
+        }
+
+        static void Load(int index, LoadSceneMode mode)
+        {
+            Scene scene = GetSceneByBuildIndex(index);
+            loaded.Add(index);
+            var objects = new List<GameObject>();
             foreach (string p in Scenes[index].prefabs ?? new List<string>())
             {
                 var prefab = Resources.Load<GameObject>(p);
                 if (prefab == null)
                 {
-                    Debug.LogError("Scene " + active.name + ": missing prefab " + p);
+                    Debug.LogError("Scene " + scene.name + ": missing prefab " + p);
                     continue;
                 }
                 GameObject go = Cloner.CloneTree(prefab, new Dictionary<Object, Object>(), false);
+                go.sceneIndex = index;
                 Player.AddRoot(go.m_Transform);
-                loaded.Add(go);
+                objects.Add(go);
             }
-            Time.LevelLoaded();
-            foreach (GameObject go in loaded)
+            if (mode == LoadSceneMode.Single)
             {
-                Player.ActivateTree(go);
+                Time.LevelLoaded();
+                SetActiveScene(scene);
             }
-            activeSceneChanged?.Invoke(old, active);
-            sceneLoaded?.Invoke(active, LoadSceneMode.Single);
-            foreach (AsyncOperation op in loading)
+            loadingIndex = index;
+            try
             {
-                op.Complete();
+                foreach (GameObject go in objects)
+                {
+                    Player.ActivateTree(go);
+                }
             }
-            loading.Clear();
+            finally
+            {
+                loadingIndex = -1;
+            }
+            sceneLoaded?.Invoke(scene, mode);
         }
 
         internal static void Reset()
         {
-            pending = -1;
+            pending.Clear();
+            loaded.Clear();
+            loadingIndex = -1;
             active = new Scene { index = -1, sceneName = "" };
             scenes = null;
-            loading.Clear();
         }
     }
 }
