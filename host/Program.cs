@@ -2,6 +2,8 @@
 // commands typed on standard input into game time and pointer input (see README.md).
 using System;
 using System.Globalization;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 static class Program
@@ -45,6 +47,13 @@ static class Program
                     case "find":
                         Player.FindText(a[1]).ForEach(Console.WriteLine);
                         break;
+                    case "cheat":
+                        object result = ALSATO.CheatManager.Run(a[1], a.Skip(2).ToArray<object>());
+                        if (result != null)
+                        {
+                            Console.WriteLine(result);
+                        }
+                        break;
                     case "quit":
                         return;
                     default:
@@ -55,6 +64,14 @@ static class Program
             catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException)
             {
                 Console.WriteLine("bad command: " + line.Trim());
+            }
+            catch (ArgumentException e)
+            {
+                Console.WriteLine(e.Message);
+            }
+            catch (TargetInvocationException e)
+            {
+                Console.WriteLine("cheat failed: " + e.InnerException);
             }
         }
     }

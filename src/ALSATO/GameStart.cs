@@ -1,7 +1,8 @@
 /*
- * Starts the game's prologue: the intro level of the scene's GameStart is played, and the profile
- * remembers that the intro was seen.
+ * Starts the game: once MainFrame is up it opens the main-menu location, unless a location was already asked for.
+ * PlayGameIntro plays the prologue (the intro level), and the profile remembers that the intro was seen.
  */
+using System.Collections;
 using ELRENOR;
 using UnityEngine;
 
@@ -12,6 +13,29 @@ namespace ALSATO
         public const string PLAYED_INTRO_KEY = "PLAYED_INTRO";
 
         [SerializeField] Level introLevel;
+        [SerializeField] Location mainMenu;
+
+        bool locationAsked;
+
+        protected override void Awake()
+        {
+            base.Awake();
+            GameEventSystem.Events.startingLocationLoad.AddListener(location => locationAsked = true, this);
+        }
+
+        void OnDestroy()
+        {
+            GameEventSystem.UnregisterFromAllEvents(this);
+        }
+
+        public override IEnumerator Init()
+        {
+            if (!locationAsked)
+            {
+                LevelsManifest.GotoLocation(mainMenu);
+            }
+            return base.Init();
+        }
 
         public void PlayGameIntro(string from)
         {

@@ -599,7 +599,7 @@ namespace ALSATO
                 result.objectiveCompleted = true;
             }
 
-            result.finished = result.reallyFinished = true;
+            result.finished = result.reallyFinished = result.unlockDisplay = true;
 
             ScoreSystem.SaveLevelResult(level, result);
             SetForUnlockedLevel(stars);

@@ -12,11 +12,11 @@ namespace Game.Tests
         void OpenWorldMap()
         {
             Player.LoadScene(1);
-            Object.Instantiate(Resources.Load<GameObject>("Prefabs/WorldMap/WorldMapCanvas")).name = "WorldMapCanvas";
+            LevelsManifest.LoadWorldMap();
             Player.Wait(0.1f);
         }
 
-        static WorldMapDayButton_UI Day(int n) => Player.Find("WorldMapCanvas/Day" + n).GetComponent<WorldMapDayButton_UI>();
+        static WorldMapDayButton_UI Day(int n) => Player.Find("Day" + n).GetComponent<WorldMapDayButton_UI>();
 
         [Fact]
         public void PaywallAnswersUnpaid_TheLevelPastTheFreeOnesStaysLocked_AndItsBuyButtonStays()

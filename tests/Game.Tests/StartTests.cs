@@ -34,7 +34,7 @@ namespace Game.Tests
 
             Restart();
             Start();
-            Assert.Equal("MainFrame", SceneManager.GetActiveScene().name);
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         }
 
         [Fact]

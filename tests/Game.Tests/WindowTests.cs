@@ -17,6 +17,8 @@ namespace Game.Tests
         public WindowTests()
         {
             Player.LoadScene(1);
+            Player.Wait(0.1f);
+            PopupManager.stack.Last().Close();
             Player.Frame();
         }
 

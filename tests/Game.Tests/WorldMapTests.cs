@@ -1,0 +1,172 @@
+using System.Linq;
+using ALSATO;
+using ELRENOR;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class WorldMapTests : PlayerTest
+    {
+        static Level Level(int n) => Resources.Load<Level>("Levels/Level" + n);
+
+        static WorldMapDayButton_UI Day(int n) => Player.Find("Day" + n).GetComponent<WorldMapDayButton_UI>();
+
+        static string Text(string path) => Player.Find(path).GetComponent<TextMeshProUGUI>().text;
+
+        static bool Active(string path) => Player.Find(path) != null;
+
+        // MainFrame up, the main menu shows; Play goes to the map once the prologue was played.
+        static void StartAndPlay()
+        {
+            PlayerData.SaveInt(GameStart.PLAYED_INTRO_KEY, 1);
+            Player.LoadScene(1);
+            Player.Wait(0.5f);
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            Player.Click("MainMenuWindow(Clone)/Play");
+            Player.Wait(0.5f);
+        }
+
+        [Fact]
+        public void FirstPlayRunsThePrologue_ThenPlayOpensTheMapWithLevel1ReadyAnd2To4Locked_4UnderAPadlock()
+        {
+            Player.LoadScene(0);
+            Player.Wait(3f);
+            Player.Click("SplashCanvas/Consent/Accept");
+            Player.Wait(0.5f);
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            Level started = null;
+            GameEventSystem.Events.startingLevelLoad.AddListener(l => started = l, this);
+            Player.Click("MainMenuWindow(Clone)/Play");
+            Player.Wait(0.5f);
+            Assert.Same(Level(1), started);
+            Assert.Equal("Location1", SceneManager.GetActiveScene().name);
+            Assert.Null(Player.Find("MainMenuWindow(Clone)"));
+            GameEventSystem.UnregisterFromAllEvents(this);
+
+            Restart();
+            Player.LoadScene(1);
+            Player.Wait(0.5f);
+            Player.Click("MainMenuWindow(Clone)/Play");
+            Player.Wait(0.5f);
+            Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
+            Assert.NotNull(Player.Find("MainCanvas"));
+            Assert.True(Active("Day1/Glow") && Active("Day1/Unlocked") && !Active("Day1/Locked"));
+            foreach (int n in new[] { 2, 3, 4 })
+            {
+                Assert.True(Active("Day" + n + "/Locked") && !Active("Day" + n + "/Glow"));
+            }
+            Assert.Null(Player.Find("Day3/GameLocked(Clone)"));
+            Assert.NotNull(Player.Find("Day4/GameLocked(Clone)"));
+            Assert.Equal("Chapter 2", Player.Find("Pages/Page1/Title").GetComponent<TextMeshPro>().text);
+            Assert.Equal(0, WorldMap_UI.Instance.CurrentPage);
+        }
+
+        [Fact]
+        public void MapOpensOnThePageOfTheLastPlayedLevel()
+        {
+            StartAndPlay();
+            PlayerData.SaveString("LAST_PLAYED_LEVEL", "Level3");
+            LevelsManifest.LoadWorldMap();
+            Player.Wait(1f);
+            Assert.Equal(1, WorldMap_UI.Instance.CurrentPage);
+        }
+
+        [Fact]
+        public void ClickOnALevel_ShowsItsPopup_PlayStartsIt()
+        {
+            StartAndPlay();
+            Player.Click("Day1");
+            Player.Wait(0.2f);
+            const string popup = "Level Level1 popup";
+            Assert.Equal("The Shop", Text(popup + "/Title"));
+            Assert.Equal("Level 01", Text(popup + "/Number"));
+            Assert.Equal("Open the shop and serve your first customers.", Text(popup + "/Description"));
+            Assert.False(Active(popup + "/ScoreBar/Star1"));
+            Assert.True(Active(popup + "/PlayOnly/Play"));
+            Assert.Equal("Level1", PlayerData.LoadString("LAST_PLAYED_LEVEL", ""));
+
+            Player.Click("Day2");
+            Assert.Null(Player.Find("Level Level2 popup"));
+            Player.Click(popup + "/PlayOnly/Play");
+            Player.Wait(0.5f);
+            Assert.Equal("Location1", SceneManager.GetActiveScene().name);
+            Assert.Null(Player.Find(popup));
+        }
+
+        [Fact]
+        public void AfterAFirstWin_TheMapAnimatesTheStars_UnlocksTheNextLevel_AndASecondVisitShowsItUnlocked()
+        {
+            StartAndPlay();
+            ScoreSystem.SaveLevelResult(Level(1), new ScoreSystem.LevelResult { starsReached = 2, finished = true, bestScore = 250 });
+            LevelsManifest.LoadWorldMap();
+            Player.Wait(2f);
+            Assert.True(Active("Day1/Unlocked/Star1") && Active("Day1/Unlocked/Star2") && !Active("Day1/Unlocked/Star3"));
+            Assert.True(ScoreSystem.GetLevelResult(Level(1)).unlockDisplay);
+            Assert.Equal("New level", Text("UnlockPopup(Clone)/Title"));
+            Player.Click("UnlockPopup(Clone)/Ok");
+            Player.Wait(3f);
+            Assert.True(Day(2).GetComponent<Animator>().enabled);
+            Assert.True(Active("Day2/Glow"));
+            Assert.Equal(2, PlayerData.LoadInt("WMB_finishedUnlock", -1));
+            Player.Wait(1.5f);
+            Assert.NotNull(Player.Find("Level Level2 popup"));
+
+            LevelsManifest.LoadWorldMap();
+            Player.Wait(3f);
+            Assert.True(Active("Day2/Glow") && !Active("Day2/Locked") && !Active("Day1/Glow"));
+            Assert.Null(Player.Find("UnlockPopup(Clone)"));
+            Assert.False(Day(2).GetComponent<Animator>().enabled);
+        }
+
+        [Fact]
+        public void PlayIntroButton_AsksFirst_NoKeepsTheMap_YesPlaysThePrologue()
+        {
+            StartAndPlay();
+            Player.Click("PlayIntroButton");
+            Assert.Equal("Play the prologue again?", Text("DialogPopup(Clone)/Message"));
+            Player.Click("DialogPopup(Clone)/Button0");
+            Player.Wait(0.5f);
+            Assert.Null(Player.Find("DialogPopup(Clone)"));
+            Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
+
+            Player.Click("PlayIntroButton");
+            Player.Click("DialogPopup(Clone)/Button1");
+            Player.Wait(0.5f);
+            Assert.Equal("Location1", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void MainMenuButton_OpensTheMainMenu_PlayComesBackToTheMap()
+        {
+            StartAndPlay();
+            Player.Click("MainMenuButton");
+            Player.Wait(0.5f);
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            Assert.Null(Player.Find("WorldMapCanvas"));
+            Player.Click("MainMenuWindow(Clone)/Play");
+            Player.Wait(0.5f);
+            Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
+            Assert.Null(Player.Find("MainMenuWindow(Clone)"));
+        }
+
+        [Fact]
+        public void WinLevelCheat_WinsTheLevelOnTheMapAndUnlocksTheNext_SecondVisitKeepsItUnlocked()
+        {
+            StartAndPlay();
+            CheatManager.Run("WinLevel", "Level1");
+            Assert.Equal(1, ScoreSystem.GetLevelResult(Level(1)).starsReached);
+            Assert.True(Active("Day1/Unlocked/Star1"));
+            Player.Wait(1f);
+            Player.Click("UnlockPopup(Clone)/Ok");
+            Player.Wait(3f);
+            Assert.True(Active("Day2/Glow"));
+
+            LevelsManifest.LoadWorldMap();
+            Player.Wait(1f);
+            Assert.True(Active("Day2/Glow") && !Active("Day2/Locked"));
+        }
+    }
+}
