@@ -47,6 +47,9 @@ static class Program
                     case "find":
                         Player.FindText(a[1]).ForEach(Console.WriteLine);
                         break;
+                    case "type":
+                        Player.Find(a[1]).GetComponent<TMPro.TMP_InputField>().text = line.Trim().Substring(6 + a[1].Length);
+                        break;
                     case "cheat":
                         object result = ALSATO.CheatManager.Run(a[1], a.Skip(2).ToArray<object>());
                         if (result != null)

@@ -4,6 +4,7 @@ using ELRENOR;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -167,6 +168,56 @@ namespace Game.Tests
             LevelsManifest.LoadWorldMap();
             Player.Wait(1f);
             Assert.True(Active("Day2/Glow") && !Active("Day2/Locked"));
+        }
+
+        static TMP_InputField NameInput => Player.Find("InputPopup(Clone)/Input").GetComponent<TMP_InputField>();
+
+        static bool CreateEnabled => Player.Find("InputPopup(Clone)/Button1").GetComponent<Button>().interactable;
+
+        [Fact]
+        public void ProfileWindow_CreatesChecksNamesSelectsRenamesAndDeletesProfiles_EachKeepsItsOwnMap()
+        {
+            Player.LoadScene(1);
+            Player.Wait(0.5f);
+            CheatManager.Run("SelectProfile");
+            Player.Wait(0.2f);
+            Assert.Equal(5, Player.Find("ProfileWindow(Clone)/Profiles").transform.childCount);
+            Player.Click("ProfileWindow(Clone)/Profiles//Select");
+            Assert.False(CreateEnabled);
+            NameInput.text = "Ann";
+            Assert.True(CreateEnabled);
+            Player.Click("InputPopup(Clone)/Button1");
+            Player.Wait(0.2f);
+            Assert.Equal(("Ann", 0), (PlayerData.GetProfileName(0), PlayerData.CurrentProfileIndex));
+            ScoreSystem.SaveLevelResult(Level(1), new ScoreSystem.LevelResult { starsReached = 1, finished = true });
+
+            Player.Click("ProfileWindow(Clone)/Profiles//Select");
+            NameInput.text = " ann ";
+            Assert.False(CreateEnabled);
+            NameInput.text = "Bob";
+            Player.Click("InputPopup(Clone)/Button1");
+            Player.Wait(0.2f);
+            Assert.Equal(1, PlayerData.CurrentProfileIndex);
+            Assert.False(ScoreSystem.HasLevelResult(Level(1)));
+            Assert.True(Active("Profiles/Bob/Current") && !Active("Profiles/Ann/Current"));
+
+            Player.Click("Profiles/Ann/Select");
+            Assert.True(ScoreSystem.HasLevelResult(Level(1)));
+            Player.Click("Profiles/Ann/Edit");
+            Assert.Equal("Ann", NameInput.text);
+            NameInput.text = "Anna";
+            Player.Click("InputPopup(Clone)/Button1");
+            Player.Wait(0.2f);
+            Assert.Equal("Anna", PlayerData.GetProfileName(0));
+
+            Player.Click("Profiles/Anna/Delete");
+            Assert.Equal("Delete Anna for good?", Text("DialogPopup(Clone)/Message"));
+            Player.Click("DialogPopup(Clone)/Button1");
+            Player.Wait(0.2f);
+            Assert.False(PlayerData.HasProfile(0));
+            Assert.Equal(1, PlayerData.CurrentProfileIndex);
+            Assert.Equal("Bob", Player.Find("ProfileWindow(Clone)/Profiles").transform.GetChild(0).name);
+            Assert.False(Active("Profiles/Bob/Delete"));
         }
     }
 }
