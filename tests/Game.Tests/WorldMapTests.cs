@@ -61,7 +61,6 @@ namespace Game.Tests
             }
             Assert.Null(Player.Find("Day3/GameLocked(Clone)"));
             Assert.NotNull(Player.Find("Day4/GameLocked(Clone)"));
-            Assert.Equal("Chapter 2", Player.Find("Pages/Page1/Title").GetComponent<TextMeshPro>().text);
             Assert.Equal(0, WorldMap_UI.Instance.CurrentPage);
         }
 
@@ -120,6 +119,20 @@ namespace Game.Tests
             Assert.True(Active("Day2/Glow") && !Active("Day2/Locked") && !Active("Day1/Glow"));
             Assert.Null(Player.Find("UnlockPopup(Clone)"));
             Assert.False(Day(2).GetComponent<Animator>().enabled);
+        }
+
+        [Fact]
+        public void SwipingTurnsThePage_TheSwipeSoundPlays_AndTheCameraFollows()
+        {
+            StartAndPlay();
+            Transform camera = Player.Find("WorldMapCanvas/Camera3D").transform;
+            Assert.Equal(0f, camera.localPosition.x);
+            Player.Drag(Player.Find("WorldMapCanvas/Pages"), new Vector2(100, 540));
+            Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying && s.clip.name == "swipe");
+            Player.Wait(1f);
+            Assert.Equal(1, WorldMap_UI.Instance.CurrentPage);
+            Assert.Equal("Chapter 2", Player.Find("Pages/Page1/Title").GetComponent<TextMeshPro>().text);
+            Assert.Equal(10f, camera.localPosition.x, 2);
         }
 
         [Fact]
