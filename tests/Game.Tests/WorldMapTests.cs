@@ -136,6 +136,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WinningTheLastLevelOfAChapter_ShowsItsVisitor_WhoseTipTurnsToTheNextChapter()
+        {
+            StartAndPlay();
+            Assert.False(Active("Visitor/NextChapterTip"));
+            ScoreSystem.SaveLevelResult(Level(2), new ScoreSystem.LevelResult { starsReached = 1, finished = true });
+            LevelsManifest.LoadWorldMap();
+            Player.Wait(1f);
+            Assert.True(Active("Visitor/NextChapterTip"));
+            Assert.NotNull(Player.Find("UnlockPopup(Clone)"));
+            Assert.Equal(1, WorldMap_UI.Instance.CurrentPage);
+        }
+
+        [Fact]
         public void PlayIntroButton_AsksFirst_NoKeepsTheMap_YesPlaysThePrologue()
         {
             StartAndPlay();
