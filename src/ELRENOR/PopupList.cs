@@ -11,6 +11,8 @@ namespace ELRENOR
         [BaseWindow]
         public ALSATO.EndOfCustomerLevelPopup endOfCustomerLevelPopup;
         [BaseWindow]
+        public ALSATO.EndOfShiftPopup endOfShiftPopup;
+        [BaseWindow]
         public ALSATO.EndOfChallengePopup endOfChallengePopup;
         [BaseWindow]
         public ALSATO.BuyUpgradePopup buyUpgradePopup;

@@ -68,5 +68,46 @@ namespace Game.Tests
             Assert.True(Player.WaitUntil(() => !customer));
             Assert.Equal(60, ScoreSystem.Instance.GetScore()); // a heart each
         }
+
+        // The first customer served from the waiting room to the till: 60 points.
+        static void ServeFirstCustomer()
+        {
+            Player.WaitUntil(() => Player.Find(Balloon));
+            Customer customer = OnlyCustomer();
+            Player.Click(Balloon);
+            Player.Click("Location1/MassageTable");
+            Player.WaitUntil(customer.IsAskingForService);
+            Player.Click("Location1/MassageTable");
+            Player.WaitUntil(() => customer.GetCurrentStateType() == typeof(ALSATO.States.AskForCheckoutState));
+            Player.Click("Location1/Till");
+            Player.WaitUntil(() => !customer);
+        }
+
+        [Fact]
+        public void UnservedCustomersLeave_TheShiftEnds_TheResultIsShownSavedAndPaid_ContinueGoesToTheWorldMap()
+        {
+            var left = new System.Collections.Generic.List<int>();
+            GameEventSystem.Events.customerExit.AddListener(c => left.Add(c.mood.GetCurrentMood()), this);
+            Location loaded = null;
+            GameEventSystem.Events.startingLocationLoad.AddListener(l => loaded = l, this);
+            StartLevel(1);
+            ServeFirstCustomer();
+            Assert.True(Player.WaitUntil(() => Player.Find("MainCanvas/EndOfShiftPopup(Clone)"), 70f));
+            Assert.Equal(new[] { 5, 0, 0 }, left);
+            Assert.True(LevelScheduler.LevelTime >= 60000);
+            Assert.False(LevelScheduler.Instance.IsInGamePlay());
+            Player.Wait(2f);
+            Assert.Equal("60", Player.Find("MainCanvas/EndOfShiftPopup(Clone)/Score").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.NotNull(Player.Find("MainCanvas/EndOfShiftPopup(Clone)/Star1"));
+            Assert.Null(Player.Find("MainCanvas/EndOfShiftPopup(Clone)/Star2"));
+            Assert.Equal(10, Currency.GetAvailableAmount(Currency.eCurrency.coin));
+            ScoreSystem.LevelResult result = ScoreSystem.GetLevelResult(Level(1));
+            Assert.Equal((60, 1, true), (result.bestScore, result.starsReached, result.finished));
+
+            Player.Click("MainCanvas/EndOfShiftPopup(Clone)/Continue");
+            Player.Wait(1f);
+            Assert.Equal("WorldMap", loaded.name);
+            Assert.False(SceneManager.GetSceneByName("Location1").isLoaded);
+        }
     }
 }

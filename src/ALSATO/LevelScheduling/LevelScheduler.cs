@@ -182,7 +182,8 @@ namespace ALSATO.LevelScheduling
         static void ShowResultScreen(Level finished)
         {
             PopupList popups = PopupManager.popupList;
-            ResultScreenPopup prefab = finished.IsChallenge ? popups.endOfChallengePopup : (ResultScreenPopup)popups.endOfCustomerLevelPopup;
+            ResultScreenPopup prefab = finished.IsChallenge ? popups.endOfChallengePopup
+                : popups.endOfShiftPopup ? popups.endOfShiftPopup : (ResultScreenPopup)popups.endOfCustomerLevelPopup;
             Events.onResultScreen.Invoke(finished);
             if (prefab)
             {
