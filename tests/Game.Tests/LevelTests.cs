@@ -109,5 +109,30 @@ namespace Game.Tests
             Assert.Equal("WorldMap", loaded.name);
             Assert.False(SceneManager.GetSceneByName("Location1").isLoaded);
         }
+
+        [Fact]
+        public void GameBarShowsScoreAndClock_PauseStopsLevelTimeUntilResumed()
+        {
+            StartLevel(1);
+            Player.Click("GameBar/Pause");
+            Assert.Null(Player.Find("MainCanvas/PauseMenu(Clone)")); // not before the shift
+            Player.WaitUntil(() => LevelScheduler.LevelTime >= 15000);
+            Assert.True(Player.Find("GameBar").GetComponent<Canvas>().enabled);
+            Assert.Equal(0.25f, Player.Find("GameBar/Clock").GetComponent<UnityEngine.UI.Image>().fillAmount, 2);
+
+            Player.Click("GameBar/Pause");
+            int pausedAt = LevelScheduler.LevelTime;
+            Player.Wait(3f);
+            Assert.NotNull(Player.Find("MainCanvas/PauseMenu(Clone)"));
+            Assert.Equal(pausedAt, LevelScheduler.LevelTime);
+            Player.Click("MainCanvas/PauseMenu(Clone)/Resume");
+            Player.Wait(1f);
+            Assert.InRange(LevelScheduler.LevelTime - pausedAt, 900, 1100);
+
+            ScoreSystem.Instance.IncreaseScore(60);
+            Player.Wait(1f);
+            Assert.Equal(60f / 180f, Player.Find("GameBar/ScoreBar/Fill").GetComponent<UnityEngine.UI.Image>().fillAmount, 2);
+            Assert.NotNull(Player.Find("GameBar/ScoreBar/Star1"));
+        }
     }
 }
