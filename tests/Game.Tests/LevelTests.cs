@@ -134,5 +134,25 @@ namespace Game.Tests
             Assert.Equal(60f / 180f, Player.Find("GameBar/ScoreBar/Fill").GetComponent<UnityEngine.UI.Image>().fillAmount, 2);
             Assert.NotNull(Player.Find("GameBar/ScoreBar/Star1"));
         }
+
+        [Fact]
+        public void CallingACustomerBringsTheNextOneNow_TheButtonFoldsWhenTheWaitingRoomIsFull()
+        {
+            StartLevel(3);
+            Player.WaitUntil(() => CustomerSpawner.Instance.activeCustomers.Count == 1);
+            var call = Player.Find("GameBar/CallCustomer/Call").GetComponent<UnityEngine.UI.Button>();
+            Player.Click(call.gameObject);
+            Assert.Equal(2, CustomerSpawner.Instance.activeCustomers.Count);
+            Assert.InRange(LevelScheduler.TotalGainedTime, 3000, 4000);
+            Player.Click(call.gameObject); // cooling down
+            Assert.Equal(2, CustomerSpawner.Instance.activeCustomers.Count);
+            Player.Wait(1f);
+            Player.Click(call.gameObject);
+            Player.Wait(1f);
+            Assert.Equal(3, CustomerSpawner.Instance.activeCustomers.Count);
+            Assert.False(call.interactable); // more than 2 waiting
+            Player.Click(call.gameObject);
+            Assert.Equal(3, CustomerSpawner.Instance.activeCustomers.Count);
+        }
     }
 }
