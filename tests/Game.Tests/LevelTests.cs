@@ -1,0 +1,158 @@
+using System.Linq;
+using ALSATO;
+using ALSATO.LevelScheduling;
+using ELRENOR;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class LevelTests : PlayerTest, System.IDisposable
+    {
+        public new void Dispose()
+        {
+            GameEventSystem.UnregisterFromAllEvents(this);
+            base.Dispose();
+        }
+
+        static Level Level(int number) => Resources.Load<Level>("Levels/Level" + number);
+
+        // Starts a level as the world map's Play button does, from the main scene.
+        static void StartLevel(int number)
+        {
+            Player.LoadScene(1);
+            Player.Frame();
+            LevelsManifest.StartLevel(Level(number));
+            Player.Frame();
+        }
+
+        const string Balloon = "Location1/BalloonManager/StationBalloon/StationBalloon(Clone)";
+        const string ServiceBalloon = "Location1/BalloonManager/ServiceBalloon/ServiceBalloon(Clone)";
+
+        static Customer OnlyCustomer() => CustomerSpawner.Instance.activeCustomers.Single();
+
+        [Fact]
+        public void StepsRun_ShiftStarts_CustomersComeOnSchedule()
+        {
+            var events = new System.Collections.Generic.List<string>();
+            GameEventSystem.Events.levelLoaded.AddListener(l => events.Add("loaded " + l.name), this);
+            GameEventSystem.Events.levelReady.AddListener(l => events.Add("ready"), this);
+            GameEventSystem.Events.startOfShift.AddListener(l => events.Add("shift"), this);
+            GameEventSystem.Events.customerSpawned.AddListener(c => events.Add("customer at " + LevelScheduler.LevelTime / 1000), this);
+            StartLevel(1);
+            Player.Wait(1f);
+            Assert.Equal("Location1", SceneManager.GetActiveScene().name);
+            Assert.True(LevelScheduler.Instance.IsInGamePlay());
+            Player.WaitUntil(() => LevelScheduler.LevelTime >= 10000);
+            Assert.Equal(new[] { "loaded Level1", "ready", "shift", "customer at 2", "customer at 9" }, events);
+            Assert.Equal(2, CustomerSpawner.Instance.activeCustomers.Count);
+        }
+
+        [Fact]
+        public void SelectedCustomerIsSentToAStation_TheHeroServesIt_ItPaysAtTheTill()
+        {
+            StartLevel(1);
+            Player.WaitUntil(() => Player.Find(Balloon));
+            Customer customer = OnlyCustomer();
+            Player.Click(Balloon);
+            Assert.True(customer.handUp);
+            Player.Click("Location1/MassageTable");
+            Assert.Same(customer, Player.Find("Location1/MassageTable").GetComponent<Station>().GetOccupant());
+            Assert.Equal(10, ScoreSystem.Instance.GetScore()); // a quick assign
+            Player.WaitUntil(customer.IsAskingForService);
+            Player.Click("Location1/MassageTable");
+            Assert.True(Player.WaitUntil(() => customer.GetCurrentStateType() == typeof(ALSATO.States.AskForCheckoutState)));
+            Assert.Equal(5, customer.mood.GetCurrentMood()); // a quick service and the work
+            Player.Click("Location1/Till");
+            Assert.True(Player.WaitUntil(() => !customer));
+            Assert.Equal(60, ScoreSystem.Instance.GetScore()); // a heart each
+        }
+
+        // The first customer served from the waiting room to the till: 60 points.
+        static void ServeFirstCustomer()
+        {
+            Player.WaitUntil(() => Player.Find(Balloon));
+            Customer customer = OnlyCustomer();
+            Player.Click(Balloon);
+            Player.Click("Location1/MassageTable");
+            Player.WaitUntil(customer.IsAskingForService);
+            Player.Click("Location1/MassageTable");
+            Player.WaitUntil(() => customer.GetCurrentStateType() == typeof(ALSATO.States.AskForCheckoutState));
+            Player.Click("Location1/Till");
+            Player.WaitUntil(() => !customer);
+        }
+
+        [Fact]
+        public void UnservedCustomersLeave_TheShiftEnds_TheResultIsShownSavedAndPaid_ContinueGoesToTheWorldMap()
+        {
+            var left = new System.Collections.Generic.List<int>();
+            GameEventSystem.Events.customerExit.AddListener(c => left.Add(c.mood.GetCurrentMood()), this);
+            Location loaded = null;
+            GameEventSystem.Events.startingLocationLoad.AddListener(l => loaded = l, this);
+            StartLevel(1);
+            ServeFirstCustomer();
+            Assert.True(Player.WaitUntil(() => Player.Find("MainCanvas/EndOfShiftPopup(Clone)"), 70f));
+            Assert.Equal(new[] { 5, 0, 0 }, left);
+            Assert.True(LevelScheduler.LevelTime >= 60000);
+            Assert.False(LevelScheduler.Instance.IsInGamePlay());
+            Player.Wait(2f);
+            Assert.Equal("60", Player.Find("MainCanvas/EndOfShiftPopup(Clone)/Score").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.NotNull(Player.Find("MainCanvas/EndOfShiftPopup(Clone)/Star1"));
+            Assert.Null(Player.Find("MainCanvas/EndOfShiftPopup(Clone)/Star2"));
+            Assert.Equal(10, Currency.GetAvailableAmount(Currency.eCurrency.coin));
+            ScoreSystem.LevelResult result = ScoreSystem.GetLevelResult(Level(1));
+            Assert.Equal((60, 1, true), (result.bestScore, result.starsReached, result.finished));
+
+            Player.Click("MainCanvas/EndOfShiftPopup(Clone)/Continue");
+            Player.Wait(1f);
+            Assert.Equal("WorldMap", loaded.name);
+            Assert.False(SceneManager.GetSceneByName("Location1").isLoaded);
+        }
+
+        [Fact]
+        public void GameBarShowsScoreAndClock_PauseStopsLevelTimeUntilResumed()
+        {
+            StartLevel(1);
+            Player.Click("GameBar/Pause");
+            Assert.Null(Player.Find("MainCanvas/PauseMenu(Clone)")); // not before the shift
+            Player.WaitUntil(() => LevelScheduler.LevelTime >= 15000);
+            Assert.True(Player.Find("GameBar").GetComponent<Canvas>().enabled);
+            Assert.Equal(0.25f, Player.Find("GameBar/Clock").GetComponent<UnityEngine.UI.Image>().fillAmount, 2);
+
+            Player.Click("GameBar/Pause");
+            int pausedAt = LevelScheduler.LevelTime;
+            Player.Wait(3f);
+            Assert.NotNull(Player.Find("MainCanvas/PauseMenu(Clone)"));
+            Assert.Equal(pausedAt, LevelScheduler.LevelTime);
+            Player.Click("MainCanvas/PauseMenu(Clone)/Resume");
+            Player.Wait(1f);
+            Assert.InRange(LevelScheduler.LevelTime - pausedAt, 900, 1100);
+
+            ScoreSystem.Instance.IncreaseScore(60);
+            Player.Wait(1f);
+            Assert.Equal(60f / 180f, Player.Find("GameBar/ScoreBar/Fill").GetComponent<UnityEngine.UI.Image>().fillAmount, 2);
+            Assert.NotNull(Player.Find("GameBar/ScoreBar/Star1"));
+        }
+
+        [Fact]
+        public void CallingACustomerBringsTheNextOneNow_TheButtonFoldsWhenTheWaitingRoomIsFull()
+        {
+            StartLevel(3);
+            Player.WaitUntil(() => CustomerSpawner.Instance.activeCustomers.Count == 1);
+            var call = Player.Find("GameBar/CallCustomer/Call").GetComponent<UnityEngine.UI.Button>();
+            Player.Click(call.gameObject);
+            Assert.Equal(2, CustomerSpawner.Instance.activeCustomers.Count);
+            Assert.InRange(LevelScheduler.TotalGainedTime, 3000, 4000);
+            Player.Click(call.gameObject); // cooling down
+            Assert.Equal(2, CustomerSpawner.Instance.activeCustomers.Count);
+            Player.Wait(1f);
+            Player.Click(call.gameObject);
+            Player.Wait(1f);
+            Assert.Equal(3, CustomerSpawner.Instance.activeCustomers.Count);
+            Assert.False(call.interactable); // more than 2 waiting
+            Player.Click(call.gameObject);
+            Assert.Equal(3, CustomerSpawner.Instance.activeCustomers.Count);
+        }
+    }
+}
