@@ -1,7 +1,8 @@
 /*
  * Brings the shift's customers in: on spawnCustomer (the schedule) and createCustomer (a call) it instantiates the
  * customer prefab at the entrance and gives it a free seat of the waiting room; when every seat is taken the
- * customer comes in as soon as one frees. It keeps the customers of the level until they exit, and the exit points.
+ * customer comes in as soon as one frees. With a character builder each customer comes dressed in the next look.
+ * It keeps the customers of the level until they exit, and the exit points.
  * A quick assign scores its heart at once.
  */
 using System.Collections.Generic;
@@ -13,6 +14,8 @@ namespace ALSATO
     public class CustomerSpawner : Singleton<CustomerSpawner>
     {
         [SerializeField] Customer customerPrefab;
+        [Tooltip("Dresses each new customer with another look (its base prefab is the customer); leave null to spawn the customer prefab as it is")]
+        [SerializeField] CharacterBuilder characterBuilder;
         [SerializeField] Transform entrance;
         [SerializeField] AnchorReference exitPoints;
 
@@ -57,7 +60,7 @@ namespace ALSATO
         public T InstantiateCustomer<T>() where T : Customer
         {
             Vector3 position = entrance ? entrance.position : transformCached.position;
-            GameObject customer = Instantiate(customerPrefab.gameObject, position, Quaternion.identity);
+            GameObject customer = characterBuilder ? characterBuilder.Build(position).gameObject : Instantiate(customerPrefab.gameObject, position, Quaternion.identity);
             customer.SetActive(true);
             return customer.GetComponent<T>();
         }
