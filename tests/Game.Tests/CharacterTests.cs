@@ -1,4 +1,5 @@
 using ALSATO;
+using ELRENOR;
 using UnityEngine;
 using Xunit;
 
@@ -66,6 +67,68 @@ namespace Game.Tests
             Assert.Equal(70f, head.GetBlendShapeWeight(4));
             Assert.Equal(0f, head.GetBlendShapeWeight(0));
             Assert.Equal(1f, head.sharedMaterial.GetFloat(Shader.PropertyToID("_Angriness")));
+        }
+    
+        [Fact]
+        public void CarriedProp_ShowsInTheHandDuringItsAnimation_AndIsReusedAfterItsRelease()
+        {
+            Character character = Builder.Build(Vector3.zero);
+            var cup = Resources.Load<GameObject>("Characters/Parts/Cup");
+            var work = new TimedAnimation { propsSettings = new[] { new AnimationPropsSettings { propPrefab = cup, rightHand = true, releasePropAtEnd = true } } };
+
+            work.StartPlayOn(character);
+            Player.Frame();
+            AnimationProp prop = character.rightHand.GetComponentInChildren<AnimationProp>();
+            Assert.True(prop.gameObject.activeInHierarchy);
+            Assert.Same(character, prop.carrier);
+
+            character.StartCoroutine(work.Stop(character));
+            Player.Frame();
+            Assert.False(prop.gameObject.activeSelf);
+            Assert.Null(prop.transform.parent);
+
+            work.StartPlayOn(character);
+            Assert.Same(prop, character.rightHand.GetComponentInChildren<AnimationProp>());
+        }
+    
+        [Fact]
+        public void ClickEffect_PopsAtItsPoint_ScalesAndClears_ThenIsReused()
+        {
+            Player.LoadScene(1);
+            Transform point = Player.Find("Main Camera").transform;
+            GameEventSystem.Events.vfx.Invoke(new VFXPosition(point, "minigameClickParticlesPool"));
+            VFXScalingParticle effect = Object.FindObjectOfType<VFXScalingParticle>();
+            var particles = effect.GetComponentInChildren<ParticleSystem>();
+            Assert.Equal(point.position, effect.transform.position);
+            Assert.True(particles.isPlaying);
+            Player.Wait(0.45f);
+            Assert.InRange(particles.transform.localScale.x, 0.9f, 1f);
+
+            Player.Wait(1.2f);
+            Assert.False(effect.gameObject.activeSelf);
+            Assert.False(particles.isPlaying);
+            GameEventSystem.Events.vfx.Invoke(new VFXPosition(point, "minigameClickParticlesPool"));
+            Assert.True(effect.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void ScalingParticle_FliesAlongItsCurveToItsPoint_ThenRaisesItsEvent()
+        {
+            Player.LoadScene(1);
+            int opened = 0;
+            GameEventSystem.Events.openObjective.AddListener(() => opened++, this);
+            var prefab = Resources.Load<GameObject>("Prefabs/FX/ScalingParticle").GetComponent<VFXScalingParticle>();
+            VFXManager.Instance.PopScalingParticle(prefab, Vector2.zero, new Vector2(4, 0), 1200, 2, GameEventSystem.Events.openObjective);
+            VFXScalingParticle particle = Object.FindObjectOfType<VFXScalingParticle>();
+
+            Player.Wait(0.6f);
+            Assert.InRange(particle.transform.position.x, 1.5f, 2.5f);
+            Assert.InRange(particle.transform.position.y, 0.9f, 1.1f);
+            Assert.Equal(0, opened);
+            Player.Wait(0.7f);
+            Assert.Equal(1, opened);
+            Assert.Equal(new Vector3(4, 0, 0), particle.transform.position);
+            Assert.False(particle.gameObject.activeSelf);
         }
     }
 }
