@@ -1,8 +1,7 @@
 /*
  * Brings the shift's customers in: on spawnCustomer (the schedule) and createCustomer (a call) it instantiates the
  * customer prefab at the entrance and gives it a free seat of the waiting room; when every seat is taken the
- * customer comes in as soon as one frees. With a character builder each customer comes dressed in the next look.
- * It keeps the customers of the level until they exit, and the exit points.
+ * customer comes in as soon as one frees. It keeps the customers of the level until they exit, and the exit points.
  * A quick assign scores its heart at once.
  */
 using System.Collections.Generic;
@@ -14,9 +13,9 @@ namespace ALSATO
     public class CustomerSpawner : Singleton<CustomerSpawner>
     {
         [SerializeField] Customer customerPrefab;
-        [Tooltip("Dresses each new customer with another look (its base prefab is the customer); leave null to spawn the customer prefab as it is")]
-        [SerializeField] CharacterBuilder characterBuilder;
         [SerializeField] Transform entrance;
+        [Tooltip("Dresses each new customer in another look; leave null to spawn the customer prefab as it is")]
+        [SerializeField] CharacterBuilder characterBuilder;
         [SerializeField] AnchorReference exitPoints;
 
         public List<Customer> activeCustomers = new List<Customer>();
@@ -60,8 +59,17 @@ namespace ALSATO
         public T InstantiateCustomer<T>() where T : Customer
         {
             Vector3 position = entrance ? entrance.position : transformCached.position;
-            GameObject customer = characterBuilder ? characterBuilder.Build(position).gameObject : Instantiate(customerPrefab.gameObject, position, Quaternion.identity);
+            GameObject customer = Instantiate(customerPrefab.gameObject, position, Quaternion.identity);
             customer.SetActive(true);
+            if (characterBuilder)
+            {
+                // Dressed in the look that follows the last customer's.
+                CharacterBuilder.BuildParameters look = characterBuilder.buildParameters;
+                look.SetGameObject(customer);
+                look.Randomize(characterBuilder);
+                characterBuilder.Build(ref look, position);
+                characterBuilder.buildParameters = look;
+            }
             return customer.GetComponent<T>();
         }
 
