@@ -130,5 +130,32 @@ namespace Game.Tests
             Assert.Equal(new Vector3(4, 0, 0), particle.transform.position);
             Assert.False(particle.gameObject.activeSelf);
         }
+    
+        [Fact]
+        public void LocationNavmesh_IsProjectedOnTheGround_WalkableFloorAroundASolidCounter()
+        {
+            new GameObject("PlaneProj").AddComponent<PlaneProj>();
+            GameObject navmesh = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Location1Navmesh"));
+            var floor = navmesh.transform.Find("Floor").GetComponent<ProjectedNavmesh>();
+            var counter = navmesh.transform.Find("Counter").GetComponent<ProjectedNavmesh>();
+            floor.GenerateNavMesh(null, null);
+            counter.GenerateNavMesh(null, null);
+
+            Mesh walkable = floor.GetComponent<MeshFilter>().sharedMesh;
+            Assert.Equal(8, walkable.vertices.Length);
+            Assert.Equal(6 * 3, walkable.triangles.Length);
+            Assert.All(walkable.vertices, v => Assert.Equal(0f, v.y));
+            Assert.Equal(PlaneProj.Instance.ScreenToNavmesh(new Vector3(10, 3, 0)), walkable.vertices[2]);
+            Mesh solid = counter.GetComponent<MeshFilter>().sharedMesh;
+            Assert.Equal(8, solid.vertices.Length);
+            Assert.Equal((2 + 4) * 6, solid.triangles.Length);
+            Assert.Equal(0.5f, solid.bounds.size.y, 3);
+
+            Assert.True(floor.IsUnder(new Vector2(-9, -3)));
+            Assert.True(floor.IsUnder(new Vector2(0, 0)));
+            Assert.False(floor.IsUnder(new Vector2(0, 2)));
+            Assert.True(counter.IsUnder(new Vector2(0, 2)));
+            Assert.False(floor.IsUnder(new Vector2(11, 0)));
+        }
     }
 }
