@@ -123,7 +123,7 @@ namespace ALSATO
                 skinnedMeshRenderer.SetBlendShapeWeight(eyebrowsBoredLeftIndex, expressionSettings.eyebrowsBoredLeft);
                 skinnedMeshRenderer.SetBlendShapeWeight(eyebrowsBoredRightIndex, expressionSettings.eyebrowsBoredRight);
 
-                Material faceMaterial = skinnedMeshRenderer.sharedMaterial;
+                Material faceMaterial = Application.isPlaying ? skinnedMeshRenderer.material : skinnedMeshRenderer.sharedMaterial;
                 faceMaterial.SetFloat(materialAngrinessID, expressionSettings.materialAngriness);
                 faceMaterial.SetFloat(materialTearsID, expressionSettings.materialTears);
                 faceMaterial.SetFloat(materialSmirkID, expressionSettings.materialSmirk);
@@ -166,7 +166,7 @@ namespace ALSATO
                 skinnedMeshRenderer.SetBlendShapeWeight(eyebrowsBoredLeftIndex, Mathf.Lerp(expressionSettingsFrom.eyebrowsBoredLeft, expressionSettingsTo.eyebrowsBoredLeft, t));
                 skinnedMeshRenderer.SetBlendShapeWeight(eyebrowsBoredRightIndex, Mathf.Lerp(expressionSettingsFrom.eyebrowsBoredRight, expressionSettingsTo.eyebrowsBoredRight, t));
 
-                Material faceMaterial = skinnedMeshRenderer.sharedMaterial;
+                Material faceMaterial = Application.isPlaying ? skinnedMeshRenderer.material : skinnedMeshRenderer.sharedMaterial;
                 faceMaterial.SetFloat(materialAngrinessID, Mathf.Lerp(expressionSettingsFrom.materialAngriness, expressionSettingsTo.materialAngriness, t));
                 faceMaterial.SetFloat(materialTearsID, Mathf.Lerp(expressionSettingsFrom.materialTears, expressionSettingsTo.materialTears, t));
                 faceMaterial.SetFloat(materialSmirkID, Mathf.Lerp(expressionSettingsFrom.materialSmirk, expressionSettingsTo.materialSmirk, t));
@@ -215,7 +215,7 @@ namespace ALSATO
                 newSettings.eyebrowsBoredLeft = skinnedMeshRenderer.GetBlendShapeWeight(eyebrowsBoredLeftIndex);
                 newSettings.eyebrowsBoredRight = skinnedMeshRenderer.GetBlendShapeWeight(eyebrowsBoredRightIndex);
 
-                Material faceMaterial = skinnedMeshRenderer.sharedMaterial;
+                Material faceMaterial = Application.isPlaying ? skinnedMeshRenderer.material : skinnedMeshRenderer.sharedMaterial;
                 if (!faceMaterial)
                 {
                     Debug.LogError("No sharedMaterial for " + skinnedMeshRenderer.name);

@@ -40,9 +40,11 @@ namespace Game.Tests
         }
     
         [Fact]
-        public void Face_FollowsTheMood_AndBlinks()
+        public void Face_FollowsTheMood_AndBlinks_TintingItsOwnMaterialOnly()
         {
             Character character = Builder.Build(Vector3.zero);
+            Character other = Builder.Build(Vector3.right);
+            other.GetComponent<Customer>().mood.Init(other.GetComponent<Customer>());
             var customer = character.GetComponent<Customer>();
             SkinnedMeshRenderer head = character.headSkinnedMeshRenderer;
             customer.mood.Init(customer);
@@ -67,6 +69,7 @@ namespace Game.Tests
             Assert.Equal(70f, head.GetBlendShapeWeight(4));
             Assert.Equal(0f, head.GetBlendShapeWeight(0));
             Assert.Equal(1f, head.sharedMaterial.GetFloat(Shader.PropertyToID("_Angriness")));
+            Assert.Equal(0f, other.headSkinnedMeshRenderer.sharedMaterial.GetFloat(Shader.PropertyToID("_Angriness")));
         }
     
         [Fact]
