@@ -14,6 +14,8 @@ namespace ALSATO
     {
         [SerializeField] Customer[] customerPrefabs = new Customer[0];
         [SerializeField] Transform entrance;
+        [Tooltip("Dresses each new customer in another look; leave null to spawn the customer prefab as it is")]
+        [SerializeField] CharacterBuilder characterBuilder;
         [SerializeField] AnchorReference exitPoints;
 
         public List<Customer> activeCustomers = new List<Customer>();
@@ -60,6 +62,15 @@ namespace ALSATO
             Vector3 position = entrance ? entrance.position : transformCached.position;
             GameObject customer = Instantiate(customerPrefabs[spawned++ % customerPrefabs.Length].gameObject, position, Quaternion.identity);
             customer.SetActive(true);
+            if (characterBuilder)
+            {
+                // Dressed in the look that follows the last customer's.
+                CharacterBuilder.BuildParameters look = characterBuilder.buildParameters;
+                look.SetGameObject(customer);
+                look.Randomize(characterBuilder);
+                characterBuilder.Build(ref look, position);
+                characterBuilder.buildParameters = look;
+            }
             return customer.GetComponent<T>();
         }
 

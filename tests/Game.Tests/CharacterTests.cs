@@ -1,0 +1,164 @@
+using ALSATO;
+using ELRENOR;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class CharacterTests : PlayerTest
+    {
+        static CharacterBuilder Builder => Resources.Load<CharacterBuilder>("Characters/CharacterBuilder");
+
+        static string Look(Character c)
+        {
+            var block = new MaterialPropertyBlock();
+            c.headSkinnedMeshRenderer.GetPropertyBlock(block);
+            return c.transform.Find("Body").GetComponent<SkinnedMeshRenderer>().sharedMesh.name + " "
+                + c.transform.Find("Hair/HairMesh").GetComponent<SkinnedMeshRenderer>().sharedMesh.name + " "
+                + block.GetTexture(Shader.PropertyToID("_MainTex")).name + " " + block.GetColor(Shader.PropertyToID("_SkinColor"));
+        }
+
+        [Fact]
+        public void BuiltCustomers_LookDifferent_AndARebuildKeepsTheLook()
+        {
+            Character first = Builder.Build(Vector3.zero);
+            Character second = Builder.Build(Vector3.right);
+            Player.Frame();
+
+            Assert.NotEqual(Look(first), Look(second));
+            Assert.NotEqual(first.voicePack, second.voicePack);
+            Assert.NotNull(first.GetComponent<Customer>());
+            Assert.Equal("BalloonAnchor", first.balloonAnchor.name);
+            Assert.Single(first.GetComponentsInChildren<HeadGroup>());
+            Assert.NotNull(first.headSkinnedMeshRenderer.GetComponent<CustomerMaterialController>());
+
+            CharacterBuilder.BuildParameters kept = Builder.buildParameters;
+            string look = Look(second);
+            Assert.Same(second, Builder.Build(ref kept, Vector3.zero));
+            Assert.Equal(look, Look(second));
+            Assert.Single(second.GetComponentsInChildren<HeadGroup>());
+        }
+    
+        [Fact]
+        public void Face_FollowsTheMood_AndBlinks_TintingItsOwnMaterialOnly()
+        {
+            Character character = Builder.Build(Vector3.zero);
+            Character other = Builder.Build(Vector3.right);
+            other.GetComponent<Customer>().mood.Init(other.GetComponent<Customer>());
+            var customer = character.GetComponent<Customer>();
+            SkinnedMeshRenderer head = character.headSkinnedMeshRenderer;
+            customer.mood.Init(customer);
+            float blink = 0f;
+            for (int i = 0; i < 150; i++)
+            {
+                Player.Frame();
+                blink = Mathf.Max(blink, head.GetBlendShapeWeight(13));
+            }
+            Assert.Equal(100f, blink);
+            Assert.Equal(10f, head.GetBlendShapeWeight(17));
+            Assert.Equal(0f, head.GetBlendShapeWeight(0));
+
+            customer.mood.IncreaseMood(CustomerMood.MoodSource.Hero, 5);
+            Player.Wait(0.5f);
+            Assert.Equal(80f, head.GetBlendShapeWeight(0));
+            Assert.Equal(0f, head.GetBlendShapeWeight(17));
+
+            customer.mood.SetStateToBeforeMoodDropping(0, 100);
+            customer.mood.Tick(1000f);
+            Player.Wait(0.5f);
+            Assert.Equal(70f, head.GetBlendShapeWeight(4));
+            Assert.Equal(0f, head.GetBlendShapeWeight(0));
+            Assert.Equal(1f, head.sharedMaterial.GetFloat(Shader.PropertyToID("_Angriness")));
+            Assert.Equal(0f, other.headSkinnedMeshRenderer.sharedMaterial.GetFloat(Shader.PropertyToID("_Angriness")));
+        }
+    
+        [Fact]
+        public void CarriedProp_ShowsInTheHandDuringItsAnimation_AndIsReusedAfterItsRelease()
+        {
+            Character character = Builder.Build(Vector3.zero);
+            var cup = Resources.Load<GameObject>("Characters/Parts/Cup");
+            var work = new TimedAnimation { propsSettings = new[] { new AnimationPropsSettings { propPrefab = cup, rightHand = true, releasePropAtEnd = true } } };
+
+            work.StartPlayOn(character);
+            Player.Frame();
+            AnimationProp prop = character.rightHand.GetComponentInChildren<AnimationProp>();
+            Assert.True(prop.gameObject.activeInHierarchy);
+            Assert.Same(character, prop.carrier);
+
+            character.StartCoroutine(work.Stop(character));
+            Player.Frame();
+            Assert.False(prop.gameObject.activeSelf);
+            Assert.Null(prop.transform.parent);
+
+            work.StartPlayOn(character);
+            Assert.Same(prop, character.rightHand.GetComponentInChildren<AnimationProp>());
+        }
+    
+        [Fact]
+        public void ClickEffect_PopsAtItsPoint_ScalesAndClears_ThenIsReused()
+        {
+            Player.LoadScene(1);
+            Transform point = Player.Find("Main Camera").transform;
+            GameEventSystem.Events.vfx.Invoke(new VFXPosition(point, "minigameClickParticlesPool"));
+            VFXScalingParticle effect = Object.FindObjectOfType<VFXScalingParticle>();
+            var particles = effect.GetComponentInChildren<ParticleSystem>();
+            Assert.Equal(point.position, effect.transform.position);
+            Assert.True(particles.isPlaying);
+            Player.Wait(0.45f);
+            Assert.InRange(particles.transform.localScale.x, 0.9f, 1f);
+
+            Player.Wait(1.2f);
+            Assert.False(effect.gameObject.activeSelf);
+            Assert.False(particles.isPlaying);
+            GameEventSystem.Events.vfx.Invoke(new VFXPosition(point, "minigameClickParticlesPool"));
+            Assert.True(effect.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void ScalingParticle_FliesAlongItsCurveToItsPoint_ThenRaisesItsEvent()
+        {
+            Player.LoadScene(1);
+            int opened = 0;
+            GameEventSystem.Events.openObjective.AddListener(() => opened++, this);
+            var prefab = Resources.Load<GameObject>("Prefabs/FX/ScalingParticle").GetComponent<VFXScalingParticle>();
+            VFXManager.Instance.PopScalingParticle(prefab, Vector2.zero, new Vector2(4, 0), 1200, 2, GameEventSystem.Events.openObjective);
+            VFXScalingParticle particle = Object.FindObjectOfType<VFXScalingParticle>();
+
+            Player.Wait(0.6f);
+            Assert.InRange(particle.transform.position.x, 1.5f, 2.5f);
+            Assert.InRange(particle.transform.position.y, 0.9f, 1.1f);
+            Assert.Equal(0, opened);
+            Player.Wait(0.7f);
+            Assert.Equal(1, opened);
+            Assert.Equal(new Vector3(4, 0, 0), particle.transform.position);
+            Assert.False(particle.gameObject.activeSelf);
+        }
+    
+        [Fact]
+        public void LocationNavmesh_IsProjectedOnTheGround_WalkableFloorAroundASolidCounter()
+        {
+            new GameObject("PlaneProj").AddComponent<PlaneProj>();
+            GameObject navmesh = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Location1Navmesh"));
+            var floor = navmesh.transform.Find("Floor").GetComponent<ProjectedNavmesh>();
+            var counter = navmesh.transform.Find("Counter").GetComponent<ProjectedNavmesh>();
+            floor.GenerateNavMesh(null, null);
+            counter.GenerateNavMesh(null, null);
+
+            Mesh walkable = floor.GetComponent<MeshFilter>().sharedMesh;
+            Assert.Equal(8, walkable.vertices.Length);
+            Assert.Equal(6 * 3, walkable.triangles.Length);
+            Assert.All(walkable.vertices, v => Assert.Equal(0f, v.y));
+            Assert.Equal(PlaneProj.Instance.ScreenToNavmesh(new Vector3(10, 3, 0)), walkable.vertices[2]);
+            Mesh solid = counter.GetComponent<MeshFilter>().sharedMesh;
+            Assert.Equal(8, solid.vertices.Length);
+            Assert.Equal((2 + 4) * 6, solid.triangles.Length);
+            Assert.Equal(0.5f, solid.bounds.size.y, 3);
+
+            Assert.True(floor.IsUnder(new Vector2(-9, -3)));
+            Assert.True(floor.IsUnder(new Vector2(0, 0)));
+            Assert.False(floor.IsUnder(new Vector2(0, 2)));
+            Assert.True(counter.IsUnder(new Vector2(0, 2)));
+            Assert.False(floor.IsUnder(new Vector2(11, 0)));
+        }
+    }
+}
