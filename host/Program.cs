@@ -48,7 +48,13 @@ static class Program
                         Player.FindText(a[1]).ForEach(Console.WriteLine);
                         break;
                     case "type":
-                        Player.Find(a[1]).GetComponent<TMPro.TMP_InputField>().text = line.Trim().Substring(6 + a[1].Length);
+                        TMPro.TMP_InputField input = Player.Find(a[1])?.GetComponent<TMPro.TMP_InputField>();
+                        if (input == null)
+                        {
+                            Console.WriteLine("type: no text field at " + a[1]);
+                            break;
+                        }
+                        input.text = line.Trim().Substring(6 + a[1].Length);
                         break;
                     case "cheat":
                         object result = ALSATO.CheatManager.Run(a[1], a.Skip(2).ToArray<object>());
@@ -74,7 +80,7 @@ static class Program
             }
             catch (TargetInvocationException e)
             {
-                Console.WriteLine("cheat failed: " + e.InnerException);
+                Console.WriteLine("cheat failed: " + e.InnerException?.Message);
             }
         }
     }
