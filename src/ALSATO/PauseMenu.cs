@@ -1,6 +1,6 @@
 /*
  * The pause menu (PopupList.pauseMenu). The pause button opens it, or closes it when it is open; while it is open the
- * game is paused. pauseMenuAlpha sets its opacity (0 hides it before a restart).
+ * game is paused; leaving the level closes it. pauseMenuAlpha sets its opacity (0 hides it before a restart).
  */
 using ELRENOR;
 using UnityEngine;
@@ -30,6 +30,8 @@ namespace ALSATO
             base.OnOpening();
             SetAlpha(1);
             GameEventSystem.Events.pauseMenuAlpha.AddListener(SetAlpha, this);
+            // Leaving the level (a restart, the world map) closes the menu: it stays beside the locations.
+            GameEventSystem.Events.onClearLevel.AddListener(Close, this);
             PauseManager.IsPaused = true;
         }
 

@@ -154,5 +154,24 @@ namespace Game.Tests
             Player.Click(call.gameObject);
             Assert.Equal(3, CustomerSpawner.Instance.activeCustomers.Count);
         }
+
+        [Fact]
+        public void AHarderDifficultyChosenInThePauseMenuRestartsTheLevelWithAShorterShift()
+        {
+            StartLevel(1);
+            Assert.Equal("Normal", GameDifficulty.Current.name);
+            Assert.Equal(60000, Level(1).GetDuration());
+            Player.WaitUntil(() => LevelScheduler.LevelTime > 3000);
+            Player.Click("GameBar/Pause");
+            DifficultyButton[] buttons = Player.Find("MainCanvas/PauseMenu(Clone)/Difficulty").GetComponentsInChildren<DifficultyButton>();
+            Assert.Equal(new[] { "Normal", "Hard" }, buttons.Select(b => b.GetComponentInChildren<TMPro.TextMeshProUGUI>().text));
+            Player.Click(buttons[1].gameObject);
+            Player.Click("MainCanvas/DialogPopup(Clone)/Button1"); // Yes
+            Player.Wait(1f);
+            Assert.Equal("Hard", GameDifficulty.Current.name);
+            Assert.Equal(45000, Level(1).GetDuration());
+            Assert.InRange(LevelScheduler.LevelTime, 0, 1000);
+            Assert.False(ALSATO.PauseManager.IsPaused);
+        }
     }
 }
