@@ -1,9 +1,11 @@
 /*
  * A shift: the customers' schedule, the shift's duration (ms of level time, scaled by the difficulty), the scores of
- * the stars, the objectives, and the options of the shift (calling customers, the tray).
+ * the stars, the objectives, the options of the shift (calling customers, the tray), and the cinematics the scene's
+ * director plays before the shift and after it.
  */
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Playables;
 
 namespace ALSATO
 {
@@ -20,6 +22,8 @@ namespace ALSATO
         public bool starsBlockedByObjectives;
         public bool hideTray;
         public int traySize = 3;
+        public PlayableAsset intro;
+        public PlayableAsset outro;
 
         public List<CustomerParameters> CustomerOrderList => customerOrderList;
 

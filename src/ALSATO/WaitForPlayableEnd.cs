@@ -18,6 +18,6 @@ namespace ALSATO
 			playableDirector.Play();
 		}
 
-		public override bool keepWaiting => playableDirector.time > 0;
+		public override bool keepWaiting => playableDirector.state == PlayState.Playing;
 	}
 }

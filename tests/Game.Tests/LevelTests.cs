@@ -33,19 +33,24 @@ namespace Game.Tests
         static Customer OnlyCustomer() => CustomerSpawner.Instance.activeCustomers.Single();
 
         [Fact]
-        public void StepsRun_ShiftStarts_CustomersComeOnSchedule()
+        public void StepsRun_TheIntroPlays_ShiftStarts_CustomersComeOnSchedule()
         {
             var events = new System.Collections.Generic.List<string>();
             GameEventSystem.Events.levelLoaded.AddListener(l => events.Add("loaded " + l.name), this);
             GameEventSystem.Events.levelReady.AddListener(l => events.Add("ready"), this);
+            GameEventSystem.Events.introStarted.AddListener(() => events.Add("intro"), this);
+            GameEventSystem.Events.introFinished.AddListener(() => events.Add("intro finished"), this);
             GameEventSystem.Events.startOfShift.AddListener(l => events.Add("shift"), this);
             GameEventSystem.Events.customerSpawned.AddListener(c => events.Add("customer at " + LevelScheduler.LevelTime / 1000), this);
             StartLevel(1);
             Player.Wait(1f);
             Assert.Equal("Location1", SceneManager.GetActiveScene().name);
+            Assert.True(LevelScheduler.Instance.IsPlayingCinematic());
+            Player.Wait(4f);
+            Assert.False(LevelScheduler.Instance.IsPlayingCinematic());
             Assert.True(LevelScheduler.Instance.IsInGamePlay());
             Player.WaitUntil(() => LevelScheduler.LevelTime >= 10000);
-            Assert.Equal(new[] { "loaded Level1", "ready", "shift", "customer at 2", "customer at 9" }, events);
+            Assert.Equal(new[] { "loaded Level1", "ready", "intro", "intro finished", "shift", "customer at 2", "customer at 9" }, events);
             Assert.Equal(2, CustomerSpawner.Instance.activeCustomers.Count);
         }
 

@@ -1,13 +1,15 @@
 /*
  * Plays the level of its scene (the one LevelsManifest.StartLevel asked for, else its own): raises levelLoaded,
- * builds the level's steps, raises levelReady and runs the steps in turn until one sets Abort. StartShift starts
- * the level clock (LevelTime, ms), which runs during the shift except while a minigame is open. When the gameplay
- * steps are over it ends the shift (the level's end-of-gameplay event, then levelFinished), shows the result screen
- * of a customer level and, once the level's end is confirmed, calls the level's Finish.
+ * builds the level's steps, raises levelReady and runs the steps in turn until one sets Abort. StartShift plays
+ * the level's intro cinematic, then starts the level clock (LevelTime, ms), which runs during the shift except while
+ * a minigame is open. When the gameplay steps are over it ends the shift (the level's end-of-gameplay event, then
+ * levelFinished), plays the outro, shows the result screen of a customer level and, once the level's end is
+ * confirmed, calls the level's Finish.
  */
 using System.Collections;
 using ELRENOR;
 using UnityEngine;
+using UnityEngine.Playables;
 using static ELRENOR.GameEventSystem;
 
 namespace ALSATO.LevelScheduling
@@ -76,11 +78,24 @@ namespace ALSATO.LevelScheduling
 
         public IEnumerator StartShift(Level shiftLevel, EventHolder events)
         {
+            yield return PlayCinematic((shiftLevel as CustomerLevel)?.intro, events.introStarted, events.introFinished);
             levelTime = 0;
             TotalGainedTime = 0;
             shiftRunning = true;
             events.startOfShift.Invoke(shiftLevel);
-            yield break;
+        }
+
+        // Plays a cinematic of the level on the scene's director, between its started and finished events.
+        static IEnumerator PlayCinematic(PlayableAsset cinematic, GameEvent started, GameEvent finished)
+        {
+            CineDirectorController director = CineDirectorController.Instance;
+            if (!cinematic || !director)
+            {
+                yield break;
+            }
+            started.Invoke();
+            yield return new WaitForPlayableEnd(director.Director, cinematic);
+            finished.Invoke();
         }
 
         protected override void Awake()
@@ -165,6 +180,7 @@ namespace ALSATO.LevelScheduling
 
         IEnumerator FinishLevel(Level finished)
         {
+            yield return PlayCinematic((finished as CustomerLevel)?.outro, Events.outroStarted, Events.outroFinished);
             using (var waitForEnd = finished.GetWaitForLevelEnd(Events))
             {
                 if (finished is CustomerLevel)
