@@ -257,7 +257,7 @@ public class InterrogationManager : Singleton<InterrogationManager>
         if(pauseNodes)
             return;
         
-        if (textAnimationCoroutine != null)
+        if (textAnimationCoroutine != null && index == -1)
         {
             Debug.Log("Text is displaying");
             requestSkipTextAnimation = true;

@@ -20,7 +20,8 @@ namespace UnityEngine.Events
         {
             public Object target;
             public string method;
-            [NonSerialized]
+            // The call's argument, kept by Instantiate as Unity keeps a persistent call's arguments.
+            [SerializeReference]
             public object argument;
         }
 
