@@ -14,6 +14,8 @@ namespace ALSATO
 
         public Action onSubtitleClose;
 
+        bool waitsForTap;
+
         void OnEnable()
         {
             Events.dialogSkipped.AddListener(OnDialogSkipped, this);
@@ -48,12 +50,23 @@ namespace ALSATO
 
             text.text = textToDisplay;
             subtitleWindow.gameObject.SetActive(true);
+            waitsForTap = pauses;
 
             if (pauses) {
                 Events.dialogShown.Invoke();
             }
         }
 
+
+        // A tap skips a subtitle that waits for the player.
+        void Update()
+        {
+            if (waitsForTap && IsOpened() && Input.GetMouseButtonDown(0))
+            {
+                waitsForTap = false;
+                Events.dialogSkipped.Invoke();
+            }
+        }
 
         public void CloseSubtitle()
         {

@@ -1,6 +1,8 @@
 using ALSATO;
+using ELRENOR;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Playables;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -95,6 +97,82 @@ namespace Game.Tests
             Player.Wait(3f);
             Assert.Equal("(Something doesn't add up...)", Subtitle.text);
             Assert.Null(Player.Find("MainCanvas/CluePopup(Clone)"));
+        }
+    
+        static string PopupText(string path) => Player.Find("MainCanvas/" + path).GetComponent<TextMeshProUGUI>().text;
+
+        static bool InState(string popup, string state) =>
+            Player.Find("MainCanvas/" + popup).GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state);
+
+        [Fact]
+        public void CinematicChoicePausesTheDirectorShowsTheOutcomeThenGoesOn_PicturePopupsCloseOnTaps()
+        {
+            LevelsManifest.GotoLocation(Resources.Load<Location>("Locations/MindResolving"));
+            Player.Wait(1.5f);
+            PlayableDirector director = CineDirectorController.Instance.Director;
+            Assert.Equal(PlayState.Paused, director.state);
+            Assert.Equal("Doubt Jackie", PopupText("CineMultipleChoicePopup(Clone)/Choice1/Label"));
+            Assert.True(InState("MobilePhotosPopup(Clone)", "Photo00"));
+
+            Player.Click("MainCanvas/CineMultipleChoicePopup(Clone)/Choice1");
+            Player.Wait(3f);
+            Assert.Null(Player.Find("MainCanvas/CineMultipleChoicePopup(Clone)"));
+            Assert.Equal("You'll see that I was right.", PopupText("Subtitles/Window/Text"));
+            Assert.Equal(PlayState.Paused, director.state);
+
+            Player.Tap(new Vector2(100, 100));
+            Assert.Null(Player.Find("MainCanvas/Subtitles/Window"));
+            Assert.Equal(PlayState.Playing, director.state);
+            Assert.True(InState("MobilePhotosPopup(Clone)", "Photo01"));
+
+            Player.Wait(1f);
+            Assert.Equal("A wedding ring", PopupText("CluePopup(Clone)/Name"));
+            Player.Tap(new Vector2(100, 100));
+            Player.Wait(0.2f);
+            Assert.Null(Player.Find("MainCanvas/CluePopup(Clone)"));
+            Assert.True(InState("MobilePhotosPopup(Clone)", "Photo02"));
+
+            Player.Wait(2f);
+            Assert.NotNull(Player.Find("MainCanvas/JackieEyesEffectPopup(Clone)"));
+            Assert.Equal("A torn letter", PopupText("CluePopup(Clone)/Name"));
+            Player.Tap(new Vector2(100, 100));
+            Player.Wait(1f);
+            Assert.Null(Player.Find("MainCanvas/CluePopup(Clone)"));
+            Assert.Null(Player.Find("MainCanvas/JackieEyesEffectPopup(Clone)"));
+            Assert.Null(Player.Find("MainCanvas/MobilePhotosPopup(Clone)"));
+        }
+
+        [Fact]
+        public void OnTheBoardTheRightPairLinksIntoANewClue_AWrongOneFailsAndGoesBack_CloseReturnsToTheMap()
+        {
+            int linked = 0;
+            GameEventSystem.Events.onCluesLinked.AddListener(() => linked++, this);
+            LevelsManifest.GotoLocation(Resources.Load<Location>("Locations/MindResolving"));
+            Player.Frame();
+            Player.Find("Cinematic").SetActive(false);
+            Player.Wait(0.5f);
+            Vector2 ring = Player.Find("Board/Clues/Ring").transform.position;
+            Vector2 letter = Player.Find("Board/Clues/Letter").transform.position;
+
+            Player.Drag("Board/Clues/Necklace", letter);
+            Player.Wait(1.5f);
+            Assert.Equal("These have nothing to do with each other.", Player.Find("Board/Result").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal(new Vector2(-500, 150), ((RectTransform)Player.Find("Board/Clues/Necklace").transform).anchoredPosition);
+            Assert.NotNull(Player.Find("Board/Clues/Letter"));
+            Assert.Equal(0, linked);
+
+            Player.Drag("Board/Clues/Necklace", ring);
+            Player.Wait(1f);
+            Assert.Equal("The necklace and the ring belong together!", Player.Find("Board/Result").GetComponent<TextMeshProUGUI>().text);
+            Assert.Null(Player.Find("Board/Clues/Necklace"));
+            Assert.Null(Player.Find("Board/Clues/Ring"));
+            Assert.NotNull(Player.Find("Board/Clues/Engagement"));
+            Assert.Equal(1, linked);
+
+            Player.Click("Board/Close");
+            Player.Wait(0.5f);
+            Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
+            GameEventSystem.UnregisterFromAllEvents(this);
         }
     }
 }

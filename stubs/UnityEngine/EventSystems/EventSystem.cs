@@ -321,6 +321,31 @@ namespace UnityEngine.EventSystems
             });
         }
 
+        // The pointer moved over another object: the objects it left get exit, those it entered get enter.
+        static void Hover(GameObject over)
+        {
+            if (over == data.pointerEnter)
+            {
+                return;
+            }
+            var chain = new List<GameObject>();
+            for (Transform t = over != null ? over.transform : null; t != null; t = t.parent)
+            {
+                chain.Add(t.gameObject);
+            }
+            foreach (GameObject left in data.hovered.Where(h => !chain.Contains(h)).ToList())
+            {
+                data.hovered.Remove(left);
+                ExecuteEvents.Execute(left, data, ExecuteEvents.pointerExitHandler);
+            }
+            data.pointerEnter = over;
+            foreach (GameObject entered in chain.Where(g => !data.hovered.Contains(g)).ToList())
+            {
+                data.hovered.Add(entered);
+                ExecuteEvents.Execute(entered, data, ExecuteEvents.pointerEnterHandler);
+            }
+        }
+
         static void Enter(GameObject target)
         {
             data.pointerEnter = target;
@@ -343,6 +368,7 @@ namespace UnityEngine.EventSystems
                 data.delta = p - data.position;
                 data.position = p;
                 data.pointerCurrentRaycast = new RaycastResult { gameObject = Raycast(p), screenPosition = p };
+                Hover(data.pointerCurrentRaycast.gameObject);
                 if (data.pointerDrag == null)
                 {
                     return;
