@@ -88,6 +88,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WorldMapInterrogationPopupShowsTheLevelAndItsPlayButtonStartsTheInterrogation()
+        {
+            LevelsManifest.LoadWorldMap();
+            Player.Frame();
+            var level = Resources.Load<Level>("Levels/Interrogation1");
+            PopupManager.PopWindow(Resources.Load<WorldMapInterrogationPopup>("Popups/WorldMapInterrogationPopup")).InitWithLevel(level, null, false);
+            Player.Frame();
+            Assert.Equal("The police station", Player.Find("MainCanvas/Level Interrogation1 popup/Title").GetComponent<TextMeshProUGUI>().text);
+
+            Player.Click("MainCanvas/Level Interrogation1 popup/Play");
+            Player.Wait(0.5f);
+            Assert.Equal("Interrogation1", SceneManager.GetActiveScene().name);
+            Assert.Null(Player.Find("MainCanvas/Level Interrogation1 popup"));
+            Assert.Equal("Where were you on the night of the robbery?", Subtitle.text);
+        }
+
+        [Fact]
         public void AChoicePressedWhileItsLineIsTypedStillTakesItsBranch()
         {
             StartInterrogation();
