@@ -45,6 +45,7 @@ namespace Game.Tests
             Assert.Equal("Where were you on the night of the robbery?", Subtitle.text);
             Assert.InRange(Subtitle.maxVisibleCharacters, 2, 20);
             Assert.NotNull(Player.Find("Interrogation/stagingRoot/Staging/Front/Detective"));
+            Assert.Equal("Location", MusicManager.Instance.Current.name);
 
             Player.Click(Gui + "TapArea");
             Player.Wait(0.1f);
@@ -82,6 +83,7 @@ namespace Game.Tests
 
             NextLine();
             Assert.True(ScoreSystem.GetLevelResult(level).finished);
+            Assert.Null(MusicManager.Instance.Current);
             Player.Wait(1f);
             Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
             Assert.Null(Player.Find("Interrogation"));
