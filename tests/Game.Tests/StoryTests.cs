@@ -57,6 +57,8 @@ namespace Game.Tests
             Assert.Equal("Press him", Player.Find(Gui + "Choices/Choice1/Label").GetComponent<TextMeshProUGUI>().text);
 
             Player.Wait(4f);
+            Player.Click(Gui + "TapArea");
+            Assert.StartsWith("Why should I tell you anything?", Subtitle.text);
             Player.Click(Gui + "Choices/Choice0");
             Player.Wait(3f);
             Assert.Equal("All right... I found this in the garden.", Subtitle.text);
@@ -187,6 +189,9 @@ namespace Game.Tests
             Assert.Null(Player.Find("Board/Clues/Ring"));
             Assert.NotNull(Player.Find("Board/Clues/Engagement"));
             Assert.Equal(1, linked);
+            Player.Drag("Board/Clues/Engagement", letter);
+            Player.Wait(1f);
+            Assert.Equal("The necklace and the ring belong together!", Player.Find("Board/Result").GetComponent<TextMeshProUGUI>().text);
 
             Player.Click("Board/Close");
             Player.Wait(0.5f);
