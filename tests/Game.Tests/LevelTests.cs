@@ -119,6 +119,7 @@ namespace Game.Tests
         public void GameBarShowsScoreAndClock_PauseStopsLevelTimeUntilResumed()
         {
             StartLevel(1);
+            Assert.False(Player.Find("GameBar").GetComponent<Canvas>().enabled); // hidden until the shift starts
             Player.Click("GameBar/Pause");
             Assert.Null(Player.Find("MainCanvas/PauseMenu(Clone)")); // not before the shift
             Player.WaitUntil(() => LevelScheduler.LevelTime >= 15000);
