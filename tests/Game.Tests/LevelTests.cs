@@ -38,6 +38,7 @@ namespace Game.Tests
             var events = new System.Collections.Generic.List<string>();
             GameEventSystem.Events.levelLoaded.AddListener(l => events.Add("loaded " + l.name), this);
             GameEventSystem.Events.levelReady.AddListener(l => events.Add("ready"), this);
+            GameEventSystem.Events.loadingScreenClosed.AddListener(() => events.Add("loading closed"), this);
             GameEventSystem.Events.introStarted.AddListener(() => events.Add("intro"), this);
             GameEventSystem.Events.introFinished.AddListener(() => events.Add("intro finished"), this);
             GameEventSystem.Events.startOfShift.AddListener(l => events.Add("shift"), this);
@@ -50,7 +51,7 @@ namespace Game.Tests
             Assert.False(LevelScheduler.Instance.IsPlayingCinematic());
             Assert.True(LevelScheduler.Instance.IsInGamePlay());
             Player.WaitUntil(() => LevelScheduler.LevelTime >= 10000);
-            Assert.Equal(new[] { "loaded Level1", "ready", "intro", "intro finished", "shift", "customer at 2", "customer at 9" }, events);
+            Assert.Equal(new[] { "loaded Level1", "ready", "loading closed", "intro", "intro finished", "shift", "customer at 2", "customer at 9" }, events);
             Assert.Equal(2, CustomerSpawner.Instance.activeCustomers.Count);
         }
 
@@ -178,6 +179,18 @@ namespace Game.Tests
             Assert.Equal(45000, Level(1).GetDuration());
             Assert.InRange(LevelScheduler.LevelTime, 0, 1000);
             Assert.False(ALSATO.PauseManager.IsPaused);
+        }
+
+        [Fact]
+        public void ALevelWithCallsEndsWhenItsCustomersAreGone_TheTimeLeftGivesABonus()
+        {
+            int bonuses = 0;
+            GameEventSystem.Events.giveTimeBonus.AddListener(b => bonuses++, this);
+            StartLevel(3);
+            Assert.True(Player.WaitUntil(() => Player.Find("MainCanvas/EndOfShiftPopup(Clone)"), 120f));
+            Assert.InRange(LevelScheduler.LevelTime, 80000, 110000);
+            Assert.Equal((120000 - LevelScheduler.LevelTime + 4999) / 5000, bonuses);
+            Assert.Equal(10 * bonuses, ScoreSystem.Instance.GetScore());
         }
     }
 }
