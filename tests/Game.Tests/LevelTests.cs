@@ -192,5 +192,49 @@ namespace Game.Tests
             Assert.Equal((120000 - LevelScheduler.LevelTime + 4999) / 5000, bonuses);
             Assert.Equal(10 * bonuses, ScoreSystem.Instance.GetScore());
         }
+
+        static void Send(Customer customer, string station)
+        {
+            Player.Click(customer.Character.GetBalloon().gameObject);
+            Player.Click("Location1/" + station);
+        }
+
+        static bool AsksForStation(Customer customer, string station) =>
+            customer.GetCurrentStateType() == typeof(ALSATO.States.AskForStationState) && customer.Character.HasBalloon() && customer.currentOrder?.station.name == station;
+
+        [Fact]
+        public void AWrongStationDeselectsTheCustomer_TwoCustomersAskingForEachOthersStationSwap()
+        {
+            StartLevel(3);
+            Player.WaitUntil(() => CustomerSpawner.Instance.activeCustomers.Count == 1);
+            GameObject call = Player.Find("GameBar/CallCustomer/Call");
+            Player.Click(call);
+            Player.Wait(1f);
+            Player.Click(call);
+            Customer[] c = CustomerSpawner.Instance.activeCustomers.ToArray(); // Bath, Massage, Massage then Bath
+            Player.WaitUntil(() => c[2].Character.HasBalloon());
+            Send(c[2], "Bathtub");
+            Assert.False(c[2].handUp);
+            Assert.True(c[2].GetCurrentStateType() == typeof(ALSATO.States.AskForStationState));
+
+            Send(c[2], "MassageTable");
+            Player.Wait(1f);
+            Player.Click(call); // Bath then Massage
+            Customer d = CustomerSpawner.Instance.activeCustomers.Last();
+            Player.WaitUntil(() => d.Character.HasBalloon());
+            Send(d, "Bathtub");
+            Player.WaitUntil(c[2].IsAskingForService);
+            Player.Click("Location1/MassageTable");
+            Player.WaitUntil(d.IsAskingForService);
+            Player.Click("Location1/Bathtub");
+            Assert.True(Player.WaitUntil(() => AsksForStation(c[2], "Bathtub") && AsksForStation(d, "MassageTable")));
+            Customer swapped = null;
+            GameEventSystem.Events.customerSwap.AddListener(customer => swapped = customer, this);
+            Send(c[2], "Bathtub");
+            Player.WaitUntil(() => c[2].IsAskingForService() && d.IsAskingForService());
+            Assert.Equal("Bathtub", c[2].currentStation.name);
+            Assert.Equal("MassageTable", d.currentStation.name);
+            Assert.Same(c[2], swapped);
+        }
     }
 }
