@@ -15,7 +15,7 @@ namespace ALSATO
         [SerializeField, LocalizedText] string titleKey = "GUI_PauseMenu_InGameDifficultyChange_Title";
         [SerializeField, LocalizedText] string contentKey = "GUI_PauseMenu_InGameDifficultyChange_Content";
 
-        private void OnEnable()
+        private void Awake()
         {
             Initialize();
         }

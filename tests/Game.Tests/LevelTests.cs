@@ -179,6 +179,7 @@ namespace Game.Tests
             Assert.Equal(45000, Level(1).GetDuration());
             Assert.InRange(LevelScheduler.LevelTime, 0, 1000);
             Assert.False(ALSATO.PauseManager.IsPaused);
+            Assert.DoesNotContain(Player.Logs, l => l.Contains("Exception"));
         }
 
         [Fact]
