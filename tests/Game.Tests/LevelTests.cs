@@ -76,7 +76,7 @@ namespace Game.Tests
         }
 
         // The first customer served from the waiting room to the till: 60 points.
-        static void ServeFirstCustomer()
+        static Customer ServeFirstCustomer(bool pay = true)
         {
             Player.WaitUntil(() => Player.Find(Balloon));
             Customer customer = OnlyCustomer();
@@ -85,8 +85,24 @@ namespace Game.Tests
             Player.WaitUntil(customer.IsAskingForService);
             Player.Click("Location1/MassageTable");
             Player.WaitUntil(() => customer.GetCurrentStateType() == typeof(ALSATO.States.AskForCheckoutState));
-            Player.Click("Location1/Till");
-            Player.WaitUntil(() => !customer);
+            if (pay)
+            {
+                Player.Click("Location1/Till");
+                Player.WaitUntil(() => !customer);
+            }
+            return customer;
+        }
+
+        [Fact]
+        public void ACustomerLeftWaitingAtTheTillLeavesUnpaidWhenItsMoodDies()
+        {
+            int mood = -1;
+            GameEventSystem.Events.customerExit.AddListener(c => mood = mood < 0 ? c.mood.GetCurrentMood() : mood, this);
+            StartLevel(1);
+            Customer customer = ServeFirstCustomer(false);
+            Assert.True(Player.WaitUntil(() => !customer, 70f));
+            Assert.Equal(0, mood);
+            Assert.Equal(10, ScoreSystem.Instance.GetScore()); // the quick assign only
         }
 
         [Fact]
