@@ -1,6 +1,6 @@
 /*
  * Brings the shift's customers in: on spawnCustomer (the schedule) and createCustomer (a call) it instantiates the
- * customer prefabs in turn at the entrance and gives it a free seat of the waiting room; when every seat is taken the
+ * customer prefab at the entrance and gives it a free seat of the waiting room; when every seat is taken the
  * customer comes in as soon as one frees. It keeps the customers of the level until they exit, and the exit points.
  * A quick assign scores its heart at once.
  */
@@ -12,13 +12,12 @@ namespace ALSATO
 {
     public class CustomerSpawner : Singleton<CustomerSpawner>
     {
-        [SerializeField] Customer[] customerPrefabs = new Customer[0];
+        [SerializeField] Customer customerPrefab;
         [SerializeField] Transform entrance;
         [SerializeField] AnchorReference exitPoints;
 
         public List<Customer> activeCustomers = new List<Customer>();
         readonly Queue<CustomerParameters> waitingOutside = new Queue<CustomerParameters>();
-        int spawned;
 
         void OnEnable()
         {
@@ -58,7 +57,7 @@ namespace ALSATO
         public T InstantiateCustomer<T>() where T : Customer
         {
             Vector3 position = entrance ? entrance.position : transformCached.position;
-            GameObject customer = Instantiate(customerPrefabs[spawned++ % customerPrefabs.Length].gameObject, position, Quaternion.identity);
+            GameObject customer = Instantiate(customerPrefab.gameObject, position, Quaternion.identity);
             customer.SetActive(true);
             return customer.GetComponent<T>();
         }

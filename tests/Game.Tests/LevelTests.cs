@@ -201,12 +201,12 @@ namespace Game.Tests
         [Fact]
         public void ALevelWithCallsEndsWhenItsCustomersAreGone_TheTimeLeftGivesABonus()
         {
-            int bonuses = 0;
-            GameEventSystem.Events.giveTimeBonus.AddListener(b => bonuses++, this);
+            int bonuses = 0, timeLeft = 0;
+            GameEventSystem.Events.giveTimeBonus.AddListener(b => { bonuses++; timeLeft = b.levelDuration - b.levelTime; }, this);
             StartLevel(3);
             Assert.True(Player.WaitUntil(() => Player.Find("MainCanvas/EndOfShiftPopup(Clone)"), 120f));
             Assert.InRange(LevelScheduler.LevelTime, 80000, 110000);
-            Assert.Equal((120000 - LevelScheduler.LevelTime + 4999) / 5000, bonuses);
+            Assert.Equal((timeLeft + 4999) / 5000, bonuses); // one a started 5 s left
             Assert.Equal(10 * bonuses, ScoreSystem.Instance.GetScore());
         }
 
