@@ -38,6 +38,7 @@ namespace Game.Tests
             var events = new System.Collections.Generic.List<string>();
             GameEventSystem.Events.levelLoaded.AddListener(l => events.Add("loaded " + l.name), this);
             GameEventSystem.Events.levelReady.AddListener(l => events.Add("ready"), this);
+            GameEventSystem.Events.loadingScreenClosed.AddListener(() => events.Add("loading closed"), this);
             GameEventSystem.Events.introStarted.AddListener(() => events.Add("intro"), this);
             GameEventSystem.Events.introFinished.AddListener(() => events.Add("intro finished"), this);
             GameEventSystem.Events.startOfShift.AddListener(l => events.Add("shift"), this);
@@ -50,7 +51,7 @@ namespace Game.Tests
             Assert.False(LevelScheduler.Instance.IsPlayingCinematic());
             Assert.True(LevelScheduler.Instance.IsInGamePlay());
             Player.WaitUntil(() => LevelScheduler.LevelTime >= 10000);
-            Assert.Equal(new[] { "loaded Level1", "ready", "intro", "intro finished", "shift", "customer at 2", "customer at 9" }, events);
+            Assert.Equal(new[] { "loaded Level1", "ready", "loading closed", "intro", "intro finished", "shift", "customer at 2", "customer at 9" }, events);
             Assert.Equal(2, CustomerSpawner.Instance.activeCustomers.Count);
         }
 
@@ -75,7 +76,7 @@ namespace Game.Tests
         }
 
         // The first customer served from the waiting room to the till: 60 points.
-        static void ServeFirstCustomer()
+        static Customer ServeFirstCustomer(bool pay = true)
         {
             Player.WaitUntil(() => Player.Find(Balloon));
             Customer customer = OnlyCustomer();
@@ -84,8 +85,24 @@ namespace Game.Tests
             Player.WaitUntil(customer.IsAskingForService);
             Player.Click("Location1/MassageTable");
             Player.WaitUntil(() => customer.GetCurrentStateType() == typeof(ALSATO.States.AskForCheckoutState));
-            Player.Click("Location1/Till");
-            Player.WaitUntil(() => !customer);
+            if (pay)
+            {
+                Player.Click("Location1/Till");
+                Player.WaitUntil(() => !customer);
+            }
+            return customer;
+        }
+
+        [Fact]
+        public void ACustomerLeftWaitingAtTheTillLeavesUnpaidWhenItsMoodDies()
+        {
+            int mood = -1;
+            GameEventSystem.Events.customerExit.AddListener(c => mood = mood < 0 ? c.mood.GetCurrentMood() : mood, this);
+            StartLevel(1);
+            Customer customer = ServeFirstCustomer(false);
+            Assert.True(Player.WaitUntil(() => !customer, 70f));
+            Assert.Equal(0, mood);
+            Assert.Equal(10, ScoreSystem.Instance.GetScore()); // the quick assign only
         }
 
         [Fact]
@@ -119,6 +136,7 @@ namespace Game.Tests
         public void GameBarShowsScoreAndClock_PauseStopsLevelTimeUntilResumed()
         {
             StartLevel(1);
+            Assert.False(Player.Find("GameBar").GetComponent<Canvas>().enabled); // hidden until the shift starts
             Player.Click("GameBar/Pause");
             Assert.Null(Player.Find("MainCanvas/PauseMenu(Clone)")); // not before the shift
             Player.WaitUntil(() => LevelScheduler.LevelTime >= 15000);
@@ -177,6 +195,63 @@ namespace Game.Tests
             Assert.Equal(45000, Level(1).GetDuration());
             Assert.InRange(LevelScheduler.LevelTime, 0, 1000);
             Assert.False(ALSATO.PauseManager.IsPaused);
+            Assert.DoesNotContain(Player.Logs, l => l.Contains("Exception"));
+        }
+
+        [Fact]
+        public void ALevelWithCallsEndsWhenItsCustomersAreGone_TheTimeLeftGivesABonus()
+        {
+            int bonuses = 0, timeLeft = 0;
+            GameEventSystem.Events.giveTimeBonus.AddListener(b => { bonuses++; timeLeft = b.levelDuration - b.levelTime; }, this);
+            StartLevel(3);
+            Assert.True(Player.WaitUntil(() => Player.Find("MainCanvas/EndOfShiftPopup(Clone)"), 120f));
+            Assert.InRange(LevelScheduler.LevelTime, 80000, 110000);
+            Assert.Equal((timeLeft + 4999) / 5000, bonuses); // one a started 5 s left
+            Assert.Equal(10 * bonuses, ScoreSystem.Instance.GetScore());
+        }
+
+        static void Send(Customer customer, string station)
+        {
+            Player.Click(customer.Character.GetBalloon().gameObject);
+            Player.Click("Location1/" + station);
+        }
+
+        static bool AsksForStation(Customer customer, string station) =>
+            customer.GetCurrentStateType() == typeof(ALSATO.States.AskForStationState) && customer.Character.HasBalloon() && customer.currentOrder?.station.name == station;
+
+        [Fact]
+        public void AWrongStationDeselectsTheCustomer_TwoCustomersAskingForEachOthersStationSwap()
+        {
+            StartLevel(3);
+            Player.WaitUntil(() => CustomerSpawner.Instance.activeCustomers.Count == 1);
+            GameObject call = Player.Find("GameBar/CallCustomer/Call");
+            Player.Click(call);
+            Player.Wait(1f);
+            Player.Click(call);
+            Customer[] c = CustomerSpawner.Instance.activeCustomers.ToArray(); // Bath, Massage, Massage then Bath
+            Player.WaitUntil(() => c[2].Character.HasBalloon());
+            Send(c[2], "Bathtub");
+            Assert.False(c[2].handUp);
+            Assert.True(c[2].GetCurrentStateType() == typeof(ALSATO.States.AskForStationState));
+
+            Send(c[2], "MassageTable");
+            Player.Wait(1f);
+            Player.Click(call); // Bath then Massage
+            Customer d = CustomerSpawner.Instance.activeCustomers.Last();
+            Player.WaitUntil(() => d.Character.HasBalloon());
+            Send(d, "Bathtub");
+            Player.WaitUntil(c[2].IsAskingForService);
+            Player.Click("Location1/MassageTable");
+            Player.WaitUntil(d.IsAskingForService);
+            Player.Click("Location1/Bathtub");
+            Assert.True(Player.WaitUntil(() => AsksForStation(c[2], "Bathtub") && AsksForStation(d, "MassageTable")));
+            Customer swapped = null;
+            GameEventSystem.Events.customerSwap.AddListener(customer => swapped = customer, this);
+            Send(c[2], "Bathtub");
+            Player.WaitUntil(() => c[2].IsAskingForService() && d.IsAskingForService());
+            Assert.Equal("Bathtub", c[2].currentStation.name);
+            Assert.Equal("MassageTable", d.currentStation.name);
+            Assert.Same(c[2], swapped);
         }
     }
 }
