@@ -1,7 +1,8 @@
 /*
  * Builds the call of one cheat: converts the given arguments to the types of the cheat's parameters and invokes it.
- * A text becomes a number, an enum value, or the loaded asset of that name; a plain holder class (such as
- * ALSATOPlayerData.CheatLevelAndResult) is created around the first of its fields that takes the argument.
+ * A text becomes a number, an enum value, or the loaded asset of that name; a plain holder class or struct (such as
+ * ALSATOPlayerData.CheatLevelAndResult or MiniGameLaunchParams) is created around the first of its fields that takes
+ * the argument.
  */
 using System;
 using System.Globalization;
@@ -68,7 +69,7 @@ namespace ALSATO
                     return null;
                 }
             }
-            if (type.IsClass && type.GetConstructor(Type.EmptyTypes) != null)
+            if (type.IsValueType || type.IsClass && type.GetConstructor(Type.EmptyTypes) != null)
             {
                 foreach (FieldInfo field in type.GetFields())
                 {

@@ -182,7 +182,7 @@ namespace ALSATO.MiniGames
             }
 
 
-            Level currentLevel = LevelScheduling.LevelScheduler.Instance.CurrentLevel;
+            Level currentLevel = LevelScheduling.LevelScheduler.Instance?.CurrentLevel;
             for (int i = 0; i < levelPresets.Length; i++)
             {
                 if (currentLevel != levelPresets[i].level) continue;

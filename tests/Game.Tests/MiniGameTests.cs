@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ALSATO;
+using ALSATO.MiniGames;
+using ELRENOR;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class MiniGameTests : PlayerTest, IDisposable
+    {
+        const string Chroma = "MiniGameCanvas/ChromatographyWindow(Clone)";
+        readonly List<string> events = new List<string>();
+
+        public MiniGameTests()
+        {
+            Player.LoadScene(1);
+            Player.Frame();
+            EventHolder e = GameEventSystem.Events;
+            e.miniGameStarted.AddListener(g => events.Add("started " + g.name), this);
+            e.miniGameCompleted.AddListener(g => events.Add("completed " + g.name), this);
+            e.miniGameFinished.AddListener(g => events.Add("finished " + g.name + " " + g.FinalScore), this);
+            e.miniGameClosed.AddListener(g => events.Add("closed " + g.name), this);
+        }
+
+        public new void Dispose()
+        {
+            GameEventSystem.UnregisterFromAllEvents(this);
+            base.Dispose();
+        }
+
+        static MiniGame Game(string name) => Resources.Load<MiniGame>("MiniGames/" + name + "/" + name);
+
+        static string[] Hearts(string window) => Player.Find(window + "/TopBar/MiniGameTopBar(Clone)/Timer").GetComponentsInChildren<Transform>()
+            .Where(t => t.name == "Heart(Clone)").Select(h => h.Find("Slot/Full").gameObject.activeInHierarchy ? "full" : "empty").ToArray();
+
+        static Vector2 ScreenOf(string path) => Camera.main.WorldToScreenPoint(Player.Find(path).transform.position);
+
+        static string SpriteOf(string path) => Player.Find(path).GetComponent<Image>().overrideSprite.name;
+
+        // The player's way: each result strip names its sample; drag that sample onto the strip.
+        static void SolveChromatography(int slots = 3)
+        {
+            for (int i = 0; i < slots; i++)
+            {
+                string sample = SpriteOf(Chroma + "/Slots/Slot" + i + "/Result").Replace("result", "sample");
+                string tile = Enumerable.Range(0, 6).Select(t => Chroma + "/Tiles/Holder" + t + "/Tile")
+                    .First(t => Player.Find(t) && SpriteOf(t) == sample);
+                Assert.True(Player.Drag(tile, ScreenOf(Chroma + "/Slots/Slot" + i)));
+                Player.Wait(0.3f);
+            }
+        }
+
+        [Fact]
+        public void CheatOpensTheGame_FirstPlayIsTheTutorialWithNoTimer_WonByDragsWithEveryHeart()
+        {
+            CheatManager.Run("CheatLaunchMiniGame", "Chromatography");
+            Player.Frame();
+            Assert.Equal("Drag each sample onto the strip of the same colours.",
+                Player.Find(Chroma + "/TutorialPosition/MinigameTutorial(Clone)/Message").GetComponent<TextMeshProUGUI>().text);
+            Assert.Null(Player.Find(Chroma + "/Tiles/Holder3/Tile"));
+            Assert.Equal("chroma_result_C", SpriteOf(Chroma + "/Slots/Slot0/Result"));
+
+            Player.Wait(25f);
+            Assert.Equal(new[] { "full", "full", "full" }, Hearts(Chroma));
+
+            SolveChromatography();
+            Player.Wait(1f);
+            Assert.Null(Player.Find(Chroma));
+            Assert.Equal(new[] { "started Chromatography", "completed Chromatography", "closed Chromatography", "finished Chromatography 3" }, events);
+            Assert.False(Game("Chromatography").Tutorial);
+        }
+
+        [Fact]
+        public void LaterPlayUsesTheLevelPreset_HeartsGoOutWithTime_TimeOutScoresNothing()
+        {
+            Game("Chromatography").Tutorial = false;
+            CheatManager.Run("CheatLaunchMiniGame", "Chromatography");
+            Player.Frame();
+            Assert.Null(Player.Find(Chroma + "/TutorialPosition/MinigameTutorial(Clone)"));
+            Assert.NotNull(Player.Find(Chroma + "/Tiles/Holder3/Tile"));
+            Assert.Null(Player.Find(Chroma + "/Tiles/Holder4/Tile"));
+
+            Player.Wait(6f);
+            Assert.Equal(new[] { "full", "full", "empty" }, Hearts(Chroma));
+            Player.Wait(10f);
+            Assert.Equal(new[] { "empty", "empty", "empty" }, Hearts(Chroma));
+            Player.Wait(5f);
+            Assert.Null(Player.Find(Chroma));
+            Assert.Equal(new[] { "started Chromatography", "closed Chromatography", "finished Chromatography 0" }, events);
+        }
+    }
+}
