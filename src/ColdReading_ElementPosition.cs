@@ -24,6 +24,7 @@ public class ColdReading_ElementPosition : MonoBehaviour
 
     public void OnClicked()
     {
+        if (canBeDestroyed) return;
         context.ValidateElement();
         canBeDestroyed = true;
     }

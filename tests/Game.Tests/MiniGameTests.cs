@@ -93,5 +93,21 @@ namespace Game.Tests
             Assert.Null(Player.Find(Chroma));
             Assert.Equal(new[] { "started Chromatography", "closed Chromatography", "finished Chromatography 0" }, events);
         }
+
+        [Fact]
+        public void ColdReading_EachDetailClickedFillsASlot_TheLastWinsTheGame()
+        {
+            const string window = "MiniGameCanvas/ColdReadingWindow(Clone)";
+            CheatManager.Run("CheatLaunchMiniGame", "ColdReading");
+            Player.Wait(0.6f);
+            foreach (string description in new[] { "A worn hat: he travels a lot.", "A silk scarf: he wants to look rich.", "Muddy shoes: he came on foot." })
+            {
+                Assert.True(Player.Click(window + "/CharacterPosition/Elements/ElementPosition(Clone)"));
+                Assert.Contains(description, Player.Find(window + "/Slots").GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text));
+                Player.Wait(0.6f);
+            }
+            Assert.Null(Player.Find(window));
+            Assert.Equal(new[] { "started ColdReading", "completed ColdReading", "closed ColdReading", "finished ColdReading 3" }, events);
+        }
     }
 }
