@@ -462,7 +462,7 @@ namespace UnityEngine
             Frame();
         }
 
-        public static bool Drag(string path, Vector2 to)
+        public static bool Drag(string path, params Vector2[] to)
         {
             GameObject go = Find(path);
             if (go == null)
@@ -474,18 +474,26 @@ namespace UnityEngine
             return true;
         }
 
-        public static void Drag(GameObject go, Vector2 to)
+        /// <summary>Presses on the object, moves a finger's first few pixels, then through each point in turn, and releases at the last.</summary>
+        public static void Drag(GameObject go, params Vector2[] to)
         {
             Vector2 from = Pointer.ScreenPosition(go);
             Pointer.Press(from, go);
             Frame();
+            Vector2 start = Vector2.MoveTowards(from, to[0], 10f);
+            Pointer.Move(start);
+            Frame();
             const int steps = 6;
-            for (int i = 1; i <= steps; i++)
+            foreach (Vector2 point in to)
             {
-                Pointer.Move(Vector2.Lerp(from, to, i / (float)steps));
-                Frame();
+                for (int i = 1; i <= steps; i++)
+                {
+                    Pointer.Move(Vector2.Lerp(start, point, i / (float)steps));
+                    Frame();
+                }
+                start = point;
             }
-            Pointer.Release(to, Pointer.Raycast(to));
+            Pointer.Release(start, Pointer.Raycast(start));
             Frame();
         }
 

@@ -41,6 +41,8 @@ namespace UnityEngine
     public static class Resources
     {
         static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+        // Art named in the data: the same name stands for the same placeholder, as an asset referenced twice.
+        internal static readonly Dictionary<string, Object> art = new Dictionary<string, Object>();
         static readonly string[] textExtensions = { ".json", ".txt", ".bytes", ".csv", ".xml" };
 
         internal static string Root => Path.Combine(AppContext.BaseDirectory, "Resources");
@@ -146,6 +148,7 @@ namespace UnityEngine
                 o.destroyed = true;
             }
             cache.Clear();
+            art.Clear();
         }
     }
 
@@ -493,13 +496,18 @@ namespace UnityEngine
             {
                 return null;
             }
+            string key = concrete.FullName + "/" + name + "/" + length;
+            if (Resources.art.TryGetValue(key, out Object known))
+            {
+                return known;
+            }
             var o = (Object)Serializer.New(concrete);
             o.m_Name = name;
             if (length >= 0f && o is IPlaceholder p)
             {
                 p.SetLength(length);
             }
-            return o;
+            return Resources.art[key] = o;
         }
     }
 

@@ -109,5 +109,25 @@ namespace Game.Tests
             Assert.Null(Player.Find(window));
             Assert.Equal(new[] { "started ColdReading", "completed ColdReading", "closed ColdReading", "finished ColdReading 3" }, events);
         }
+
+        [Fact]
+        public void Footprint_GroundPlacedUnderAWrongSoleDoesNotWin_TheMatchingSoleDoes()
+        {
+            const string window = "MiniGameCanvas/FootprintWindow(Clone)";
+            CheatManager.Run("CheatLaunchMiniGame", "Footprint");
+            Player.Frame();
+            string sole = SpriteOf(window + "/Ground/Footprint").Replace("footprint", "shape");
+            string[] buttons = Enumerable.Range(0, 3).Select(i => window + "/Buttons/Button" + i).ToArray();
+            Player.Click(buttons.First(b => SpriteOf(b + "/Shape") != sole));
+            Assert.True(Player.Drag(window + "/Ground", new Vector2(960, 540)));
+            Player.Wait(1f);
+            Assert.NotNull(Player.Find(window));
+
+            Player.Click(buttons.First(b => SpriteOf(b + "/Shape") == sole));
+            Assert.Equal(sole, SpriteOf(window + "/Shape"));
+            Player.Wait(0.5f);
+            Assert.Null(Player.Find(window));
+            Assert.Equal("finished Footprint 3", events[3]);
+        }
     }
 }

@@ -20,7 +20,8 @@ namespace UnityEngine.Events
         {
             public Object target;
             public string method;
-            [NonSerialized]
+            // Kept by Instantiate as Unity keeps a call's argument; an object of the cloned tree points at its clone.
+            [SerializeReference]
             public object argument;
         }
 
