@@ -129,5 +129,23 @@ namespace Game.Tests
             Assert.Null(Player.Find(window));
             Assert.Equal("finished Footprint 3", events[3]);
         }
+
+        [Fact]
+        public void ListeningSkills_WaveSlidAndHeldUnderTheVoiceWins()
+        {
+            const string window = "MiniGameCanvas/ListeningSkillsWindow(Clone)";
+            CheatManager.Run("CheatLaunchMiniGame", "ListeningSkills");
+            Player.Frame();
+            Assert.Equal("I was at the harbour all night, ask the fishermen.", Player.Find(window + "/Balloon/Text").GetComponent<TextMeshProUGUI>().text);
+            Vector2 from = ScreenOf(window + "/Draggable"), mask = ScreenOf(window + "/MainWave/Mask");
+            // The slider follows the finger from where the drag began, a finger's few pixels after the press.
+            var target = new Vector2(mask.x + 10f * Mathf.Sign(mask.x - from.x), from.y);
+            Assert.True(Player.Drag(window + "/Draggable", target, target));
+            Player.Wait(0.5f);
+            Assert.NotNull(Player.Find(window));
+            Player.Wait(0.5f);
+            Assert.Null(Player.Find(window));
+            Assert.Equal("finished ListeningSkills 3", events[3]);
+        }
     }
 }
