@@ -147,5 +147,21 @@ namespace Game.Tests
             Assert.Null(Player.Find(window));
             Assert.Equal("finished ListeningSkills 3", events[3]);
         }
+
+        [Fact]
+        public void ObjectAnalyze_GlassHeldOverEachClueFindsIt_TheLastWins()
+        {
+            const string window = "MiniGameCanvas/ObjectAnalyzeWindow(Clone)";
+            CheatManager.Run("CheatLaunchMiniGame", "ObjectAnalyze");
+            Player.Wait(0.1f);
+            // The glass sits above the finger; the zoomed object moves against it, so a clue shows at half its offset.
+            Assert.True(Player.Drag(window + "/Glass", new Vector2(1110, 540)));
+            Player.Wait(2f);
+            Assert.Equal(new[] { "A nick in the blade.", "" }, Player.Find(window + "/Slots").GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text));
+            Assert.True(Player.Drag(window + "/Glass", new Vector2(910, 440)));
+            Player.Wait(3f);
+            Assert.Null(Player.Find(window));
+            Assert.Equal(new[] { "started ObjectAnalyze", "completed ObjectAnalyze", "closed ObjectAnalyze", "finished ObjectAnalyze 3" }, events);
+        }
     }
 }
