@@ -68,6 +68,15 @@ namespace Game.Tests
             Player.Wait(25f);
             Assert.Equal(new[] { "full", "full", "full" }, Hearts(Chroma));
 
+            // The tutorial's first strip takes the third sample: the first one is refused, flashes red and goes back.
+            string first = Chroma + "/Tiles/Holder0/Tile";
+            Assert.True(Player.Drag(first, ScreenOf(Chroma + "/Slots/Slot0")));
+            Player.Frame();
+            Assert.True(Player.Find(first).GetComponent<Image>().color.g < 0.5f);
+            Player.Wait(0.5f);
+            Assert.Equal(ScreenOf(Chroma + "/Tiles/Holder0"), ScreenOf(first));
+            Assert.False(Player.Find(first + "/CheckMark"));
+
             SolveChromatography();
             Player.Wait(1f);
             Assert.Null(Player.Find(Chroma));
@@ -75,23 +84,97 @@ namespace Game.Tests
             Assert.False(Game("Chromatography").Tutorial);
         }
 
+        [Theory]
+        [InlineData("Chromatography")]
+        [InlineData("ColdReading")]
+        [InlineData("Footprint")]
+        [InlineData("ListeningSkills")]
+        [InlineData("ObjectAnalyze")]
+        public void LaterPlayUsesTheLevelPreset_HeartsGoOutWithTime_TimeOutScoresNothing(string name)
+        {
+            string window = "MiniGameCanvas/" + name + "Window(Clone)";
+            Game(name).Tutorial = false;
+            CheatManager.Run("CheatLaunchMiniGame", name);
+            Player.Frame();
+            Assert.Null(Player.Find(window + "/TutorialPosition/MinigameTutorial(Clone)"));
+
+            Player.Wait(6f);
+            Assert.Equal(new[] { "full", "full", "empty" }, Hearts(window));
+            Player.Wait(10f);
+            Assert.Equal(new[] { "empty", "empty", "empty" }, Hearts(window));
+            Player.Wait(5f);
+            Assert.Null(Player.Find(window));
+            Assert.Equal(new[] { "started " + name, "closed " + name, "finished " + name + " 0" }, events);
+        }
+
         [Fact]
-        public void LaterPlayUsesTheLevelPreset_HeartsGoOutWithTime_TimeOutScoresNothing()
+        public void Cheats_RefuseASecondGame_FreezeTheTimer_ForceTheTutorial_FinishTheGame_ResetTheTutorial()
         {
             Game("Chromatography").Tutorial = false;
             CheatManager.Run("CheatLaunchMiniGame", "Chromatography");
             Player.Frame();
-            Assert.Null(Player.Find(Chroma + "/TutorialPosition/MinigameTutorial(Clone)"));
+            CheatManager.Run("CheatLaunchMinigameWithParams", "ColdReading");
+            Assert.Contains("Error: Can't start ColdReading, Chromatography is already running", Player.Logs);
+            Assert.Null(Player.Find("MiniGameCanvas/ColdReadingWindow(Clone)"));
             Assert.NotNull(Player.Find(Chroma + "/Tiles/Holder3/Tile"));
-            Assert.Null(Player.Find(Chroma + "/Tiles/Holder4/Tile"));
 
-            Player.Wait(6f);
-            Assert.Equal(new[] { "full", "full", "empty" }, Hearts(Chroma));
-            Player.Wait(10f);
-            Assert.Equal(new[] { "empty", "empty", "empty" }, Hearts(Chroma));
-            Player.Wait(5f);
+            CheatManager.Run("MoreTimeForMinigame");
+            try
+            {
+                Assert.Equal("Minigames time unlimited", CheatManager.Find("MoreTimeForMinigame").Label);
+                Player.Wait(25f);
+                Assert.Equal(new[] { "full", "full", "full" }, Hearts(Chroma));
+            }
+            finally
+            {
+                CheatManager.Run("MoreTimeForMinigame");
+            }
+            CheatManager.Run("FinishMiniGame");
+            Player.Frame();
             Assert.Null(Player.Find(Chroma));
-            Assert.Equal(new[] { "started Chromatography", "closed Chromatography", "finished Chromatography 0" }, events);
+            Assert.Equal(new[] { "started Chromatography", "closed Chromatography", "finished Chromatography 3" }, events);
+
+            CheatManager.Run("ToggleForceMinigameTuto");
+            try
+            {
+                CheatManager.Run("CheatLaunchMiniGame", "Footprint");
+                Player.Frame();
+                Assert.NotNull(Player.Find("MiniGameCanvas/FootprintWindow(Clone)/TutorialPosition/MinigameTutorial(Clone)"));
+            }
+            finally
+            {
+                CheatManager.Run("ToggleForceMinigameTuto");
+            }
+            CheatManager.Run("ResetMinigameTutorial", "Chromatography");
+            Assert.True(Game("Chromatography").Tutorial);
+        }
+
+        [Fact]
+        public void LevelClearedWhileOpen_TheWindowGoesWithoutFinishing()
+        {
+            CheatManager.Run("CheatLaunchMiniGame", "Chromatography");
+            Player.Frame();
+            GameEventSystem.Events.onClearLevel.Invoke();
+            Player.Frame();
+            Assert.Null(Player.Find(Chroma));
+            Assert.Equal(new[] { "started Chromatography" }, events);
+            Assert.Empty(PopupManager.stack);
+        }
+
+        [Fact]
+        public void GameServedToACustomer_RaisesItsMoodByTheHeartsLeft()
+        {
+            var customer = new GameObject("Customer").AddComponent<Customer>();
+            customer.mood.Init(customer);
+            var service = ScriptableObject.CreateInstance<HeroService>();
+            service.resultGame = Game("Chromatography");
+            Assert.Equal(2 + 3, service.GetMaxMoodGain());
+            new StartGameWithClient { customer = customer, gameToStart = service.resultGame }.Execute();
+            Player.Frame();
+            SolveChromatography();
+            Player.Wait(1f);
+            Assert.Equal("finished Chromatography 3", events[3]);
+            Assert.Equal(5, customer.mood.GetCurrentMood());
         }
 
         [Fact]
