@@ -20,7 +20,7 @@ namespace UnityEngine.Events
         {
             public Object target;
             public string method;
-            // The call's argument, kept by Instantiate as Unity keeps a persistent call's arguments.
+            // Kept by Instantiate as Unity keeps a call's argument; an object of the cloned tree points at its clone.
             [SerializeReference]
             public object argument;
         }

@@ -1,0 +1,250 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ALSATO;
+using ALSATO.MiniGames;
+using ELRENOR;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class MiniGameTests : PlayerTest, IDisposable
+    {
+        const string Chroma = "MiniGameCanvas/ChromatographyWindow(Clone)";
+        readonly List<string> events = new List<string>();
+
+        public MiniGameTests()
+        {
+            Player.LoadScene(1);
+            Player.Frame();
+            EventHolder e = GameEventSystem.Events;
+            e.miniGameStarted.AddListener(g => events.Add("started " + g.name), this);
+            e.miniGameCompleted.AddListener(g => events.Add("completed " + g.name), this);
+            e.miniGameFinished.AddListener(g => events.Add("finished " + g.name + " " + g.FinalScore), this);
+            e.miniGameClosed.AddListener(g => events.Add("closed " + g.name), this);
+        }
+
+        public new void Dispose()
+        {
+            GameEventSystem.UnregisterFromAllEvents(this);
+            base.Dispose();
+        }
+
+        static MiniGame Game(string name) => Resources.Load<MiniGame>("MiniGames/" + name + "/" + name);
+
+        static string[] Hearts(string window) => Player.Find(window + "/TopBar/MiniGameTopBar(Clone)/Timer").GetComponentsInChildren<Transform>()
+            .Where(t => t.name == "Heart(Clone)").Select(h => h.Find("Slot/Full").gameObject.activeInHierarchy ? "full" : "empty").ToArray();
+
+        static Vector2 ScreenOf(string path) => Camera.main.WorldToScreenPoint(Player.Find(path).transform.position);
+
+        static string SpriteOf(string path) => Player.Find(path).GetComponent<Image>().overrideSprite.name;
+
+        // The player's way: each result strip names its sample; drag that sample onto the strip.
+        static void SolveChromatography(int slots = 3)
+        {
+            for (int i = 0; i < slots; i++)
+            {
+                string sample = SpriteOf(Chroma + "/Slots/Slot" + i + "/Result").Replace("result", "sample");
+                string tile = Enumerable.Range(0, 6).Select(t => Chroma + "/Tiles/Holder" + t + "/Tile")
+                    .First(t => Player.Find(t) && SpriteOf(t) == sample);
+                Assert.True(Player.Drag(tile, ScreenOf(Chroma + "/Slots/Slot" + i)));
+                Player.Wait(0.3f);
+            }
+        }
+
+        [Fact]
+        public void CheatOpensTheGame_FirstPlayIsTheTutorialWithNoTimer_WonByDragsWithEveryHeart()
+        {
+            CheatManager.Run("CheatLaunchMiniGame", "Chromatography");
+            Player.Frame();
+            Assert.Equal("Drag each sample onto the strip of the same colours.",
+                Player.Find(Chroma + "/TutorialPosition/MinigameTutorial(Clone)/Message").GetComponent<TextMeshProUGUI>().text);
+            Assert.Null(Player.Find(Chroma + "/Tiles/Holder3/Tile"));
+            Assert.Equal("chroma_result_C", SpriteOf(Chroma + "/Slots/Slot0/Result"));
+
+            Player.Wait(25f);
+            Assert.Equal(new[] { "full", "full", "full" }, Hearts(Chroma));
+
+            // The tutorial's first strip takes the third sample: the first one is refused, flashes red and goes back.
+            string first = Chroma + "/Tiles/Holder0/Tile";
+            Assert.True(Player.Drag(first, ScreenOf(Chroma + "/Slots/Slot0")));
+            Player.Frame();
+            Assert.True(Player.Find(first).GetComponent<Image>().color.g < 0.5f);
+            Player.Wait(0.5f);
+            Assert.Equal(ScreenOf(Chroma + "/Tiles/Holder0"), ScreenOf(first));
+            Assert.False(Player.Find(first + "/CheckMark"));
+
+            SolveChromatography();
+            Player.Wait(1f);
+            Assert.Null(Player.Find(Chroma));
+            Assert.Equal(new[] { "started Chromatography", "completed Chromatography", "closed Chromatography", "finished Chromatography 3" }, events);
+            Assert.False(Game("Chromatography").Tutorial);
+        }
+
+        [Theory]
+        [InlineData("Chromatography")]
+        [InlineData("ColdReading")]
+        [InlineData("Footprint")]
+        [InlineData("ListeningSkills")]
+        [InlineData("ObjectAnalyze")]
+        public void LaterPlayUsesTheLevelPreset_HeartsGoOutWithTime_TimeOutScoresNothing(string name)
+        {
+            string window = "MiniGameCanvas/" + name + "Window(Clone)";
+            Game(name).Tutorial = false;
+            CheatManager.Run("CheatLaunchMiniGame", name);
+            Player.Frame();
+            Assert.Null(Player.Find(window + "/TutorialPosition/MinigameTutorial(Clone)"));
+
+            Player.Wait(6f);
+            Assert.Equal(new[] { "full", "full", "empty" }, Hearts(window));
+            Player.Wait(10f);
+            Assert.Equal(new[] { "empty", "empty", "empty" }, Hearts(window));
+            Player.Wait(5f);
+            Assert.Null(Player.Find(window));
+            Assert.Equal(new[] { "started " + name, "closed " + name, "finished " + name + " 0" }, events);
+        }
+
+        [Fact]
+        public void Cheats_RefuseASecondGame_FreezeTheTimer_ForceTheTutorial_FinishTheGame_ResetTheTutorial()
+        {
+            Game("Chromatography").Tutorial = false;
+            CheatManager.Run("CheatLaunchMiniGame", "Chromatography");
+            Player.Frame();
+            CheatManager.Run("CheatLaunchMinigameWithParams", "ColdReading");
+            Assert.Contains("Error: Can't start ColdReading, Chromatography is already running", Player.Logs);
+            Assert.Null(Player.Find("MiniGameCanvas/ColdReadingWindow(Clone)"));
+            Assert.NotNull(Player.Find(Chroma + "/Tiles/Holder3/Tile"));
+
+            CheatManager.Run("MoreTimeForMinigame");
+            try
+            {
+                Assert.Equal("Minigames time unlimited", CheatManager.Find("MoreTimeForMinigame").Label);
+                Player.Wait(25f);
+                Assert.Equal(new[] { "full", "full", "full" }, Hearts(Chroma));
+            }
+            finally
+            {
+                CheatManager.Run("MoreTimeForMinigame");
+            }
+            CheatManager.Run("FinishMiniGame");
+            Player.Frame();
+            Assert.Null(Player.Find(Chroma));
+            Assert.Equal(new[] { "started Chromatography", "closed Chromatography", "finished Chromatography 3" }, events);
+
+            CheatManager.Run("ToggleForceMinigameTuto");
+            try
+            {
+                CheatManager.Run("CheatLaunchMiniGame", "Footprint");
+                Player.Frame();
+                Assert.NotNull(Player.Find("MiniGameCanvas/FootprintWindow(Clone)/TutorialPosition/MinigameTutorial(Clone)"));
+            }
+            finally
+            {
+                CheatManager.Run("ToggleForceMinigameTuto");
+            }
+            CheatManager.Run("ResetMinigameTutorial", "Chromatography");
+            Assert.True(Game("Chromatography").Tutorial);
+        }
+
+        [Fact]
+        public void LevelClearedWhileOpen_TheWindowGoesWithoutFinishing()
+        {
+            CheatManager.Run("CheatLaunchMiniGame", "Chromatography");
+            Player.Frame();
+            GameEventSystem.Events.onClearLevel.Invoke();
+            Player.Frame();
+            Assert.Null(Player.Find(Chroma));
+            Assert.Equal(new[] { "started Chromatography" }, events);
+            Assert.Empty(PopupManager.stack);
+        }
+
+        [Fact]
+        public void GameServedToACustomer_RaisesItsMoodByTheHeartsLeft()
+        {
+            var customer = new GameObject("Customer").AddComponent<Customer>();
+            customer.mood.Init(customer);
+            var service = ScriptableObject.CreateInstance<HeroService>();
+            service.resultGame = Game("Chromatography");
+            Assert.Equal(2 + 3, service.GetMaxMoodGain());
+            new StartGameWithClient { customer = customer, gameToStart = service.resultGame }.Execute();
+            Player.Frame();
+            SolveChromatography();
+            Player.Wait(1f);
+            Assert.Equal("finished Chromatography 3", events[3]);
+            Assert.Equal(5, customer.mood.GetCurrentMood());
+        }
+
+        [Fact]
+        public void ColdReading_EachDetailClickedFillsASlot_TheLastWinsTheGame()
+        {
+            const string window = "MiniGameCanvas/ColdReadingWindow(Clone)";
+            CheatManager.Run("CheatLaunchMiniGame", "ColdReading");
+            Player.Wait(0.6f);
+            foreach (string description in new[] { "A worn hat: he travels a lot.", "A silk scarf: he wants to look rich.", "Muddy shoes: he came on foot." })
+            {
+                Assert.True(Player.Click(window + "/CharacterPosition/Elements/ElementPosition(Clone)"));
+                Assert.Contains(description, Player.Find(window + "/Slots").GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text));
+                Player.Wait(0.6f);
+            }
+            Assert.Null(Player.Find(window));
+            Assert.Equal(new[] { "started ColdReading", "completed ColdReading", "closed ColdReading", "finished ColdReading 3" }, events);
+        }
+
+        [Fact]
+        public void Footprint_GroundPlacedUnderAWrongSoleDoesNotWin_TheMatchingSoleDoes()
+        {
+            const string window = "MiniGameCanvas/FootprintWindow(Clone)";
+            CheatManager.Run("CheatLaunchMiniGame", "Footprint");
+            Player.Frame();
+            string sole = SpriteOf(window + "/Ground/Footprint").Replace("footprint", "shape");
+            string[] buttons = Enumerable.Range(0, 3).Select(i => window + "/Buttons/Button" + i).ToArray();
+            Player.Click(buttons.First(b => SpriteOf(b + "/Shape") != sole));
+            Assert.True(Player.Drag(window + "/Ground", new Vector2(960, 540)));
+            Player.Wait(1f);
+            Assert.NotNull(Player.Find(window));
+
+            Player.Click(buttons.First(b => SpriteOf(b + "/Shape") == sole));
+            Assert.Equal(sole, SpriteOf(window + "/Shape"));
+            Player.Wait(0.5f);
+            Assert.Null(Player.Find(window));
+            Assert.Equal("finished Footprint 3", events[3]);
+        }
+
+        [Fact]
+        public void ListeningSkills_WaveSlidAndHeldUnderTheVoiceWins()
+        {
+            const string window = "MiniGameCanvas/ListeningSkillsWindow(Clone)";
+            CheatManager.Run("CheatLaunchMiniGame", "ListeningSkills");
+            Player.Frame();
+            Assert.Equal("I was at the harbour all night, ask the fishermen.", Player.Find(window + "/Balloon/Text").GetComponent<TextMeshProUGUI>().text);
+            Vector2 from = ScreenOf(window + "/Draggable"), mask = ScreenOf(window + "/MainWave/Mask");
+            // The slider follows the finger from where the drag began, a finger's few pixels after the press.
+            var target = new Vector2(mask.x + 10f * Mathf.Sign(mask.x - from.x), from.y);
+            Assert.True(Player.Drag(window + "/Draggable", target, target));
+            Player.Wait(0.5f);
+            Assert.NotNull(Player.Find(window));
+            Player.Wait(0.5f);
+            Assert.Null(Player.Find(window));
+            Assert.Equal("finished ListeningSkills 3", events[3]);
+        }
+
+        [Fact]
+        public void ObjectAnalyze_GlassHeldOverEachClueFindsIt_TheLastWins()
+        {
+            const string window = "MiniGameCanvas/ObjectAnalyzeWindow(Clone)";
+            CheatManager.Run("CheatLaunchMiniGame", "ObjectAnalyze");
+            Player.Wait(0.1f);
+            // The glass sits above the finger; the zoomed object moves against it, so a clue shows at half its offset.
+            Assert.True(Player.Drag(window + "/Glass", new Vector2(1110, 540)));
+            Player.Wait(2f);
+            Assert.Equal(new[] { "A nick in the blade.", "" }, Player.Find(window + "/Slots").GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text));
+            Assert.True(Player.Drag(window + "/Glass", new Vector2(910, 440)));
+            Player.Wait(3f);
+            Assert.Null(Player.Find(window));
+            Assert.Equal(new[] { "started ObjectAnalyze", "completed ObjectAnalyze", "closed ObjectAnalyze", "finished ObjectAnalyze 3" }, events);
+        }
+    }
+}
