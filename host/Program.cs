@@ -37,7 +37,12 @@ static class Program
                         Player.Tap(new Vector2(Num(a[1]), Num(a[2])));
                         break;
                     case "drag":
-                        Player.Drag(a[1], new Vector2(Num(a[2]), Num(a[3])));
+                        var points = new Vector2[(a.Length - 2) / 2];
+                        for (int i = 0; i < points.Length; i++)
+                        {
+                            points[i] = new Vector2(Num(a[2 + 2 * i]), Num(a[3 + 2 * i]));
+                        }
+                        Player.Drag(a[1], points.Length > 0 ? points : throw new FormatException());
                         break;
                     case "show":
                         Console.Write(Player.Show());

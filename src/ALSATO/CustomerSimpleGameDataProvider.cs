@@ -35,6 +35,7 @@ namespace ALSATO {
 		}
 
 		public void OnNewGesture(int index, BaseGesture gesture) {
+			if (!customer) return;
 			if (customer.currentStation.simpleGamePoint.Count == 0) {
 				Debug.LogError("No simpleGamePoint defined on station " + customer.currentStation.name);
 				return;

@@ -303,6 +303,13 @@ namespace UnityEngine
             {
                 if (b.started && IsRunning(b))
                 {
+                    Messages.Send(b, "FixedUpdate");
+                }
+            }
+            foreach (Behaviour b in live)
+            {
+                if (b.started && IsRunning(b))
+                {
                     Messages.Send(b, "Update");
                 }
             }
@@ -462,7 +469,7 @@ namespace UnityEngine
             Frame();
         }
 
-        public static bool Drag(string path, Vector2 to)
+        public static bool Drag(string path, params Vector2[] to)
         {
             GameObject go = Find(path);
             if (go == null)
@@ -474,18 +481,23 @@ namespace UnityEngine
             return true;
         }
 
-        public static void Drag(GameObject go, Vector2 to)
+        /// <summary>Presses the object, moves through each point in turn (six steps each) and releases on the last.</summary>
+        public static void Drag(GameObject go, params Vector2[] points)
         {
             Vector2 from = Pointer.ScreenPosition(go);
             Pointer.Press(from, go);
             Frame();
             const int steps = 6;
-            for (int i = 1; i <= steps; i++)
+            foreach (Vector2 to in points)
             {
-                Pointer.Move(Vector2.Lerp(from, to, i / (float)steps));
-                Frame();
+                for (int i = 1; i <= steps; i++)
+                {
+                    Pointer.Move(Vector2.Lerp(from, to, i / (float)steps));
+                    Frame();
+                }
+                from = to;
             }
-            Pointer.Release(to, Pointer.Raycast(to));
+            Pointer.Release(from, Pointer.Raycast(from));
             Frame();
         }
 
