@@ -8,8 +8,14 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class MiniGame2Tests : PlayerTest
+    public class MiniGame2Tests : PlayerTest, IDisposable
     {
+        public new void Dispose()
+        {
+            GameEventSystem.UnregisterFromAllEvents(this);
+            base.Dispose();
+        }
+
         public MiniGame2Tests()
         {
             Player.LoadScene(1);
@@ -17,6 +23,45 @@ namespace Game.Tests
         }
 
         static Vector2 At(string path) => Player.Find(path).transform.position;
+
+        static MiniGame Launch(string game, string preset)
+        {
+            var miniGame = Resources.Load<MiniGame>("MiniGames/" + game + "/" + game);
+            miniGame.Run(null, false, Resources.Load<ALSATO.MiniGames.MiniGamePreset>("MiniGames/" + game + "/" + preset));
+            Player.Frame();
+            return miniGame;
+        }
+
+        static Vector2 OnScreen(Vector3 world) => Camera.main.WorldToScreenPoint(world);
+
+        [Theory]
+        [InlineData("LockPicking", "LockPickingLevel")]
+        public void MiniGame_LeftAlone_TimesOutWithNoHeart(string name, string preset)
+        {
+            var closed = new List<MiniGame>();
+            GameEventSystem.Events.miniGameFinished.AddListener(g => closed.Add(g), this);
+            var game = Launch(name, preset);
+            Player.Wait(29);
+            Assert.Empty(closed);
+            Player.Wait(2);
+            Assert.Equal(new[] { game }, closed);
+            Assert.Equal(0, game.FinalScore);
+            Assert.Null(Player.Find(name + "Window(Clone)"));
+        }
+
+        [Fact]
+        public void LockPicking_PickTurnedToTheGoodSlot_Wins()
+        {
+            var game = Launch("LockPicking", "LockPickingLevel");
+            Transform slot = Player.Find("LockPickingWindow(Clone)/Background/Lock/Slot0").transform;
+            float target = Mathf.Atan2(slot.up.y, slot.up.x), step = Mathf.Sign(target) * 5 * Mathf.Deg2Rad;
+            var path = Enumerable.Range(1, (int)(target / step)).Select(i => i * step).Append(target)
+                .Select(a => OnScreen(slot.position + 2 * new Vector3(Mathf.Cos(a), Mathf.Sin(a)))).ToArray();
+            Player.Drag("LockPickingWindow(Clone)/Background/Pick/Mask/Handle", path);
+            Player.Wait(3);
+            Assert.Null(Player.Find("LockPickingWindow(Clone)"));
+            Assert.True(game.FinalScore > 0);
+        }
 
         [Fact]
         public void SimpleGame_SwipeThenCircle_PlayedWithDrags()
@@ -26,11 +71,9 @@ namespace Game.Tests
             GameEventSystem.Events.simpleGameFinished.AddListener(g => finished.Add(g), this);
             game.Play(new CustomerSimpleGameDataProvider(null));
             Player.Frame();
-            Console.WriteLine(Player.Show());
             Vector2 c = At("SwipeGesture(Clone)/Cursor");
             Player.Drag("SwipeGesture(Clone)/Cursor", c + new Vector2(600, 0));
             Player.Wait(0.5f);
-            Console.WriteLine(Player.Show());
             Assert.Null(Player.Find("SwipeGesture(Clone)"));
             Vector2 center = At("CircleGesture(Clone)");
             var points = Enumerable.Range(1, 13).Select(i => center + 200 * new Vector2(Mathf.Cos(i * Mathf.PI / 6), Mathf.Sin(i * Mathf.PI / 6))).ToArray();
