@@ -32,10 +32,14 @@ namespace Game.Tests
             return miniGame;
         }
 
+        // The pointer reaches the point and stays there a while.
+        static Vector2[] Hold(Vector2 point) => new[] { point, point, point };
+
         static Vector2 OnScreen(Vector3 world) => Camera.main.WorldToScreenPoint(world);
 
         [Theory]
         [InlineData("LockPicking", "LockPickingLevel")]
+        [InlineData("Molecules", "MoleculesLevel")]
         public void MiniGame_LeftAlone_TimesOutWithNoHeart(string name, string preset)
         {
             var closed = new List<MiniGame>();
@@ -61,6 +65,24 @@ namespace Game.Tests
             Player.Wait(3);
             Assert.Null(Player.Find("LockPickingWindow(Clone)"));
             Assert.True(game.FinalScore > 0);
+        }
+
+        [Fact]
+        public void Molecules_EachDraggedOntoItsShadow_Wins()
+        {
+            var game = Launch("Molecules", "MoleculesLevel");
+            const string background = "MoleculesWindow(Clone)/Background/";
+            Player.Drag(background + "Molecule0", Hold(OnScreen(new Vector3(3, 2))));
+            Player.Wait(1);
+            Assert.NotNull(Player.Find(background + "Molecule0"));
+            Player.Drag(background + "Molecule0", Hold(OnScreen(new Vector3(3, -2))));
+            Player.Wait(1);
+            Assert.Null(Player.Find(background + "Molecule0"));
+            Assert.NotNull(Player.Find(background + "Destination0/Shown"));
+            Player.Drag(background + "Molecule1", Hold(OnScreen(new Vector3(3, 2))));
+            Player.Wait(1);
+            Assert.Null(Player.Find("MoleculesWindow(Clone)"));
+            Assert.Equal(3, game.FinalScore);
         }
 
         [Fact]

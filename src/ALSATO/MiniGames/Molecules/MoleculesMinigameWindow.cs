@@ -41,6 +41,7 @@ namespace ALSATO.MiniGames.Molecules
 
         protected override void Update()
         {
+            base.Update();
             if (Input.GetMouseButtonDown(0))
             {
                 ray = Camera.main.ScreenPointToRay(Input.mousePosition);
