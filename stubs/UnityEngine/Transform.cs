@@ -36,6 +36,13 @@ namespace UnityEngine
         public Vector3 localScale { get => m_LocalScale; set { m_LocalScale = value; hasChanged = true; } }
         public Vector3 localEulerAngles { get => m_LocalRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 
+        // A turn in the screen's plane is shown, as the eye sees it.
+        internal override string Describe()
+        {
+            float z = Mathf.Round(localEulerAngles.z) % 360f;
+            return z != 0f ? "angle=" + z.ToString(System.Globalization.CultureInfo.InvariantCulture) : null;
+        }
+
         public Vector3 position
         {
             get => m_Parent == null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition);

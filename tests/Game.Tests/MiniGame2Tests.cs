@@ -40,6 +40,7 @@ namespace Game.Tests
         [Theory]
         [InlineData("LockPicking", "LockPickingLevel")]
         [InlineData("Molecules", "MoleculesLevel")]
+        [InlineData("SmellSkills", "SmellSkillsLevel")]
         public void MiniGame_LeftAlone_TimesOutWithNoHeart(string name, string preset)
         {
             var closed = new List<MiniGame>();
@@ -82,6 +83,21 @@ namespace Game.Tests
             Player.Drag(background + "Molecule1", Hold(OnScreen(new Vector3(3, 2))));
             Player.Wait(1);
             Assert.Null(Player.Find("MoleculesWindow(Clone)"));
+            Assert.Equal(3, game.FinalScore);
+        }
+
+        [Fact]
+        public void SmellSkills_AWrongFlavourCountsAMistake_TheOneTheIndicatorPointsToWins()
+        {
+            var game = Launch("SmellSkills", "SmellSkillsTutorial");
+            const string setup = "SmellSkillsWindow(Clone)/Background/Setup1/";
+            string[] flavours = { "Rose", "Lemon", "Pepper", "Smoke" };
+            int pointed = Mathf.RoundToInt(Player.Find("FlavourIndicator").transform.localEulerAngles.z / 90) % 4;
+            Player.Click(setup + flavours[(pointed + 1) % 4]);
+            Assert.NotNull(Player.Find("SmellSkillsWindow(Clone)"));
+            Player.Click(setup + flavours[pointed]);
+            Player.Wait(1);
+            Assert.Null(Player.Find("SmellSkillsWindow(Clone)"));
             Assert.Equal(3, game.FinalScore);
         }
 
