@@ -41,6 +41,7 @@ namespace Game.Tests
         [InlineData("LockPicking", "LockPickingLevel")]
         [InlineData("Molecules", "MoleculesLevel")]
         [InlineData("SmellSkills", "SmellSkillsLevel")]
+        [InlineData("UVLamp", "UVLampLevel")]
         public void MiniGame_LeftAlone_TimesOutWithNoHeart(string name, string preset)
         {
             var closed = new List<MiniGame>();
@@ -98,6 +99,23 @@ namespace Game.Tests
             Player.Click(setup + flavours[pointed]);
             Player.Wait(1);
             Assert.Null(Player.Find("SmellSkillsWindow(Clone)"));
+            Assert.Equal(3, game.FinalScore);
+        }
+
+        [Fact]
+        public void UVLamp_LightHeldOverEachPrint_Wins()
+        {
+            var game = Launch("UVLamp", "UVLampLevel");
+            const string setup = "UVLampWindow(Clone)/Background/Setup1/";
+            // The lamp follows the finger, half a unit to the left and up.
+            Player.Tap(OnScreen(new Vector3(-3.5f, 0.5f)));
+            Player.Wait(2);
+            Assert.Null(Player.Find(setup + "Print0"));
+            Assert.NotNull(Player.Find(setup + "Print1"));
+            Assert.True(Player.Find("UVLampWindow(Clone)/Background/CheckBoxes").transform.GetChild(0).GetComponent<Animator>().enabled);
+            Player.Tap(OnScreen(new Vector3(3.5f, -2.5f)));
+            Player.Wait(2);
+            Assert.Null(Player.Find("UVLampWindow(Clone)"));
             Assert.Equal(3, game.FinalScore);
         }
 
