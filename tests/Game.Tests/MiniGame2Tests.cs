@@ -42,6 +42,7 @@ namespace Game.Tests
         [InlineData("Molecules", "MoleculesLevel")]
         [InlineData("SmellSkills", "SmellSkillsLevel")]
         [InlineData("UVLamp", "UVLampLevel")]
+        [InlineData("Puzzle", "PuzzleLevel")]
         public void MiniGame_LeftAlone_TimesOutWithNoHeart(string name, string preset)
         {
             var closed = new List<MiniGame>();
@@ -116,6 +117,25 @@ namespace Game.Tests
             Player.Tap(OnScreen(new Vector3(3.5f, -2.5f)));
             Player.Wait(2);
             Assert.Null(Player.Find("UVLampWindow(Clone)"));
+            Assert.Equal(3, game.FinalScore);
+        }
+
+        [Fact]
+        public void Puzzle_PiecesDraggedIntoTheirSlots_Win()
+        {
+            var game = Launch("Puzzle", "PuzzleLevel");
+            const string background = "PuzzleWindow(Clone)/Background/";
+            Player.Wait(0.5f);
+            Vector2 slotA = OnScreen(Player.Find(background + "Puzzles/Puzzle1/SlotA").transform.position);
+            Vector2 slotB = OnScreen(Player.Find(background + "Puzzles/Puzzle1/SlotB").transform.position);
+            Player.Drag(background + "Pieces/PieceC", Hold(slotA));
+            Player.Drag(background + "Pieces/PieceA", Hold(slotB));
+            Player.Wait(0.5f);
+            Assert.Equal(new Vector3(-5, -3), Player.Find(background + "Pieces/PieceA").transform.position);
+            Player.Drag(background + "Pieces/PieceA", Hold(slotA));
+            Player.Drag(background + "Pieces/PieceB", Hold(slotB));
+            Player.Wait(1);
+            Assert.Null(Player.Find("PuzzleWindow(Clone)"));
             Assert.Equal(3, game.FinalScore);
         }
 
