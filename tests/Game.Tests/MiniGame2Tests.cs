@@ -43,6 +43,7 @@ namespace Game.Tests
         [InlineData("SmellSkills", "SmellSkillsLevel")]
         [InlineData("UVLamp", "UVLampLevel")]
         [InlineData("Puzzle", "PuzzleLevel")]
+        [InlineData("Symbols", "SymbolsLevel")]
         public void MiniGame_LeftAlone_TimesOutWithNoHeart(string name, string preset)
         {
             var closed = new List<MiniGame>();
@@ -136,6 +137,26 @@ namespace Game.Tests
             Player.Drag(background + "Pieces/PieceB", Hold(slotB));
             Player.Wait(1);
             Assert.Null(Player.Find("PuzzleWindow(Clone)"));
+            Assert.Equal(3, game.FinalScore);
+        }
+
+        [Fact]
+        public void Symbols_TruePiecesOfEachSymbolFound_WinOnce()
+        {
+            var finished = new List<MiniGame>();
+            GameEventSystem.Events.miniGameFinished.AddListener(g => finished.Add(g), this);
+            var game = Launch("Symbols", "SymbolsTutorial");
+            const string field = "SymbolsWindow(Clone)/Background/Field";
+            // The tutorial lays the pieces out in the symbol's order: two true ones and a fake for each.
+            foreach (int piece in new[] { 1, 0, 0, 1, 0 })
+            {
+                Player.Click(Player.Find(field).transform.GetChild(piece).gameObject);
+                Player.Wait(0.7f);
+            }
+            Assert.Equal("symbol_moon", Player.Find("SymbolsWindow(Clone)/Background/Container/Master1").GetComponent<UnityEngine.UI.Image>().sprite.name);
+            Player.Wait(2);
+            Assert.Null(Player.Find("SymbolsWindow(Clone)"));
+            Assert.Equal(new[] { game }, finished);
             Assert.Equal(3, game.FinalScore);
         }
 

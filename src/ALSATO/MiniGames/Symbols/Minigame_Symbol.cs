@@ -63,7 +63,6 @@ namespace ALSATO.MiniGames.Symbols
         public void Finished()
         {
             GameplayAnimator.SetTrigger("victory");
-            OnGameFinished();
             StartCoroutine(DisplayResult());
         }
 
