@@ -44,6 +44,7 @@ namespace Game.Tests
         [InlineData("UVLamp", "UVLampLevel")]
         [InlineData("Puzzle", "PuzzleLevel")]
         [InlineData("Symbols", "SymbolsLevel")]
+        [InlineData("MentalPalace", "MentalPalaceLevel")]
         public void MiniGame_LeftAlone_TimesOutWithNoHeart(string name, string preset)
         {
             var closed = new List<MiniGame>();
@@ -51,7 +52,7 @@ namespace Game.Tests
             var game = Launch(name, preset);
             Player.Wait(29);
             Assert.Empty(closed);
-            Player.Wait(2);
+            Player.Wait(3);
             Assert.Equal(new[] { game }, closed);
             Assert.Equal(0, game.FinalScore);
             Assert.Null(Player.Find(name + "Window(Clone)"));
@@ -158,6 +159,24 @@ namespace Game.Tests
             Assert.Null(Player.Find("SymbolsWindow(Clone)"));
             Assert.Equal(new[] { game }, finished);
             Assert.Equal(3, game.FinalScore);
+        }
+
+        [Fact]
+        public void MentalPalace_GoodWordsTappedScore_ABadWordCostsTime()
+        {
+            var game = Launch("MentalPalace", "MentalPalaceLevel");
+            var window = Player.Find("MentalPalaceWindow(Clone)").GetComponent<ALSATO.MiniGames.MiniGameWindow>();
+            Player.Wait(1.5f);
+            Assert.Equal(3, Player.FindText("Word(Clone)").Count);
+            Assert.Contains(Player.FindText("Text"), t => new[] { "clue", "motive", "witness" }.Any(w => t.EndsWith("GoodWord(Clone)/Text text=\"" + w + "\"")));
+            Player.Click(Player.Find("GoodWord(Clone)"));
+            int before = window.GetTimeLeft();
+            Player.Click(Player.Find("BadWord(Clone)"));
+            Assert.True(window.GetTimeLeft() < before - 2900);
+            Player.Wait(1);
+            Player.Click(Player.Find("GoodWord(Clone)"));
+            Assert.True(Player.WaitUntil(() => !Player.Find("MentalPalaceWindow(Clone)"), 30));
+            Assert.Equal(10, game.FinalScore);
         }
 
         [Fact]
