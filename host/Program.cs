@@ -42,7 +42,7 @@ static class Program
                         {
                             points[i] = new Vector2(Num(a[2 + 2 * i]), Num(a[3 + 2 * i]));
                         }
-                        Player.Drag(a[1], points.Length > 0 ? points : throw new FormatException());
+                        Player.Drag(a[1], points);
                         break;
                     case "show":
                         Console.Write(Player.Show());

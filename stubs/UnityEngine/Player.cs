@@ -481,23 +481,26 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>Presses the object, moves through each point in turn (six steps each) and releases on the last.</summary>
-        public static void Drag(GameObject go, params Vector2[] points)
+        /// <summary>Presses on the object, moves a finger's first few pixels, then through each point in turn, and releases at the last.</summary>
+        public static void Drag(GameObject go, params Vector2[] to)
         {
             Vector2 from = Pointer.ScreenPosition(go);
             Pointer.Press(from, go);
             Frame();
+            Vector2 start = Vector2.MoveTowards(from, to[0], 10f);
+            Pointer.Move(start);
+            Frame();
             const int steps = 6;
-            foreach (Vector2 to in points)
+            foreach (Vector2 point in to)
             {
                 for (int i = 1; i <= steps; i++)
                 {
-                    Pointer.Move(Vector2.Lerp(from, to, i / (float)steps));
+                    Pointer.Move(Vector2.Lerp(start, point, i / (float)steps));
                     Frame();
                 }
-                from = to;
+                start = point;
             }
-            Pointer.Release(from, Pointer.Raycast(from));
+            Pointer.Release(start, Pointer.Raycast(start));
             Frame();
         }
 
