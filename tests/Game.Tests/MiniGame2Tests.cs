@@ -179,23 +179,89 @@ namespace Game.Tests
             Assert.Equal(10, game.FinalScore);
         }
 
+        static List<SimpleGame> PlaySimpleGame(string name)
+        {
+            var finished = new List<SimpleGame>();
+            GameEventSystem.Events.simpleGameFinished.AddListener(g => finished.Add(g), finished);
+            Resources.Load<SimpleGame>("SimpleGames/" + name).Play(new CustomerSimpleGameDataProvider(null));
+            Player.Frame();
+            return finished;
+        }
+
+        static BaseGesture Gesture(string name) => Player.Find(name + "(Clone)")?.GetComponent<BaseGesture>();
+
+        // Points around a gesture's circle (radius 200) from one angle to another, in steps of 60 degrees.
+        static Vector2[] Turn(string gesture, float fromDegrees, float toDegrees)
+        {
+            Vector2 center = Player.Find(gesture).transform.position;
+            int steps = Mathf.CeilToInt(Mathf.Abs(toDegrees - fromDegrees) / 60);
+            return Enumerable.Range(1, steps).Select(i => Mathf.Lerp(fromDegrees, toDegrees, i / (float)steps) * Mathf.Deg2Rad)
+                .Select(a => center + 200 * new Vector2(Mathf.Cos(a), Mathf.Sin(a))).ToArray();
+        }
+
         [Fact]
         public void SimpleGame_SwipeThenCircle_PlayedWithDrags()
         {
-            var game = Resources.Load<SimpleGame>("SimpleGames/SwipeThenCircle");
-            var finished = new List<SimpleGame>();
-            GameEventSystem.Events.simpleGameFinished.AddListener(g => finished.Add(g), this);
-            game.Play(new CustomerSimpleGameDataProvider(null));
-            Player.Frame();
+            var finished = PlaySimpleGame("SwipeThenCircle");
+            Assert.Equal("DRAG", Player.Find("SwipeGesture(Clone)/Cursor/Label").GetComponent<TMPro.TextMeshProUGUI>().text);
             Vector2 c = At("SwipeGesture(Clone)/Cursor");
+            Player.Drag("SwipeGesture(Clone)/Cursor", c + new Vector2(300, 0));
+            Assert.Equal(0.6f, Gesture("SwipeGesture").TotalProgress, 1);
             Player.Drag("SwipeGesture(Clone)/Cursor", c + new Vector2(600, 0));
             Player.Wait(0.5f);
-            Assert.Null(Player.Find("SwipeGesture(Clone)"));
-            Vector2 center = At("CircleGesture(Clone)");
-            var points = Enumerable.Range(1, 13).Select(i => center + 200 * new Vector2(Mathf.Cos(i * Mathf.PI / 6), Mathf.Sin(i * Mathf.PI / 6))).ToArray();
-            Player.Drag("CircleGesture(Clone)/Cursor", points);
+            Assert.Null(Gesture("SwipeGesture"));
+            Player.Drag("CircleGesture(Clone)/Cursor", Turn("CircleGesture(Clone)", 0, 360));
             Player.Wait(0.5f);
-            Assert.Equal(new[] { game }, finished);
+            Assert.Single(finished);
+        }
+
+        [Fact]
+        public void SimpleGame_SwipeLoopThenRubThenTouchGauges()
+        {
+            var finished = PlaySimpleGame("SwipeLoopAndGauges");
+            Vector2 start = At("SwipeGesture(Clone)/Arrow/Start"), end = At("SwipeGesture(Clone)/Arrow/End");
+            Assert.Equal("x2", Player.Find("SwipeGesture(Clone)/Count").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Player.Drag("SwipeGesture(Clone)/Cursor", end);
+            Assert.Equal(0.5f, Gesture("SwipeGesture").TotalProgress, 2);
+            Player.Drag("SwipeGesture(Clone)/Cursor", start);
+            Player.Wait(0.2f);
+
+            BaseGesture rub = Gesture("SwipeGesture");
+            Assert.Equal("RUB", Player.Find("SwipeGesture(Clone)/Cursor/Label").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.InRange(rub.TotalProgress, 0.1f, 0.25f);
+            Player.Wait(1);
+            Assert.Equal(0f, rub.TotalProgress);
+            Player.Drag("SwipeGesture(Clone)/Cursor", end, start, end);
+            Player.Wait(0.2f);
+            Assert.NotSame(rub, Gesture("SwipeGesture"));
+
+            Assert.Equal("CLICK", Player.Find("SwipeGesture(Clone)/Cursor/Label").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Player.Click("SwipeGesture(Clone)/Cursor");
+            Assert.Equal(0.5f, Gesture("SwipeGesture").TotalProgress, 1);
+            Player.Click("SwipeGesture(Clone)/Cursor");
+            Player.Wait(0.2f);
+            Assert.Null(Gesture("SwipeGesture"));
+            Assert.Single(finished);
+        }
+
+        [Fact]
+        public void SimpleGame_CircleLoopThenGauge()
+        {
+            var finished = PlaySimpleGame("CircleLoopAndGauge");
+            Player.Drag("CircleGesture(Clone)/Cursor", Turn("CircleGesture(Clone)", 0, -90));
+            Assert.Equal(0f, Gesture("CircleGesture").TotalProgress);
+            Player.Drag("CircleGesture(Clone)/Cursor", Turn("CircleGesture(Clone)", 0, 360));
+            Assert.Equal(0.5f, Gesture("CircleGesture").TotalProgress, 1);
+            Player.Drag("CircleGesture(Clone)/Cursor", Turn("CircleGesture(Clone)", 0, 360));
+            // The gauge starts a quarter full and empties while it is not turned.
+            BaseGesture gauge = Gesture("CircleGesture");
+            Assert.Equal(GestureType.GaugeCircle, gauge.Params.gestureType);
+            Assert.InRange(gauge.TotalProgress, 0f, 0.25f);
+            Player.Drag("CircleGesture(Clone)/Cursor", Turn("CircleGesture(Clone)", 90, -270));
+            Assert.InRange(gauge.TotalProgress, 0.3f, 0.9f);
+            Player.Drag("CircleGesture(Clone)/Cursor", Turn("CircleGesture(Clone)", 90, -990));
+            Player.Wait(0.2f);
+            Assert.Single(finished);
         }
     }
 }
