@@ -263,5 +263,25 @@ namespace Game.Tests
             Player.Wait(0.2f);
             Assert.Single(finished);
         }
+        [Fact]
+        public void NavmeshTriangulation_CutsAConcaveOutlineIntoEarsThatStayInside()
+        {
+            // An L, drawn clockwise (y up): the triangulation turns it round and cuts n - 2 ears.
+            var outline = new[] { new Vector2(0, 0), new Vector2(0, 2), new Vector2(1, 2), new Vector2(1, 1), new Vector2(2, 1), new Vector2(2, 0) };
+            var triangles = new GameObject("Navmesh").AddComponent<ProjectedNavmesh>().Triangulate(outline);
+            Assert.Equal(4, triangles.Count);
+            var l = new Polygon(outline);
+            float area = 0;
+            foreach (Triangle t in triangles)
+            {
+                Assert.True(t.SetIndices(outline));
+                Assert.Equal(new[] { t.Points[0], t.Points[1], t.Points[2] }, new[] { outline[t.A], outline[t.B], outline[t.C] });
+                Vector2 centre = (t.Points[0] + t.Points[1] + t.Points[2]) / 3;
+                Assert.True(l.PointInPolygon(centre.x, centre.y));
+                area += Mathf.Abs(ProjectedNavmesh.CrossProductLength(t.Points[0].x, t.Points[0].y, t.Points[1].x, t.Points[1].y, t.Points[2].x, t.Points[2].y)) / 2;
+            }
+            Assert.Equal(3f, area, 4);
+            Assert.False(l.PointInPolygon(1.5f, 1.5f));
+        }
     }
 }
