@@ -264,6 +264,24 @@ namespace Game.Tests
             Assert.Single(finished);
         }
         [Fact]
+        public void Mouse_ShownByItsCheat_IsFoundOnceByAClick()
+        {
+            var found = new List<FindTheMouseGame>();
+            GameEventSystem.Events.mouseFound.AddListener(m => found.Add(m), this);
+            var mouse = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Mouse")).GetComponent<FindTheMouseGame>();
+            Player.Frame();
+            Assert.True(mouse.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Hidden"));
+            CheatManager.Run("ShowMouse");
+            Player.Frame();
+            Assert.True(mouse.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Shown"));
+            Player.Click("Mouse(Clone)");
+            Player.Click("Mouse(Clone)");
+            Assert.Equal(new[] { mouse }, found);
+            Assert.True(mouse.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Caught"));
+            Assert.Equal("You've found Carl!", mouse.MessageMouseFound);
+        }
+
+        [Fact]
         public void NavmeshTriangulation_CutsAConcaveOutlineIntoEarsThatStayInside()
         {
             // An L, drawn clockwise (y up): the triangulation turns it round and cuts n - 2 ears.
