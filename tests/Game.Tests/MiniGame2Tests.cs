@@ -179,11 +179,12 @@ namespace Game.Tests
             Assert.Equal(10, game.FinalScore);
         }
 
-        static List<SimpleGame> PlaySimpleGame(string name)
+        // As a hero service starts its game (with no customer here).
+        static List<SimpleGame> PlaySimpleGame(ResultGame game)
         {
             var finished = new List<SimpleGame>();
             GameEventSystem.Events.simpleGameFinished.AddListener(g => finished.Add(g), finished);
-            Resources.Load<SimpleGame>("SimpleGames/" + name).Play(new CustomerSimpleGameDataProvider(null));
+            new StartGameWithClient { gameToStart = game }.Execute();
             Player.Frame();
             return finished;
         }
@@ -202,7 +203,7 @@ namespace Game.Tests
         [Fact]
         public void SimpleGame_SwipeThenCircle_PlayedWithDrags()
         {
-            var finished = PlaySimpleGame("SwipeThenCircle");
+            var finished = PlaySimpleGame(Resources.Load<HeroService>("SimpleGames/GestureService").resultGame);
             Assert.Equal("DRAG", Player.Find("SwipeGesture(Clone)/Cursor/Label").GetComponent<TMPro.TextMeshProUGUI>().text);
             Vector2 c = At("SwipeGesture(Clone)/Cursor");
             Player.Drag("SwipeGesture(Clone)/Cursor", c + new Vector2(300, 0));
@@ -218,7 +219,7 @@ namespace Game.Tests
         [Fact]
         public void SimpleGame_SwipeLoopThenRubThenTouchGauges()
         {
-            var finished = PlaySimpleGame("SwipeLoopAndGauges");
+            var finished = PlaySimpleGame(Resources.Load<SimpleGame>("SimpleGames/SwipeLoopAndGauges"));
             Vector2 start = At("SwipeGesture(Clone)/Arrow/Start"), end = At("SwipeGesture(Clone)/Arrow/End");
             Assert.Equal("x2", Player.Find("SwipeGesture(Clone)/Count").GetComponent<TMPro.TextMeshProUGUI>().text);
             Player.Drag("SwipeGesture(Clone)/Cursor", end);
@@ -247,7 +248,7 @@ namespace Game.Tests
         [Fact]
         public void SimpleGame_CircleLoopThenGauge()
         {
-            var finished = PlaySimpleGame("CircleLoopAndGauge");
+            var finished = PlaySimpleGame(Resources.Load<SimpleGame>("SimpleGames/CircleLoopAndGauge"));
             Player.Drag("CircleGesture(Clone)/Cursor", Turn("CircleGesture(Clone)", 0, -90));
             Assert.Equal(0f, Gesture("CircleGesture").TotalProgress);
             Player.Drag("CircleGesture(Clone)/Cursor", Turn("CircleGesture(Clone)", 0, 360));
