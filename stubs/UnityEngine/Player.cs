@@ -303,6 +303,13 @@ namespace UnityEngine
             {
                 if (b.started && IsRunning(b))
                 {
+                    Messages.Send(b, "FixedUpdate");
+                }
+            }
+            foreach (Behaviour b in live)
+            {
+                if (b.started && IsRunning(b))
+                {
                     Messages.Send(b, "Update");
                 }
             }

@@ -1,0 +1,306 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ALSATO;
+using ELRENOR;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class MiniGame2Tests : PlayerTest, IDisposable
+    {
+        public new void Dispose()
+        {
+            GameEventSystem.UnregisterFromAllEvents(this);
+            base.Dispose();
+        }
+
+        public MiniGame2Tests()
+        {
+            Player.LoadScene(1);
+            Player.Frame();
+        }
+
+        static Vector2 At(string path) => Player.Find(path).transform.position;
+
+        static MiniGame Launch(string game, string preset)
+        {
+            var miniGame = Resources.Load<MiniGame>("MiniGames/" + game + "/" + game);
+            miniGame.Run(null, false, Resources.Load<ALSATO.MiniGames.MiniGamePreset>("MiniGames/" + game + "/" + preset));
+            Player.Frame();
+            return miniGame;
+        }
+
+        // The pointer reaches the point and stays there a while.
+        static Vector2[] Hold(Vector2 point) => new[] { point, point, point };
+
+        static Vector2 OnScreen(Vector3 world) => Camera.main.WorldToScreenPoint(world);
+
+        [Theory]
+        [InlineData("LockPicking", "LockPickingLevel")]
+        [InlineData("Molecules", "MoleculesLevel")]
+        [InlineData("SmellSkills", "SmellSkillsLevel")]
+        [InlineData("UVLamp", "UVLampLevel")]
+        [InlineData("Puzzle", "PuzzleLevel")]
+        [InlineData("Symbols", "SymbolsLevel")]
+        [InlineData("MentalPalace", "MentalPalaceLevel")]
+        public void MiniGame_LeftAlone_TimesOutWithNoHeart(string name, string preset)
+        {
+            var closed = new List<MiniGame>();
+            GameEventSystem.Events.miniGameFinished.AddListener(g => closed.Add(g), this);
+            var game = Launch(name, preset);
+            Player.Wait(29);
+            Assert.Empty(closed);
+            Player.Wait(3);
+            Assert.Equal(new[] { game }, closed);
+            Assert.Equal(0, game.FinalScore);
+            Assert.Null(Player.Find(name + "Window(Clone)"));
+        }
+
+        [Fact]
+        public void LockPicking_PickTurnedToTheGoodSlot_Wins()
+        {
+            var game = Launch("LockPicking", "LockPickingLevel");
+            Transform slot = Player.Find("LockPickingWindow(Clone)/Background/Lock/Slot0").transform;
+            float target = Mathf.Atan2(slot.up.y, slot.up.x), step = Mathf.Sign(target) * 5 * Mathf.Deg2Rad;
+            var path = Enumerable.Range(1, (int)(target / step)).Select(i => i * step).Append(target)
+                .Select(a => OnScreen(slot.position + 2 * new Vector3(Mathf.Cos(a), Mathf.Sin(a)))).ToArray();
+            Player.Drag("LockPickingWindow(Clone)/Background/Pick/Mask/Handle", path);
+            Player.Wait(3);
+            Assert.Null(Player.Find("LockPickingWindow(Clone)"));
+            Assert.True(game.FinalScore > 0);
+        }
+
+        [Fact]
+        public void Molecules_EachDraggedOntoItsShadow_Wins()
+        {
+            var game = Launch("Molecules", "MoleculesLevel");
+            const string background = "MoleculesWindow(Clone)/Background/";
+            Player.Drag(background + "Molecule0", Hold(OnScreen(new Vector3(3, 2))));
+            Player.Wait(1);
+            Assert.NotNull(Player.Find(background + "Molecule0"));
+            Player.Drag(background + "Molecule0", Hold(OnScreen(new Vector3(3, -2))));
+            Player.Wait(1);
+            Assert.Null(Player.Find(background + "Molecule0"));
+            Assert.NotNull(Player.Find(background + "Destination0/Shown"));
+            Player.Drag(background + "Molecule1", Hold(OnScreen(new Vector3(3, 2))));
+            Player.Wait(1);
+            Assert.Null(Player.Find("MoleculesWindow(Clone)"));
+            Assert.Equal(3, game.FinalScore);
+        }
+
+        [Fact]
+        public void SmellSkills_AWrongFlavourCountsAMistake_TheOneTheIndicatorPointsToWins()
+        {
+            var game = Launch("SmellSkills", "SmellSkillsTutorial");
+            const string setup = "SmellSkillsWindow(Clone)/Background/Setup1/";
+            string[] flavours = { "Rose", "Lemon", "Pepper", "Smoke" };
+            int pointed = Mathf.RoundToInt(Player.Find("FlavourIndicator").transform.localEulerAngles.z / 90) % 4;
+            Player.Click(setup + flavours[(pointed + 1) % 4]);
+            Assert.NotNull(Player.Find("SmellSkillsWindow(Clone)"));
+            Player.Click(setup + flavours[pointed]);
+            Player.Wait(1);
+            Assert.Null(Player.Find("SmellSkillsWindow(Clone)"));
+            Assert.Equal(3, game.FinalScore);
+        }
+
+        [Fact]
+        public void UVLamp_LightHeldOverEachPrint_Wins()
+        {
+            var game = Launch("UVLamp", "UVLampLevel");
+            const string setup = "UVLampWindow(Clone)/Background/Setup1/";
+            // The lamp follows the finger, half a unit to the left and up.
+            Player.Tap(OnScreen(new Vector3(-3.5f, 0.5f)));
+            Player.Wait(2);
+            Assert.Null(Player.Find(setup + "Print0"));
+            Assert.NotNull(Player.Find(setup + "Print1"));
+            Assert.True(Player.Find("UVLampWindow(Clone)/Background/CheckBoxes").transform.GetChild(0).GetComponent<Animator>().enabled);
+            Player.Tap(OnScreen(new Vector3(3.5f, -2.5f)));
+            Player.Wait(2);
+            Assert.Null(Player.Find("UVLampWindow(Clone)"));
+            Assert.Equal(3, game.FinalScore);
+        }
+
+        [Fact]
+        public void Puzzle_PiecesDraggedIntoTheirSlots_Win()
+        {
+            var game = Launch("Puzzle", "PuzzleLevel");
+            const string background = "PuzzleWindow(Clone)/Background/";
+            Player.Wait(0.5f);
+            Vector2 slotA = OnScreen(Player.Find(background + "Puzzles/Puzzle1/SlotA").transform.position);
+            Vector2 slotB = OnScreen(Player.Find(background + "Puzzles/Puzzle1/SlotB").transform.position);
+            Player.Drag(background + "Pieces/PieceC", Hold(slotA));
+            Player.Drag(background + "Pieces/PieceA", Hold(slotB));
+            Player.Wait(0.5f);
+            Assert.Equal(new Vector3(-5, -3), Player.Find(background + "Pieces/PieceA").transform.position);
+            Player.Drag(background + "Pieces/PieceA", Hold(slotA));
+            Player.Drag(background + "Pieces/PieceB", Hold(slotB));
+            Player.Wait(1);
+            Assert.Null(Player.Find("PuzzleWindow(Clone)"));
+            Assert.Equal(3, game.FinalScore);
+        }
+
+        [Fact]
+        public void Symbols_TruePiecesOfEachSymbolFound_WinOnce()
+        {
+            var finished = new List<MiniGame>();
+            GameEventSystem.Events.miniGameFinished.AddListener(g => finished.Add(g), this);
+            var game = Launch("Symbols", "SymbolsTutorial");
+            const string field = "SymbolsWindow(Clone)/Background/Field";
+            // The tutorial lays the pieces out in the symbol's order: two true ones and a fake for each.
+            foreach (int piece in new[] { 1, 0, 0, 1, 0 })
+            {
+                Player.Click(Player.Find(field).transform.GetChild(piece).gameObject);
+                Player.Wait(0.7f);
+            }
+            Assert.Equal("symbol_moon", Player.Find("SymbolsWindow(Clone)/Background/Container/Master1").GetComponent<UnityEngine.UI.Image>().sprite.name);
+            Player.Wait(2);
+            Assert.Null(Player.Find("SymbolsWindow(Clone)"));
+            Assert.Equal(new[] { game }, finished);
+            Assert.Equal(3, game.FinalScore);
+        }
+
+        [Fact]
+        public void MentalPalace_GoodWordsTappedScore_ABadWordCostsTime()
+        {
+            var game = Launch("MentalPalace", "MentalPalaceLevel");
+            var window = Player.Find("MentalPalaceWindow(Clone)").GetComponent<ALSATO.MiniGames.MiniGameWindow>();
+            Player.Wait(1.5f);
+            Assert.Equal(3, Player.FindText("Word(Clone)").Count);
+            Assert.Contains(Player.FindText("Text"), t => new[] { "clue", "motive", "witness" }.Any(w => t.EndsWith("GoodWord(Clone)/Text text=\"" + w + "\"")));
+            Player.Click(Player.Find("GoodWord(Clone)"));
+            int before = window.GetTimeLeft();
+            Player.Click(Player.Find("BadWord(Clone)"));
+            Assert.True(window.GetTimeLeft() < before - 2900);
+            Player.Wait(1);
+            Player.Click(Player.Find("GoodWord(Clone)"));
+            Assert.True(Player.WaitUntil(() => !Player.Find("MentalPalaceWindow(Clone)"), 30));
+            Assert.Equal(10, game.FinalScore);
+        }
+
+        // As a hero service starts its game (with no customer here).
+        static List<SimpleGame> PlaySimpleGame(ResultGame game)
+        {
+            var finished = new List<SimpleGame>();
+            GameEventSystem.Events.simpleGameFinished.AddListener(g => finished.Add(g), finished);
+            new StartGameWithClient { gameToStart = game }.Execute();
+            Player.Frame();
+            return finished;
+        }
+
+        static BaseGesture Gesture(string name) => Player.Find(name + "(Clone)")?.GetComponent<BaseGesture>();
+
+        // Points around a gesture's circle (radius 200) from one angle to another, in steps of 60 degrees.
+        static Vector2[] Turn(string gesture, float fromDegrees, float toDegrees)
+        {
+            Vector2 center = Player.Find(gesture).transform.position;
+            int steps = Mathf.CeilToInt(Mathf.Abs(toDegrees - fromDegrees) / 60);
+            return Enumerable.Range(1, steps).Select(i => Mathf.Lerp(fromDegrees, toDegrees, i / (float)steps) * Mathf.Deg2Rad)
+                .Select(a => center + 200 * new Vector2(Mathf.Cos(a), Mathf.Sin(a))).ToArray();
+        }
+
+        [Fact]
+        public void SimpleGame_SwipeThenCircle_PlayedWithDrags()
+        {
+            var finished = PlaySimpleGame(Resources.Load<HeroService>("SimpleGames/GestureService").resultGame);
+            Assert.Equal("DRAG", Player.Find("SwipeGesture(Clone)/Cursor/Label").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Vector2 c = At("SwipeGesture(Clone)/Cursor");
+            Player.Drag("SwipeGesture(Clone)/Cursor", c + new Vector2(300, 0));
+            Assert.Equal(0.6f, Gesture("SwipeGesture").TotalProgress, 1);
+            Player.Drag("SwipeGesture(Clone)/Cursor", c + new Vector2(600, 0));
+            Player.Wait(0.5f);
+            Assert.Null(Gesture("SwipeGesture"));
+            Player.Drag("CircleGesture(Clone)/Cursor", Turn("CircleGesture(Clone)", 0, 360));
+            Player.Wait(0.5f);
+            Assert.Single(finished);
+        }
+
+        [Fact]
+        public void SimpleGame_SwipeLoopThenRubThenTouchGauges()
+        {
+            var finished = PlaySimpleGame(Resources.Load<SimpleGame>("SimpleGames/SwipeLoopAndGauges"));
+            Vector2 start = At("SwipeGesture(Clone)/Arrow/Start"), end = At("SwipeGesture(Clone)/Arrow/End");
+            Assert.Equal("x2", Player.Find("SwipeGesture(Clone)/Count").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Player.Drag("SwipeGesture(Clone)/Cursor", end);
+            Assert.Equal(0.5f, Gesture("SwipeGesture").TotalProgress, 2);
+            Player.Drag("SwipeGesture(Clone)/Cursor", start);
+            Player.Wait(0.2f);
+
+            BaseGesture rub = Gesture("SwipeGesture");
+            Assert.Equal("RUB", Player.Find("SwipeGesture(Clone)/Cursor/Label").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.InRange(rub.TotalProgress, 0.1f, 0.25f);
+            Player.Wait(1);
+            Assert.Equal(0f, rub.TotalProgress);
+            Player.Drag("SwipeGesture(Clone)/Cursor", end, start, end);
+            Player.Wait(0.2f);
+            Assert.NotSame(rub, Gesture("SwipeGesture"));
+
+            Assert.Equal("CLICK", Player.Find("SwipeGesture(Clone)/Cursor/Label").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Player.Click("SwipeGesture(Clone)/Cursor");
+            Assert.Equal(0.5f, Gesture("SwipeGesture").TotalProgress, 1);
+            Player.Click("SwipeGesture(Clone)/Cursor");
+            Player.Wait(0.2f);
+            Assert.Null(Gesture("SwipeGesture"));
+            Assert.Single(finished);
+        }
+
+        [Fact]
+        public void SimpleGame_CircleLoopThenGauge()
+        {
+            var finished = PlaySimpleGame(Resources.Load<SimpleGame>("SimpleGames/CircleLoopAndGauge"));
+            Player.Drag("CircleGesture(Clone)/Cursor", Turn("CircleGesture(Clone)", 0, -90));
+            Assert.Equal(0f, Gesture("CircleGesture").TotalProgress);
+            Player.Drag("CircleGesture(Clone)/Cursor", Turn("CircleGesture(Clone)", 0, 360));
+            Assert.Equal(0.5f, Gesture("CircleGesture").TotalProgress, 1);
+            Player.Drag("CircleGesture(Clone)/Cursor", Turn("CircleGesture(Clone)", 0, 360));
+            // The gauge starts a quarter full and empties while it is not turned.
+            BaseGesture gauge = Gesture("CircleGesture");
+            Assert.Equal(GestureType.GaugeCircle, gauge.Params.gestureType);
+            Assert.InRange(gauge.TotalProgress, 0f, 0.25f);
+            Player.Drag("CircleGesture(Clone)/Cursor", Turn("CircleGesture(Clone)", 90, -270));
+            Assert.InRange(gauge.TotalProgress, 0.3f, 0.9f);
+            Player.Drag("CircleGesture(Clone)/Cursor", Turn("CircleGesture(Clone)", 90, -990));
+            Player.Wait(0.2f);
+            Assert.Single(finished);
+        }
+        [Fact]
+        public void Mouse_ShownByItsCheat_IsFoundOnceByAClick()
+        {
+            var found = new List<FindTheMouseGame>();
+            GameEventSystem.Events.mouseFound.AddListener(m => found.Add(m), this);
+            var mouse = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Mouse")).GetComponent<FindTheMouseGame>();
+            Player.Frame();
+            Assert.True(mouse.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Hidden"));
+            CheatManager.Run("ShowMouse");
+            Player.Frame();
+            Assert.True(mouse.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Shown"));
+            Player.Click("Mouse(Clone)");
+            Player.Click("Mouse(Clone)");
+            Assert.Equal(new[] { mouse }, found);
+            Assert.True(mouse.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Caught"));
+            Assert.Equal("You've found Carl!", mouse.MessageMouseFound);
+        }
+
+        [Fact]
+        public void NavmeshTriangulation_CutsAConcaveOutlineIntoEarsThatStayInside()
+        {
+            // An L, drawn clockwise (y up): the triangulation turns it round and cuts n - 2 ears.
+            var outline = new[] { new Vector2(0, 0), new Vector2(0, 2), new Vector2(1, 2), new Vector2(1, 1), new Vector2(2, 1), new Vector2(2, 0) };
+            var triangles = new GameObject("Navmesh").AddComponent<ProjectedNavmesh>().Triangulate(outline);
+            Assert.Equal(4, triangles.Count);
+            var l = new Polygon(outline);
+            float area = 0;
+            foreach (Triangle t in triangles)
+            {
+                Assert.True(t.SetIndices(outline));
+                Assert.Equal(new[] { t.Points[0], t.Points[1], t.Points[2] }, new[] { outline[t.A], outline[t.B], outline[t.C] });
+                Vector2 centre = (t.Points[0] + t.Points[1] + t.Points[2]) / 3;
+                Assert.True(l.PointInPolygon(centre.x, centre.y));
+                area += Mathf.Abs(ProjectedNavmesh.CrossProductLength(t.Points[0].x, t.Points[0].y, t.Points[1].x, t.Points[1].y, t.Points[2].x, t.Points[2].y)) / 2;
+            }
+            Assert.Equal(3f, area, 4);
+            Assert.False(l.PointInPolygon(1.5f, 1.5f));
+        }
+    }
+}
