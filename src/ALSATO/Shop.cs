@@ -448,8 +448,11 @@ namespace ALSATO
         /// </summary>
         public static void StartShop()
         {
+            Scene levelScene = SceneManager.GetActiveScene();
+            if (Instance) DestroyImmediate(Instance.gameObject);
             SceneManager.SetActiveScene(SceneManager.GetSceneByName("MainFrame"));
             Instance = Instantiate(ScriptableObjectSingleton<GameParameters>.Instance.shopPrefab).GetComponent<Shop>();
+            SceneManager.SetActiveScene(levelScene);
             Instance.name = "Shop";
             GameEventSystem.Events.openShop.Invoke();
         }

@@ -21,6 +21,7 @@ namespace Game.Tests
         // Starts a level as the world map's Play button does, from the main scene.
         static void StartLevel(int number)
         {
+            PlayerPrefs.SetInt("LDSkipShop", 1); // the shop before a shift has its own tests
             Player.LoadScene(1);
             Player.Frame();
             LevelsManifest.StartLevel(Level(number));

@@ -131,6 +131,7 @@ namespace ALSATO.LevelScheduling
                 Debug.LogError("LevelScheduler: no level to play");
                 yield break;
             }
+            if (CurrentLevel.location) Shop.LoadAndApplyLocationPurchases(CurrentLevel.location.name);
             Events.levelLoaded.Invoke(CurrentLevel);
             using (var steps = LevelStepsContainer.CreateStepInstances(this, CurrentLevel))
             {

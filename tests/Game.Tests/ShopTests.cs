@@ -1,0 +1,192 @@
+using System.Linq;
+using ALSATO;
+using ALSATO.LevelScheduling;
+using ELRENOR;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ShopTests : PlayerTest, System.IDisposable
+    {
+        public new void Dispose()
+        {
+            GameEventSystem.UnregisterFromAllEvents(this);
+            base.Dispose();
+        }
+
+        // Starts a level as the world map's Play button does, from the main scene.
+        static void StartLevel(int number, bool skipShop = false)
+        {
+            PlayerPrefs.SetInt("LDSkipShop", skipShop ? 1 : 0);
+            Player.LoadScene(1);
+            Player.Frame();
+            LevelsManifest.StartLevel(Resources.Load<Level>("Levels/Level" + number));
+            Player.Wait(0.5f);
+        }
+
+        static int Coins => Currency.GetAvailableAmount(Currency.eCurrency.coin);
+
+        static T Find<T>(string path) where T : Component => Player.Find(path).GetComponent<T>();
+
+        static ShopButton ShopButtonOf(string upgradable) =>
+            Object.FindObjectsOfType<ShopButton>().Single(b => b.upgradable.GetGameObject().name == upgradable);
+
+        const string Popup = "MainCanvas/BuyUpgradePopup(Clone)";
+
+        [Fact]
+        public void Level2OpensTheShop_AnUpgradeIsInspectedBoughtOrRefused_PlayLeaves_TheNextVisitKeepsIt()
+        {
+            Currency.Earn(Currency.eCurrency.coin, 15);
+            StartLevel(2);
+            Assert.True(Find<Canvas>("Shop").enabled);
+            Assert.Equal("02", Find<TMPro.TextMeshProUGUI>("Shop/Level").text);
+            Assert.Equal("15", Find<TMPro.TextMeshProUGUI>("Shop/Coins").text);
+            Assert.Equal(2, Object.FindObjectsOfType<ShopButton>().Length);
+            Assert.False(LevelScheduler.Instance.IsInGamePlay());
+
+            Player.Click(ShopButtonOf("Towels").transform.Find("PriceTag").gameObject);
+            Player.Wait(1f);
+            Assert.Equal("A bigger towel shelf", Find<TMPro.TextMeshProUGUI>(Popup + "/Title").text);
+            Assert.Equal("10", Find<TMPro.TextMeshProUGUI>(Popup + "/Price").text);
+            Player.Click(Popup + "/Buy");
+            Player.Wait(1f);
+            Assert.Equal(5, Coins);
+            Assert.Equal("5", Find<TMPro.TextMeshProUGUI>("Shop/Coins").text);
+            Assert.Equal("towels_shelf2", Find<SpriteRenderer>("Products/Towels").sprite.name);
+            Assert.Contains("Products/Towels;1", PlayerData.LoadString("Location1_Purchases", ""));
+
+            // The second level costs 30: the popup greys Buy out, and the shop itself refuses.
+            Player.Click(ShopButtonOf("Towels").transform.Find("PriceTag").gameObject);
+            Player.Wait(1f);
+            Assert.False(Find<Button>(Popup + "/Buy").interactable);
+            Shop.Instance.BuyUpgradeFromShopButton(ShopButtonOf("Towels"));
+            Assert.Equal((5, 1), (Coins, ShopButtonOf("Towels").upgradable.CurrentUpgradeLevel));
+
+            Player.Click("Shop/Play");
+            Player.Wait(1f);
+            Assert.Null(Player.Find(Popup));
+            Assert.False(Find<Canvas>("Shop").enabled);
+            Assert.True(LevelScheduler.Instance.IsInGamePlay());
+
+            Restart();
+            StartLevel(2);
+            Assert.Equal("towels_shelf2", Find<SpriteRenderer>("Products/Towels").sprite.name);
+            Assert.Equal(1, ShopButtonOf("Towels").upgradable.CurrentUpgradeLevel);
+            Assert.Equal("30", ShopButtonOf("Towels").transform.Find("PriceTag/Price").GetComponent<TMPro.TextMeshProUGUI>().text);
+        }
+
+        [Fact]
+        public void Level1HasNoShop_ItsShiftStartsAtOnce()
+        {
+            StartLevel(1);
+            Player.Wait(0.5f);
+            Assert.False(Find<Canvas>("Shop").enabled);
+            Assert.True(LevelScheduler.Instance.IsInGamePlay());
+            Assert.False(Player.Find("Products/Towels")); // shown from level 2 on
+        }
+
+        [Fact]
+        public void ShopCheats_BuyEverythingThenResetRefunds()
+        {
+            StartLevel(2);
+            Shop.ShopBuyEverything();
+            Player.Frame();
+            Assert.Empty(Object.FindObjectsOfType<ShopButton>());
+            Assert.Equal("towels_shelf3", Find<SpriteRenderer>("Products/Towels").sprite.name);
+            Assert.Equal("plant2", Find<SpriteRenderer>("Products/Plant").sprite.name);
+            Shop.ShopReset();
+            Assert.Equal("towels_shelf1", Find<SpriteRenderer>("Products/Towels").sprite.name);
+            Assert.Equal("plant0", Find<SpriteRenderer>("Products/Plant").sprite.name);
+            Assert.Equal(2, Object.FindObjectsOfType<ShopButton>().Length);
+            Assert.Equal("", PlayerData.LoadString("Location1_Purchases", "x"));
+        }
+
+        static Inventory Inventory => Hero.Instance.Inventory;
+
+        static TrayItemUI TrayItemOf(int slot) =>
+            Object.FindObjectsOfType<TrayItemUI>().Single(t => t.GetSlot() == Inventory.GetSlotAt(slot));
+
+        static Customer CustomerAsking(string service) =>
+            CustomerSpawner.Instance.activeCustomers.FirstOrDefault(c => c.currentOrder != null && c.currentOrder.service.name == service);
+
+        [Fact]
+        public void AProductFliesToTheTray_IsServedAtTheStation()
+        {
+            StartLevel(2, true);
+            Assert.Equal(3, Player.Find("Tray/Slots").transform.childCount);
+            Assert.Equal(6, Object.FindObjectsOfType<TrayItemUI>().Length);
+
+            Player.WaitUntil(() => CustomerAsking("TowelRequest") && CustomerAsking("TowelRequest").Character.Balloon);
+            Player.Wait(1f);
+            Customer customer = CustomerAsking("TowelRequest");
+            Player.Click(customer.Character.Balloon.gameObject);
+            Player.Click("Location1/MassageTable");
+            Assert.True(Player.WaitUntil(customer.IsAskingForService));
+            Player.Wait(1f);
+
+            Player.Click("Products/Towels");
+            Assert.True(Inventory.GetSlotAt(0).IsReserved());
+            Assert.True(Player.WaitUntil(() => Inventory.Contains(Resources.Load<Product>("Scenes/Location1/Products/Towel"))));
+            Assert.True(Player.WaitUntil(() => !Object.FindObjectOfType<ProductToInventory>()));
+            Assert.Equal("product_towel", TrayItemOf(0).productImage.overrideSprite.name);
+            Assert.Equal(Color.white, TrayItemOf(0).productImage.color);
+            Assert.Equal(1, Find<ProductButton>("Products/Towels").CurrentQuantity);
+            Assert.Equal("1", Find<TMPro.TextMeshPro>("Products/Towels/Stock").text);
+
+            Player.Click("Location1/MassageTable");
+            Assert.True(Player.WaitUntil(() => customer.GetCurrentStateType() == typeof(ALSATO.States.AskForCheckoutState)));
+            Assert.True(Inventory.GetSlotAt(0).IsEmpty());
+        }
+
+        // Clicks a button and waits for the hero's work on it.
+        void Work(string button)
+        {
+            bool done = false;
+            GameEventSystem.Events.workFinished.AddListener(b => done |= b.name == button.Substring(9), this);
+            Player.Click(button);
+            Assert.True(Player.WaitUntil(() => done));
+            Player.Wait(1f);
+        }
+
+        [Fact]
+        public void Ingredients_InOrder_MakeTheCompound_AThrownProductLeavesTheTray()
+        {
+            StartLevel(2, true);
+            var balm = Resources.Load<Product>("Scenes/Location1/Products/Balm");
+            Work("Products/Herbs");
+            Assert.False(Inventory.Contains(balm));
+            Work("Products/Oil");
+            Assert.True(Inventory.Contains(balm));
+
+            Player.Click(TrayItemOf(0).gameObject);
+            Player.Wait(1f);
+            Assert.False(Inventory.Contains(balm));
+            Assert.True(Inventory.GetSlotAt(0).IsEmpty());
+        }
+
+        [Fact]
+        public void TheCookedItemIsTakenWhenReady_AnEmptyItemIsRestocked_AFullTrayBlinks()
+        {
+            StartLevel(2, true);
+            var full = new System.Collections.Generic.List<Product>();
+            GameEventSystem.Events.inventoryFull.AddListener(p => full.Add(p), this);
+            Work("Products/Kettle");
+            Player.Wait(3.5f);
+            Work("Products/Teapot");
+            Assert.True(Inventory.Contains(Resources.Load<Product>("Scenes/Location1/Products/Tea")));
+
+            Work("Products/Towels");
+            Work("Products/Towels");
+            Assert.Equal(0, Find<ProductButton>("Products/Towels").CurrentQuantity);
+            Assert.Equal("", Find<TMPro.TextMeshPro>("Products/Towels/Stock").text);
+            Work("Products/Cupboard");
+            Assert.Equal(2, Find<ProductButton>("Products/Towels").CurrentQuantity);
+
+            Player.Click("Products/Soap");
+            Assert.Single(full);
+            Assert.True(Find<Animator>("Tray").GetCurrentAnimatorStateInfo(0).IsName("InventoryFull"));
+        }
+    }
+}
