@@ -188,5 +188,32 @@ namespace Game.Tests
             Assert.Single(full);
             Assert.True(Find<Animator>("Tray").GetCurrentAnimatorStateInfo(0).IsName("InventoryFull"));
         }
+        [Fact]
+        public void AnEmptyItemPointsTheHintArrowAtItsRestock_FromLevel3()
+        {
+            StartLevel(3, true);
+            var arrow = Find<SpriteRenderer>("Products/HintManager/Arrow");
+            Work("Products/Towels");
+            Work("Products/Towels");
+            Player.Wait(1.5f);
+            Assert.True(arrow.enabled);
+            Assert.Equal(8f, Player.Find("Products/HintManager").transform.position.x, 1);
+        }
+
+        [Fact]
+        public void TwoCheckoutsInARowScoreTheCheckoutCombo()
+        {
+            var streaks = new System.Collections.Generic.List<int>();
+            GameEventSystem.Events.stationaryCheckoutComboEvent.AddListener(d => streaks.Add(d.checkoutStreak), this);
+            StartLevel(2, true);
+            Player.WaitUntil(() => CustomerSpawner.Instance.activeCustomers.Count == 2);
+            Customer first = CustomerSpawner.Instance.activeCustomers[0], second = CustomerSpawner.Instance.activeCustomers[1];
+            first.CheckOut();
+            Assert.Empty(streaks);
+            int score = ScoreSystem.Instance.GetScore(), hearts = second.mood.GetCurrentMood();
+            second.CheckOut();
+            Assert.Equal(new[] { 2 }, streaks);
+            Assert.Equal(score + 10 * hearts + 10, ScoreSystem.Instance.GetScore());
+        }
     }
 }
