@@ -427,7 +427,8 @@ namespace ALSATO
                 {
                     if (upgradable.CurrentUpgradeLevel > 0)
                     {
-                        upgradeValue += upgradable.AvailableUpgrades[0].price;
+                        for (int level = 0; level < upgradable.CurrentUpgradeLevel; ++level)
+                            upgradeValue += upgradable.AvailableUpgrades[level].price;
                         upgradable.ResetUpgrade();
                     }
                 }

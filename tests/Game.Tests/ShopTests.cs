@@ -69,6 +69,12 @@ namespace Game.Tests
             Assert.Null(Player.Find(Popup));
             Assert.False(Find<Canvas>("Shop").enabled);
             Assert.True(LevelScheduler.Instance.IsInGamePlay());
+            Assert.Equal("Location1", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name); // customers come into the location
+
+            LevelScheduler.RestartLevel();
+            Player.Wait(1f);
+            Assert.Single(Object.FindObjectsOfType<Shop>());
+            Assert.Equal(2, Object.FindObjectsOfType<ShopButton>().Length);
 
             Restart();
             StartLevel(2);
@@ -96,7 +102,9 @@ namespace Game.Tests
             Assert.Empty(Object.FindObjectsOfType<ShopButton>());
             Assert.Equal("towels_shelf3", Find<SpriteRenderer>("Products/Towels").sprite.name);
             Assert.Equal("plant2", Find<SpriteRenderer>("Products/Plant").sprite.name);
+            Assert.Equal(0, Coins);
             Shop.ShopReset();
+            Assert.Equal(10 + 30 + 10 + 30, Coins); // every level bought is refunded
             Assert.Equal("towels_shelf1", Find<SpriteRenderer>("Products/Towels").sprite.name);
             Assert.Equal("plant0", Find<SpriteRenderer>("Products/Plant").sprite.name);
             Assert.Equal(2, Object.FindObjectsOfType<ShopButton>().Length);
