@@ -427,7 +427,8 @@ namespace ALSATO
                 {
                     if (upgradable.CurrentUpgradeLevel > 0)
                     {
-                        upgradeValue += upgradable.AvailableUpgrades[0].price;
+                        for (int level = 0; level < upgradable.CurrentUpgradeLevel; ++level)
+                            upgradeValue += upgradable.AvailableUpgrades[level].price;
                         upgradable.ResetUpgrade();
                     }
                 }
@@ -448,8 +449,11 @@ namespace ALSATO
         /// </summary>
         public static void StartShop()
         {
+            Scene levelScene = SceneManager.GetActiveScene();
+            if (Instance) DestroyImmediate(Instance.gameObject);
             SceneManager.SetActiveScene(SceneManager.GetSceneByName("MainFrame"));
             Instance = Instantiate(ScriptableObjectSingleton<GameParameters>.Instance.shopPrefab).GetComponent<Shop>();
+            SceneManager.SetActiveScene(levelScene);
             Instance.name = "Shop";
             GameEventSystem.Events.openShop.Invoke();
         }
