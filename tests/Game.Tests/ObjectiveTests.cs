@@ -1,0 +1,41 @@
+using ALSATO;
+using ALSATO.LevelScheduling;
+using ELRENOR;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ObjectiveTests : PlayerTest
+    {
+        // Starts a level as the world map's Play button does, from the main scene.
+        static void StartLevel(int number)
+        {
+            Player.LoadScene(1);
+            Player.Frame();
+            LevelsManifest.StartLevel(Resources.Load<Level>("Levels/Level" + number));
+            Player.Frame();
+        }
+
+        const string PushBalloon = "Location1/BalloonManager/ObjectiveBalloon/ObjectiveBalloon(Clone)";
+
+        [Fact]
+        public void PushObjective_AsksAfterTheShiftStarts_AClickSendsTheHero_TheCrateMoves_TheScoreRises()
+        {
+            StartLevel(2);
+            Assert.True(Player.WaitUntil(() => Player.Find(PushBalloon), 20f));
+            var push = Object.FindObjectOfType<PushObjective>();
+            Transform crate = Player.Find("Objectives/Crate").transform;
+            float startX = crate.position.x;
+            int score = AutoSingleton<ScoreSystem>.Instance.GetScore();
+
+            Player.Click(PushBalloon);
+
+            Assert.True(Player.WaitUntil(() => push.IsFinished, 20f));
+            Assert.True(push.IsSuccessfull);
+            Assert.Null(Player.Find(PushBalloon));
+            Assert.True(crate.position.x < startX - 1.5f);
+            Assert.Equal(score + push.scoreForObjective, AutoSingleton<ScoreSystem>.Instance.GetScore());
+        }
+    }
+}
