@@ -19,6 +19,8 @@ namespace Game.Tests
 
         const string PushBalloon = "Location1/BalloonManager/ObjectiveBalloon/ObjectiveBalloon(Clone)";
 
+        const string Gauge = "MainCanvas/ObjectiveGauge(Clone)";
+
         [Fact]
         public void PushObjective_AsksAfterTheShiftStarts_AClickSendsTheHero_TheCrateMoves_TheScoreRises()
         {
@@ -36,6 +38,21 @@ namespace Game.Tests
             Assert.Null(Player.Find(PushBalloon));
             Assert.True(crate.position.x < startX - 1.5f);
             Assert.Equal(score + push.scoreForObjective, AutoSingleton<ScoreSystem>.Instance.GetScore());
+            Assert.Equal(1f, Player.Find(Gauge + "/Fill").GetComponent<UnityEngine.UI.Image>().fillAmount);
+            Assert.NotNull(Player.Find(Gauge + "/Success"));
+        }
+
+        [Fact]
+        public void PushObjective_LeftUndone_FailsAtTheEndOfTheShift()
+        {
+            StartLevel(2);
+            Assert.True(Player.WaitUntil(() => Player.Find(PushBalloon), 20f));
+            var push = Object.FindObjectOfType<PushObjective>();
+            Assert.NotNull(Player.Find(Gauge));
+
+            Assert.True(Player.WaitUntil(() => push.IsFinished, 100f));
+            Assert.False(push.IsSuccessfull);
+            Assert.NotNull(Player.Find(Gauge + "/Failure"));
         }
     }
 }
