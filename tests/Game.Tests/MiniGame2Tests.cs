@@ -19,6 +19,8 @@ namespace Game.Tests
         public MiniGame2Tests()
         {
             Player.LoadScene(1);
+            Player.Wait(0.1f);
+            PopupManager.stack.Last().Close();
             Player.Frame();
         }
 

@@ -19,6 +19,8 @@ namespace Game.Tests
         public MiniGameTests()
         {
             Player.LoadScene(1);
+            Player.Wait(0.1f);
+            PopupManager.stack.Last().Close();
             Player.Frame();
             EventHolder e = GameEventSystem.Events;
             e.miniGameStarted.AddListener(g => events.Add("started " + g.name), this);

@@ -11,6 +11,7 @@ namespace Game.Tests
         // Starts a level as the world map's Play button does, from the main scene.
         static void StartLevel(int number)
         {
+            PlayerPrefs.SetInt("LDSkipShop", 1); // the shop before a shift has its own tests
             Player.LoadScene(1);
             Player.Frame();
             LevelsManifest.StartLevel(Resources.Load<Level>("Levels/Level" + number));

@@ -84,12 +84,11 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Level1HasNoShop_ItsShiftStartsAtOnce()
+        public void Level1HasNoShop_ItsShiftStartsAfterTheIntro()
         {
             StartLevel(1);
-            Player.Wait(0.5f);
+            Assert.True(Player.WaitUntil(() => LevelScheduler.Instance.IsInGamePlay(), 6f));
             Assert.False(Find<Canvas>("Shop").enabled);
-            Assert.True(LevelScheduler.Instance.IsInGamePlay());
             Assert.False(Player.Find("Products/Towels")); // shown from level 2 on
         }
 
