@@ -1,7 +1,8 @@
 /*
  * An achievement: it counts, for the current profile, the raises of the game event named by
- * trigger, and is completed once the count reaches occurenceCount. Its slot in the achievements
- * popup shows it and hands out rewardCount artefacts once it is completed.
+ * trigger, and is completed once the count reaches occurenceCount, which the achievement notification
+ * window announces. Its slot in the achievements popup shows it and hands out rewardCount artefacts
+ * once it is completed.
  */
 using ELRENOR;
 using UnityEngine;
@@ -40,9 +41,19 @@ public class AchievementDefinition : ScriptableObject
 
     void OnTriggered()
     {
+        if (!this)
+        {
+            // An unloaded asset counts no more.
+            GameEventSystem.UnregisterFromAllEvents(this);
+            return;
+        }
         if (!Completed)
         {
             Count.Value++;
+            if (Completed && PopupManager.popupList.achievementNotificationWindow)
+            {
+                PopupManager.PopWindow(PopupManager.popupList.achievementNotificationWindow).Init(this);
+            }
         }
     }
 }

@@ -40,6 +40,11 @@ public class AchievementSlot : MonoBehaviour
         Refresh ();
     }
 
+    // The popup hides itself after its first frame: each opening registers the slots again.
+    void OnEnable() {
+        GameEventSystem.Events.onAchievementsMenuOpened.AddListener(Refresh, this);
+    }
+
     void OnDisable() {
         GameEventSystem.UnregisterFromAllEvents (this);
     }
