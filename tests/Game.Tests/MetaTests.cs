@@ -20,6 +20,8 @@ namespace Game.Tests
             base.Dispose();
         }
 
+        static EventHolder Events => GameEventSystem.Events;
+
         static MetaGameSystem Meta => MetaGameSystem.Instance;
 
         static string Text(string path) => Player.Find(path).GetComponent<TextMeshProUGUI>().text;
@@ -73,6 +75,210 @@ namespace Game.Tests
             Player.Wait(0.5f);
             Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
             Assert.Equal("2", Text("MetaCanvas/Temple/Count"));
+        }
+
+        // The angle of a symbol around the ring's centre, in the world.
+        static float WorldAngle(string god)
+        {
+            Vector3 d = Player.Find("Temple/Ring/Symbol_" + god).transform.position - Player.Find("Temple/Ring").transform.position;
+            return Mathf.Atan2(d.y, d.x) * Mathf.Rad2Deg;
+        }
+
+        [Fact]
+        public void GodButtonTurnsItsSymbolToTheTop_AndShowsTheInfoOfAnOwnedPerkOnly()
+        {
+            PlayerData.SaveInt("HephaestusPerkLevel", 1);
+            OpenTemple(0);
+            Player.Click("Temple/Canvas/Gods/Zeus");
+            Player.Wait(1f);
+            Assert.Equal(90f, WorldAngle("Zeus"), 1);
+            Player.Click("Temple/Canvas/Gods/Hermes");
+            Player.Wait(1f);
+            Assert.Equal(90f, WorldAngle("Hermes"), 1);
+            Assert.Null(Player.Find("PerkPopup(Clone)"));
+
+            Meta.HephaestusPerk.Level = 2;
+            Player.Wait(3f);
+            Assert.Equal("4 slots", Text("PerkPopup(Clone)/Main/Update/From/Text"));
+            Assert.Equal("5 slots", Text("PerkPopup(Clone)/Main/Update/To/Text"));
+            Assert.Equal("+1", Text("PerkPopup(Clone)/Main/Update/Delta"));
+            Player.Click("PerkPopup(Clone)/Main/Close");
+            Player.Wait(1f);
+
+            Player.Click("Temple/Canvas/Gods/Hephaestus");
+            Player.Wait(1f);
+            Assert.Equal(90f, WorldAngle("Hephaestus"), 1);
+            Assert.Equal("5 slots", Text("PerkPopup(Clone)/Main/Info/Value/Text"));
+            Assert.Equal("The smith of the gods forges a larger tray.", Text("PerkPopup(Clone)/Main/Lore"));
+            Player.Click("PerkPopup(Clone)/Main/TipButton");
+            Player.Wait(0.5f);
+            Assert.Equal("Blessed by Hephaestus: your tray holds more items.", Text("PerkPopup(Clone)/Tip/Text"));
+            Player.Click("PerkPopup(Clone)/Tip/Back");
+            Player.Wait(0.5f);
+            Assert.Null(Player.Find("PerkPopup(Clone)/Tip"));
+        }
+
+        [Fact]
+        public void DraggingTheRingTurnsIt()
+        {
+            OpenTemple(0);
+            float before = WorldAngle("Zeus");
+            Vector2 centre = Camera.main.WorldToScreenPoint(Player.Find("Temple/Ring").transform.position);
+            Player.Drag("Temple/Ring/ProxyTop", centre + new Vector2(300f, 0f));
+            Assert.Equal(-90f, Mathf.DeltaAngle(before, WorldAngle("Zeus")), 1);
+        }
+
+        [Fact]
+        public void DrawFollowsTheRuleOfTheLevelsOwned_FallsBackToANewPerk_NoneOnceAllAreFull_LevelsAndArtefactsArePerProfile()
+        {
+            Player.LoadScene(1);
+            Assert.Same(Meta.HermesPerk, Meta.SelectRandomPerk());
+            Meta.HermesPerk.Level = 1;
+            Assert.Same(Meta.HephaestusPerk, Meta.SelectRandomPerk());
+            Meta.HermesPerk.Level = 0;
+            Meta.HephaestusPerk.Level = 1;
+            for (int i = 0; i < 20; i++)
+            {
+                Assert.Equal(0, Meta.SelectRandomPerk().Level);
+            }
+            Meta.ZeusPerk.Level = 3;
+            Meta.ArtefactCount = 7;
+            for (int i = 0; i < 20; i++)
+            {
+                Assert.Same(Meta.HephaestusPerk, Meta.SelectRandomPerk());
+            }
+
+            PlayerData.CreateProfile(1, "Other");
+            PlayerData.CurrentProfileIndex = 1;
+            Assert.Equal(0, Meta.TotalPerkLevels);
+            Assert.Equal(0, Meta.ArtefactCount);
+            foreach (GodPerk perk in Meta.perks)
+            {
+                perk.Level = 3;
+            }
+            Assert.Null(Meta.SelectRandomPerk());
+            PlayerData.CurrentProfileIndex = 0;
+            Assert.Equal(4, Meta.TotalPerkLevels);
+            Assert.Equal(7, Meta.ArtefactCount);
+        }
+
+        [Fact]
+        public void LevelledPerksChangeTheNextLevel_HermesHeroSpeedAndHephaestusTraySize_NoneInTheFirstLevel()
+        {
+            Player.LoadScene(1);
+            var level = Resources.Load<CustomerLevel>("Levels/Level3");
+            var hero = new GameObject("Hero").AddComponent<Hero>();
+            void Play(Level played)
+            {
+                Events.onClearLevel.Invoke();
+                Events.startingLevelLoad.Invoke(played);
+                Events.levelLoaded.Invoke(played);
+                Events.levelReady.Invoke(played);
+            }
+            Play(level);
+            Assert.Equal(3, level.traySize);
+            Assert.Equal(2f, hero.Speed);
+
+            Meta.HermesPerk.Level = 2;
+            Meta.HephaestusPerk.Level = 1;
+            Play(level);
+            Assert.Equal(4, level.traySize);
+            Assert.Equal(2.6f, hero.Speed, 3);
+            Assert.Equal(4, hero.Inventory.GetSize());
+
+            var first = Object.Instantiate(level);
+            first.levelNumber = 1;
+            hero.Speed = 2f;
+            Play(first);
+            Assert.Equal(2f, hero.Speed);
+        }
+
+        [Fact]
+        public void AchievementsCountTheirEvents_ACompletedOnesRewardAddsArtefactsOnceAndGreysOut()
+        {
+            OpenWorldMap();
+            const string slots = "MetaCanvas/AchievementsPopup/Scroll/";
+            Events.firstResultPlayed.Invoke(null);
+            Events.firstResultPlayed.Invoke(null);
+            Player.Frame();
+            Assert.Equal("First shifts", Text("AchievementNotification(Clone)/Title"));
+            Player.Click("AchievementNotification(Clone)/Close");
+            Player.Click("MetaCanvas/Achievements");
+            Player.Wait(1f);
+            Assert.Equal("2/2", Text(slots + "LevelsWon/Count"));
+            Assert.Equal("You won two days.", Text(slots + "LevelsWon/Description"));
+            Assert.Equal("0/3", Text(slots + "TempleVisits/Count"));
+            Assert.Equal("Visit the temple three times.", Text(slots + "TempleVisits/Description"));
+            Assert.False(Interactable(slots + "TempleVisits/Reward"));
+
+            Player.Click(slots + "LevelsWon/Reward");
+            Assert.Equal(10, Meta.ArtefactCount);
+            Assert.False(Interactable(slots + "LevelsWon/Reward"));
+            Assert.Equal(Color.gray, Player.Find(slots + "LevelsWon/Reward").GetComponent<Image>().color);
+            Player.Wait(3f);
+            Assert.Equal("10", Text("MetaCanvas/Temple/Count"));
+            Assert.NotNull(Player.Find("MetaCanvas/Temple/Notification"));
+            Player.Click("MetaCanvas/AchievementsPopup/Close");
+            Player.Wait(1f);
+            Assert.Null(Player.Find("MetaCanvas/AchievementsPopup"));
+
+            Restart();
+            OpenWorldMap();
+            Player.Click("MetaCanvas/Achievements");
+            Player.Wait(1f);
+            Assert.False(Interactable(slots + "LevelsWon/Reward"));
+            Assert.NotNull(Player.Find(slots + "LevelsWon/Done"));
+            Assert.Equal(10, Meta.ArtefactCount);
+        }
+
+        [Fact]
+        public void StarsWonBecomeArtefactsOnTheMap_TheTempleBadgeShowsFromTen()
+        {
+            Player.LoadScene(1);
+            Meta.ArtefactCount = 8;
+            OpenWorldMap();
+            Assert.Equal("8", Text("MetaCanvas/Temple/Count"));
+            Assert.Null(Player.Find("MetaCanvas/Temple/Notification"));
+            Events.totalArtefactUnlocked.Invoke(3);
+            for (int i = 1; i <= 3; i++)
+            {
+                Events.artefactUnlockedID.Invoke(i);
+                Events.onArtefactsUnlocked.Invoke(Player.Find("WorldMapCanvas/Day3").transform);
+                Player.Wait(0.3f);
+            }
+            Assert.Equal(11, Meta.ArtefactCount);
+            Player.Wait(3f);
+            Assert.Equal("11", Text("MetaCanvas/Temple/Count"));
+            Assert.NotNull(Player.Find("MetaCanvas/Temple/Notification"));
+        }
+
+        [Fact]
+        public void MetaGameCheatsSetArtefactsAndLevels_AllPerksFullHideTheDraw()
+        {
+            OpenTemple(0);
+            CheatManager.Run("MetaGameSetArtefactCount", "20");
+            Assert.Equal("20", Text("Temple/Canvas/Counter/Count"));
+            Assert.True(Interactable("Temple/Canvas/Activate"));
+            CheatManager.Run("MetaGameAddLevel", "9");
+            Player.Wait(3f);
+            Assert.Equal("Hermes blesses you!", Text("PerkPopup(Clone)/Main/Title"));
+            CheatManager.Run("MetaGameStatus");
+            Assert.Contains("[Cheat] 9 : Hermes 1", Player.Logs);
+            CheatManager.Run("MetaGameAddLevel", "12");
+            Assert.Contains("[Cheat] godIndex should bebetwwen 0 and 11", Player.Logs);
+            CheatManager.Run("MetaGameResetLevel", "9");
+            Assert.Equal(0, Meta.HermesPerk.Level);
+
+            foreach (GodPerk perk in Meta.perks)
+            {
+                perk.Level = 3;
+            }
+            CheatManager.Run("MetaGameAddLevel", "0");
+            Assert.Contains("[Cheat] Meta game perk already level 3!", Player.Logs);
+            Player.Wait(3f);
+            Assert.Null(Player.Find("Temple/Canvas/Activate"));
+            CheatManager.Run("MetaGameResetAllLevels");
+            Assert.Equal(0, Meta.TotalPerkLevels);
         }
     }
 }

@@ -20,7 +20,7 @@ namespace UnityEngine.Events
         {
             public Object target;
             public string method;
-            [NonSerialized]
+            [SerializeReference]
             public object argument;
         }
 
