@@ -243,7 +243,7 @@ namespace Game.Tests
             for (int i = 1; i <= 3; i++)
             {
                 Events.artefactUnlockedID.Invoke(i);
-                Events.onArtefactsUnlocked.Invoke(Player.Find("WorldMapCanvas/Day3").transform);
+                Events.onArtefactsUnlocked.Invoke(Player.Find("Day3").transform);
                 Player.Wait(0.3f);
             }
             Assert.Equal(11, Meta.ArtefactCount);
