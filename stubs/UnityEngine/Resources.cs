@@ -326,6 +326,7 @@ namespace UnityEngine
                 }
                 Debug.LogWarning(path + ": " + type.Name + " has no serialized field " + p.Name);
             }
+            Serializer.FillMissingCollections(target);
         }
 
         static FieldInfo FindField(Type type, string name)

@@ -145,6 +145,29 @@ namespace UnityEngine
             }
         }
 
+        // Unity never leaves a serialized array or list null: one missing from the data reads as empty, in the
+        // object and in the plain values it holds.
+        internal static void FillMissingCollections(object o, int depth = 0)
+        {
+            foreach (FieldInfo f in Fields(o.GetType()))
+            {
+                Type t = f.FieldType;
+                object v = f.GetValue(o);
+                if (v == null && (t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)))
+                {
+                    f.SetValue(o, NewCollection(t, new object[0]));
+                }
+                else if (v != null && depth < 7 && !t.IsPrimitive && !t.IsEnum && !t.IsArray && t != typeof(string) && !(v is Object) && !(v is IList))
+                {
+                    FillMissingCollections(v, depth + 1);
+                    if (t.IsValueType)
+                    {
+                        f.SetValue(o, v);
+                    }
+                }
+            }
+        }
+
         internal static object New(Type t)
         {
             if (t.IsValueType)
