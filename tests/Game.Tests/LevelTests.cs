@@ -19,15 +19,6 @@ namespace Game.Tests
         static Level Level(int number) => Resources.Load<Level>("Levels/Level" + number);
 
         // Starts a level as the world map's Play button does, from the main scene.
-        static void StartLevel(int number)
-        {
-            PlayerPrefs.SetInt("LDSkipShop", 1); // the shop before a shift has its own tests
-            Player.LoadScene(1);
-            Player.Frame();
-            LevelsManifest.StartLevel(Level(number));
-            Player.Frame();
-        }
-
         const string Balloon = "Location1/BalloonManager/StationBalloon/StationBalloon(Clone)";
         const string ServiceBalloon = "Location1/BalloonManager/ServiceBalloon/ServiceBalloon(Clone)";
 

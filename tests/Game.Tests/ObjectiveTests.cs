@@ -9,15 +9,6 @@ namespace Game.Tests
     public class ObjectiveTests : PlayerTest
     {
         // Starts a level as the world map's Play button does, from the main scene.
-        static void StartLevel(int number)
-        {
-            PlayerPrefs.SetInt("LDSkipShop", 1); // the shop before a shift has its own tests
-            Player.LoadScene(1);
-            Player.Frame();
-            LevelsManifest.StartLevel(Resources.Load<Level>("Levels/Level" + number));
-            Player.Frame();
-        }
-
         const string PushBalloon = "Location1/BalloonManager/ObjectiveBalloon/ObjectiveBalloon(Clone)";
 
         const string Gauge = "MainCanvas/ObjectiveGauge(Clone)";

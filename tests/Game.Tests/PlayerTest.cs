@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using ALSATO;
 using UnityEngine;
 
 namespace Game.Tests
@@ -13,6 +14,17 @@ namespace Game.Tests
         {
             Player.PersistentDataPath = dataPath;
             Player.Reset();
+        }
+
+        /// <summary>Starts a level as the world map's Play button does, from the main scene; the shop before a shift
+        /// has its own tests, so it is skipped unless asked for.</summary>
+        protected static void StartLevel(int number, bool skipShop = true)
+        {
+            PlayerPrefs.SetInt("LDSkipShop", skipShop ? 1 : 0);
+            Player.LoadScene(1);
+            Player.Frame();
+            LevelsManifest.StartLevel(Resources.Load<Level>("Levels/Level" + number));
+            Player.Frame();
         }
 
         /// <summary>Starts the program again: the engine forgets everything but the saved data.</summary>

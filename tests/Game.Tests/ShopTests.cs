@@ -17,12 +17,9 @@ namespace Game.Tests
         }
 
         // Starts a level as the world map's Play button does, from the main scene.
-        static void StartLevel(int number, bool skipShop = false)
+        new static void StartLevel(int number, bool skipShop = false)
         {
-            PlayerPrefs.SetInt("LDSkipShop", skipShop ? 1 : 0);
-            Player.LoadScene(1);
-            Player.Frame();
-            LevelsManifest.StartLevel(Resources.Load<Level>("Levels/Level" + number));
+            PlayerTest.StartLevel(number, skipShop);
             Player.Wait(0.5f);
         }
 
