@@ -18,10 +18,7 @@ namespace Game.Tests
 
         public MiniGame2Tests()
         {
-            Player.LoadScene(1);
-            Player.Wait(0.1f);
-            PopupManager.stack.Last().Close();
-            Player.Frame();
+            OpenMainFrameWithoutMenu();
         }
 
         static Vector2 At(string path) => Player.Find(path).transform.position;

@@ -18,10 +18,7 @@ namespace Game.Tests
 
         public MiniGameTests()
         {
-            Player.LoadScene(1);
-            Player.Wait(0.1f);
-            PopupManager.stack.Last().Close();
-            Player.Frame();
+            OpenMainFrameWithoutMenu();
             EventHolder e = GameEventSystem.Events;
             e.miniGameStarted.AddListener(g => events.Add("started " + g.name), this);
             e.miniGameCompleted.AddListener(g => events.Add("completed " + g.name), this);

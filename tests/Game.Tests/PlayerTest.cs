@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using ALSATO;
+using ELRENOR;
 using UnityEngine;
 
 namespace Game.Tests
@@ -14,6 +16,15 @@ namespace Game.Tests
         {
             Player.PersistentDataPath = dataPath;
             Player.Reset();
+        }
+
+        /// <summary>Opens the main scene and closes the main menu that it opens over it.</summary>
+        protected static void OpenMainFrameWithoutMenu()
+        {
+            Player.LoadScene(1);
+            Player.Wait(0.1f);
+            PopupManager.stack.Last().Close();
+            Player.Frame();
         }
 
         /// <summary>Starts a level as the world map's Play button does, from the main scene; the shop before a shift

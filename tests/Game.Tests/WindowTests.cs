@@ -16,10 +16,7 @@ namespace Game.Tests
 
         public WindowTests()
         {
-            Player.LoadScene(1);
-            Player.Wait(0.1f);
-            PopupManager.stack.Last().Close();
-            Player.Frame();
+            OpenMainFrameWithoutMenu();
         }
 
         public new void Dispose()
