@@ -96,9 +96,8 @@ namespace Game.Tests
         {
             LevelsManifest.LoadWorldMap();
             Player.Frame();
-            var level = Resources.Load<Level>("Levels/Interrogation1");
-            PopupManager.PopWindow(Resources.Load<WorldMapInterrogationPopup>("Popups/WorldMapInterrogationPopup")).InitWithLevel(level, null, false);
-            Player.Frame();
+            Player.Click("WorldMapCanvas/Pages/Page1/Buttons/Interrogation1");
+            Player.Wait(0.5f);
             Assert.Equal("The police station", Player.Find("MainCanvas/Level Interrogation1 popup/Title").GetComponent<TextMeshProUGUI>().text);
 
             Player.Click("MainCanvas/Level Interrogation1 popup/Play");
@@ -120,6 +119,14 @@ namespace Game.Tests
             Assert.Null(Player.Find("MainCanvas/CluePopup(Clone)"));
         }
     
+        // The board and its intro cinematic are a location that a world map button opens.
+        static void OpenMindResolvingFromTheMap()
+        {
+            LevelsManifest.LoadWorldMap();
+            Player.Frame();
+            Assert.True(Player.Click("WorldMapCanvas/Pages/Page1/MindResolving"));
+        }
+
         static string PopupText(string path) => Player.Find("MainCanvas/" + path).GetComponent<TextMeshProUGUI>().text;
 
         static bool InState(string popup, string state) =>
@@ -128,7 +135,7 @@ namespace Game.Tests
         [Fact]
         public void CinematicChoicePausesTheDirectorShowsTheOutcomeThenGoesOn_PicturePopupsCloseOnTaps()
         {
-            LevelsManifest.GotoLocation(Resources.Load<Location>("Locations/MindResolving"));
+            OpenMindResolvingFromTheMap();
             Player.Wait(1.5f);
             PlayableDirector director = CineDirectorController.Instance.Director;
             Assert.Equal(PlayState.Paused, director.state);
@@ -168,7 +175,7 @@ namespace Game.Tests
         {
             int linked = 0;
             GameEventSystem.Events.onCluesLinked.AddListener(() => linked++, this);
-            LevelsManifest.GotoLocation(Resources.Load<Location>("Locations/MindResolving"));
+            OpenMindResolvingFromTheMap();
             Player.Frame();
             Player.Find("Cinematic").SetActive(false);
             Player.Wait(0.5f);
