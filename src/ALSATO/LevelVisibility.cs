@@ -1,6 +1,7 @@
 /*
  * Keeps its object only in the levels of a range of level numbers: the object is hidden when another level is
- * loaded. toLevel 0 sets no upper limit.
+ * loaded. toLevel 0 sets no upper limit. Challenge levels are numbered apart: an object of the challenges (challenge
+ * set) is kept only in challenge levels, any other only in the other levels.
  */
 using ELRENOR;
 using UnityEngine;
@@ -11,8 +12,9 @@ namespace ALSATO
     {
         [SerializeField] int fromLevel = 1;
         [SerializeField] int toLevel;
+        [SerializeField] bool challenge;
 
-        public bool ShouldHide(Level level) => level && (level.levelNumber < fromLevel || (toLevel > 0 && level.levelNumber > toLevel));
+        public bool ShouldHide(Level level) => level && (level.IsChallenge != challenge || level.levelNumber < fromLevel || (toLevel > 0 && level.levelNumber > toLevel));
 
         void Awake()
         {

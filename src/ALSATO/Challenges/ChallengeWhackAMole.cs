@@ -39,6 +39,9 @@ namespace ALSATO.Challenges
         {
             base.Initialize();
             PointerManager.ClearPointableList();
+            // Only the moles stay clickable.
+            foreach (var pointable in GetComponentsInChildren<Pointable>())
+                PointerManager.AddPointableObject(pointable);
         }
 
         protected override IEnumerator Play(Level level)

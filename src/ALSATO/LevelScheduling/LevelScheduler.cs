@@ -2,7 +2,7 @@
  * Plays the level of its scene (the one LevelsManifest.StartLevel asked for, else its own): raises levelLoaded,
  * builds the level's steps, raises levelReady and runs the steps in turn until one sets Abort. StartShift plays
  * the level's intro cinematic, then starts the level clock (LevelTime, ms), which runs during the shift except while
- * a minigame is open. When the gameplay steps are over it ends the shift (the level's end-of-gameplay event, then
+ * a minigame is open in a level that is not a challenge. When the gameplay steps are over it ends the shift (the level's end-of-gameplay event, then
  * levelFinished), plays the outro, shows the result screen of a customer level and, once the level's end is
  * confirmed, calls the level's Finish.
  */
@@ -107,7 +107,8 @@ namespace ALSATO.LevelScheduling
             _ = ScoreSystem.Instance;
             using (var events = Context(this))
             {
-                events.aboutToOpenMinigame.AddListener(game => inMinigame = true);
+                // The clock of a challenge level runs through its mini-games.
+                events.aboutToOpenMinigame.AddListener(game => inMinigame = !CurrentLevel || !CurrentLevel.IsChallenge);
                 events.miniGameClosed.AddListener(game => inMinigame = false);
                 events.introStarted.AddListener(() => playingCinematic = true);
                 events.outroStarted.AddListener(() => playingCinematic = true);
