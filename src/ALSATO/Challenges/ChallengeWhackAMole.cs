@@ -42,6 +42,8 @@ namespace ALSATO.Challenges
             // Only the moles stay clickable.
             foreach (var pointable in GetComponentsInChildren<Pointable>())
                 PointerManager.AddPointableObject(pointable);
+            // Each mole found is a progress of the challenge: it scores the challenge's scoreForProgress.
+            GameEventSystem.Events.moleFound.AddListener(mole => SetProgress(1f), this);
         }
 
         protected override IEnumerator Play(Level level)
