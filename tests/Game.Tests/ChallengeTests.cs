@@ -93,33 +93,41 @@ namespace Game.Tests
             Assert.Equal(hearts * 50, ScoreSystem.Instance.GetScore()); // challengeScoreFactor 50 a heart
         }
 
+        // Wins the next mini-games at once: 3 hearts, 150 points each.
+        static void WinMiniGames(int count)
+        {
+            MiniGameWindow window = null;
+            for (int i = 0; i < count; i++)
+            {
+                window = NextMiniGame(window);
+                MiniGameWindow.FinishMiniGame();
+                Player.WaitUntil(() => !window.gameObject.activeInHierarchy);
+            }
+        }
+
         [Fact]
         public void TheEndPopupShowsTheStars_GivesADiamondPerNewStarOnly_TheMapShowsTheResult()
         {
             PlayFromTheMap(1);
-            MiniGameWindow window = null;
-            while (!Player.Find(EndPopup) && LevelScheduler.LevelTime < 70000)
-            {
-                window = NextMiniGame(window);
-                MiniGameWindow.FinishMiniGame(); // at once: 3 hearts, 150 points each
-                Player.WaitUntil(() => !window.gameObject.activeInHierarchy || Player.Find(EndPopup));
-                if (LevelScheduler.LevelTime > 50000) break;
-            }
-            Assert.True(Player.WaitUntil(() => Player.Find(EndPopup), 20f));
+            WinMiniGames(2); // the third one stays in its tutorial until the end
+            Assert.True(Player.WaitUntil(() => Player.Find(EndPopup), 70f));
             Player.Wait(2f);
-            Assert.Equal(3, ScoreSystem.Instance.GetStarsReached());
-            Assert.NotNull(Player.Find(EndPopup + "/Star3"));
-            Assert.Equal(3, Diamonds);
+            Assert.Equal("300", Player.Find(EndPopup + "/Score").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.True(Player.Find(EndPopup + "/Star2") && !Player.Find(EndPopup + "/Star3"));
+            Assert.Equal(2, Diamonds);
             Player.Click(EndPopup + "/Continue");
             Player.Wait(4f);
             Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
-            Assert.NotNull(Player.Find("Challenge1/Unlocked/Star3"));
+            Assert.True(Player.Find("Challenge1/Unlocked/Star2") && !Player.Find("Challenge1/Unlocked/Star3"));
 
             Player.Click("Challenge1");
             Player.Wait(0.5f);
             Player.Click("Level Challenge1 popup/PlayOnly/Play");
-            Assert.True(Player.WaitUntil(() => Player.Find(EndPopup), 200f)); // no game finished: no star
-            Assert.Equal(3, Diamonds);
+            WinMiniGames(3);
+            Assert.True(Player.WaitUntil(() => Player.Find(EndPopup), 70f));
+            Player.Wait(2f);
+            Assert.NotNull(Player.Find(EndPopup + "/Star3"));
+            Assert.Equal(3, Diamonds); // one more, for the third star only
         }
 
         [Fact]
