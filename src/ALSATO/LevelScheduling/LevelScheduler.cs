@@ -2,9 +2,9 @@
  * Plays the level of its scene (the one LevelsManifest.StartLevel asked for, else its own): raises levelLoaded,
  * builds the level's steps, raises levelReady and runs the steps in turn until one sets Abort. StartShift plays
  * the level's intro cinematic, then starts the level clock (LevelTime, ms), which runs during the shift except while
- * a minigame is open in a level that is not a challenge. When the gameplay steps are over it ends the shift (the level's end-of-gameplay event, then
- * levelFinished), plays the outro, shows the result screen of a customer level and, once the level's end is
- * confirmed, calls the level's Finish.
+ * a minigame is open outside a challenge level. When the gameplay steps are over it ends the shift (the level's
+ * end-of-gameplay event, then levelFinished), plays the outro, shows the result screen of a customer level and, once
+ * the level's end is confirmed, calls the level's Finish.
  */
 using System.Collections;
 using ELRENOR;
