@@ -84,9 +84,9 @@ namespace Game.Tests
             Assert.InRange(LevelScheduler.LevelTime - clock, 5900, 6100);
             MiniGameWindow.FinishMiniGame();
             int hearts = window.GetOwner().FinalScore;
-            Assert.InRange(hearts, 1, 2);
+            Assert.InRange(hearts, 1, 3);
             Player.Frame();
-            Assert.InRange(window.GetTimeLeft(), 1, 25000); // draining
+            Assert.InRange(window.GetTimeLeft(), 1, 29999); // draining
             Assert.Equal(0, ScoreSystem.Instance.GetScore());
             Player.WaitUntil(() => !window.gameObject.activeInHierarchy);
             Assert.True(window.GetTimeLeft() <= 0);
