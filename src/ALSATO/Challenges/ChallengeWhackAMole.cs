@@ -39,6 +39,11 @@ namespace ALSATO.Challenges
         {
             base.Initialize();
             PointerManager.ClearPointableList();
+            // Only the moles stay clickable.
+            foreach (var pointable in GetComponentsInChildren<Pointable>())
+                PointerManager.AddPointableObject(pointable);
+            // Each mole found is a progress of the challenge: it scores the challenge's scoreForProgress.
+            GameEventSystem.Events.moleFound.AddListener(mole => SetProgress(1f), this);
         }
 
         protected override IEnumerator Play(Level level)
