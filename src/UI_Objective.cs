@@ -95,6 +95,7 @@ public class UI_Objective : ELRENORMono
 	}
 
 	void OnObjectiveCompleted() {
+        if (!currentObjective.IsSuccessfull) return;
         StopAllCoroutines();
 
         animator.SetTrigger(anim_Completed);

@@ -51,6 +51,7 @@ public class UI_ObjectiveHolder : ELRENORMono
 
     void InitializeObjective(ALSATO.BaseObjective objective)
     {
+        if (objectiveIndex >= objectives.Length) return;
         objectives[objectiveIndex].Init(objective.descriptionSprite, objective.description, objective);
         UnlockNextObjective();
 

@@ -167,7 +167,8 @@ public abstract class BaseObjective : GameButton
 
 	public bool IsFinished { get; private set; }
 	
-	public string description { get; private set; }
+	[LocalizedText] [SerializeField] string descriptionKey;
+	public string description { get => descriptionKey; private set => descriptionKey = value; }
 
 	protected virtual void Initialize()
 	{
@@ -196,6 +197,11 @@ public abstract class BaseObjective : GameButton
 				// progress.
 				gauge.SetProgress(1f);
 			}
+		}
+
+		if (!isPartOfComposite)
+		{
+			GameEventSystem.Events.missionStarted.Invoke(this);
 		}
 
 		if (atLevelEnd != AtLevelEnd.DoNothing)
@@ -345,6 +351,19 @@ public abstract class BaseObjective : GameButton
 		if (Singleton<LevelScheduler>.Instance.CurrentLevel.levelNumber != 1)
 		{
 			GameEventSystem.Events.objectiveEnded.Invoke(this);
+		}
+
+		if (!isPartOfComposite)
+		{
+			GameEventSystem.Events.missionFinished.Invoke(this);
+			if (success)
+			{
+				GameEventSystem.Events.objectiveCompleted.Invoke();
+			}
+			else
+			{
+				GameEventSystem.Events.objectiveFailed.Invoke(this);
+			}
 		}
 
 		// The gauge is closed only while its window is active.

@@ -199,7 +199,7 @@ namespace ALSATO
         {
             yield return new WaitForEvent(GameEventSystem.Events.tellStoryFinished, this);
           
-            if (appearances.Count <= 0)
+            if (appearances.Count <= 0 && !IsFinished)
             {
                 StartCoroutine(DelayedStart(startDelay));      
             }

@@ -11,7 +11,7 @@ namespace Game.Tests
         // Starts a level as the world map's Play button does, from the main scene.
         const string PushBalloon = "Location1/BalloonManager/ObjectiveBalloon/ObjectiveBalloon(Clone)";
 
-        const string Gauge = "MainCanvas/ObjectiveGauge(Clone)";
+        const string Cards = "GameBar/Objectives/";
 
         [Fact]
         public void PushObjective_AsksAfterTheShiftStarts_AClickSendsTheHero_TheCrateMoves_TheScoreRises()
@@ -23,15 +23,16 @@ namespace Game.Tests
             float startX = crate.position.x;
             int score = AutoSingleton<ScoreSystem>.Instance.GetScore();
 
-            Player.Click(PushBalloon);
+            GameObject balloon = Player.Find(PushBalloon);
+            Player.Click(balloon);
 
             Assert.True(Player.WaitUntil(() => push.IsFinished, 20f));
             Assert.True(push.IsSuccessfull);
-            Assert.Null(Player.Find(PushBalloon));
+            Assert.False(balloon && balloon.activeInHierarchy);
             Assert.True(crate.position.x < startX - 1.5f);
             Assert.Equal(score + push.scoreForObjective, AutoSingleton<ScoreSystem>.Instance.GetScore());
-            Assert.Equal(1f, Player.Find(Gauge + "/Fill").GetComponent<UnityEngine.UI.Image>().fillAmount);
-            Assert.NotNull(Player.Find(Gauge + "/Success"));
+            Assert.Equal(1f, push.gauge.transform.Find("Fill").GetComponent<UnityEngine.UI.Image>().fillAmount);
+            Assert.True(push.gauge.transform.Find("Success").gameObject.activeSelf);
         }
 
         [Fact]
@@ -40,11 +41,109 @@ namespace Game.Tests
             StartLevel(2);
             Assert.True(Player.WaitUntil(() => Player.Find(PushBalloon), 20f));
             var push = Object.FindObjectOfType<PushObjective>();
-            Assert.NotNull(Player.Find(Gauge));
+            Assert.True(push.gauge.gameObject.activeInHierarchy);
 
             Assert.True(Player.WaitUntil(() => push.IsFinished, 100f));
             Assert.False(push.IsSuccessfull);
-            Assert.NotNull(Player.Find(Gauge + "/Failure"));
+            Assert.True(push.gauge.transform.Find("Failure").gameObject.activeSelf);
+        }
+            [Fact]
+        public void BringObject_WithoutTheTowelIsAMistake_WithItTheGuestIsServed()
+        {
+            StartLevel(2);
+            var bring = Player.Find("Objectives/Level2/Guest").GetComponent<BringObjectObjective>();
+            Assert.True(Player.WaitUntil(() => Player.Find("Location1/BalloonManager/ServiceBalloon/ServiceBalloon(Clone)"), 5f));
+            int mistakes = 0;
+            GameEventSystem.Events.heroMistake.AddListener(c => mistakes++);
+
+            Player.Click("Objectives/Level2/Guest");
+            Assert.True(Player.WaitUntil(() => mistakes == 1, 10f));
+            Assert.False(bring.IsFinished);
+
+            Player.Click("Products/Towels");
+            Assert.True(Player.WaitUntil(() => Hero.Instance.Inventory.Contains(bring.products[0].product), 10f));
+            Player.Click("Objectives/Level2/Guest");
+
+            Assert.True(Player.WaitUntil(() => bring.IsFinished, 10f));
+            Assert.True(bring.IsSuccessfull);
+            Assert.False(Hero.Instance.Inventory.Contains(bring.products[0].product));
+        }
+
+        [Fact]
+        public void Search_ItsBalloonSendsTheHero_TheWorkGaugeFills_TheObjectiveSucceeds()
+        {
+            StartLevel(2);
+            var search = Object.FindObjectOfType<SearchObjective>();
+            Assert.True(Player.WaitUntil(() => search.balloons.Count == 1, 10f));
+
+            Player.Click(search.balloons[0].gameObject);
+
+            Assert.True(Player.WaitUntil(() => Object.FindObjectOfType<WorkGauge_UI>(), 10f));
+            Assert.True(Player.WaitUntil(() => search.IsFinished, 10f));
+            Assert.True(search.IsSuccessfull);
+            Assert.Null(Object.FindObjectOfType<WorkGauge_UI>());
+        }
+
+        [Fact]
+        public void StayAlert_TheWandererRunsAwayUnlessClicked()
+        {
+            StartLevel(2);
+            var stayAlert = Object.FindObjectOfType<StayAlertObjective>();
+            const string Wanderer = "Objectives/Level2/Wanderer/Character";
+            Assert.True(Player.WaitUntil(() => Player.Find(Wanderer), 5f));
+            float startX = Player.Find(Wanderer).transform.position.x;
+            Assert.True(Player.WaitUntil(() => Player.Find(Wanderer).transform.position.x > startX + 0.5f, 10f));
+
+            Player.Click(Wanderer + "/Hitbox");
+
+            Assert.True(Player.WaitUntil(() => stayAlert.IsFinished, 20f));
+            Assert.True(stayAlert.IsSuccessfull);
+        }
+
+        [Fact]
+        public void StayAlert_LeftAlone_TheWandererEscapesAndTheObjectiveFails()
+        {
+            StartLevel(2);
+            var stayAlert = Object.FindObjectOfType<StayAlertObjective>();
+
+            Assert.True(Player.WaitUntil(() => stayAlert.IsFinished, 20f));
+            Assert.False(stayAlert.IsSuccessfull);
+            Assert.Null(Player.Find("Objectives/Level2/Wanderer/Character"));
+        }
+
+        [Fact]
+        public void Cards_ShowTheFirstObjectives_AndTheDoneOneShowsCompleted()
+        {
+            StartLevel(2);
+            var bring = Player.Find("Objectives/Level2/Guest").GetComponent<BringObjectObjective>();
+            Assert.True(Player.WaitUntil(() => Player.Find(Cards + "Card1"), 5f));
+            Assert.Equal("Bring a towel to the guest.", Player.Find(Cards + "Card1/Text").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.True(Player.WaitUntil(() => Player.Find(Cards + "Card2").GetComponent<UI_Objective>() && Player.Find(Cards + "Card2/Text").GetComponent<TMPro.TextMeshProUGUI>().text != "", 5f));
+
+            Player.Click("Products/Towels");
+            Assert.True(Player.WaitUntil(() => Hero.Instance.Inventory.Contains(bring.products[0].product), 10f));
+            Player.Click("Objectives/Level2/Guest");
+            Assert.True(Player.WaitUntil(() => bring.IsFinished, 10f));
+            Player.Frame();
+
+            Assert.True(Player.Find(Cards + "Card1").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Completed"));
+            Assert.False(Player.Find(Cards + "Card2").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Completed"));
+        }
+
+        [Fact]
+        public void Stars_AreBlockedUntilTheObjectivesAreDone()
+        {
+            StartLevel(2);
+            var search = Object.FindObjectOfType<SearchObjective>();
+            Assert.True(Player.WaitUntil(() => search.balloons.Count == 1, 10f));
+            Player.Click(search.balloons[0].gameObject);
+            Assert.True(Player.WaitUntil(() => search.IsFinished, 10f));
+            AutoSingleton<ScoreSystem>.Instance.IncreaseScore(250);
+
+            Assert.True(Player.WaitUntil(() => Singleton<LevelScheduler>.Instance.Stopped, 100f));
+
+            // 300 points, but the second objective left undone holds the score at the second star.
+            Assert.Equal(2, AutoSingleton<ScoreSystem>.Instance.GetStarsReached());
         }
     }
 }

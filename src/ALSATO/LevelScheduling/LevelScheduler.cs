@@ -82,6 +82,7 @@ namespace ALSATO.LevelScheduling
             levelTime = 0;
             TotalGainedTime = 0;
             shiftRunning = true;
+            events.numberOfObjectivesSet.Invoke();
             events.startOfShift.Invoke(shiftLevel);
         }
 
@@ -103,6 +104,8 @@ namespace ALSATO.LevelScheduling
             base.Awake();
             levelTime = 0;
             TotalGainedTime = 0;
+            // Set before the scene's other objects wake, as they read it in their Awake.
+            CurrentLevel = LevelsManifest.LevelToStart ? LevelsManifest.LevelToStart : level;
             // The score system listens to the level's events from its creation on.
             _ = ScoreSystem.Instance;
             using (var events = Context(this))
@@ -140,7 +143,6 @@ namespace ALSATO.LevelScheduling
 
         IEnumerator PlayLevel()
         {
-            CurrentLevel = LevelsManifest.LevelToStart ? LevelsManifest.LevelToStart : level;
             if (!CurrentLevel)
             {
                 Debug.LogError("LevelScheduler: no level to play");
