@@ -96,6 +96,8 @@ namespace ALSATO
 
 		void OnObjectiveClicked(BaseObjective arg0)
 		{
+			if (arg0 != this)
+				return;
 			SetPointerReaction(0);
 			IsAskingToTellStory = false;
 		}

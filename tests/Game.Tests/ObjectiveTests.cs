@@ -145,5 +145,49 @@ namespace Game.Tests
             // 300 points, but the second objective left undone holds the score at the second star.
             Assert.Equal(2, AutoSingleton<ScoreSystem>.Instance.GetStarsReached());
         }
+            const string Storyteller = "Objectives/Level2/Visitor/Storyteller";
+
+        [Fact]
+        public void TellStory_AClickWhileItAsks_SendsTheHero_AndTheStoryCinematicPlays()
+        {
+            StartLevel(2);
+            int started = 0, finished = 0;
+            GameEventSystem.Events.tellStoryStarted.AddListener(() => started++);
+            GameEventSystem.Events.tellStoryFinished.AddListener(() => finished++);
+            Assert.True(Player.WaitUntil(() => Player.Find(Storyteller), 5f));
+            var story = Player.Find(Storyteller).GetComponent<TellStoryObjective>();
+            Player.Wait(1.5f);
+            // Another objective's click leaves the story's request open.
+            Player.Click(Object.FindObjectOfType<SearchObjective>().balloons[0].gameObject);
+
+            Player.Click(Storyteller);
+
+            Assert.True(Player.WaitUntil(() => started == 1, 10f));
+            Assert.Equal(UnityEngine.Playables.PlayState.Playing, Player.Find(Storyteller).GetComponent<UnityEngine.Playables.PlayableDirector>().state);
+            Assert.True(Player.WaitUntil(() => finished == 1, 10f));
+            Assert.True(story.IsFinished);
+            Assert.True(story.IsSuccessfull);
+        }
+
+        [Fact]
+        public void Composite_PlaysItsMembersInTurn_AndSucceedsWithTheLast()
+        {
+            StartLevel(2);
+            var composite = Object.FindObjectOfType<CompositeObjective>();
+            Assert.True(Player.WaitUntil(() => Player.Find(Storyteller), 5f));
+            Assert.Null(Player.Find("Objectives/Level2/Visitor/Drawer"));
+            Player.Wait(1.5f);
+            Player.Click(Storyteller);
+            Assert.True(Player.WaitUntil(() => Player.Find("Objectives/Level2/Visitor/Drawer"), 10f));
+            var drawer = Player.Find("Objectives/Level2/Visitor/Drawer").GetComponent<SearchObjective>();
+            Assert.True(Player.WaitUntil(() => drawer.balloons.Count == 1, 5f));
+            int score = AutoSingleton<ScoreSystem>.Instance.GetScore();
+
+            Player.Click(drawer.balloons[0].gameObject);
+
+            Assert.True(Player.WaitUntil(() => composite.IsFinished, 10f));
+            Assert.True(composite.IsSuccessfull);
+            Assert.Equal(score + composite.scoreForObjective, AutoSingleton<ScoreSystem>.Instance.GetScore());
+        }
     }
 }
