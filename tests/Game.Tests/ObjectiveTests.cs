@@ -189,5 +189,53 @@ namespace Game.Tests
             Assert.True(composite.IsSuccessfull);
             Assert.Equal(score + composite.scoreForObjective, AutoSingleton<ScoreSystem>.Instance.GetScore());
         }
+            const string TutorialBalloon = "Location1/BalloonManager/TutorialBalloon/TutorialBalloon(Clone)";
+
+        [Fact]
+        public void TutorialBalloon_InTheIntro_YesPlaysTheTutorial()
+        {
+            StartLevel(1);
+            Assert.True(Player.WaitUntil(() => Player.Find(TutorialBalloon), 5f));
+            Assert.Equal("Do you want to see how to serve a customer?", Player.Find(TutorialBalloon + "/Background/Text").GetComponent<TMPro.TextMeshProUGUI>().text);
+
+            Player.Click(TutorialBalloon + "/Yes");
+
+            Assert.Equal("Tutorial", CineDirectorController.Instance.Director.playableAsset.name);
+            Assert.Equal(UnityEngine.Playables.PlayState.Playing, CineDirectorController.Instance.Director.state);
+            Assert.Null(Player.Find(TutorialBalloon));
+        }
+
+        [Fact]
+        public void TutorialBalloon_NoSkipsTheTutorial_AndTheShiftStartsAfterTheIntro()
+        {
+            StartLevel(1);
+            int shifts = 0;
+            GameEventSystem.Events.startOfShift.AddListener(l => shifts++);
+            Assert.True(Player.WaitUntil(() => Player.Find(TutorialBalloon), 5f));
+
+            Player.Click(TutorialBalloon + "/No");
+
+            Assert.Null(Player.Find(TutorialBalloon));
+            Assert.Equal("Intro", CineDirectorController.Instance.Director.playableAsset.name);
+            Assert.True(Player.WaitUntil(() => shifts == 1, 5f));
+        }
+
+        [Fact]
+        public void TutorialHint_PointsAtTheBell_AndAClickOnTheBellClosesIt()
+        {
+            StartLevel(1);
+            TutorialGameButton requested = null;
+            GameEventSystem.Events.tutorialHintRequested.AddListener(b => requested = b as TutorialGameButton);
+            Assert.True(Player.WaitUntil(() => Player.Find(TutorialBalloon), 5f));
+            Player.Click(TutorialBalloon + "/Yes");
+            const string Hint = "Location1/BalloonManager/TutorialHintBalloon/TutorialHintBalloon(Clone)";
+            Assert.True(Player.WaitUntil(() => requested, 5f));
+            Assert.Equal("Bell", requested.name);
+            Assert.Equal("Tap the bell.", Player.Find(Hint + "/Background/Text").GetComponent<TMPro.TextMeshProUGUI>().text);
+
+            Player.Click("Objectives/Level1/Bell");
+
+            Assert.Null(Player.Find(Hint));
+        }
     }
 }
