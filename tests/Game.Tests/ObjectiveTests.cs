@@ -116,9 +116,10 @@ namespace Game.Tests
         {
             StartLevel(2);
             var bring = Player.Find("Objectives/Level2/Guest").GetComponent<BringObjectObjective>();
-            Assert.True(Player.WaitUntil(() => Player.Find(Cards + "Card1"), 5f));
-            Assert.Equal("Bring a towel to the guest.", Player.Find(Cards + "Card1/Text").GetComponent<TMPro.TextMeshProUGUI>().text);
-            Assert.True(Player.WaitUntil(() => Player.Find(Cards + "Card2").GetComponent<UI_Objective>() && Player.Find(Cards + "Card2/Text").GetComponent<TMPro.TextMeshProUGUI>().text != "", 5f));
+            Assert.True(Player.WaitUntil(() => Player.Find(Cards + "Card1/Text")?.GetComponent<TMPro.TextMeshProUGUI>().text == "Bring a towel to the guest.", 5f));
+            Assert.Equal("Don't let the wanderer slip away.", Player.Find(Cards + "Card2/Text").GetComponent<TMPro.TextMeshProUGUI>().text);
+            // The card closes after its time on screen, sending its particle to the objective.
+            Assert.True(Player.WaitUntil(() => Player.Find(Cards + "Card1").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Closed"), 8f));
 
             Player.Click("Products/Towels");
             Assert.True(Player.WaitUntil(() => Hero.Instance.Inventory.Contains(bring.products[0].product), 10f));

@@ -82,7 +82,6 @@ namespace ALSATO.LevelScheduling
             levelTime = 0;
             TotalGainedTime = 0;
             shiftRunning = true;
-            events.numberOfObjectivesSet.Invoke();
             events.startOfShift.Invoke(shiftLevel);
         }
 
@@ -150,6 +149,7 @@ namespace ALSATO.LevelScheduling
             }
             if (CurrentLevel.location) Shop.LoadAndApplyLocationPurchases(CurrentLevel.location.name);
             Events.levelLoaded.Invoke(CurrentLevel);
+            Events.numberOfObjectivesSet.Invoke();
             using (var steps = LevelStepsContainer.CreateStepInstances(this, CurrentLevel))
             {
                 Events.levelReady.Invoke(CurrentLevel);
