@@ -53,11 +53,13 @@ namespace Game.Tests
             StartLevel(2);
             var bring = Player.Find("Objectives/Level2/Guest").GetComponent<BringObjectObjective>();
             Assert.True(Player.WaitUntil(() => Player.Find("Location1/BalloonManager/ServiceBalloon/ServiceBalloon(Clone)"), 5f));
+            Animator balloon = Player.Find("Location1/BalloonManager/ServiceBalloon/ServiceBalloon(Clone)").GetComponent<Animator>();
             int mistakes = 0;
             GameEventSystem.Events.heroMistake.AddListener(c => mistakes++);
 
             Player.Click("Objectives/Level2/Guest");
             Assert.True(Player.WaitUntil(() => mistakes == 1, 10f));
+            Assert.True(balloon.GetCurrentAnimatorStateInfo(0).IsName("Mistake"));
             Assert.False(bring.IsFinished);
 
             Player.Click("Products/Towels");
