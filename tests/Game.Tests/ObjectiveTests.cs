@@ -11,7 +11,7 @@ namespace Game.Tests
         // Starts a level as the world map's Play button does, from the main scene.
         const string PushBalloon = "Location1/BalloonManager/ObjectiveBalloon/ObjectiveBalloon(Clone)";
 
-        const string Gauge = "MainCanvas/ObjectiveGauge(Clone)";
+        const string Cards = "GameBar/Objectives/";
 
         [Fact]
         public void PushObjective_AsksAfterTheShiftStarts_AClickSendsTheHero_TheCrateMoves_TheScoreRises()
@@ -23,15 +23,16 @@ namespace Game.Tests
             float startX = crate.position.x;
             int score = AutoSingleton<ScoreSystem>.Instance.GetScore();
 
-            Player.Click(PushBalloon);
+            GameObject balloon = Player.Find(PushBalloon);
+            Player.Click(balloon);
 
             Assert.True(Player.WaitUntil(() => push.IsFinished, 20f));
             Assert.True(push.IsSuccessfull);
-            Assert.Null(Player.Find(PushBalloon));
+            Assert.False(balloon && balloon.activeInHierarchy);
             Assert.True(crate.position.x < startX - 1.5f);
             Assert.Equal(score + push.scoreForObjective, AutoSingleton<ScoreSystem>.Instance.GetScore());
-            Assert.Equal(1f, Player.Find(Gauge + "/Fill").GetComponent<UnityEngine.UI.Image>().fillAmount);
-            Assert.NotNull(Player.Find(Gauge + "/Success"));
+            Assert.Equal(1f, push.gauge.transform.Find("Fill").GetComponent<UnityEngine.UI.Image>().fillAmount);
+            Assert.True(push.gauge.transform.Find("Success").gameObject.activeSelf);
         }
 
         [Fact]
@@ -40,11 +41,204 @@ namespace Game.Tests
             StartLevel(2);
             Assert.True(Player.WaitUntil(() => Player.Find(PushBalloon), 20f));
             var push = Object.FindObjectOfType<PushObjective>();
-            Assert.NotNull(Player.Find(Gauge));
+            Assert.True(push.gauge.gameObject.activeInHierarchy);
 
             Assert.True(Player.WaitUntil(() => push.IsFinished, 100f));
             Assert.False(push.IsSuccessfull);
-            Assert.NotNull(Player.Find(Gauge + "/Failure"));
+            Assert.True(push.gauge.transform.Find("Failure").gameObject.activeSelf);
+        }
+            [Fact]
+        public void BringObject_WithoutTheTowelIsAMistake_WithItTheGuestIsServed()
+        {
+            StartLevel(2);
+            var bring = Player.Find("Objectives/Level2/Guest").GetComponent<BringObjectObjective>();
+            Assert.True(Player.WaitUntil(() => Player.Find("Location1/BalloonManager/ServiceBalloon/ServiceBalloon(Clone)"), 5f));
+            Animator balloon = Player.Find("Location1/BalloonManager/ServiceBalloon/ServiceBalloon(Clone)").GetComponent<Animator>();
+            int mistakes = 0;
+            GameEventSystem.Events.heroMistake.AddListener(c => mistakes++);
+
+            Player.Click("Objectives/Level2/Guest");
+            Assert.True(Player.WaitUntil(() => mistakes == 1, 10f));
+            Assert.True(balloon.GetCurrentAnimatorStateInfo(0).IsName("Mistake"));
+            Assert.False(bring.IsFinished);
+
+            Player.Click("Products/Towels");
+            Assert.True(Player.WaitUntil(() => Hero.Instance.Inventory.Contains(bring.products[0].product), 10f));
+            Player.Click("Objectives/Level2/Guest");
+
+            Assert.True(Player.WaitUntil(() => bring.IsFinished, 10f));
+            Assert.True(bring.IsSuccessfull);
+            Assert.False(Hero.Instance.Inventory.Contains(bring.products[0].product));
+        }
+
+        [Fact]
+        public void Search_ItsBalloonSendsTheHero_TheWorkGaugeFills_TheObjectiveSucceeds()
+        {
+            StartLevel(2);
+            var search = Object.FindObjectOfType<SearchObjective>();
+            Assert.True(Player.WaitUntil(() => search.balloons.Count == 1, 10f));
+
+            Player.Click(search.balloons[0].gameObject);
+
+            Assert.True(Player.WaitUntil(() => Object.FindObjectOfType<WorkGauge_UI>(), 10f));
+            Assert.True(Player.WaitUntil(() => search.IsFinished, 10f));
+            Assert.True(search.IsSuccessfull);
+            Assert.Null(Object.FindObjectOfType<WorkGauge_UI>());
+        }
+
+        [Fact]
+        public void StayAlert_TheWandererRunsAwayUnlessClicked()
+        {
+            StartLevel(2);
+            var stayAlert = Object.FindObjectOfType<StayAlertObjective>();
+            const string Wanderer = "Objectives/Level2/Wanderer/Character";
+            Assert.True(Player.WaitUntil(() => Player.Find(Wanderer), 5f));
+            float startX = Player.Find(Wanderer).transform.position.x;
+            Assert.True(Player.WaitUntil(() => Player.Find(Wanderer).transform.position.x > startX + 0.5f, 10f));
+
+            Player.Click(Wanderer + "/Hitbox");
+
+            Assert.True(Player.WaitUntil(() => stayAlert.IsFinished, 20f));
+            Assert.True(stayAlert.IsSuccessfull);
+        }
+
+        [Fact]
+        public void StayAlert_LeftAlone_TheWandererEscapesAndTheObjectiveFails()
+        {
+            StartLevel(2);
+            var stayAlert = Object.FindObjectOfType<StayAlertObjective>();
+
+            Assert.True(Player.WaitUntil(() => stayAlert.IsFinished, 20f));
+            Assert.False(stayAlert.IsSuccessfull);
+            Assert.Null(Player.Find("Objectives/Level2/Wanderer/Character"));
+        }
+
+        [Fact]
+        public void Cards_ShowTheFirstObjectives_AndTheDoneOneShowsCompleted()
+        {
+            StartLevel(2);
+            var bring = Player.Find("Objectives/Level2/Guest").GetComponent<BringObjectObjective>();
+            Assert.True(Player.WaitUntil(() => Player.Find(Cards + "Card1/Text")?.GetComponent<TMPro.TextMeshProUGUI>().text == "Bring a towel to the guest.", 5f));
+            Assert.Equal("Don't let the wanderer slip away.", Player.Find(Cards + "Card2/Text").GetComponent<TMPro.TextMeshProUGUI>().text);
+            // The card closes after its time on screen, sending its particle to the objective.
+            Assert.True(Player.WaitUntil(() => Player.Find(Cards + "Card1").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Closed"), 8f));
+
+            Player.Click("Products/Towels");
+            Assert.True(Player.WaitUntil(() => Hero.Instance.Inventory.Contains(bring.products[0].product), 10f));
+            Player.Click("Objectives/Level2/Guest");
+            Assert.True(Player.WaitUntil(() => bring.IsFinished, 10f));
+            Player.Frame();
+
+            Assert.True(Player.Find(Cards + "Card1").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Completed"));
+            Assert.False(Player.Find(Cards + "Card2").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Completed"));
+        }
+
+        [Fact]
+        public void Stars_AreBlockedUntilTheObjectivesAreDone()
+        {
+            StartLevel(2);
+            var search = Object.FindObjectOfType<SearchObjective>();
+            Assert.True(Player.WaitUntil(() => search.balloons.Count == 1, 10f));
+            Player.Click(search.balloons[0].gameObject);
+            Assert.True(Player.WaitUntil(() => search.IsFinished, 10f));
+            AutoSingleton<ScoreSystem>.Instance.IncreaseScore(250);
+
+            Assert.True(Player.WaitUntil(() => Singleton<LevelScheduler>.Instance.Stopped, 100f));
+
+            // 300 points, but the second objective left undone holds the score at the second star.
+            Assert.Equal(2, AutoSingleton<ScoreSystem>.Instance.GetStarsReached());
+        }
+            const string Storyteller = "Objectives/Level2/Visitor/Storyteller";
+
+        [Fact]
+        public void TellStory_AClickWhileItAsks_SendsTheHero_AndTheStoryCinematicPlays()
+        {
+            StartLevel(2);
+            int started = 0, finished = 0;
+            GameEventSystem.Events.tellStoryStarted.AddListener(() => started++);
+            GameEventSystem.Events.tellStoryFinished.AddListener(() => finished++);
+            Assert.True(Player.WaitUntil(() => Player.Find(Storyteller), 5f));
+            var story = Player.Find(Storyteller).GetComponent<TellStoryObjective>();
+            Player.Wait(1.5f);
+            // Another objective's click leaves the story's request open.
+            Player.Click(Object.FindObjectOfType<SearchObjective>().balloons[0].gameObject);
+
+            Player.Click(Storyteller);
+
+            Assert.True(Player.WaitUntil(() => started == 1, 10f));
+            Assert.Equal(UnityEngine.Playables.PlayState.Playing, Player.Find(Storyteller).GetComponent<UnityEngine.Playables.PlayableDirector>().state);
+            Assert.True(Player.WaitUntil(() => finished == 1, 10f));
+            Assert.True(story.IsFinished);
+            Assert.True(story.IsSuccessfull);
+        }
+
+        [Fact]
+        public void Composite_PlaysItsMembersInTurn_AndSucceedsWithTheLast()
+        {
+            StartLevel(2);
+            var composite = Object.FindObjectOfType<CompositeObjective>();
+            Assert.True(Player.WaitUntil(() => Player.Find(Storyteller), 5f));
+            Assert.Null(Player.Find("Objectives/Level2/Visitor/Drawer"));
+            Player.Wait(1.5f);
+            Player.Click(Storyteller);
+            Assert.True(Player.WaitUntil(() => Player.Find("Objectives/Level2/Visitor/Drawer"), 10f));
+            var drawer = Player.Find("Objectives/Level2/Visitor/Drawer").GetComponent<SearchObjective>();
+            Assert.True(Player.WaitUntil(() => drawer.balloons.Count == 1, 5f));
+            int score = AutoSingleton<ScoreSystem>.Instance.GetScore();
+
+            Player.Click(drawer.balloons[0].gameObject);
+
+            Assert.True(Player.WaitUntil(() => composite.IsFinished, 10f));
+            Assert.True(composite.IsSuccessfull);
+            Assert.Equal(score + composite.scoreForObjective, AutoSingleton<ScoreSystem>.Instance.GetScore());
+        }
+            const string TutorialBalloon = "Location1/BalloonManager/TutorialBalloon/TutorialBalloon(Clone)";
+
+        [Fact]
+        public void TutorialBalloon_InTheIntro_YesPlaysTheTutorial()
+        {
+            StartLevel(1);
+            Assert.True(Player.WaitUntil(() => Player.Find(TutorialBalloon), 5f));
+            Assert.Equal("Do you want to see how to serve a customer?", Player.Find(TutorialBalloon + "/Background/Text").GetComponent<TMPro.TextMeshProUGUI>().text);
+
+            Player.Click(TutorialBalloon + "/Yes");
+
+            Assert.Equal("Tutorial", CineDirectorController.Instance.Director.playableAsset.name);
+            Assert.Equal(UnityEngine.Playables.PlayState.Playing, CineDirectorController.Instance.Director.state);
+            Assert.Null(Player.Find(TutorialBalloon));
+        }
+
+        [Fact]
+        public void TutorialBalloon_NoSkipsTheTutorial_AndTheShiftStartsAfterTheIntro()
+        {
+            StartLevel(1);
+            int shifts = 0;
+            GameEventSystem.Events.startOfShift.AddListener(l => shifts++);
+            Assert.True(Player.WaitUntil(() => Player.Find(TutorialBalloon), 5f));
+
+            Player.Click(TutorialBalloon + "/No");
+
+            Assert.Null(Player.Find(TutorialBalloon));
+            Assert.Equal("Intro", CineDirectorController.Instance.Director.playableAsset.name);
+            Assert.True(Player.WaitUntil(() => shifts == 1, 5f));
+        }
+
+        [Fact]
+        public void TutorialHint_PointsAtTheBell_AndAClickOnTheBellClosesIt()
+        {
+            StartLevel(1);
+            TutorialGameButton requested = null;
+            GameEventSystem.Events.tutorialHintRequested.AddListener(b => requested = b as TutorialGameButton);
+            Assert.True(Player.WaitUntil(() => Player.Find(TutorialBalloon), 5f));
+            Player.Click(TutorialBalloon + "/Yes");
+            const string Hint = "Location1/BalloonManager/TutorialHintBalloon/TutorialHintBalloon(Clone)";
+            Assert.True(Player.WaitUntil(() => requested, 5f));
+            Assert.Equal("Bell", requested.name);
+            Assert.Equal("Tap the bell.", Player.Find(Hint + "/Background/Text").GetComponent<TMPro.TextMeshProUGUI>().text);
+
+            Player.Click("Objectives/Level1/Bell");
+
+            Assert.Null(Player.Find(Hint));
         }
     }
 }

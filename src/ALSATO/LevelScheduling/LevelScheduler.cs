@@ -103,6 +103,8 @@ namespace ALSATO.LevelScheduling
             base.Awake();
             levelTime = 0;
             TotalGainedTime = 0;
+            // Set before the scene's other objects wake, as they read it in their Awake.
+            CurrentLevel = LevelsManifest.LevelToStart ? LevelsManifest.LevelToStart : level;
             // The score system listens to the level's events from its creation on.
             _ = ScoreSystem.Instance;
             using (var events = Context(this))
@@ -141,7 +143,6 @@ namespace ALSATO.LevelScheduling
 
         IEnumerator PlayLevel()
         {
-            CurrentLevel = LevelsManifest.LevelToStart ? LevelsManifest.LevelToStart : level;
             if (!CurrentLevel)
             {
                 Debug.LogError("LevelScheduler: no level to play");
@@ -149,6 +150,7 @@ namespace ALSATO.LevelScheduling
             }
             if (CurrentLevel.location) Shop.LoadAndApplyLocationPurchases(CurrentLevel.location.name);
             Events.levelLoaded.Invoke(CurrentLevel);
+            Events.numberOfObjectivesSet.Invoke();
             using (var steps = LevelStepsContainer.CreateStepInstances(this, CurrentLevel))
             {
                 Events.levelReady.Invoke(CurrentLevel);
