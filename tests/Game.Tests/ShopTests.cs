@@ -193,31 +193,69 @@ namespace Game.Tests
             Assert.True(Find<Animator>("Tray").GetCurrentAnimatorStateInfo(0).IsName("InventoryFull"));
         }
         [Fact]
-        public void AnEmptyItemPointsTheHintArrowAtItsRestock_FromLevel3()
+        public void TheHintArrowPointsAtTheStationAsked_TheProductAsked_ThenTheRestockOfAnEmptyItem_FromLevel3()
         {
             StartLevel(3, true);
             var arrow = Find<SpriteRenderer>("Products/HintManager/Arrow");
+            Transform hint = Player.Find("Products/HintManager").transform;
+            Assert.True(Player.WaitUntil(() => CustomerAsking("TowelRequest") && CustomerAsking("TowelRequest").Character.Balloon, 60f));
+            Customer customer = CustomerAsking("TowelRequest");
+            Player.Wait(4f);
+            Assert.True(arrow.enabled);
+            Assert.Equal(2.5f, hint.position.x, 1); // the free bathtub that a customer asks for
+
+            Serve(CustomerAsking("Bath"), "Bathtub", false);
+            Serve(customer, "MassageTable", false);
+            Player.Wait(1f);
+            Assert.False(arrow.enabled);
+            Player.Wait(3f);
+            Assert.True(arrow.enabled);
+            Assert.Equal(-2.5f, hint.position.x, 1); // the towels asked at the massage table
+
             Work("Products/Towels");
+            Assert.False(arrow.enabled); // the hero holds the towel
             Work("Products/Towels");
             Player.Wait(1.5f);
             Assert.True(arrow.enabled);
-            Assert.Equal(8f, Player.Find("Products/HintManager").transform.position.x, 1);
+            Assert.Equal(8f, hint.position.x, 1);
         }
 
+        // Two served customers wait at the till; two clicks on it check them out in a row.
         [Fact]
-        public void TwoCheckoutsInARowScoreTheCheckoutCombo()
+        public void TwoCheckoutsInARowAtTheTillScoreTheCheckoutCombo()
         {
             var streaks = new System.Collections.Generic.List<int>();
             GameEventSystem.Events.stationaryCheckoutComboEvent.AddListener(d => streaks.Add(d.checkoutStreak), this);
             StartLevel(2, true);
-            Player.WaitUntil(() => CustomerSpawner.Instance.activeCustomers.Count == 2);
-            Customer first = CustomerSpawner.Instance.activeCustomers[0], second = CustomerSpawner.Instance.activeCustomers[1];
-            first.CheckOut();
+            Player.WaitUntil(() => CustomerAsking("Massage") && CustomerAsking("Massage").Character.Balloon);
+            Customer first = CustomerAsking("Massage");
+            Serve(first, "MassageTable");
+            Player.WaitUntil(() => CustomerAsking("Bath") && CustomerAsking("Bath").Character.Balloon);
+            Customer second = CustomerAsking("Bath");
+            Serve(second, "Bathtub");
+
+            Player.Click("Location1/Till");
+            Assert.True(Player.WaitUntil(() => first.GetCurrentStateType() != typeof(ALSATO.States.AskForCheckoutState)));
             Assert.Empty(streaks);
             int score = ScoreSystem.Instance.GetScore(), hearts = second.mood.GetCurrentMood();
-            second.CheckOut();
+            Player.Click("Location1/Till");
+            Assert.True(Player.WaitUntil(() => streaks.Count > 0));
             Assert.Equal(new[] { 2 }, streaks);
             Assert.Equal(score + 10 * hearts + 10, ScoreSystem.Instance.GetScore());
+        }
+
+        // Sends a customer to its station as a player does, and serves it there: it then waits at the till.
+        static void Serve(Customer customer, string station, bool work = true)
+        {
+            Player.Wait(1f);
+            Player.Click(customer.Character.Balloon.gameObject);
+            Player.Click("Location1/" + station);
+            Assert.True(Player.WaitUntil(customer.IsAskingForService));
+            if (work)
+            {
+                Player.Click("Location1/" + station);
+                Assert.True(Player.WaitUntil(() => customer.GetCurrentStateType() == typeof(ALSATO.States.AskForCheckoutState)));
+            }
         }
     }
 }
