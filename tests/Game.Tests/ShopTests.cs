@@ -116,7 +116,7 @@ namespace Game.Tests
             CustomerSpawner.Instance.activeCustomers.FirstOrDefault(c => c.currentOrder != null && c.currentOrder.service.name == service);
 
         [Fact]
-        public void AProductFliesToTheTray_IsServedAtTheStation()
+        public void AProductFliesToTheTray_IsServedAtTheStation_OnlyOnceHeld()
         {
             StartLevel(2, true);
             Assert.Equal(3, Player.Find("Tray/Slots").transform.childCount);
@@ -128,7 +128,9 @@ namespace Game.Tests
             Player.Click(customer.Character.Balloon.gameObject);
             Player.Click("Location1/MassageTable");
             Assert.True(Player.WaitUntil(customer.IsAskingForService));
-            Player.Wait(1f);
+            Player.Click("Location1/MassageTable"); // no towel yet: the request is not served
+            Player.Wait(2f);
+            Assert.True(customer.IsAskingForService());
 
             Player.Click("Products/Towels");
             Assert.True(Inventory.GetSlotAt(0).IsReserved());
@@ -185,8 +187,10 @@ namespace Game.Tests
             Work("Products/Towels");
             Assert.Equal(0, Find<ProductButton>("Products/Towels").CurrentQuantity);
             Assert.Equal("", Find<TMPro.TextMeshPro>("Products/Towels/Stock").text);
+            Assert.Equal("stock_empty", Find<SpriteRenderer>("Products/Towels/Stock").sprite.name);
             Work("Products/Cupboard");
             Assert.Equal(2, Find<ProductButton>("Products/Towels").CurrentQuantity);
+            Assert.Equal(("2", "stock_filled"), (Find<TMPro.TextMeshPro>("Products/Towels/Stock").text, Find<SpriteRenderer>("Products/Towels/Stock").sprite.name));
 
             Player.Click("Products/Soap");
             Assert.Single(full);
