@@ -180,6 +180,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void BackFromALevel_TheMapShowsItsMenuOnlyButtons()
+        {
+            StartAndPlay();
+            Player.Click("Day1");
+            Player.Click("Level Level1 popup/PlayOnly/Play");
+            Player.Wait(0.5f);
+            Assert.True(ALSATO.LevelScheduling.LevelScheduler.Instance);
+            LevelsManifest.LoadWorldMap();
+            Player.Wait(0.5f);
+            Assert.True(Active("WorldMapCanvas/MainMenuButton") && Active("WorldMapCanvas/PlayIntroButton"));
+        }
+
+        [Fact]
         public void WinLevelCheat_WinsTheLevelOnTheMapAndUnlocksTheNext_SecondVisitKeepsItUnlocked()
         {
             StartAndPlay();
