@@ -161,19 +161,27 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void GameServedToACustomer_RaisesItsMoodByTheHeartsLeft()
+        public void Level3sAnalysisCustomer_SeatedAndServed_OpensChromatographyWithItsTutorial_WonItRaisesTheMood()
         {
-            var customer = new GameObject("Customer").AddComponent<Customer>();
-            customer.mood.Init(customer);
-            var service = ScriptableObject.CreateInstance<HeroService>();
-            service.resultGame = Game("Chromatography");
-            Assert.Equal(2 + 3, service.GetMaxMoodGain());
-            new StartGameWithClient { customer = customer, gameToStart = service.resultGame }.Execute();
-            Player.Frame();
+            StartLevel(3);
+            Player.WaitUntil(() => CustomerSpawner.Instance.activeCustomers.Count == 2);
+            Customer customer = CustomerSpawner.Instance.activeCustomers[1];
+            Assert.Equal("Analysis", customer.currentOrder.service.name);
+            Player.WaitUntil(() => customer.Character.HasBalloon());
+            Player.Click(customer.Character.GetBalloon().gameObject);
+            Player.Click("Location1/MassageTable");
+            Player.WaitUntil(customer.IsAskingForService);
+            Assert.True(Player.WaitUntil(() => customer.mood.GetCurrentMood() == 1)); // left waiting: no quick-service heart
+            int moodAtEnd = 0;
+            GameEventSystem.Events.miniGameFinished.AddListener(g => moodAtEnd = customer.mood.GetCurrentMood(), this);
+            Player.Click("Location1/MassageTable");
+            Assert.True(Player.WaitUntil(() => Player.Find(Chroma + "/TutorialPosition/MinigameTutorial(Clone)")));
+            Player.Wait(1f);
             SolveChromatography();
             Player.Wait(1f);
-            Assert.Equal("finished Chromatography 3", events[3]);
-            Assert.Equal(5, customer.mood.GetCurrentMood());
+            Assert.Null(Player.Find(Chroma));
+            Assert.Contains("finished Chromatography 3", events);
+            Assert.Equal(1 + 3, moodAtEnd);
         }
 
         [Fact]
