@@ -91,7 +91,6 @@ namespace ALSATO
         public void ValidateCurrentOrder()
         {
             orderIndex++;
-            GameEventSystem.Events.onCustomerOrderChanged.Invoke(this);
             Character.CloseBalloon();
             if (currentOrder != null)
             {
@@ -106,6 +105,7 @@ namespace ALSATO
             {
                 Leave();
             }
+            GameEventSystem.Events.onCustomerOrderChanged.Invoke(this);
         }
 
         // Paid at the till with its hearts.
