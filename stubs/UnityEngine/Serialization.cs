@@ -145,7 +145,7 @@ namespace UnityEngine
             }
         }
 
-        // Unity never leaves a serialized array or list null: one missing from the data reads as empty, in the
+        // Unity never leaves a serialized array, list or event null: one missing from the data reads as empty, in the
         // object and in the plain values it holds.
         internal static void FillMissingCollections(object o, int depth = 0)
         {
@@ -156,6 +156,10 @@ namespace UnityEngine
                 if (v == null && (t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)))
                 {
                     f.SetValue(o, NewCollection(t, new object[0]));
+                }
+                else if (v == null && typeof(Events.UnityEventBase).IsAssignableFrom(t) && !t.IsAbstract)
+                {
+                    f.SetValue(o, New(t));
                 }
                 else if (v != null && depth < 7 && !t.IsPrimitive && !t.IsEnum && !t.IsArray && t != typeof(string) && !(v is Object) && !(v is IList))
                 {
