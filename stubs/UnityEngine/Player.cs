@@ -403,6 +403,7 @@ namespace UnityEngine
             Invokes.Clear();
             foreach (Object a in liveAssets.ToArray())
             {
+                Messages.Send(a, "OnDisable"); // unloaded as the program ends
                 a.destroyed = true;
             }
             liveAssets.Clear();

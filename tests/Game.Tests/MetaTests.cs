@@ -194,6 +194,46 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheOtherPerksReachTheLevel_ZeusCharges_PoseidonPatience_HeraPace_DemeterExtraOrders_DionysusRestockScore()
+        {
+            foreach (string god in new[] { "Zeus", "Poseidon", "Hera", "Dionysus" })
+            {
+                PlayerData.SaveInt(god + "PerkLevel", 1);
+            }
+            PlayerData.SaveInt("DemeterPerkLevel", 3); // three customers, one in each third of the schedule
+            var extra = new System.Collections.Generic.List<Service>();
+            StartLevel(3);
+            Events.onSetCustomerParameters.AddListener(c => extra.AddRange(c.Parameters.orderList.Select(o => o.service).Where(s => s.specialQuickService)), this);
+            Assert.True(Player.WaitUntil(() => CustomerSpawner.Instance.activeCustomers.Count == 1));
+
+            var massage = Resources.Load<Service>("Scenes/Location1/Services/Massage");
+            StationParameters table = Player.Find("Location1/MassageTable").GetComponent<Station>().parameters;
+            Assert.Equal(8000 + 2000, table.customerMoodDroppingDuration);
+            Assert.Equal(4000 + 2000, table.services[0].quickServiceTime);
+            Assert.Equal((int) (2000 * 0.9f), table.services[0].customerWorkAnimation.duration);
+            Assert.Equal(2000, massage.customerWorkAnimation.duration);
+
+            Assert.True(Player.WaitUntil(() => extra.Count > 0, 12f)); // the first three customers take the seats
+            Assert.All(extra, s => Assert.Equal(5000, s.quickServiceTime));
+
+            foreach (string button in new[] { "Towels", "Towels", "Cupboard" })
+            {
+                int score = ScoreSystem.Instance.GetScore();
+                bool done = false;
+                Events.workFinished.AddListener(b => done |= b.name == button, this);
+                Player.Click("Products/" + button);
+                Assert.True(Player.WaitUntil(() => done));
+                Assert.Equal(button == "Cupboard" ? 10 : 0, ScoreSystem.Instance.GetScore() - score);
+            }
+
+            int created = 0;
+            Events.createCustomer.AddListener(_ => created++, this);
+            Player.Click("GameBar/CreateCustomer");
+            Player.Click("GameBar/CreateCustomer");
+            Assert.Equal(1, created);
+        }
+
+        [Fact]
         public void AchievementsCountTheirEvents_ACompletedOnesRewardAddsArtefactsOnceAndGreysOut()
         {
             OpenWorldMap();
