@@ -56,5 +56,22 @@ namespace Game.Tests
             Assert.Equal("frame_0 frame_1 frame_2 frame_0 frame_1 ", frames);
             Assert.Equal("frame_0", image.sprite.name);
         }
+
+        [Fact]
+        public void RJTopBar_StartsTheTimerWhenItsGameBegins_AfterItsOpening()
+        {
+            OpenMainFrameWithoutMenu();
+            Resources.Load<ALSATO.MiniGame>("MiniGames/ObjectAnalyze/ObjectAnalyze").Tutorial = false;
+            ALSATO.CheatManager.Run("CheatLaunchMiniGame", "ObjectAnalyze");
+            Player.Frame();
+            var window = Object.FindObjectOfType<ALSATO.MiniGames.MiniGameWindow>();
+            int left = window.GetTimeLeft();
+            Player.Wait(0.3f);
+            Assert.False(window.topBar.beginMinigame);
+            Assert.Equal(left, window.GetTimeLeft());
+            Player.Wait(0.5f);
+            Assert.True(window.topBar.hasInit);
+            Assert.InRange(window.GetTimeLeft(), left - 400, left - 200);
+        }
     }
 }

@@ -235,7 +235,7 @@ namespace Game.Tests
         {
             const string window = "MiniGameCanvas/ObjectAnalyzeWindow(Clone)";
             CheatManager.Run("CheatLaunchMiniGame", "ObjectAnalyze");
-            Player.Wait(0.1f);
+            Player.Wait(0.6f); // the top bar's opening begins the game
             // The glass sits above the finger; the zoomed object moves against it, so a clue shows at half its offset.
             Assert.True(Player.Drag(window + "/Glass", new Vector2(1110, 540)));
             Player.Wait(2f);
