@@ -1,3 +1,4 @@
+using System.Linq;
 using ALSATO;
 using ELRENOR;
 using UnityEngine;
@@ -39,6 +40,19 @@ namespace Game.Tests
             Assert.Single(second.GetComponentsInChildren<HeadGroup>());
         }
     
+        [Fact]
+        public void ThePersistentCustomerOfLevel2_ComesBackTheSame()
+        {
+            var woken = new System.Collections.Generic.List<(Customer, string)>();
+            GameEventSystem.Events.onSetCustomerParameters.AddListener(c => woken.Add((c, c.transform.Find("Body").GetComponent<SkinnedMeshRenderer>().sharedMesh.name)), this);
+            StartLevel(2);
+            Assert.True(Player.WaitUntil(() => woken.Count(w => w.Item1 is PersistentCustomer) == 2, 70f)); // fed up, it went back to its spot
+            var regular = woken.Where(w => w.Item1 is PersistentCustomer).ToArray();
+            Assert.Same(regular[0].Item1, regular[1].Item1);
+            Assert.Equal(("regular_body", "regular_body"), (regular[0].Item2, regular[1].Item2));
+            GameEventSystem.UnregisterFromAllEvents(this);
+        }
+
         [Fact]
         public void Face_FollowsTheMood_AndBlinks_TintingItsOwnMaterialOnly()
         {
