@@ -54,6 +54,31 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WalkersOfALevel_KeepTheDepthOfTheFloorUnderThem_TheNearerDrawnOverTheFarther()
+        {
+            StartLevel(2);
+            Player.Click("Products/Towels");
+            var last = new System.Collections.Generic.Dictionary<CharacterBehaviour, Vector3>();
+            int steps = 0;
+            for (int frame = 0; frame < 300; frame++)
+            {
+                Player.Frame();
+                foreach (CharacterBehaviour walker in Object.FindObjectsOfType<CharacterBehaviour>())
+                {
+                    Vector3 p = walker.transform.position;
+                    if (last.TryGetValue(walker, out Vector3 before) && before != p)
+                    {
+                        steps++;
+                        Assert.Equal(PlaneProj.Instance.ScreenToWorld(p).z, p.z, 3); // farther up the screen, deeper
+                        Assert.True((p.y - before.y) * (PlaneProj.Instance.GetSortingOrder(p.z) - PlaneProj.Instance.GetSortingOrder(before.z)) <= 0);
+                    }
+                    last[walker] = p;
+                }
+            }
+            Assert.True(steps > 30, steps.ToString());
+        }
+
+        [Fact]
         public void Face_FollowsTheMood_AndBlinks_TintingItsOwnMaterialOnly()
         {
             Character character = Builder.Build(Vector3.zero);
