@@ -54,9 +54,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void WalkersOfALevel_KeepTheDepthOfTheFloorUnderThem_TheNearerDrawnOverTheFarther()
+        public void WalkersOfALevel_StayOnTheWalkableFloor_AtItsDepth_TheNearerDrawnOverTheFarther()
         {
             StartLevel(2);
+            var floor = Player.Find("Navmesh/Floor").GetComponent<ProjectedNavmesh>();
             Player.Click("Products/Towels");
             var last = new System.Collections.Generic.Dictionary<CharacterBehaviour, Vector3>();
             int steps = 0;
@@ -70,6 +71,7 @@ namespace Game.Tests
                     {
                         steps++;
                         Assert.Equal(PlaneProj.Instance.ScreenToWorld(p).z, p.z, 3); // farther up the screen, deeper
+                        Assert.True(floor.IsUnder(p));
                         Assert.True((p.y - before.y) * (PlaneProj.Instance.GetSortingOrder(p.z) - PlaneProj.Instance.GetSortingOrder(before.z)) <= 0);
                     }
                     last[walker] = p;
@@ -195,8 +197,8 @@ namespace Game.Tests
 
             Assert.True(floor.IsUnder(new Vector2(-9, -3)));
             Assert.True(floor.IsUnder(new Vector2(0, 0)));
-            Assert.False(floor.IsUnder(new Vector2(0, 2)));
-            Assert.True(counter.IsUnder(new Vector2(0, 2)));
+            Assert.False(floor.IsUnder(new Vector2(0, 2.7f)));
+            Assert.True(counter.IsUnder(new Vector2(0, 2.7f)));
             Assert.False(floor.IsUnder(new Vector2(11, 0)));
         }
     }
