@@ -1,3 +1,4 @@
+using System.Linq;
 using ALSATO;
 using ELRENOR;
 using UnityEngine;
@@ -39,6 +40,46 @@ namespace Game.Tests
             Assert.Single(second.GetComponentsInChildren<HeadGroup>());
         }
     
+        [Fact]
+        public void ThePersistentCustomerOfLevel2_ComesBackTheSame()
+        {
+            var woken = new System.Collections.Generic.List<(Customer, string)>();
+            GameEventSystem.Events.onSetCustomerParameters.AddListener(c => woken.Add((c, c.transform.Find("Body").GetComponent<SkinnedMeshRenderer>().sharedMesh.name)), this);
+            StartLevel(2);
+            Assert.True(Player.WaitUntil(() => woken.Count(w => w.Item1 is PersistentCustomer) == 2, 70f)); // fed up, it went back to its spot
+            var regular = woken.Where(w => w.Item1 is PersistentCustomer).ToArray();
+            Assert.Same(regular[0].Item1, regular[1].Item1);
+            Assert.Equal(("regular_body", "regular_body"), (regular[0].Item2, regular[1].Item2));
+            GameEventSystem.UnregisterFromAllEvents(this);
+        }
+
+        [Fact]
+        public void WalkersOfALevel_StayOnTheWalkableFloor_AtItsDepth_TheNearerDrawnOverTheFarther()
+        {
+            StartLevel(2);
+            var floor = Player.Find("Navmesh/Floor").GetComponent<ProjectedNavmesh>();
+            Player.Click("Products/Towels");
+            var last = new System.Collections.Generic.Dictionary<CharacterBehaviour, Vector3>();
+            int steps = 0;
+            for (int frame = 0; frame < 300; frame++)
+            {
+                Player.Frame();
+                foreach (CharacterBehaviour walker in Object.FindObjectsOfType<CharacterBehaviour>())
+                {
+                    Vector3 p = walker.transform.position;
+                    if (last.TryGetValue(walker, out Vector3 before) && before != p)
+                    {
+                        steps++;
+                        Assert.Equal(PlaneProj.Instance.ScreenToWorld(p).z, p.z, 3); // farther up the screen, deeper
+                        Assert.True(floor.IsUnder(p));
+                        Assert.True((p.y - before.y) * (PlaneProj.Instance.GetSortingOrder(p.z) - PlaneProj.Instance.GetSortingOrder(before.z)) <= 0);
+                    }
+                    last[walker] = p;
+                }
+            }
+            Assert.True(steps > 30, steps.ToString());
+        }
+
         [Fact]
         public void Face_FollowsTheMood_AndBlinks_TintingItsOwnMaterialOnly()
         {
@@ -156,8 +197,8 @@ namespace Game.Tests
 
             Assert.True(floor.IsUnder(new Vector2(-9, -3)));
             Assert.True(floor.IsUnder(new Vector2(0, 0)));
-            Assert.False(floor.IsUnder(new Vector2(0, 2)));
-            Assert.True(counter.IsUnder(new Vector2(0, 2)));
+            Assert.False(floor.IsUnder(new Vector2(0, 2.7f)));
+            Assert.True(counter.IsUnder(new Vector2(0, 2.7f)));
             Assert.False(floor.IsUnder(new Vector2(11, 0)));
         }
     }
