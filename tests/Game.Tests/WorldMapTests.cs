@@ -109,7 +109,7 @@ namespace Game.Tests
             Player.Click("UnlockPopup(Clone)/Ok");
             Player.Wait(3f);
             Assert.True(Day(2).GetComponent<Animator>().enabled);
-            Assert.True(Active("Day2/Glow"));
+            Assert.True(Active("Day2/Glow") && !Active("Day2/Locked"));
             Assert.Equal(2, PlayerData.LoadInt("WMB_finishedUnlock", -1));
             Player.Wait(1.5f);
             Assert.NotNull(Player.Find("Level Level2 popup"));
