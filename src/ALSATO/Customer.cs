@@ -91,7 +91,6 @@ namespace ALSATO
         public void ValidateCurrentOrder()
         {
             orderIndex++;
-            GameEventSystem.Events.onCustomerOrderChanged.Invoke(this);
             Character.CloseBalloon();
             if (currentOrder != null)
             {
@@ -106,6 +105,8 @@ namespace ALSATO
             {
                 Leave();
             }
+            // Told once the customer has left the served order's state (hints look at the orders still asked).
+            GameEventSystem.Events.onCustomerOrderChanged.Invoke(this);
         }
 
         // Paid at the till with its hearts.

@@ -197,7 +197,7 @@ namespace Game.Tests
             GameEventSystem.Events.giveTimeBonus.AddListener(b => { bonuses++; timeLeft = b.levelDuration - b.levelTime; }, this);
             StartLevel(3);
             Assert.True(Player.WaitUntil(() => Player.Find("MainCanvas/EndOfShiftPopup(Clone)"), 120f));
-            Assert.InRange(LevelScheduler.LevelTime, 80000, 110000);
+            Assert.InRange(LevelScheduler.LevelTime, 80000, 120000);
             Assert.Equal((timeLeft + 4999) / 5000, bonuses); // one a started 5 s left
             Assert.Equal(10 * bonuses, ScoreSystem.Instance.GetScore());
         }

@@ -263,6 +263,35 @@ namespace Game.Tests
             Player.Wait(0.2f);
             Assert.Single(finished);
         }
+
+        // Level 3's last customer asks the massage table for the gesture service; the test serves nobody else.
+        [Theory]
+        [InlineData(0f, true)]
+        [InlineData(9f, false)]
+        public void GestureCustomer_QuickActionRaisesTheMood_ElseItExpires(float pause, bool quick)
+        {
+            var told = new List<string>();
+            StartLevel(3);
+            Customer c = null;
+            Assert.True(Player.WaitUntil(() => (c = CustomerSpawner.Instance.activeCustomers.FirstOrDefault(x => x.currentOrder?.service.name == "GestureService")) && c.Character.HasBalloon(), 120));
+            Player.Click(c.Character.GetBalloon().gameObject);
+            Player.Click("Location1/MassageTable");
+            Assert.True(Player.WaitUntil(c.IsAskingForService));
+            Player.Click("Location1/MassageTable");
+            Assert.True(Player.WaitUntil(() => Gesture("SwipeGesture"), 10));
+            int mood = c.mood.GetCurrentMood();
+            GameEventSystem.Events.quickAction.AddListener(x => told.Add("quick " + (x == c) + " " + (x.mood.GetCurrentMood() - mood)), this);
+            GameEventSystem.Events.quickActionExpired.AddListener(x => told.Add("expired " + (x == c) + " " + (x.mood.GetCurrentMood() - mood)), this);
+            Vector2 start = At("SwipeGesture(Clone)/Cursor");
+            Player.Wait(pause);
+            Player.Drag("SwipeGesture(Clone)/Cursor", start + new Vector2(600, 0));
+            Assert.True(Player.WaitUntil(() => Gesture("CircleGesture"), 1));
+            Assert.True(c.IsAskingForService()); // served once the game is played
+            Player.Drag("CircleGesture(Clone)/Cursor", Turn("CircleGesture(Clone)", 0, 360));
+            Player.Wait(0.5f);
+            Assert.Equal(new[] { quick ? "quick True 1" : "expired True 0" }, told);
+        }
+
         [Fact]
         public void Mouse_ShownByItsCheat_IsFoundOnceByAClick()
         {
@@ -279,6 +308,26 @@ namespace Game.Tests
             Assert.Equal(new[] { mouse }, found);
             Assert.True(mouse.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Caught"));
             Assert.Equal("You've found Carl!", mouse.MessageMouseFound);
+        }
+
+        [Fact]
+        public void Mouse_HiddenInLevel2_FoundByAClick_IsSavedAndShownOnTheMapsDay2()
+        {
+            StartLevel(3);
+            Player.Wait(1);
+            Assert.Null(Player.Find("Mouse"));
+            StartLevel(2);
+            var mouse = Player.Find("Mouse").GetComponent<Animator>();
+            Assert.True(Player.WaitUntil(() => mouse.GetCurrentAnimatorStateInfo(0).IsName("Shown"), 60));
+            Player.Click("Mouse");
+            Assert.True(mouse.GetCurrentAnimatorStateInfo(0).IsName("Caught"));
+            CheatManager.Run("IncreaseScoreBy100"); // a star, so that the shift's result is saved
+            Assert.True(Player.WaitUntil(() => Player.Find("MainCanvas/EndOfShiftPopup(Clone)"), 80));
+            Assert.True(ScoreSystem.GetLevelResult(Resources.Load<Level>("Levels/Level2")).mouseFound);
+            Player.Wait(2);
+            Player.Click("MainCanvas/EndOfShiftPopup(Clone)/Continue");
+            Assert.True(Player.WaitUntil(() => Player.Find("Day2/Mouse"), 10));
+            Assert.Null(Player.Find("Day1/Mouse"));
         }
 
         [Fact]

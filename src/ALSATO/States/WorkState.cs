@@ -1,6 +1,6 @@
 /*
- * A character works on a button: workStarting, then the work animation for its duration in level time, then
- * workFinished, on which the button gives its result.
+ * A character works on a button: workStarting, then the work animation for its duration in level time (and the
+ * gesture game it started, to its end), then workFinished, on which the button gives its result.
  */
 using System.Collections;
 using ALSATO.StateParams;
@@ -23,6 +23,9 @@ namespace ALSATO.States
         {
             T button = myParam.button;
             TimedAnimation animation = myParam.timedAnimation;
+            SimpleGame played = null;
+            GameEventSystem.Events.simpleGameStarted.AddListener(game => played = game, this);
+            GameEventSystem.Events.simpleGameFinished.AddListener(game => played = null, this);
 
             GameEventSystem.Events.workStarting.Invoke(button);
             _context.Character.work = true;
@@ -32,6 +35,9 @@ namespace ALSATO.States
                 yield return new WaitForDurationInLevel(animation.duration);
                 yield return animation.Stop(_context.Character);
             }
+            // The gesture game that the work started (a customer's service) is played to its end first.
+            yield return new UnityEngine.WaitWhile(() => played);
+            GameEventSystem.UnregisterFromAllEvents(this);
             _context.Character.work = false;
             GameEventSystem.Events.workFinished.Invoke(button);
         }
@@ -39,6 +45,7 @@ namespace ALSATO.States
         public override void end()
         {
             base.end();
+            GameEventSystem.UnregisterFromAllEvents(this);
             _context.Character.work = false;
         }
 
