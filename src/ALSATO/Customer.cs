@@ -105,6 +105,7 @@ namespace ALSATO
             {
                 Leave();
             }
+            // Told once the customer has left the served order's state (hints look at the orders still asked).
             GameEventSystem.Events.onCustomerOrderChanged.Invoke(this);
         }
 
