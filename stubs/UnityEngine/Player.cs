@@ -557,7 +557,8 @@ namespace UnityEngine
                 string text = string.Join(" ", go.components.Select(c => c.Describe()).Where(d => d != null));
                 if (go.m_Name.IndexOf(word, StringComparison.OrdinalIgnoreCase) >= 0 || text.IndexOf(word, StringComparison.OrdinalIgnoreCase) >= 0)
                 {
-                    found.Add(PathOf(go) + (text.Length > 0 ? " " + text : ""));
+                    Vector2 at = Pointer.ScreenPosition(go);
+                    found.Add(PathOf(go) + (text.Length > 0 ? " " + text : "") + FormattableString.Invariant($" at {at.x:0.#} {at.y:0.#}"));
                 }
             }
             return found;

@@ -167,7 +167,7 @@ namespace Game.Tests
             var window = Player.Find("MentalPalaceWindow(Clone)").GetComponent<ALSATO.MiniGames.MiniGameWindow>();
             Player.Wait(1.5f);
             Assert.Equal(3, Player.FindText("Word(Clone)").Count);
-            Assert.Contains(Player.FindText("Text"), t => new[] { "clue", "motive", "witness" }.Any(w => t.EndsWith("GoodWord(Clone)/Text text=\"" + w + "\"")));
+            Assert.Contains(Player.FindText("Text"), t => new[] { "clue", "motive", "witness" }.Any(w => t.Contains("GoodWord(Clone)/Text text=\"" + w + "\" at ")));
             Player.Click(Player.Find("GoodWord(Clone)"));
             int before = window.GetTimeLeft();
             Player.Click(Player.Find("BadWord(Clone)"));
