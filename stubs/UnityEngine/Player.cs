@@ -527,13 +527,9 @@ namespace UnityEngine
                 return;
             }
             sb.Append(' ', depth * 2).Append(t.m_GameObject.m_Name);
-            foreach (Component c in t.m_GameObject.components)
+            foreach (string d in Descriptions(t.m_GameObject))
             {
-                string d = c.Describe();
-                if (d != null && !(c is Behaviour b && !b.m_Enabled))
-                {
-                    sb.Append(' ').Append(d);
-                }
+                sb.Append(' ').Append(d);
             }
             sb.AppendLine();
             foreach (Transform c in t.m_Children.ToArray())
@@ -545,6 +541,10 @@ namespace UnityEngine
             }
         }
 
+        // What show and find print of an object: its components' descriptions, disabled ones left out.
+        static IEnumerable<string> Descriptions(GameObject go) =>
+            go.components.Where(c => !(c is Behaviour b && !b.m_Enabled)).Select(c => c.Describe()).Where(d => d != null);
+
         public static List<string> FindText(string word)
         {
             var found = new List<string>();
@@ -554,7 +554,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                string text = string.Join(" ", go.components.Select(c => c.Describe()).Where(d => d != null));
+                string text = string.Join(" ", Descriptions(go));
                 if (go.m_Name.IndexOf(word, StringComparison.OrdinalIgnoreCase) >= 0 || text.IndexOf(word, StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     Vector2 at = Pointer.ScreenPosition(go);

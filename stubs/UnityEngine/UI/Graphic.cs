@@ -169,7 +169,7 @@ namespace UnityEngine.UI
         }
 
         internal override float PreferredSize(int axis) => overrideSprite != null ? overrideSprite.rect.size[axis] : 0f;
-        internal override string Describe() => enabled && overrideSprite != null ? "sprite=" + overrideSprite.name : null;
+        internal override string Describe() => overrideSprite != null ? "sprite=" + overrideSprite.name : null;
     }
 
     public class RawImage : MaskableGraphic
