@@ -2,7 +2,8 @@
  * Every location of the game and the world map. StartLevel loads the scene of the level's location, where the
  * LevelScheduler plays the level; GotoLocation loads a location without a level. Leaving a level raises levelLeft
  * and onClearLevel first. MainFrame stays loaded: a location's scene is loaded beside it, in place of the location
- * before, and becomes the active scene.
+ * before, and becomes the active scene. The loading screen opens before each load and closes once the location is up,
+ * unless it plays a level, whose CloseLoadingScreenLevelStep closes it.
  */
 using System;
 using System.Collections.Generic;
@@ -29,6 +30,10 @@ namespace ALSATO
                 if (scene.name == sceneToActivate)
                 {
                     SceneManager.SetActiveScene(scene);
+                    if (LevelToStart == null)
+                    {
+                        GameEventSystem.Events.requestCloseLoadingScreen.Invoke();
+                    }
                 }
             };
         }
@@ -58,6 +63,7 @@ namespace ALSATO
                 GameEventSystem.Events.onClearLevel.Invoke();
             }
             LevelToStart = level;
+            GameEventSystem.Events.requestOpenLoadingScreen.Invoke();
             GameEventSystem.Events.startingLocationLoad.Invoke(location);
             for (int i = 0; i < SceneManager.sceneCount; i++)
             {

@@ -1,6 +1,6 @@
 /*
  * The pause menu (PopupList.pauseMenu). The pause button opens it, or closes it when it is open; while it is open the
- * game is paused; leaving the level closes it. pauseMenuAlpha sets its opacity (0 hides it before a restart).
+ * game is paused and the pointer blocked; leaving the level closes it. pauseMenuAlpha sets its opacity (0 hides it before a restart).
  */
 using ELRENOR;
 using UnityEngine;
@@ -33,6 +33,7 @@ namespace ALSATO
             // Leaving the level (a restart, the world map) closes the menu: it stays beside the locations.
             GameEventSystem.Events.onClearLevel.AddListener(Close, this);
             PauseManager.IsPaused = true;
+            PointerManager.Block((int)PointerManager.eBlockedBy.Pause_Menu, true);
         }
 
         public override void OnClosing()
@@ -51,6 +52,7 @@ namespace ALSATO
         {
             GameEventSystem.UnregisterFromAllEvents(this);
             PauseManager.IsPaused = false;
+            PointerManager.Block((int)PointerManager.eBlockedBy.Pause_Menu, false);
         }
 
         void SetAlpha(int alpha)

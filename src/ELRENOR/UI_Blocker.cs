@@ -21,6 +21,11 @@ namespace ELRENOR
             }
         }
 
+        // While shown, it stops the pointer from reaching the world too.
+        protected override void OnEnable() => PointerManager.Block((int)PointerManager.eBlockedBy.Blocker_UI, true);
+
+        void OnDisable() => PointerManager.Block((int)PointerManager.eBlockedBy.Blocker_UI, false);
+
         public override bool IsReusable() => true;
 
         public override bool UsesBlocker() => false;

@@ -482,13 +482,13 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>Presses on the object, moves a finger's first few pixels, then through each point in turn, and releases at the last.</summary>
+        /// <summary>Presses on the object, moves a finger just past the drag threshold, then through each point in turn, and releases at the last.</summary>
         public static void Drag(GameObject go, params Vector2[] to)
         {
             Vector2 from = Pointer.ScreenPosition(go);
             Pointer.Press(from, go);
             Frame();
-            Vector2 start = Vector2.MoveTowards(from, to[0], 10f);
+            Vector2 start = Vector2.MoveTowards(from, to[0], 11f);
             Pointer.Move(start);
             Frame();
             const int steps = 6;

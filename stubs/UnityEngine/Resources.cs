@@ -244,9 +244,14 @@ namespace UnityEngine
             {
                 go.layer = layer.GetInt32();
             }
-            if (json.TryGetProperty("transform", out JsonElement tr) || json.TryGetProperty("rect", out tr))
+            bool placed = json.TryGetProperty("transform", out JsonElement tr) || json.TryGetProperty("rect", out tr);
+            if (placed)
             {
                 ReadTransform(go.m_Transform, tr);
+            }
+            if (go.m_Transform is RectTransform rt && !json.TryGetProperty("$instance", out _) && !(placed && tr.TryGetProperty("anchoredPosition", out _)))
+            {
+                pending.Insert(0, () => rt.anchoredPosition = Vector2.zero); // the editor's default: the pivot at the anchors
             }
             if (json.TryGetProperty("components", out JsonElement comps))
             {

@@ -22,7 +22,7 @@ namespace Game.Tests
         protected static void OpenMainFrameWithoutMenu()
         {
             Player.LoadScene(1);
-            Player.Wait(0.1f);
+            Player.Wait(0.3f); // the main menu's loading screen fades in
             PopupManager.stack.Last().Close();
             Player.Frame();
         }
@@ -39,11 +39,21 @@ namespace Game.Tests
         }
 
         /// <summary>Starts the program again: the engine forgets everything but the saved data.</summary>
-        protected void Restart() => Player.Reset();
+        protected void Restart() => Reset();
+
+        // PopupManager keeps its loading screen's fade across runs, so a fade under way is ended first.
+        static void Reset()
+        {
+            if (Player.Find("LoadingCanvas") is GameObject loading)
+            {
+                DG.Tweening.DOTween.Kill(loading.GetComponent<UnityEngine.UI.Image>(), true);
+            }
+            Player.Reset();
+        }
 
         public void Dispose()
         {
-            Player.Reset();
+            Reset();
             Player.PersistentDataPath = null;
             if (Directory.Exists(dataPath))
             {

@@ -439,14 +439,16 @@ namespace UnityEngine.EventSystems
 
         internal static GameObject Raycast(Vector2 p) => RaycastAll(p).FirstOrDefault();
 
-        /// <summary>The objects under a screen point, top first: canvas graphics by sorting order and drawing order, then the world.</summary>
+        /// <summary>The objects under a screen point, top first: canvas graphics by sorting order, then, as the raycasters
+        /// answer in turn, the root canvas that came first, then drawing order within it; then the world.</summary>
         internal static List<GameObject> RaycastAll(Vector2 p)
         {
-            var hits = new List<(GameObject go, int order, int index)>();
+            var hits = new List<(GameObject go, int order, int root, int index)>();
+            var indexOf = new Dictionary<GameObject, int>();
             int index = 0;
             foreach (GameObject go in Player.AllLiveObjects())
             {
-                index++;
+                indexOf[go] = ++index;
                 if (!go.activeInHierarchy || !(go.transform is RectTransform rt))
                 {
                     continue;
@@ -480,10 +482,10 @@ namespace UnityEngine.EventSystems
                 if (p.x >= xMin && p.x <= xMax && p.y >= yMin && p.y <= yMax && UI.Mask.Reaches(go, p))
                 {
                     int order = (root.renderMode == RenderMode.ScreenSpaceOverlay ? 1 << 20 : 0) + canvas.sortingOrder;
-                    hits.Add((go, order, index));
+                    hits.Add((go, order, indexOf[root.gameObject], index));
                 }
             }
-            var result = hits.OrderByDescending(h => h.order).ThenByDescending(h => h.index).Select(h => h.go).ToList();
+            var result = hits.OrderByDescending(h => h.order).ThenBy(h => h.root).ThenByDescending(h => h.index).Select(h => h.go).ToList();
             GameObject world = WorldRaycast?.Invoke(p);
             if (world != null)
             {
