@@ -206,10 +206,16 @@ namespace UnityEngine
             return prefabRoot;
         }
 
-        GameObject ReadNode(JsonElement json, Transform parent)
+        GameObject ReadNode(JsonElement json, Transform parent, bool inInstance = false)
         {
             GameObject go;
-            if (json.TryGetProperty("$instance", out JsonElement inst))
+            // In an instance, a child that the prefab already holds is overridden, as the editor's instance overrides are.
+            Transform held = inInstance && !json.TryGetProperty("$instance", out _) ? parent.Find(Str(json, "name") ?? "") : null;
+            if (held != null)
+            {
+                go = held.m_GameObject;
+            }
+            else if (json.TryGetProperty("$instance", out JsonElement inst))
             {
                 var source = Resources.LoadAsset(inst.GetString()) as GameObject;
                 if (source == null)
@@ -223,7 +229,7 @@ namespace UnityEngine
             {
                 go = new GameObject(Str(json, "name") ?? "GameObject", true, json.TryGetProperty("rect", out _) || NeedsRect(json));
             }
-            if (parent != null)
+            if (parent != null && held == null)
             {
                 go.m_Transform.m_Parent = parent;
                 parent.m_Children.Add(go.m_Transform);
@@ -249,7 +255,7 @@ namespace UnityEngine
             {
                 ReadTransform(go.m_Transform, tr);
             }
-            if (go.m_Transform is RectTransform rt && !json.TryGetProperty("$instance", out _) && !(placed && tr.TryGetProperty("anchoredPosition", out _)))
+            if (go.m_Transform is RectTransform rt && held == null && !json.TryGetProperty("$instance", out _) && !(placed && tr.TryGetProperty("anchoredPosition", out _)))
             {
                 pending.Insert(0, () => rt.anchoredPosition = Vector2.zero); // the editor's default: the pivot at the anchors
             }
@@ -263,7 +269,7 @@ namespace UnityEngine
                         Debug.LogError(path + ": unknown component " + c.GetProperty("$type").GetString());
                         continue;
                     }
-                    Component comp = json.TryGetProperty("$instance", out _) ? go.GetComponent(type) : null;
+                    Component comp = json.TryGetProperty("$instance", out _) || held != null ? go.GetComponent(type) : null;
                     if (comp == null)
                     {
                         comp = (Component)Serializer.New(type);
@@ -278,7 +284,7 @@ namespace UnityEngine
             {
                 foreach (JsonElement c in children.EnumerateArray())
                 {
-                    ReadNode(c, go.m_Transform);
+                    ReadNode(c, go.m_Transform, held != null || json.TryGetProperty("$instance", out _));
                 }
             }
             return go;
