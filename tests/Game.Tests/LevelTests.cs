@@ -151,19 +151,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CallingACustomerBringsTheNextOneNow_TheButtonFoldsWhenTheWaitingRoomIsFull()
+        public void CallingACustomerCreatesAnExtraOne_TheScheduleGoesOn_TheButtonFoldsWhenTheWaitingRoomIsFull()
         {
             StartLevel(3);
             Player.WaitUntil(() => CustomerSpawner.Instance.activeCustomers.Count == 1);
             var call = Player.Find("GameBar/CallCustomer/Call").GetComponent<UnityEngine.UI.Button>();
             Player.Click(call.gameObject);
             Assert.Equal(2, CustomerSpawner.Instance.activeCustomers.Count);
-            Assert.InRange(LevelScheduler.TotalGainedTime, 3000, 4000);
+            Assert.Equal(0, LevelScheduler.TotalGainedTime);
             Player.Click(call.gameObject); // cooling down
             Assert.Equal(2, CustomerSpawner.Instance.activeCustomers.Count);
-            Player.Wait(1f);
-            Player.Click(call.gameObject);
-            Player.Wait(1f);
+            Player.WaitUntil(() => LevelScheduler.LevelTime > 6100); // the next scheduled one comes on time
             Assert.Equal(3, CustomerSpawner.Instance.activeCustomers.Count);
             Assert.False(call.interactable); // more than 2 waiting
             Player.Click(call.gameObject);
@@ -216,19 +214,15 @@ namespace Game.Tests
         {
             StartLevel(3);
             Player.WaitUntil(() => CustomerSpawner.Instance.activeCustomers.Count == 1);
-            GameObject call = Player.Find("GameBar/CallCustomer/Call");
-            Player.Click(call);
-            Player.Wait(1f);
-            Player.Click(call);
-            Customer[] c = CustomerSpawner.Instance.activeCustomers.ToArray(); // Bath, Massage, Massage then Bath
+            Player.WaitUntil(() => CustomerSpawner.Instance.activeCustomers.Count == 3);
+            Customer[] c = CustomerSpawner.Instance.activeCustomers.ToArray(); // Bath, Analysis, Massage then Bath
             Player.WaitUntil(() => c[2].Character.HasBalloon());
             Send(c[2], "Bathtub");
             Assert.False(c[2].handUp);
             Assert.True(c[2].GetCurrentStateType() == typeof(ALSATO.States.AskForStationState));
 
             Send(c[2], "MassageTable");
-            Player.Wait(1f);
-            Player.Click(call); // Bath then Massage
+            Player.WaitUntil(() => CustomerSpawner.Instance.activeCustomers.Count == 4); // Bath then Massage
             Customer d = CustomerSpawner.Instance.activeCustomers.Last();
             Player.WaitUntil(() => d.Character.HasBalloon());
             Send(d, "Bathtub");

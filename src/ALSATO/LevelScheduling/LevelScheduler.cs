@@ -211,10 +211,12 @@ namespace ALSATO.LevelScheduling
             }
         }
 
-        // Calling a customer brings the next scheduled one to now: the time until it is gained.
+        // Where the game's parameters name no customer caller, calling a customer brings the next scheduled one to
+        // now: the time until it is gained.
         void OnNextClientCalled()
         {
-            if (!(CurrentLevel is CustomerLevel customerLevel) || customerLevel.CustomerOrderList == null)
+            if (!(CurrentLevel is CustomerLevel customerLevel) || customerLevel.CustomerOrderList == null
+                || ScriptableObjectSingleton<GameParameters>.Instance.customerCaller != GameParameters.eCustomerCaller.none)
             {
                 return;
             }
