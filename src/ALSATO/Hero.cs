@@ -52,13 +52,12 @@ namespace ALSATO
         public void WorkOn(GameButton button)
         {
             currentStation = button as Station;
-            ClearStateQueue();
             EnqueueStateParam(new MoveToParam(button));
             foreach (BaseParam step in button.CreateStateParams())
             {
                 EnqueueStateParam(step);
             }
-            if (!Character.work)
+            if (!Character.work && !Character.run)
             {
                 NextState();
             }

@@ -173,6 +173,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void QuickClicksAreWorkedInTurn_ThreeSoapsFillTheTrayAndAFourthIsRefused_HerbsThenOilMakeABalm()
+        {
+            StartLevel(2, true);
+            var full = new System.Collections.Generic.List<Product>();
+            GameEventSystem.Events.inventoryFull.AddListener(p => full.Add(p), this);
+            var soap = Resources.Load<Product>("Scenes/Location1/Products/Soap");
+            for (int i = 0; i < 4; i++)
+            {
+                Player.Click("Products/Soap");
+            }
+            Assert.Single(full);
+            Assert.True(Player.WaitUntil(() => Enumerable.Range(0, 3).All(i => Inventory.GetSlotAt(i).IsFull() && Inventory.GetSlotAt(i).GetPreviewSprite() == soap.sprite)));
+            for (int i = 0; i < 3; i++)
+            {
+                Player.Click(TrayItemOf(0).gameObject);
+                Player.Wait(1f);
+            }
+
+            Player.Click("Products/Herbs");
+            Player.Click("Products/Oil");
+            Assert.True(Player.WaitUntil(() => Inventory.Contains(Resources.Load<Product>("Scenes/Location1/Products/Balm"))));
+        }
+
+        [Fact]
         public void TheCookedItemIsTakenWhenReady_AnEmptyItemIsRestocked_AFullTrayBlinks()
         {
             StartLevel(2, true);
