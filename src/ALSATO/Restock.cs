@@ -26,7 +26,7 @@ namespace ALSATO
             foreach (ItemButton button in itemButtons)
             {
                 int count = button.initialQuantity - button.CurrentQuantity;
-                if (!button.hasStock || count <= 0) continue;
+                if (!button.hasStock || count <= 0 || !button.gameObject.activeInHierarchy) continue;
 
                 button.CurrentQuantity = button.initialQuantity;
                 events.restockGhostCreated.Invoke(button);

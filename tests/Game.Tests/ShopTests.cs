@@ -150,7 +150,7 @@ namespace Game.Tests
         void Work(string button)
         {
             bool done = false;
-            GameEventSystem.Events.workFinished.AddListener(b => done |= b.name == button.Substring(9), this);
+            GameEventSystem.Events.workFinished.AddListener(b => done |= button.EndsWith("/" + b.name), this);
             Player.Click(button);
             Assert.True(Player.WaitUntil(() => done));
             Player.Wait(1f);
@@ -197,11 +197,51 @@ namespace Game.Tests
             Assert.True(Find<Animator>("Tray").GetCurrentAnimatorStateInfo(0).IsName("InventoryFull"));
         }
         [Fact]
-        public void TheHintArrowPointsAtTheStationAsked_TheProductAsked_ThenTheRestockOfAnEmptyItem_FromLevel3()
+        public void TheTeaLeftReadyBurns_ThenTheTeapotIsEmpty()
+        {
+            StartLevel(2, true);
+            var burnt = new System.Collections.Generic.List<LootObject>();
+            GameEventSystem.Events.decay.AddListener(burnt.Add, this);
+            Work("Products/Kettle");
+            Player.Wait(3.5f);
+            Assert.Empty(burnt); // ready, for a while
+            Assert.True(Player.WaitUntil(() => burnt.Count > 0, 6f));
+            Assert.Equal("Tea", burnt.Single().product.name);
+            Player.Click("Products/Teapot");
+            Player.Wait(2f);
+            Assert.True(Inventory.GetSlotAt(0).IsEmpty());
+        }
+
+        [Fact]
+        public void TheBiggerTowelShelfHoldsTwoTowelsMore_TheCupboardRestocksThem()
+        {
+            Currency.Earn(Currency.eCurrency.coin, 10);
+            StartLevel(2);
+            Shop.Instance.BuyUpgradeFromShopButton(ShopButtonOf("Towels"));
+            Player.Click("Shop/Play");
+            Player.Wait(1f);
+            var extra = Find<ProductButton>("Products/Towels/Extra");
+            Assert.Equal((2, 2), (Find<ProductButton>("Products/Towels").CurrentQuantity, extra.CurrentQuantity));
+            Work("Products/Towels/Extra");
+            Assert.True(Inventory.Contains(Resources.Load<Product>("Scenes/Location1/Products/Towel")));
+            Assert.Equal("1", Find<TMPro.TextMeshPro>("Products/Towels/Extra/Stock").text);
+            Work("Products/Cupboard");
+            Assert.Equal(2, extra.CurrentQuantity);
+        }
+
+        [Fact]
+        public void TheMissionHintWaitsForItsClick_ThenTheArrowPointsAtTheStationAsked_TheProductAsked_TheRestockOfAnEmptyItem_FromLevel3()
         {
             StartLevel(3, true);
             var arrow = Find<SpriteRenderer>("Products/HintManager/Arrow");
             Transform hint = Player.Find("Products/HintManager").transform;
+            // First the crate's mission: its hint (the objective's own, no arrow) until it is clicked.
+            MissionHint mission = HintManager.Instance.GetHints().OfType<MissionHint>().Single();
+            Assert.True(Player.WaitUntil(mission.WantToShowHint, 10f));
+            Assert.Same(Object.FindObjectOfType<PushObjective>(), mission.GetGameButtonHint());
+            Assert.False(arrow.enabled);
+            Player.Click("Objectives/PushCrate");
+            Assert.False(mission.WantToShowHint());
             Assert.True(Player.WaitUntil(() => CustomerAsking("TowelRequest") && CustomerAsking("TowelRequest").Character.Balloon, 60f));
             Customer customer = CustomerAsking("TowelRequest");
             Player.Wait(4f);
