@@ -114,6 +114,7 @@ public class AchievementSlot : MonoBehaviour
         SetCompleteUI();
         PlayerData.SaveInt("ArtefactGolden", golden ? 1 : 0);
         artefactsContainer.PopCristals (rewardTransform, achievementDefinition.rewardCount, golden);
+        artefactsContainer.CheckIfAchievementAvailable();
         GameEventSystem.Events.onArtefactsCollected.Invoke ();
     }
 

@@ -88,6 +88,7 @@ namespace Game.Tests
         public void GodButtonTurnsItsSymbolToTheTop_AndShowsTheInfoOfAnOwnedPerkOnly()
         {
             PlayerData.SaveInt("HephaestusPerkLevel", 1);
+            PlayerData.SaveInt("AthenaPerkLevel", 1);
             OpenTemple(0);
             Player.Click("Temple/Canvas/Gods/Zeus");
             Player.Wait(1f);
@@ -116,6 +117,12 @@ namespace Game.Tests
             Player.Click("PerkPopup(Clone)/Tip/Back");
             Player.Wait(0.5f);
             Assert.Null(Player.Find("PerkPopup(Clone)/Tip"));
+            Player.Click("PerkPopup(Clone)/Main/Close");
+            Player.Wait(1f);
+
+            Player.Click("Temple/Canvas/Gods/Athena"); // a perk with no effect promises none
+            Player.Wait(1f);
+            Assert.Equal("Athena's blessing is an honour; it gives no bonus.", Text("PerkPopup(Clone)/Main/Description"));
         }
 
         [Fact]
@@ -165,32 +172,19 @@ namespace Game.Tests
         [Fact]
         public void LevelledPerksChangeTheNextLevel_HermesHeroSpeedAndHephaestusTraySize_NoneInTheFirstLevel()
         {
-            Player.LoadScene(1);
-            var level = Resources.Load<CustomerLevel>("Levels/Level3");
-            var hero = new GameObject("Hero").AddComponent<Hero>();
-            void Play(Level played)
-            {
-                Events.onClearLevel.Invoke();
-                Events.startingLevelLoad.Invoke(played);
-                Events.levelLoaded.Invoke(played);
-                Events.levelReady.Invoke(played);
-            }
-            Play(level);
-            Assert.Equal(3, level.traySize);
-            Assert.Equal(2f, hero.Speed);
+            StartLevel(3);
+            Assert.Equal((3, 3f), (Hero.Instance.Inventory.GetSize(), Hero.Instance.Speed));
 
-            Meta.HermesPerk.Level = 2;
+            Meta.HermesPerk.Level = 1;
             Meta.HephaestusPerk.Level = 1;
-            Play(level);
-            Assert.Equal(4, level.traySize);
-            Assert.Equal(2.6f, hero.Speed, 3);
-            Assert.Equal(4, hero.Inventory.GetSize());
+            StartLevel(3);
+            Player.Wait(1f);
+            Assert.Equal(4, Hero.Instance.Inventory.GetSize());
+            Assert.Equal(3f * 1.15f, Hero.Instance.Speed, 3); // "15 per cent faster" than the level's hero
 
-            var first = Object.Instantiate(level);
-            first.levelNumber = 1;
-            hero.Speed = 2f;
-            Play(first);
-            Assert.Equal(2f, hero.Speed);
+            StartLevel(1);
+            Player.Wait(1f);
+            Assert.Equal(3f, Hero.Instance.Speed);
         }
 
         [Fact]
@@ -269,6 +263,15 @@ namespace Game.Tests
             Assert.False(Interactable(slots + "LevelsWon/Reward"));
             Assert.NotNull(Player.Find(slots + "LevelsWon/Done"));
             Assert.Equal(10, Meta.ArtefactCount);
+
+            Meta.ZeusPerk.Level = 1; // the badge shows while a reward waits, and goes with the last one
+            LevelsManifest.LoadWorldMap();
+            Player.Wait(0.5f);
+            Assert.NotNull(Player.Find("MetaCanvas/Achievements/Notification"));
+            Player.Click("MetaCanvas/Achievements");
+            Player.Wait(1f);
+            Player.Click(slots + "FirstPerk/Reward");
+            Assert.Null(Player.Find("MetaCanvas/Achievements/Notification"));
         }
 
         [Fact]
