@@ -195,8 +195,11 @@ namespace Game.Tests
         {
             int bonuses = 0, timeLeft = 0;
             GameEventSystem.Events.giveTimeBonus.AddListener(b => { bonuses++; timeLeft = b.levelDuration - b.levelTime; }, this);
+            PlayerData.SaveInt("ZeusPerkLevel", 1);
             StartLevel(3);
+            Assert.NotNull(Player.Find("GameBar/CreateCustomer"));
             Assert.True(Player.WaitUntil(() => Player.Find("MainCanvas/EndOfShiftPopup(Clone)"), 120f));
+            Assert.Null(Player.Find("GameBar/CreateCustomer")); // Zeus' button goes once the customers are served
             Assert.InRange(LevelScheduler.LevelTime, 80000, 120000);
             Assert.Equal((timeLeft + 4999) / 5000, bonuses); // one a started 5 s left
             Assert.Equal(10 * bonuses, ScoreSystem.Instance.GetScore());

@@ -100,6 +100,8 @@ namespace Game.Tests
         public void AfterAFirstWin_TheMapAnimatesTheStars_UnlocksTheNextLevel_AndASecondVisitShowsItUnlocked()
         {
             StartAndPlay();
+            int unlocks = 0;
+            GameEventSystem.Events.levelUnlocked.AddListener(n => unlocks++, this);
             ScoreSystem.SaveLevelResult(Level(1), new ScoreSystem.LevelResult { starsReached = 2, finished = true, bestScore = 250 });
             LevelsManifest.LoadWorldMap();
             Player.Wait(2f);
@@ -113,9 +115,11 @@ namespace Game.Tests
             Assert.Equal(2, PlayerData.LoadInt("WMB_finishedUnlock", -1));
             Player.Wait(1.5f);
             Assert.NotNull(Player.Find("Level Level2 popup"));
+            Assert.Equal(1, unlocks); // by the map's step after the stars
 
             LevelsManifest.LoadWorldMap();
             Player.Wait(3f);
+            Assert.Equal(1, unlocks);
             Assert.True(Active("Day2/Glow") && !Active("Day2/Locked") && !Active("Day1/Glow"));
             Assert.Null(Player.Find("UnlockPopup(Clone)"));
             Assert.False(Day(2).GetComponent<Animator>().enabled);

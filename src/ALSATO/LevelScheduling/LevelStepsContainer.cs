@@ -17,6 +17,7 @@ namespace ALSATO.LevelScheduling
             typeof(ShowShopLevelStep),
             typeof(StartShiftLevelStep),
             typeof(ServeCustomersLevelStep),
+            typeof(HideCreateCustomerButtonLevelStep),
             typeof(WaitForAllCustomersExitLevelStep),
             typeof(ShowAdOutroLevelStep),
             typeof(WaitForEver),
