@@ -75,7 +75,7 @@ public class ListeningSkills_Wave : ELRENORMono
     }
 
     public bool TooCloseFromEnd() {
-        return (Mathf.Abs(Mathf.Abs(goodWave.position.x) - Mathf.Abs(mainWave.transform.position.x)) < 1.0f);
+        return (Mathf.Abs(goodWave.position.x - mainWave.transform.position.x) < 1.0f);
     }
 
     public void OnDrag() {
@@ -83,7 +83,7 @@ public class ListeningSkills_Wave : ELRENORMono
         SetDilateValue();
         SetFadeValue();
 
-        goodPos = (Mathf.Abs(Mathf.Abs(goodWave.position.x) - Mathf.Abs(mainWave.transform.position.x)) < 0.1f);
+        goodPos = (Mathf.Abs(goodWave.position.x - mainWave.transform.position.x) < 0.1f);
     }
 
     private void Success() {

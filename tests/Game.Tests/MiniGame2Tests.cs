@@ -26,6 +26,7 @@ namespace Game.Tests
         static MiniGame Launch(string game, string preset)
         {
             var miniGame = Resources.Load<MiniGame>("MiniGames/" + game + "/" + game);
+            miniGame.Tutorial = false; // a later play: the first one is the tutorial
             miniGame.Run(null, false, Resources.Load<ALSATO.MiniGames.MiniGamePreset>("MiniGames/" + game + "/" + preset));
             Player.Frame();
             return miniGame;
