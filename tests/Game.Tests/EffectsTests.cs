@@ -6,7 +6,7 @@ namespace Game.Tests
 {
     public class EffectsTests : PlayerTest
     {
-        static float Emission(Renderer r)
+        internal static float Emission(Renderer r)
         {
             var block = new MaterialPropertyBlock();
             r.GetPropertyBlock(block);

@@ -67,6 +67,18 @@ namespace Game.Tests
             Assert.Equal(60, ScoreSystem.Instance.GetScore()); // a heart each
         }
 
+        [Fact]
+        public void ACustomerSentToTheWrongStation_MakesItBlink()
+        {
+            StartLevel(1);
+            Player.WaitUntil(() => Player.Find(Balloon));
+            Player.Click(Balloon);
+            Player.Click("Location1/Bathtub");
+            var bathtub = Player.Find("Location1/Bathtub").GetComponent<SpriteRenderer>();
+            Assert.True(Player.WaitUntil(() => bathtub.color.g < 0.5f, 0.5f));
+            Assert.Null(Player.Find("Location1/Bathtub").GetComponent<Station>().GetOccupant());
+        }
+
         // The first customer served from the waiting room to the till: 60 points.
         static Customer ServeFirstCustomer(bool pay = true)
         {

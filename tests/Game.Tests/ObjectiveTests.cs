@@ -98,6 +98,8 @@ namespace Game.Tests
 
             Player.Click(Wanderer + "/Hitbox");
 
+            Player.Wait(0.2f);
+            Assert.True(EffectsTests.Emission(Player.Find(Wanderer).GetComponent<SpriteRenderer>()) > 0f); // its highlight blinks
             Assert.True(Player.WaitUntil(() => stayAlert.IsFinished, 20f));
             Assert.True(stayAlert.IsSuccessfull);
         }
