@@ -137,6 +137,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheResultPopup_AnimatesTheMouseAndTheDiamondWhenEarned()
+        {
+            StartLevel(2);
+            var search = Object.FindObjectOfType<SearchObjective>();
+            Assert.True(Player.WaitUntil(() => search.balloons.Count == 1, 10f));
+            Player.Click(search.balloons[0].gameObject);
+            var mouse = Player.Find("Mouse").GetComponent<Animator>();
+            Assert.True(Player.WaitUntil(() => mouse.GetCurrentAnimatorStateInfo(0).IsName("Shown"), 60));
+            Player.Click("Mouse");
+            Assert.True(Player.WaitUntil(() => Player.Find("MainCanvas/EndOfShiftPopup(Clone)"), 80));
+            Player.Wait(3f);
+            foreach (string reward in new[] { "MouseReward", "ChallengeReward" })
+            {
+                var animator = Player.Find("MainCanvas/EndOfShiftPopup(Clone)/" + reward).GetComponent<Animator>();
+                Assert.True(animator.enabled && animator.GetCurrentAnimatorStateInfo(0).IsName("Shown"));
+            }
+        }
+
+        [Fact]
         public void GameBarShowsScoreAndClock_PauseStopsLevelTimeUntilResumed()
         {
             StartLevel(1);
