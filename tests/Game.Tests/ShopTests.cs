@@ -47,13 +47,17 @@ namespace Game.Tests
             Player.Wait(1f);
             Assert.Equal("A bigger towel shelf", Find<TMPro.TextMeshProUGUI>(Popup + "/Title").text);
             Assert.Equal("10", Find<TMPro.TextMeshProUGUI>(Popup + "/Price").text);
+            GameObject boughtVFX = ShopButtonOf("Towels").transform.Find("BoughtVFX").gameObject;
             Player.Click(Popup + "/Buy");
             Player.Wait(1f);
+            Assert.True(boughtVFX.activeSelf);
             Assert.Equal(5, Coins);
             Assert.Equal("5", Find<TMPro.TextMeshProUGUI>("Shop/Coins").text);
             Assert.Equal("towels_shelf2", Find<SpriteRenderer>("Products/Towels").sprite.name);
             Assert.Contains("Products/Towels;1", PlayerData.LoadString("Location1_Purchases", ""));
 
+            Player.Wait(1f);
+            Assert.False(boughtVFX.activeSelf); // the bought effect leaves after its time
             // The second level costs 30: the popup greys Buy out, and the shop itself refuses.
             Player.Click(ShopButtonOf("Towels").transform.Find("PriceTag").gameObject);
             Player.Wait(1f);
