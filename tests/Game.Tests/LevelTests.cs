@@ -67,6 +67,18 @@ namespace Game.Tests
             Assert.Equal(60, ScoreSystem.Instance.GetScore()); // a heart each
         }
 
+        [Fact]
+        public void ACustomerSentToTheWrongStation_MakesItBlink()
+        {
+            StartLevel(1);
+            Player.WaitUntil(() => Player.Find(Balloon));
+            Player.Click(Balloon);
+            Player.Click("Location1/Bathtub");
+            var bathtub = Player.Find("Location1/Bathtub").GetComponent<SpriteRenderer>();
+            Assert.True(Player.WaitUntil(() => bathtub.color.g < 0.5f, 0.5f));
+            Assert.Null(Player.Find("Location1/Bathtub").GetComponent<Station>().GetOccupant());
+        }
+
         // The first customer served from the waiting room to the till: 60 points.
         static Customer ServeFirstCustomer(bool pay = true)
         {
@@ -122,6 +134,25 @@ namespace Game.Tests
             Player.Wait(1f);
             Assert.Equal("WorldMap", loaded.name);
             Assert.False(SceneManager.GetSceneByName("Location1").isLoaded);
+        }
+
+        [Fact]
+        public void TheResultPopup_AnimatesTheMouseAndTheDiamondWhenEarned()
+        {
+            StartLevel(2);
+            var search = Object.FindObjectOfType<SearchObjective>();
+            Assert.True(Player.WaitUntil(() => search.balloons.Count == 1, 10f));
+            Player.Click(search.balloons[0].gameObject);
+            var mouse = Player.Find("Mouse").GetComponent<Animator>();
+            Assert.True(Player.WaitUntil(() => mouse.GetCurrentAnimatorStateInfo(0).IsName("Shown"), 60));
+            Player.Click("Mouse");
+            Assert.True(Player.WaitUntil(() => Player.Find("MainCanvas/EndOfShiftPopup(Clone)"), 80));
+            Player.Wait(3f);
+            foreach (string reward in new[] { "MouseReward", "ChallengeReward" })
+            {
+                var animator = Player.Find("MainCanvas/EndOfShiftPopup(Clone)/" + reward).GetComponent<Animator>();
+                Assert.True(animator.enabled && animator.GetCurrentAnimatorStateInfo(0).IsName("Shown"));
+            }
         }
 
         [Fact]
