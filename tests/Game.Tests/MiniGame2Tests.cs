@@ -179,6 +179,57 @@ namespace Game.Tests
             Assert.Equal(10, game.FinalScore);
         }
 
+        // Seated, sent to its station and served: the customer's service opens its game.
+        static Customer ServeCustomerAsking(string service, string station, string sprite)
+        {
+            Customer c = null;
+            Assert.True(Player.WaitUntil(() => (c = CustomerSpawner.Instance.activeCustomers.FirstOrDefault(x => x.currentOrder?.service.name == service)) && c.Character.HasBalloon(), 120));
+            Player.Click(c.Character.GetBalloon().gameObject);
+            Player.Click("Location1/" + station);
+            Assert.True(Player.WaitUntil(c.IsAskingForService));
+            Assert.Equal(sprite, c.Character.GetBalloon().GetComponentInChildren<UnityEngine.UI.Image>().sprite.name);
+            Player.Click("Location1/" + station);
+            return c;
+        }
+
+        static bool AsksForTheTill(Customer c) => c.GetCurrentStateType() == typeof(ALSATO.States.AskForCheckoutState);
+
+        [Fact]
+        public void Level3sRepairCustomer_OpensThePuzzleOnItsTutorial_WonByMoves_ThenAsksForTheTill()
+        {
+            const string window = "MiniGameCanvas/PuzzleWindow(Clone)", tutorial = window + "/TutorialPosition/MinigameTutorial(Clone)";
+            StartLevel(3);
+            Customer customer = ServeCustomerAsking("Repair", "Bathtub", "service_repair");
+            Assert.True(Player.WaitUntil(() => Player.Find(tutorial)));
+            Assert.Equal("Drag each piece into its place in the picture.", Player.Find(tutorial + "/Message").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Player.Wait(1);
+            Assert.Equal(80, Player.Find(tutorial + "/MinigameCharacter(Clone)").GetComponent<Character>().GetCurrentFacialExpressionSettings().mouthSmileLeft); // happy
+            foreach (string piece in new[] { "A", "B" })
+            {
+                Player.Drag(window + "/Background/Pieces/Piece" + piece, Hold(OnScreen(Player.Find(window + "/Background/Puzzles/Puzzle1/Slot" + piece).transform.position)));
+            }
+            Assert.True(Player.WaitUntil(() => AsksForTheTill(customer), 10));
+            Assert.Null(Player.Find(window));
+            Assert.Equal(3, Resources.Load<MiniGame>("MiniGames/Puzzle/Puzzle").FinalScore);
+            Assert.False(Resources.Load<MiniGame>("MiniGames/Puzzle/Puzzle").Tutorial);
+        }
+
+        [Fact]
+        public void ACorrectMovePlaysTheWindowsCorrectAnimationAndSound_TheLastOneTheCompletedSound()
+        {
+            Launch("Molecules", "MoleculesLevel");
+            const string background = "MoleculesWindow(Clone)/Background/";
+            var window = Player.Find("MoleculesWindow(Clone)").GetComponent<Animator>();
+            string[] Playing() => UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying).Select(a => a.clip.name).ToArray();
+            Player.Drag(background + "Molecule0", Hold(OnScreen(new Vector3(3, -2))));
+            Assert.True(window.GetCurrentAnimatorStateInfo(0).IsName("Correct"));
+            Assert.Contains("minigame_correct", Playing());
+            Player.Wait(1);
+            Assert.True(window.GetCurrentAnimatorStateInfo(0).IsName("Idle"));
+            Player.Drag(background + "Molecule1", Hold(OnScreen(new Vector3(3, 2))));
+            Assert.Contains("minigame_completed", Playing());
+        }
+
         // As a hero service starts its game (with no customer here).
         static List<SimpleGame> PlaySimpleGame(ResultGame game)
         {
@@ -291,6 +342,27 @@ namespace Game.Tests
             Player.Drag("CircleGesture(Clone)/Cursor", Turn("CircleGesture(Clone)", 0, 360));
             Player.Wait(0.5f);
             Assert.Equal(new[] { quick ? "quick True 1" : "expired True 0" }, told);
+        }
+
+        // Level 2's last customer asks the massage table for the gauges: a loop swipe, a rub, then touches.
+        [Fact]
+        public void GaugeCustomer_ItsServiceAsksForTheLoopRubAndTouchGestures_ThenTheTill()
+        {
+            StartLevel(2);
+            Customer c = ServeCustomerAsking("GaugeService", "MassageTable", "service_gauges");
+            Assert.True(Player.WaitUntil(() => Gesture("SwipeGesture"), 10));
+            Vector2 start = At("SwipeGesture(Clone)/Arrow/Start"), end = At("SwipeGesture(Clone)/Arrow/End");
+            Assert.Equal(GestureType.LoopSwipe, Gesture("SwipeGesture").Params.gestureType);
+            Player.Drag("SwipeGesture(Clone)/Cursor", end);
+            Player.Drag("SwipeGesture(Clone)/Cursor", start);
+            Player.Wait(0.2f);
+            Assert.Equal(GestureType.GaugeSwipe, Gesture("SwipeGesture").Params.gestureType);
+            Player.Drag("SwipeGesture(Clone)/Cursor", end, start, end);
+            Player.Wait(0.2f);
+            Assert.Equal(GestureType.GaugeTouch, Gesture("SwipeGesture").Params.gestureType);
+            Player.Click("SwipeGesture(Clone)/Cursor");
+            Player.Click("SwipeGesture(Clone)/Cursor");
+            Assert.True(Player.WaitUntil(() => AsksForTheTill(c), 10));
         }
 
         [Fact]

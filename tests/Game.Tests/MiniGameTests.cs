@@ -239,6 +239,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ListeningSkills_TheWaveAtTheMirrorPositionDoesNotWin_TheSpeakerKeepsItsFace()
+        {
+            const string window = "MiniGameCanvas/ListeningSkillsWindow(Clone)";
+            CheatManager.Run("CheatLaunchMiniGame", "ListeningSkills");
+            Player.Wait(0.5f);
+            Assert.Equal(10, Player.Find(window + "/CharacterPlace/MinigameCharacter(Clone)").GetComponent<Character>().GetCurrentFacialExpressionSettings().eyelidsDownLeft); // neutral
+            Transform main = Player.Find(window + "/MainWave").transform, good = Player.Find(window + "/Draggable/Wave/GoodWave").transform;
+            // Where the wave's good part sits at the voice's x mirrored around the middle.
+            Vector3 mirror = Player.Find(window + "/Draggable").transform.position + new Vector3(-main.position.x - good.position.x, 0);
+            Vector2 from = ScreenOf(window + "/Draggable"), to = Camera.main.WorldToScreenPoint(mirror);
+            var target = new Vector2(to.x + 10f * Mathf.Sign(to.x - from.x), from.y);
+            Assert.True(Player.Drag(window + "/Draggable", target, target));
+            Player.Wait(2f);
+            Assert.Equal(-main.position.x, good.position.x, 1);
+            Assert.NotNull(Player.Find(window));
+        }
+
+        [Fact]
         public void ObjectAnalyze_GlassHeldOverEachClueFindsIt_TheLastWins()
         {
             const string window = "MiniGameCanvas/ObjectAnalyzeWindow(Clone)";
