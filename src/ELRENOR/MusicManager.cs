@@ -82,6 +82,7 @@ namespace ELRENOR
             Source.loop = music.loop;
             Source.volume = fade ? 0f : music.volume;
             Source.Play();
+            Debug.Log("Music started: " + music.clip.name);
             if (fade)
             {
                 yield return FadeVolume(music.volume);

@@ -33,20 +33,20 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LocationMusic_FadesIn()
+        public void ShopMusicGivesWayToTheLocationMusic_WhenTheShopClosesForTheShift()
         {
-            Player.LoadScene(1);
-            Object.Instantiate(Resources.Load<GameObject>("Prefabs/Audio/LocationMusic"));
-            Player.Frame();
-            MusicManager music = MusicManager.Instance;
-            AudioSource source = music.GetComponent<AudioSource>();
-            Assert.Equal("Location", music.Current.name);
-            Assert.True(source.isPlaying && source.loop);
+            StartLevel(2, false);
+            Player.Wait(1.5f);
+            AudioSource source = MusicManager.Instance.GetComponent<AudioSource>();
+            Assert.Equal("shop_music", source.clip.name);
+            Player.Click("Shop/Play");
+            Player.Wait(1.5f);
             Assert.Equal("location_music", source.clip.name);
-            Player.Wait(0.5f);
+            Assert.True(source.isPlaying && source.loop);
             Assert.InRange(source.volume, 0.2f, 0.6f);
             Player.Wait(0.6f);
             Assert.Equal(0.8f, source.volume);
+            Assert.Contains("Music started: location_music", Player.Logs);
         }
 
         [Fact]
