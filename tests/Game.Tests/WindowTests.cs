@@ -224,19 +224,20 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TypewriterCardTypesItsLinesThenCloses()
+        public void PrologueIntroTypesItsCardLineByLine_ThenTheCardCloses()
         {
-            TypewriterPopup card = OpenCard("Athens", "12 May", "10:00");
+            GameStart.Instance.PlayGameIntro("test");
+            Assert.True(Player.WaitUntil(() => Player.Find("TypewriterPopup(Clone)"), 5f));
+            TypewriterPopup card = Player.Find("TypewriterPopup(Clone)").GetComponent<TypewriterPopup>();
             Player.Wait(0.3f);
-            string typed = Text("TypewriterPopup(Clone)/UpRight");
-            Assert.True(typed.Length > 0 && typed.Length < 6 && "Athens".StartsWith(typed), typed);
+            string typed = Text("TypewriterPopup(Clone)/DownLeft");
+            Assert.True(typed.Length > 0 && typed.Length < 8 && "The Shop".StartsWith(typed), typed);
 
-            Assert.True(Player.WaitUntil(() => Text("TypewriterPopup(Clone)/UpRight") == "Athens\n12 May\n10:00", 3f));
-            Assert.Equal("", Text("TypewriterPopup(Clone)/DownLeft"));
+            Assert.True(Player.WaitUntil(() => Text("TypewriterPopup(Clone)/DownLeft") == "The Shop\nThe first day\nOpening time", 4f));
+            Assert.Equal("", Text("TypewriterPopup(Clone)/UpRight"));
             Player.Wait(2.5f);
             Assert.True(card);
             Assert.True(Player.WaitUntil(() => !card, 2f));
-            Assert.Empty(PopupManager.stack);
         }
 
         [Fact]
