@@ -68,6 +68,9 @@ static class Program
                             Console.WriteLine(result);
                         }
                         break;
+                    case "screen":
+                        Screen.SetResolution(int.Parse(a[1]), int.Parse(a[2]), true);
+                        break;
                     case "quit":
                         return;
                     default:

@@ -27,7 +27,7 @@ namespace ALSATO
 
             float realRatio = (float)Screen.width / Screen.height;
 
-            if (realRatio > maxRatio) {
+            if (realRatio > (overrideMaxRatio ? maxRatio : ScriptableObjectSingleton<ApplicationParameters>.Instance.maxRatio)) {
                 // Ratios such as 21:9 may cause scaling issues on text
                 // Applying this fix purely as a workaround on a special case
                 // UI is fairly affected by this ending up with texts being too small

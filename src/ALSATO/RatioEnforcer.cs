@@ -16,6 +16,7 @@ namespace ALSATO
         private static ELRENOR.PlayerData.ProfileBool enforceRatio = new ELRENOR.PlayerData.ProfileBool("ENFORCE_RATIO", false);
 
         private static readonly UnityEvent cheated = new UnityEvent();
+        private UnityAction onCheated;
 
         protected abstract void Enforce(bool enforce);
 
@@ -42,7 +43,7 @@ namespace ALSATO
 
         void Start()
         {
-            cheated.AddListener(() => Enforce(enforceRatio.Value));
+            cheated.AddListener(onCheated = () => Enforce(enforceRatio.Value));
             using (var context = Context(this))
             {
                 EventHolder eventHolder = (EventHolder)context;
@@ -74,6 +75,7 @@ namespace ALSATO
         
         void OnDestroy()
         {
+            cheated.RemoveListener(onCheated);
             UnregisterFromAllEvents(this);
         }
 

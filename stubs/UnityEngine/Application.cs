@@ -80,6 +80,10 @@ namespace UnityEngine
             width = w;
             height = h;
             fullScreen = fullscreen;
+            foreach (Canvas canvas in Player.FindObjects(typeof(Canvas), true))
+            {
+                canvas.FitScreen(); // screen canvases follow the screen's new size
+            }
         }
 
         internal static void Reset()

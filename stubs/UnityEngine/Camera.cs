@@ -6,6 +6,7 @@ namespace UnityEngine
 {
     public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
+    [System.Serializable]
     public struct LayerMask
     {
         int m_Mask;
@@ -107,5 +108,9 @@ namespace UnityEngine
         public void Render()
         {
         }
+
+        // A camera drawing on part of the screen only (letterbox or pillarbox) shows that part.
+        internal override string Describe() => rect != new Rect(0, 0, 1, 1)
+            ? System.FormattableString.Invariant($"rect={rect.x:0.###} {rect.y:0.###} {rect.width:0.###} {rect.height:0.###}") : null;
     }
 }

@@ -62,7 +62,7 @@ namespace UnityEngine
 
         void OnEnable() => FitScreen();
 
-        void FitScreen()
+        internal void FitScreen()
         {
             if (m_RenderMode == RenderMode.WorldSpace || !isRootCanvas || !(transform is RectTransform rt))
             {

@@ -1,0 +1,44 @@
+using ALSATO;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ScreenTests : PlayerTest
+    {
+        static Camera CameraAt(string path) => Player.Find(path).GetComponent<Camera>();
+
+        static Vector2 Size(string path) => ((RectTransform)Player.Find(path).transform).rect.size;
+
+        [Fact]
+        public void WideScreen_TheLevelsCameraIsPillarboxedToMaxRatio_ToggleRatioFreesAndForcesIt()
+        {
+            Screen.SetResolution(2400, 1000, true);
+            StartLevel(1);
+            Player.Wait(0.5f);
+            Camera camera = CameraAt("Main Camera");
+            Assert.InRange(camera.pixelWidth, 1777, 1778);
+            Assert.Equal(311f, camera.pixelRect.x, 0);
+            Assert.True(CameraAt("Main Camera/Bars").enabled);
+            Assert.Equal(1920f, Size("MiniGameCanvas").x, 0);
+
+            CheatManager.Run("ToggleRatio");
+            Assert.InRange(camera.pixelWidth, 1777, 1778);
+            CheatManager.Run("ToggleRatio");
+            Assert.Equal(new Rect(0, 0, 1, 1), camera.rect);
+            Assert.False(CameraAt("Main Camera/Bars").enabled);
+            Assert.Equal(2592f, Size("MiniGameCanvas").x, 0);
+        }
+
+        [Fact]
+        public void NarrowScreen_TheMainCanvasMatchesTheScreensWidth_AndTheCameraZoomsOut()
+        {
+            Screen.SetResolution(1440, 1080, true);
+            StartLevel(1);
+            Player.Wait(0.5f);
+            Assert.Equal(new Vector2(1920, 1440), Size("MainCanvas"));
+            Assert.Equal(new Rect(0, 0, 1, 1), CameraAt("Main Camera").rect);
+            Assert.Equal(7.2f, CameraAt("Main Camera").orthographicSize);
+        }
+    }
+}
