@@ -322,6 +322,7 @@ public class SimpleInstancedMaterialControl : ELRENORMono
             }
             --i;
         }
+        BlinkFunction(from);
     }
 
     /// <summary>

@@ -77,6 +77,8 @@ namespace Game.Tests
             var bathtub = Player.Find("Location1/Bathtub").GetComponent<SpriteRenderer>();
             Assert.True(Player.WaitUntil(() => bathtub.color.g < 0.5f, 0.5f));
             Assert.Null(Player.Find("Location1/Bathtub").GetComponent<Station>().GetOccupant());
+            Player.Wait(1f);
+            Assert.Equal(Color.white, bathtub.color); // back to its colour after its blinks
         }
 
         // The first customer served from the waiting room to the till: 60 points.
