@@ -33,6 +33,7 @@ namespace Game.Tests
             Assert.Equal(score + push.scoreForObjective, AutoSingleton<ScoreSystem>.Instance.GetScore());
             Assert.Equal(1f, push.gauge.transform.Find("Fill").GetComponent<UnityEngine.UI.Image>().fillAmount);
             Assert.True(push.gauge.transform.Find("Success").gameObject.activeSelf);
+            Assert.Equal("Push the crate out of the way.", push.gauge.transform.Find("Description/Text").GetComponent<TMPro.TextMeshProUGUI>().text);
         }
 
         [Fact]
@@ -97,9 +98,9 @@ namespace Game.Tests
             Assert.True(Player.WaitUntil(() => Player.Find(Wanderer).transform.position.x > startX + 0.5f, 10f));
 
             Player.Click(Wanderer + "/Hitbox");
-
             Player.Wait(0.2f);
             Assert.True(EffectsTests.Emission(Player.Find(Wanderer).GetComponent<SpriteRenderer>()) > 0f); // its highlight blinks
+
             Assert.True(Player.WaitUntil(() => stayAlert.IsFinished, 20f));
             Assert.True(stayAlert.IsSuccessfull);
         }
@@ -169,9 +170,24 @@ namespace Game.Tests
 
             Assert.True(Player.WaitUntil(() => started == 1, 10f));
             Assert.Equal(UnityEngine.Playables.PlayState.Playing, Player.Find(Storyteller).GetComponent<UnityEngine.Playables.PlayableDirector>().state);
+            var hud = Player.Find("GameBar").GetComponent<CanvasGroup>();
+            Player.Wait(1f);
+            Assert.Equal(0f, hud.alpha);
+            Assert.False(Player.Find("GameBar/Objectives").GetComponent<CanvasGroup>().blocksRaycasts);
+            Assert.Equal("Last night I saw a man climb over the garden wall...", Player.Find("MainCanvas/Subtitles/Window/Text").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Player.Wait(3f);
+            Assert.Equal("...and he dropped something shiny in the grass.", Player.Find("MainCanvas/Subtitles/Window/Text").GetComponent<TMPro.TextMeshProUGUI>().text);
             Assert.True(Player.WaitUntil(() => finished == 1, 10f));
+            Assert.Null(Player.Find("MainCanvas/Subtitles/Window"));
+            Player.Wait(1f);
+            Assert.Equal(1f, hud.alpha);
             Assert.True(story.IsFinished);
             Assert.True(story.IsSuccessfull);
+
+            // A story asked for by its index starts again.
+            GameEventSystem.Events.requestTellStory.Invoke(0);
+            Player.Wait(1.5f);
+            Assert.True(story.pointable.enabled);
         }
 
         [Fact]
