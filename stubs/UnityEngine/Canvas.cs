@@ -96,6 +96,8 @@ namespace UnityEngine
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
         public bool blocksRaycasts { get => m_BlocksRaycasts; set => m_BlocksRaycasts = value; }
         public bool ignoreParentGroups { get => m_IgnoreParentGroups; set => m_IgnoreParentGroups = value; }
+
+        internal override string Describe() => m_Alpha < 1f ? System.FormattableString.Invariant($"alpha={m_Alpha:0.##}") : null;
     }
 
     public sealed class CanvasRenderer : Component

@@ -135,7 +135,7 @@ namespace UnityEngine
         public Color color { get => m_Color; set => m_Color = value; }
 
         internal override Bounds LocalBounds() => m_Sprite != null ? m_Sprite.bounds : base.LocalBounds();
-        internal override string Describe() => m_Enabled && m_Sprite != null ? "sprite=" + m_Sprite.name : null;
+        internal override string Describe() => m_Enabled && m_Sprite != null ? "sprite=" + m_Sprite.name + (m_Color == Color.white ? "" : FormattableString.Invariant($" color={m_Color.r:0.##},{m_Color.g:0.##},{m_Color.b:0.##},{m_Color.a:0.##}")) : null;
     }
 
     public class MeshRenderer : Renderer

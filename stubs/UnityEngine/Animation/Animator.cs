@@ -141,6 +141,8 @@ namespace UnityEngine
             Request(stateHashName, s == null ? 0f : fixedTimeOffset / s.length, fixedTransitionDuration, false);
         }
 
+        internal override string Describe() => current == null ? null : "state=" + current.state.name;
+
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => Info(current);
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => Info(next);
         public bool IsInTransition(int layerIndex) => next != null;
