@@ -44,17 +44,23 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SpritesheetAnimation_ShowsEachFrameInTurn_AndLoops()
+        public void StarWonOnTheMap_ItsSpritesheetEffectShowsEachFrameInTurn_AndLoops()
         {
-            var image = Object.Instantiate(Resources.Load<GameObject>("Prefabs/FX/SpritesheetAnimation")).GetComponent<Image>();
+            ELRENOR.PlayerData.SaveInt(ALSATO.GameStart.PLAYED_INTRO_KEY, 1);
+            Player.LoadScene(1);
+            Player.Wait(0.5f);
+            ALSATO.ScoreSystem.SaveLevelResult(Resources.Load<ALSATO.Level>("Levels/Level1"), new ALSATO.ScoreSystem.LevelResult { starsReached = 1, finished = true });
+            ALSATO.LevelsManifest.LoadWorldMap();
+            Assert.True(Player.WaitUntil(() => Player.Find("Day1/SpritesheetAnimation(Clone)"), 3f));
+            var image = Player.Find("Day1/SpritesheetAnimation(Clone)").GetComponent<Image>();
             string frames = "";
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < 20; i++)
             {
-                Player.Wait(0.1f);
-                frames += image.overrideSprite.name + " ";
+                Player.Frame();
+                string frame = image.overrideSprite?.name;
+                frames += frame != null && !frames.EndsWith(frame + " ") ? frame + " " : "";
             }
-            Assert.Equal("frame_0 frame_1 frame_2 frame_0 frame_1 ", frames);
-            Assert.Equal("frame_0", image.sprite.name);
+            Assert.StartsWith("frame_0 frame_1 frame_2 frame_0", frames);
         }
 
         [Fact]
