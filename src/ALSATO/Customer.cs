@@ -109,13 +109,9 @@ namespace ALSATO
             GameEventSystem.Events.onCustomerOrderChanged.Invoke(this);
         }
 
-        // Paid at the till with its hearts.
+        // Paid at the till with its hearts (they fly to the score bar).
         public void CheckOut()
         {
-            for (int i = mood.GetCurrentMood(); i > 0; i--)
-            {
-                GameEventSystem.Events.checkoutHeartReachedScore.Invoke();
-            }
             GameEventSystem.Events.customerStationaryCheckout.Invoke(this);
             Leave();
         }

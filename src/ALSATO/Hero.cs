@@ -3,7 +3,7 @@
  * to the button and runs the states the button gives. A new request waits for the work under way (an objective's
  * work stops early when another request is queued); each work finished moves it on. It holds the inventory the tray
  * shows, made for each level with the level's tray size, and counts its service chain: the customers served while
- * no customer loses a heart.
+ * no customer loses a heart. It is built in its own look and dressed in its outfit, shoes and hat.
  */
 using ALSATO.LevelScheduling;
 using ALSATO.StateParams;
@@ -19,12 +19,39 @@ namespace ALSATO
         [SerializeField] int inventoryCapacity = 6;
         public bool aCustomerIsSelected;
 
+        [Header("Appearance")]
+        [SerializeField] CharacterBuilder characterBuilder;
+        [SerializeField] CharacterBuilder.BuildParameters appearance;
+        [SerializeField] string outfit;
+        [SerializeField] string shoes;
+        [SerializeField] string hat;
+
         Inventory inventory;
         int serviceChainCombo;
 
         public static Hero Instance => instance ? instance : (instance = FindObjectOfType<Hero>());
 
         public Inventory Inventory => inventory ?? (inventory = CreateInventory(LevelScheduler.Exists() ? LevelScheduler.Instance.CurrentLevel : null));
+
+        // The builder names a character after its body type: the hero keeps its own name.
+        void Awake()
+        {
+            if (characterBuilder)
+            {
+                string heroName = name;
+                appearance.SetGameObject(gameObject);
+                characterBuilder.Build(ref appearance, transformCached.position);
+                name = heroName;
+            }
+            CustomizableCharacter dressing = GetComponent<CustomizableCharacter>();
+            if (dressing)
+            {
+                dressing.SetOutfit(outfit);
+                dressing.SetShoes(shoes);
+                dressing.SetHat(hat);
+                dressing.ShowOutline(false);
+            }
+        }
 
         void OnEnable()
         {

@@ -1,8 +1,10 @@
 /*
  * The score bar of the shift: its fill follows the score up to the score of the level's last star, the mark of each
- * star shows once its score is reached, and the mouse icon once the mouse is found.
+ * star shows once its score is reached, and the mouse icon once the mouse is found. The hearts a customer pays at the
+ * till fly to it and are scored on arrival.
  */
 using DG.Tweening;
+using ELRENOR;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -14,11 +16,34 @@ namespace ALSATO
         [SerializeField] GameObject[] reachedStars = new GameObject[0];
         [SerializeField] GameObject mouseFound;
         [SerializeField] float fillDuration = 0.5f;
+        [Tooltip("A heart a customer pays at the till, flown from the customer to the bar, which scores it on arrival")]
+        [SerializeField] VFXMovingUI heartPrefab;
 
         CustomerLevel level;
         int nextStar;
 
         public RectTransform FillRectTransform => fill ? fill.rectTransform : null;
+
+        void OnEnable()
+        {
+            GameEventSystem.Events.customerStationaryCheckout.AddListener(FlyHearts, this);
+        }
+
+        void OnDisable()
+        {
+            GameEventSystem.UnregisterFromAllEvents(this);
+        }
+
+        void FlyHearts(Customer customer)
+        {
+            Vector3 from = PlaneProj.GetMainCamera().WorldToScreenPoint(customer.transformCached.position);
+            for (int i = customer.mood.GetCurrentMood(); i > 0; i--)
+            {
+                VFXMovingUI heart = Instantiate(heartPrefab, transform.parent);
+                heart.transform.position = from;
+                heart.Init(from, transform.position, GameEventSystem.Events.checkoutHeartReachedScore);
+            }
+        }
 
         public void InitWithLevel(CustomerLevel customerLevel)
         {

@@ -288,7 +288,7 @@ namespace ALSATO
             }
             productToInventory.transform.position = viewportPoint;
 
-            productToInventory.transform.SetParent(GUICanvas.transform, false);
+            productToInventory.transform.SetParent(GUICanvas.transform, true);
 
             productToInventory.InitWithSprite(aProduct.sprite, trayItem);
 

@@ -145,6 +145,8 @@ namespace UnityEngine
             Mesh m = GetComponent<MeshFilter>()?.sharedMesh;
             return m != null ? m.bounds : base.LocalBounds();
         }
+
+        internal override string Describe() => m_Enabled && GetComponent<MeshFilter>()?.sharedMesh is Mesh m ? "mesh=" + m.name : null;
     }
 
     public class SkinnedMeshRenderer : Renderer
@@ -173,6 +175,7 @@ namespace UnityEngine
         }
 
         internal override Bounds LocalBounds() => m_Mesh != null ? m_Mesh.bounds : base.LocalBounds();
+        internal override string Describe() => m_Enabled && m_Mesh != null ? "mesh=" + m_Mesh.name : null;
     }
 
     public class MeshFilter : Component

@@ -54,6 +54,56 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheHero_IsBuiltInItsOwnLook_AndDressed_ItsBodyTypeGivesItsAnimator()
+        {
+            var outfits = Resources.Load<OutfitsList>("Characters/Outfits/Outfits");
+            outfits.outfits[0].outfitMaterial.SetFloat(Character.outlineWidthHash, Character.outlineWidth); // left outlined
+            StartLevel(1);
+            Hero hero = Hero.Instance;
+            Mesh Mesh(string path) => hero.transform.Find(path).GetComponent<SkinnedMeshRenderer>().sharedMesh;
+
+            Assert.Equal("Hero", hero.name);
+            Assert.Same(Builder.bodies[1].mesh, Mesh("Body"));
+            Assert.Same(Builder.hairCuts[1].mesh, Mesh("Hair/HairMesh"));
+            Assert.Same(hero.Character.headSkinnedMeshRenderer, hero.transform.Find("Meshes/HeadGroup/Head").GetComponent<SkinnedMeshRenderer>());
+            Assert.Same(Builder.voices[1], hero.Character.voicePack);
+            Assert.Same(outfits.outfits[0].outfitMesh, Mesh("Outfit"));
+            Assert.Equal("hero_sandals", Mesh("Shoes").name);
+            Transform hat = hero.transform.Find("Hat");
+            Assert.Equal("hero_laurel", hat.GetComponent<MeshFilter>().sharedMesh.name);
+            Assert.True(hat.GetComponent<MeshRenderer>().enabled);
+            Assert.Equal(new Vector3(0, 1.6f, 0), hat.localPosition);
+            Assert.Equal(0f, outfits.outfits[0].outfitMaterial.GetFloat(Character.outlineWidthHash));
+
+            RuntimeAnimatorController controller = Resources.Load<RuntimeAnimatorController>("Characters/CharacterAnimator");
+            Assert.Same(controller, hero.Character.GetAnimator().runtimeAnimatorController);
+            Assert.All(new[] { Builder.Build(Vector3.zero), Builder.Build(Vector3.right) }, c => Assert.Same(controller, c.GetAnimator().runtimeAnimatorController)); // both body types
+        }
+
+        [Fact]
+        public void StandingObjects_AndTheCharactersOfALevel_StartAtTheDepthOfTheFloorUnderThem()
+        {
+            StartLevel(2, false);
+            Assert.True(Player.WaitUntil(() => Object.FindObjectsOfType<ShopButton>().Length == 2));
+            string[] standing = { "Location1/Seat1", "Location1/MassageTable", "Location1/Bathtub", "Location1/Till", "Products/Towels", "Products/Soap", "Products/Cupboard", "Products/Plant" };
+            foreach (string path in standing)
+            {
+                Transform t = Player.Find(path).transform;
+                Assert.Equal(PlaneProj.Instance.ScreenToWorld(t.position).z, t.position.z, 4);
+                Assert.Equal(PlaneProj.Instance.GetSortingOrder(t.position.z), t.GetComponent<SpriteRenderer>().sortingOrder);
+            }
+            foreach (ShopButton button in Object.FindObjectsOfType<ShopButton>())
+            {
+                Assert.Equal(PlaneProj.Instance.ScreenToWorld(button.upgradable.GetGameObject().transform.position).z, button.transform.position.z, 4);
+            }
+            foreach (string path in new[] { "Location1/Hero", "Location1/Regular" })
+            {
+                Vector3 p = Player.Find(path).transform.position;
+                Assert.Equal(PlaneProj.Instance.ScreenToWorld(p).z, p.z, 4);
+            }
+        }
+
+        [Fact]
         public void WalkersOfALevel_StayOnTheWalkableFloor_AtItsDepth_TheNearerDrawnOverTheFarther()
         {
             StartLevel(2);
@@ -117,14 +167,15 @@ namespace Game.Tests
         public void CarriedProp_ShowsInTheHandDuringItsAnimation_AndIsReusedAfterItsRelease()
         {
             Character character = Builder.Build(Vector3.zero);
-            var cup = Resources.Load<GameObject>("Characters/Parts/Cup");
-            var work = new TimedAnimation { propsSettings = new[] { new AnimationPropsSettings { propPrefab = cup, rightHand = true, releasePropAtEnd = true } } };
+            TimedAnimation work = Resources.Load<Service>("Scenes/Location1/Services/Bath").customerWorkAnimation;
 
             work.StartPlayOn(character);
             Player.Frame();
             AnimationProp prop = character.rightHand.GetComponentInChildren<AnimationProp>();
             Assert.True(prop.gameObject.activeInHierarchy);
             Assert.Same(character, prop.carrier);
+            Assert.Equal("Cup(Clone)", prop.name);
+            Assert.True(character.GetComponent<SimpleAnimation>().GetState("customer_bath").enabled);
 
             character.StartCoroutine(work.Stop(character));
             Player.Frame();
@@ -155,26 +206,6 @@ namespace Game.Tests
             Assert.True(effect.gameObject.activeSelf);
         }
 
-        [Fact]
-        public void ScalingParticle_FliesAlongItsCurveToItsPoint_ThenRaisesItsEvent()
-        {
-            Player.LoadScene(1);
-            int opened = 0;
-            GameEventSystem.Events.openObjective.AddListener(() => opened++, this);
-            var prefab = Resources.Load<GameObject>("Prefabs/FX/ScalingParticle").GetComponent<VFXScalingParticle>();
-            VFXManager.Instance.PopScalingParticle(prefab, Vector2.zero, new Vector2(4, 0), 1200, 2, GameEventSystem.Events.openObjective);
-            VFXScalingParticle particle = Object.FindObjectOfType<VFXScalingParticle>();
-
-            Player.Wait(0.6f);
-            Assert.InRange(particle.transform.position.x, 1.5f, 2.5f);
-            Assert.InRange(particle.transform.position.y, 0.9f, 1.1f);
-            Assert.Equal(0, opened);
-            Player.Wait(0.7f);
-            Assert.Equal(1, opened);
-            Assert.Equal(new Vector3(4, 0, 0), particle.transform.position);
-            Assert.False(particle.gameObject.activeSelf);
-        }
-    
         [Fact]
         public void LocationNavmesh_IsProjectedOnTheGround_WalkableFloorAroundASolidCounter()
         {

@@ -73,5 +73,29 @@ namespace Game.Tests
             Assert.True(window.topBar.hasInit);
             Assert.InRange(window.GetTimeLeft(), left - 400, left - 200);
         }
+
+        [Fact]
+        public void ObjectiveCardParticle_FliesOnScreenFromTheCardToItsObjective_ThenOpensIt()
+        {
+            int opened = 0;
+            ELRENOR.GameEventSystem.Events.openObjective.AddListener(() => opened++, this);
+            StartLevel(2);
+            ALSATO.VFXScalingParticle particle = null;
+            Assert.True(Player.WaitUntil(() => particle = Object.FindObjectOfType<ALSATO.VFXScalingParticle>(), 10f));
+            Assert.Equal(Player.Find("GameBar/Objectives/Card1").transform.position, particle.transform.position);
+            var objective = Player.Find("Objectives/Level2/Guest").GetComponent<ALSATO.BaseObjective>();
+            Vector2 end = Camera.main.WorldToScreenPoint(objective.vfxPoint.ScreenPosition);
+            for (int frame = 0; opened == 0; frame++)
+            {
+                Assert.True(frame < 300);
+                Assert.InRange(particle.transform.position.x, 0, Screen.width);
+                Assert.InRange(particle.transform.position.y, 0, Screen.height);
+                Assert.True(particle.gameObject.activeSelf);
+                Player.Frame();
+            }
+            Assert.Equal(end, (Vector2)particle.transform.position);
+            Assert.False(particle.gameObject.activeSelf);
+            ELRENOR.GameEventSystem.UnregisterFromAllEvents(this);
+        }
     }
 }

@@ -60,11 +60,17 @@ namespace Game.Tests
             Assert.Equal(10, ScoreSystem.Instance.GetScore()); // a quick assign
             Player.WaitUntil(customer.IsAskingForService);
             Player.Click("Location1/MassageTable");
+            Assert.True(Player.WaitUntil(() => customer.GetComponent<SimpleAnimation>()?.GetState("customer_massage").enabled == true)); // its work plays its clip
             Assert.True(Player.WaitUntil(() => customer.GetCurrentStateType() == typeof(ALSATO.States.AskForCheckoutState)));
             Assert.Equal(5, customer.mood.GetCurrentMood()); // a quick service and the work
             Player.Click("Location1/Till");
-            Assert.True(Player.WaitUntil(() => !customer));
-            Assert.Equal(60, ScoreSystem.Instance.GetScore()); // a heart each
+            // Its hearts fly to the score bar, which scores them on arrival.
+            VFXMovingUI[] hearts = null;
+            Assert.True(Player.WaitUntil(() => (hearts = Object.FindObjectsOfType<VFXMovingUI>()).Length > 0));
+            Assert.Equal(5, hearts.Length);
+            Assert.Equal(10, ScoreSystem.Instance.GetScore());
+            Assert.True(Player.WaitUntil(() => ScoreSystem.Instance.GetScore() == 60, 2f)); // a heart each
+            Assert.All(hearts, h => Assert.Equal(Player.Find("GameBar/ScoreBar").transform.position, h.transform.position));
         }
 
         // The first customer served from the waiting room to the till: 60 points.

@@ -26,7 +26,24 @@ namespace Game.Tests
             GameObject balloon = Player.Find(PushBalloon);
             Player.Click(balloon);
 
-            Assert.True(Player.WaitUntil(() => push.IsFinished, 20f));
+            // The hero walks and pushes without a jump, on the floor's depth; the crate grows while pushed, its
+            // shadow follows it along the floor.
+            Transform hero = Hero.Instance.transform, shadow = Player.Find("Objectives/CrateShadow").transform;
+            Vector3 last = hero.position;
+            float grown = 1f;
+            for (int frame = 0; frame < 600 && !push.IsFinished; frame++)
+            {
+                Player.Frame();
+                Assert.True((hero.position - last).magnitude < 0.5f);
+                Assert.Equal(PlaneProj.Instance.ScreenToWorld(hero.position).z, hero.position.z, 3);
+                Assert.InRange(shadow.position.x - crate.position.x, -0.1f, 0.1f);
+                Assert.Equal(new Vector2(-2.7f, 1), new Vector2(shadow.position.y, shadow.position.z));
+                grown = Mathf.Max(grown, crate.localScale.x);
+                last = hero.position;
+            }
+            Assert.True(push.IsFinished);
+            Assert.Equal(1.1f, grown, 3);
+            Assert.Equal(Vector3.one, crate.localScale);
             Assert.True(push.IsSuccessfull);
             Assert.False(balloon && balloon.activeInHierarchy);
             Assert.True(crate.position.x < startX - 1.5f);

@@ -134,6 +134,10 @@ namespace Game.Tests
 
             Player.Click("Products/Towels");
             Assert.True(Inventory.GetSlotAt(0).IsReserved());
+            ProductToInventory flight = null;
+            Assert.True(Player.WaitUntil(() => flight = Object.FindObjectOfType<ProductToInventory>()));
+            Vector2 product = Camera.main.WorldToScreenPoint(Player.Find("Products/Towels").transform.position);
+            Assert.Equal(product, (Vector2)flight.transform.position); // it starts at the product
             Assert.True(Player.WaitUntil(() => Inventory.Contains(Resources.Load<Product>("Scenes/Location1/Products/Towel"))));
             Assert.True(Player.WaitUntil(() => !Object.FindObjectOfType<ProductToInventory>()));
             Assert.Equal("product_towel", TrayItemOf(0).productImage.overrideSprite.name);
@@ -241,11 +245,12 @@ namespace Game.Tests
             Player.Click("Location1/Till");
             Assert.True(Player.WaitUntil(() => first.GetCurrentStateType() != typeof(ALSATO.States.AskForCheckoutState)));
             Assert.Empty(streaks);
+            Player.Wait(1.5f); // its hearts fly to the score bar
             int score = ScoreSystem.Instance.GetScore(), hearts = second.mood.GetCurrentMood();
             Player.Click("Location1/Till");
             Assert.True(Player.WaitUntil(() => streaks.Count > 0));
             Assert.Equal(new[] { 2 }, streaks);
-            Assert.Equal(score + 10 * hearts + 10, ScoreSystem.Instance.GetScore());
+            Assert.True(Player.WaitUntil(() => ScoreSystem.Instance.GetScore() == score + 10 * hearts + 10, 2f));
         }
 
         // Sends a customer to its station as a player does, and serves it there: it then waits at the till.
