@@ -44,8 +44,8 @@ namespace ALSATO
             VFXPool.Spawn(effect.prefab, position.transform.position, transform);
         }
 
-        // Flies a particle from start to end (screen-plane positions) in movementSpeed milliseconds, the curve
-        // bent by scaleFactor, then raises onArrival and gives the particle back.
+        // Flies a particle from start (a position on a screen canvas, in pixels) to end (a screen-plane position) in
+        // movementSpeed milliseconds, the curve bent by scaleFactor, then raises onArrival and gives the particle back.
         public void PopScalingParticle(VFXScalingParticle particle, Vector2 startPosition, Vector2 endPosition, int movementSpeed, float scaleFactor, GameEvent onArrival)
         {
             Transform layer = particlesLayer ? particlesLayer : transform;
@@ -55,6 +55,10 @@ namespace ALSATO
             {
                 // The end is on the screen plane; a screen canvas counts in pixels.
                 endPosition = camera.WorldToScreenPoint(endPosition);
+            }
+            else if (camera)
+            {
+                startPosition = camera.ScreenToWorldPoint(startPosition);
             }
             VFXScalingParticle instance = VFXPool.Spawn(particle, startPosition, layer);
             AutoSingleton<MoveTransformWithCMR>.Instance.MoveTransform(instance.transform, startPosition, endPosition, movementSpeed, scaleFactor, () =>

@@ -1,4 +1,4 @@
-// Stand-in for the open-source SimpleAnimation component: named states over clips that play, stop and cross-fade
+// Stand-in for the open-source SimpleAnimation component: named states over clips that play (show names the playing one), stop and cross-fade
 // their weights on game time (a non-looping clip stops at its end); its graph has one animation output.
 using System.Collections.Generic;
 using UnityEngine;
@@ -43,6 +43,8 @@ public class SimpleAnimation : MonoBehaviour
 
     public AnimatorCullingMode cullingMode { get; set; }
     public bool isPlaying => states.Exists(s => s.enabled);
+
+    internal override string Describe() => isPlaying ? "clip=" + states.Find(s => s.enabled).name : null;
 
     public State GetState(string stateName) => states.Find(s => s.name == stateName);
     public IEnumerable<State> GetStates() => states.ToArray();

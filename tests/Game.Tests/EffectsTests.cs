@@ -82,18 +82,18 @@ namespace Game.Tests
             StartLevel(2);
             ALSATO.VFXScalingParticle particle = null;
             Assert.True(Player.WaitUntil(() => particle = Object.FindObjectOfType<ALSATO.VFXScalingParticle>(), 10f));
-            Assert.Equal(Player.Find("GameBar/Objectives/Card1").transform.position, particle.transform.position);
+            Vector2 Seen() => Camera.main.WorldToScreenPoint(particle.transform.position);
+            Assert.Equal((Vector2)Player.Find("GameBar/Objectives/Card1").transform.position, Seen());
             var objective = Player.Find("Objectives/Level2/Guest").GetComponent<ALSATO.BaseObjective>();
-            Vector2 end = Camera.main.WorldToScreenPoint(objective.vfxPoint.ScreenPosition);
             for (int frame = 0; opened == 0; frame++)
             {
                 Assert.True(frame < 300);
-                Assert.InRange(particle.transform.position.x, 0, Screen.width);
-                Assert.InRange(particle.transform.position.y, 0, Screen.height);
+                Assert.InRange(Seen().x, 0, Screen.width);
+                Assert.InRange(Seen().y, 0, Screen.height);
                 Assert.True(particle.gameObject.activeSelf);
                 Player.Frame();
             }
-            Assert.Equal(end, (Vector2)particle.transform.position);
+            Assert.Equal(objective.vfxPoint.ScreenPosition, (Vector2)particle.transform.position);
             Assert.False(particle.gameObject.activeSelf);
             ELRENOR.GameEventSystem.UnregisterFromAllEvents(this);
         }
