@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Renderer, SpriteRenderer, MeshRenderer, SkinnedMeshRenderer, MeshFilter, Mesh and
 // MaterialPropertyBlock: they keep their materials, property blocks, sorting, blend-shape weights and mesh data, and
-// give real bounds; nothing is drawn.
+// give real bounds; show names a mesh renderer's mesh; nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.Linq;
