@@ -1077,6 +1077,7 @@ namespace ALSATO
 				if (!disableOverrideController)
 				{
 					characterAnimator.runtimeAnimatorController = GetDefaultAnimatorController();
+					CheckAvailableAnimatorProperties();
 				}
 			}
 		}

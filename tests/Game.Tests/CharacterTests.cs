@@ -110,12 +110,17 @@ namespace Game.Tests
             var floor = Player.Find("Navmesh/Floor").GetComponent<ProjectedNavmesh>();
             Player.Click("Products/Towels");
             var last = new System.Collections.Generic.Dictionary<CharacterBehaviour, Vector3>();
+            var running = new System.Collections.Generic.HashSet<string>();
             int steps = 0;
             for (int frame = 0; frame < 300; frame++)
             {
                 Player.Frame();
                 foreach (CharacterBehaviour walker in Object.FindObjectsOfType<CharacterBehaviour>())
                 {
+                    if (walker.Character.GetAnimator()?.GetCurrentAnimatorStateInfo(0).IsName("Run") == true)
+                    {
+                        running.Add(walker.GetType().Name); // built characters walk with their body type's animator
+                    }
                     Vector3 p = walker.transform.position;
                     if (last.TryGetValue(walker, out Vector3 before) && before != p)
                     {
@@ -128,6 +133,7 @@ namespace Game.Tests
                 }
             }
             Assert.True(steps > 30, steps.ToString());
+            Assert.Equal(new[] { "Customer", "Hero" }, running.OrderBy(n => n));
         }
 
         [Fact]
