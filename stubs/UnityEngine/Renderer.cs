@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Renderer, SpriteRenderer, MeshRenderer, SkinnedMeshRenderer, MeshFilter, Mesh and
 // MaterialPropertyBlock: they keep their materials, property blocks, sorting, blend-shape weights and mesh data, and
-// give real bounds; nothing is drawn.
+// give real bounds; show names a mesh renderer's mesh; nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -145,6 +145,8 @@ namespace UnityEngine
             Mesh m = GetComponent<MeshFilter>()?.sharedMesh;
             return m != null ? m.bounds : base.LocalBounds();
         }
+
+        internal override string Describe() => m_Enabled && GetComponent<MeshFilter>()?.sharedMesh is Mesh m ? "mesh=" + m.name : null;
     }
 
     public class SkinnedMeshRenderer : Renderer
@@ -173,6 +175,7 @@ namespace UnityEngine
         }
 
         internal override Bounds LocalBounds() => m_Mesh != null ? m_Mesh.bounds : base.LocalBounds();
+        internal override string Describe() => m_Enabled && m_Mesh != null ? "mesh=" + m_Mesh.name : null;
     }
 
     public class MeshFilter : Component

@@ -79,5 +79,29 @@ namespace Game.Tests
             Assert.True(window.topBar.hasInit);
             Assert.InRange(window.GetTimeLeft(), left - 400, left - 200);
         }
+
+        [Fact]
+        public void ObjectiveCardParticle_FliesOnScreenFromTheCardToItsObjective_ThenOpensIt()
+        {
+            int opened = 0;
+            ELRENOR.GameEventSystem.Events.openObjective.AddListener(() => opened++, this);
+            StartLevel(2);
+            ALSATO.VFXScalingParticle particle = null;
+            Assert.True(Player.WaitUntil(() => particle = Object.FindObjectOfType<ALSATO.VFXScalingParticle>(), 10f));
+            Vector2 Seen() => Camera.main.WorldToScreenPoint(particle.transform.position);
+            Assert.Equal((Vector2)Player.Find("GameBar/Objectives/Card1").transform.position, Seen());
+            var objective = Player.Find("Objectives/Level2/Guest").GetComponent<ALSATO.BaseObjective>();
+            for (int frame = 0; opened == 0; frame++)
+            {
+                Assert.True(frame < 300);
+                Assert.InRange(Seen().x, 0, Screen.width);
+                Assert.InRange(Seen().y, 0, Screen.height);
+                Assert.True(particle.gameObject.activeSelf);
+                Player.Frame();
+            }
+            Assert.Equal(objective.vfxPoint.ScreenPosition, (Vector2)particle.transform.position);
+            Assert.False(particle.gameObject.activeSelf);
+            ELRENOR.GameEventSystem.UnregisterFromAllEvents(this);
+        }
     }
 }
