@@ -41,7 +41,6 @@ namespace ALSATO
 
         public virtual void Finish()
         {
-            GameEventSystem.Events.requestOpenLoadingScreen.Invoke();
             LevelsManifest.LoadWorldMap();
         }
 

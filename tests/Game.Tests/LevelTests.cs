@@ -125,6 +125,50 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EachChangeOfLocationGoesThroughTheLoadingScreen_ALevelClosesItFromItsStep()
+        {
+            var log = new System.Collections.Generic.List<string>();
+            GameEventSystem.Events.requestOpenLoadingScreen.AddListener(() => log.Add("open"), this);
+            GameEventSystem.Events.requestCloseLoadingScreen.AddListener(() => log.Add("close " + SceneManager.GetActiveScene().name), this);
+            Player.LoadScene(1);
+            Player.Wait(0.5f);
+            LevelsManifest.LoadWorldMap();
+            Player.Wait(0.5f);
+            LevelsManifest.StartLevel(Level(1));
+            Player.Wait(0.5f);
+            LevelScheduler.Instance.CurrentLevel.Finish();
+            Player.Wait(0.5f);
+            Player.Click("WorldMapCanvas/MainMenuButton");
+            Player.Wait(0.5f);
+            Assert.Equal(new[] { "open", "close MainMenu", "open", "close WorldMap", "open", "close Location1", "open", "close WorldMap", "open", "close MainMenu" }, log);
+            Assert.False(Player.Find("LoadingCanvas").GetComponent<Canvas>().enabled);
+        }
+
+        [Fact]
+        public void ThePauseMenuAndAPopupsBlockerStopTapsOnTheWorld_ClosedTheyLetATapSelectTheCustomer()
+        {
+            StartLevel(1);
+            Player.WaitUntil(() => Player.Find(Balloon));
+            Customer customer = OnlyCustomer();
+            Vector2 balloon = ScreenPoint(Player.Find(Balloon));
+            PauseMenu.OnPauseClicked();
+            Player.Frame();
+            Assert.True(PointerManager.Instance.IsBlockedBy((int)PointerManager.eBlockedBy.Pause_Menu));
+            Player.Tap(balloon);
+            Assert.False(customer.handUp);
+            Player.Tap(ScreenPoint(Player.Find("PauseMenu(Clone)/Resume")));
+
+            PopupManager.PopWindow(PopupManager.popupList.dialogPopup);
+            Player.Frame();
+            Player.Tap(balloon);
+            Assert.False(customer.handUp);
+            PopupManager.stack.Last().Close();
+            Player.Wait(0.5f);
+            Player.Tap(balloon);
+            Assert.True(customer.handUp);
+        }
+
+        [Fact]
         public void GameBarShowsScoreAndClock_PauseStopsLevelTimeUntilResumed()
         {
             StartLevel(1);

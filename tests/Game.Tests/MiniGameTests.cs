@@ -209,7 +209,11 @@ namespace Game.Tests
             string sole = SpriteOf(window + "/Ground/Footprint").Replace("footprint", "shape");
             string[] buttons = Enumerable.Range(0, 3).Select(i => window + "/Buttons/Button" + i).ToArray();
             Player.Click(buttons.First(b => SpriteOf(b + "/Shape") != sole));
-            Assert.True(Player.Drag(window + "/Ground", new Vector2(960, 540)));
+            foreach (Vector2 to in new[] { new Vector2(760, 440), new Vector2(1160, 640), new Vector2(1060, 340), new Vector2(960, 540) })
+            {
+                Assert.True(Player.Drag(window + "/Ground", to));
+                Assert.True((ScreenOf(window + "/Ground") - to).magnitude < 12f, "short of " + to); // only the drag threshold behind
+            }
             Player.Wait(1f);
             Assert.NotNull(Player.Find(window));
 

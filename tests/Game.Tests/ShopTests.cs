@@ -43,7 +43,7 @@ namespace Game.Tests
             Assert.Equal(2, Object.FindObjectsOfType<ShopButton>().Length);
             Assert.False(LevelScheduler.Instance.IsInGamePlay());
 
-            Player.Click(ShopButtonOf("Towels").transform.Find("PriceTag").gameObject);
+            Player.Tap(Camera.main.WorldToScreenPoint(ShopButtonOf("Towels").upgradable.ShopPriceTagPosition)); // where the shelf's tag is drawn
             Player.Wait(1f);
             Assert.Equal("A bigger towel shelf", Find<TMPro.TextMeshProUGUI>(Popup + "/Title").text);
             Assert.Equal("10", Find<TMPro.TextMeshProUGUI>(Popup + "/Price").text);
@@ -166,7 +166,9 @@ namespace Game.Tests
             Work("Products/Oil");
             Assert.True(Inventory.Contains(balm));
 
-            Player.Click(TrayItemOf(0).gameObject);
+            Assert.True(Player.WaitUntil(() => Player.Find("GameBar/Objectives/Card1")?.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Closed") == true, 10f));
+            Player.Wait(1f); // the missions' black fade is gone
+            Player.Tap(ScreenPoint(TrayItemOf(0).gameObject));
             Player.Wait(1f);
             Assert.False(Inventory.Contains(balm));
             Assert.True(Inventory.GetSlotAt(0).IsEmpty());

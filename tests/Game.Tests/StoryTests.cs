@@ -64,12 +64,13 @@ namespace Game.Tests
             Assert.Equal("All right... I found this in the garden.", Subtitle.text);
             Assert.Equal("A pearl necklace", Player.Find("MainCanvas/CluePopup(Clone)/Name").GetComponent<TextMeshProUGUI>().text);
             Assert.Equal(0f, Player.Find(Gui + "Subtitles").GetComponent<CanvasGroup>().alpha);
-            Player.Click(Gui + "TapArea");
-            Assert.Equal("All right... I found this in the garden.", Subtitle.text);
 
-            Player.Tap(new Vector2(960, 540));
+            int walks = 0;
+            Player.Find(Gui + "TapArea").GetComponent<Button>().onClick.AddListener(() => walks++);
+            Player.Tap(new Vector2(960, 540)); // on the clue popup, over the line's tap area
             Player.Wait(0.5f);
             Assert.Null(Player.Find("MainCanvas/CluePopup(Clone)"));
+            Assert.Equal(0, walks);
             Assert.Equal(1f, Player.Find(Gui + "Subtitles").GetComponent<CanvasGroup>().alpha);
             NextLine();
             Assert.Equal("(Something doesn't add up...)", Subtitle.text);

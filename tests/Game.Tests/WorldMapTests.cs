@@ -209,6 +209,45 @@ namespace Game.Tests
             Assert.True(Active("Day2/Glow") && !Active("Day2/Locked"));
         }
 
+        [Fact]
+        public void EveryDayButtonIsOnItsPageWithItsNumber_ATapOpensItsPopup_TheMetaButtonsStayAtTheEdgeUnderThePopups()
+        {
+            StartAndPlay();
+            var buttons = new[] { "Day1", "Day2", "Day3", "Day4", "Interrogation1", "Challenge1", "Challenge2", "Challenge3" };
+            string[] numbers = { "1", "2", "3", "4", "1", "1", "2", "3" };
+            for (int i = 0; i < buttons.Length; i++)
+            {
+                if (i == 2)
+                {
+                    Player.Find("WorldMapCanvas").GetComponent<ScrollSnap_DJ>().ChangePage(1);
+                    Player.Wait(2f);
+                }
+                Vector2 at = ScreenPoint(Player.Find(buttons[i]));
+                Assert.True(at.x > 0 && at.x < 1920 && at.y > 0 && at.y < 1080, buttons[i] + " at " + at);
+                Assert.Equal(numbers[i], Text(buttons[i] + "/Number"));
+            }
+            Player.Tap(ScreenPoint(Player.Find("Challenge1")));
+            Player.Wait(0.5f);
+            Assert.True(Active("MainCanvas/Level Challenge1 popup"));
+            PopupManager.stack.Last().Close();
+            Player.Wait(0.5f);
+
+            Player.Click("WorldMapCanvas/PlayIntroButton");
+            Player.Wait(0.5f);
+            Player.Tap(new Vector2(960, 540));
+            Player.Tap(ScreenPoint(Player.Find("DialogPopup(Clone)/Button0")));
+            Player.Wait(0.5f);
+            Assert.False(Active("DialogPopup(Clone)"));
+            Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
+            Player.Tap(ScreenPoint(Player.Find("MetaCanvas/Achievements")));
+            Player.Tap(ScreenPoint(Player.Find("MetaCanvas/AchievementsPopup/Close")));
+            Player.Wait(0.5f);
+            Assert.False(Active("MetaCanvas/AchievementsPopup") || Active("DialogPopup(Clone)"));
+            Player.Tap(ScreenPoint(Player.Find("MetaCanvas/Temple")));
+            Player.Wait(0.5f);
+            Assert.Equal("Temple", SceneManager.GetActiveScene().name);
+        }
+
         static TMP_InputField NameInput => Player.Find("InputPopup(Clone)/Input").GetComponent<TMP_InputField>();
 
         static bool CreateEnabled => Player.Find("InputPopup(Clone)/Button1").GetComponent<Button>().interactable;
@@ -220,8 +259,10 @@ namespace Game.Tests
             Player.Wait(0.5f);
             CheatManager.Run("SelectProfile");
             Player.Wait(0.2f);
-            Assert.Equal(5, Player.Find("ProfileWindow(Clone)/Profiles").transform.childCount);
-            Player.Click("ProfileWindow(Clone)/Profiles//Select");
+            Transform rows = Player.Find("ProfileWindow(Clone)/Profiles").transform;
+            Assert.Equal(5, rows.childCount);
+            Assert.All(Enumerable.Range(1, 4), i => Assert.Equal(160f, ScreenPoint(rows.GetChild(i - 1).gameObject).y - ScreenPoint(rows.GetChild(i).gameObject).y));
+            Player.Tap(ScreenPoint(Player.Find("ProfileWindow(Clone)/Profiles//Select")));
             Assert.False(CreateEnabled);
             NameInput.text = "Ann";
             Assert.True(CreateEnabled);
