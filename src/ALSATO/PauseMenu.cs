@@ -1,6 +1,7 @@
 /*
  * The pause menu (PopupList.pauseMenu). The pause button opens it, or closes it when it is open; while it is open the
- * game is paused and the pointer blocked; leaving the level closes it. pauseMenuAlpha sets its opacity (0 hides it before a restart).
+ * game is paused and the pointer blocked; leaving the level closes it. pauseMenuAlpha sets its opacity (0 hides it
+ * before a restart).
  */
 using ELRENOR;
 using UnityEngine;

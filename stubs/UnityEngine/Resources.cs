@@ -210,7 +210,7 @@ namespace UnityEngine
         {
             GameObject go;
             // In an instance, a child that the prefab already holds is overridden, as the editor's instance overrides are.
-            Transform held = inInstance && !json.TryGetProperty("$instance", out _) ? parent.Find(Str(json, "name") ?? "") : null;
+            Transform held = inInstance && !json.TryGetProperty("$instance", out _) && Str(json, "name") is string n ? parent.Find(n) : null;
             if (held != null)
             {
                 go = held.m_GameObject;
