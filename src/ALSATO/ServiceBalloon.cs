@@ -42,12 +42,13 @@ namespace ALSATO
         }
 
         // Shows the sprite in place of the service when the service is one of those; a null sprite shows the
-        // service again.
+        // service again. A customer's balloon shows a copy of the service: its order holds the service itself.
         public void ReplaceWithFakeService(Sprite sprite, List<Service> services)
         {
             if (service)
             {
-                ChangeBalloonDisplayedSprite(sprite && services.Exists(s => s == service) ? sprite : service.GetBalloonSprite());
+                Service asked = customer && customer.currentOrder != null ? customer.currentOrder.service : service;
+                ChangeBalloonDisplayedSprite(sprite && services.Exists(s => s == asked) ? sprite : service.GetBalloonSprite());
             }
         }
 

@@ -137,10 +137,11 @@ namespace ALSATO
             }
         }
 
-        // The hero serves the customer asking for a service here, if it has the product asked for.
+        // The hero serves the customer asking for a service here, if it has the product asked for and the station
+        // is not out of order.
         public override bool CanHeroWorkOnButton(Hero hero)
         {
-            if (!base.CanHeroWorkOnButton(hero) || !occupant || !occupant.IsAskingForService())
+            if (!base.CanHeroWorkOnButton(hero) || outOfOrder || !occupant || !occupant.IsAskingForService())
             {
                 return false;
             }

@@ -131,23 +131,35 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheStationBreaks_TheHeroRepairsItFromItsBalloon()
+        public void TheStationBreaks_ItsCustomerSeesTheBrokenSpriteAndIsNotServed_TheHeroRepairsItFromItsBalloon()
         {
             StartChallenge(2);
             bool broken = false, fixedAgain = false;
             GameEventSystem.Events.stationBreak.AddListener(() => broken = true, this);
             GameEventSystem.Events.stationFixed.AddListener(() => fixedAgain = true, this);
             Station table = Player.Find("Location1/MassageTable").GetComponent<Station>(), bath = Player.Find("Location1/Bathtub").GetComponent<Station>();
+            Assert.True(Player.WaitUntil(() => CustomerSpawner.Instance.activeCustomers.Count == 1 && CustomerSpawner.Instance.activeCustomers[0].Character.HasBalloon()));
+            Customer customer = CustomerSpawner.Instance.activeCustomers[0];
+            Player.Click(customer.Character.GetBalloon().gameObject);
+            Player.Click("Location1/MassageTable");
+            Assert.True(Player.WaitUntil(customer.IsAskingForService));
             Assert.True(Player.WaitUntil(() => broken, 30f));
             Assert.False(table.IsFree()); // it gives a massage, an unavailable service
             Assert.True(bath.IsFree() || bath.GetOccupant());
+            UnityEngine.UI.Image icon = customer.Character.GetBalloon().transform.Find("Icon").GetComponent<UnityEngine.UI.Image>();
+            Assert.Equal("service_broken", icon.sprite.name);
+            Player.Click("Location1/MassageTable");
+            Assert.Equal("IdleState", Hero.Instance.GetCurrentStateType().Name); // not sent to the broken table
             Player.Wait(0.5f);
             Vector3 above = Player.Find("Challenges/BrokenStation").transform.position + Vector3.up * 1.5f;
             ObjectiveBallon balloon = Object.FindObjectsOfType<ObjectiveBallon>().Single(b => Vector2.Distance(b.transform.position, above) < 0.1f);
-            Player.Click(balloon.gameObject);
+            Player.Tap((Vector2)Camera.main.WorldToScreenPoint(balloon.transform.position) + new Vector2(0, 35)); // above the customer's balloon
             Assert.True(Player.WaitUntil(() => fixedAgain, 10f));
-            Assert.True(table.IsFree() || table.GetOccupant());
+            Assert.Same(customer, table.GetOccupant());
             Assert.False(balloon);
+            Assert.Equal("service_massage", icon.sprite.name);
+            Player.Click("Location1/MassageTable");
+            Assert.True(Player.WaitUntil(() => !customer.IsAskingForService()));
         }
 
         [Fact]
