@@ -81,6 +81,11 @@ namespace ALSATO
                 ((EventHolder)context).startOfShift.AddListener(OnStartOfShift);
             }
         }
+
+        protected virtual void OnDisable()
+        {
+            GameEventSystem.UnregisterFromAllEvents(this);
+        }
         private void CheatShowForDuration()
         {
             // This also stops appearances.Tick, so the regular schedule stays off until it is

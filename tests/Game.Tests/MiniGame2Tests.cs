@@ -311,14 +311,25 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Mouse_HiddenInLevel2_FoundByAClick_IsSavedAndShownOnTheMapsDay2()
+        public void Mouse_HiddenInLevel2_SeenForItsTime_FoundByAClickOnlyThen_IsSavedAndShownOnTheMapsDay2()
         {
             StartLevel(3);
-            Player.Wait(1);
+            Assert.True(Player.WaitUntil(() => ALSATO.LevelScheduling.LevelScheduler.Instance.IsInGamePlay()));
             Assert.Null(Player.Find("Mouse"));
             StartLevel(2);
+            ALSATO.LevelScheduling.LevelScheduler.RestartLevel();
+            Player.Frame();
             var mouse = Player.Find("Mouse").GetComponent<Animator>();
-            Assert.True(Player.WaitUntil(() => mouse.GetCurrentAnimatorStateInfo(0).IsName("Shown"), 60));
+            bool Shown() => mouse.GetCurrentAnimatorStateInfo(0).IsName("Shown");
+            Assert.True(Player.WaitUntil(Shown, 60));
+            Assert.True(mouse.GetComponent<SpriteRenderer>().enabled);
+            Player.Wait(5.5f);
+            Assert.True(Shown());
+            Assert.True(Player.WaitUntil(() => !Shown(), 1)); // after its 6 s
+            Assert.False(mouse.GetComponent<SpriteRenderer>().enabled);
+            Player.Click("Mouse");
+            Assert.True(mouse.GetCurrentAnimatorStateInfo(0).IsName("Hidden"));
+            Assert.True(Player.WaitUntil(Shown, 60));
             Player.Click("Mouse");
             Assert.True(mouse.GetCurrentAnimatorStateInfo(0).IsName("Caught"));
             CheatManager.Run("IncreaseScoreBy100"); // a star, so that the shift's result is saved
@@ -328,6 +339,7 @@ namespace Game.Tests
             Player.Click("MainCanvas/EndOfShiftPopup(Clone)/Continue");
             Assert.True(Player.WaitUntil(() => Player.Find("Day2/Mouse"), 10));
             Assert.Null(Player.Find("Day1/Mouse"));
+            Assert.DoesNotContain(Player.Logs, l => l.Contains("Coroutine couldn't be started"));
         }
 
         [Fact]

@@ -455,6 +455,14 @@ namespace UnityEngine
         bool Notify(Slot s, int what, int gen)
         {
             AnimatorStateInfo info = Info(s);
+            // Entering a state sets the properties that its clip animates.
+            foreach ((Type type, string property, object value) in s.state.values.Where(v => what == 0))
+            {
+                foreach (Component c in GetComponents(type))
+                {
+                    c.GetType().GetProperty(property).SetValue(c, value);
+                }
+            }
             foreach (StateMachineBehaviour b in behaviours.TryGetValue(s.state, out StateMachineBehaviour[] list) ? list : new StateMachineBehaviour[0])
             {
                 try

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.RuntimeAnimatorController, AnimationClip, StateMachineBehaviour and
 // AnimatorControllerParameter: a controller is a state machine read from its JSON form (shared/DESIGN.md §3); clips
-// are blank placeholders with a length.
+// are blank placeholders with a length, whose state may set properties of the Animator's components ("set") as the
+// clip's curves would. An any-state transition may go to the current state unless "toSelf" is false, as in Unity.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -137,6 +138,11 @@ namespace UnityEngine
             {
                 s.transitions.AddRange(ts.EnumerateArray().Select(ReadTransition));
             }
+            if (json.TryGetProperty("set", out JsonElement set))
+            {
+                s.values.AddRange(set.EnumerateArray().Select(v => (Serializer.FindType(v.GetProperty("type").GetString()),
+                    v.GetProperty("property").GetString(), AssetReader.ReadPlain(v.GetProperty("value")))));
+            }
             return s;
         }
 
@@ -147,7 +153,7 @@ namespace UnityEngine
                 to = Animator.StringToHash(json.GetProperty("to").GetString()),
                 exitTime = json.TryGetProperty("exitTime", out JsonElement e) ? e.GetSingle() : -1f,
                 duration = json.TryGetProperty("duration", out JsonElement d) ? d.GetSingle() : 0f,
-                toSelf = json.TryGetProperty("toSelf", out JsonElement self) && self.GetBoolean(),
+                toSelf = !json.TryGetProperty("toSelf", out JsonElement self) || self.GetBoolean(),
             };
             if (json.TryGetProperty("conditions", out JsonElement cs))
             {
@@ -178,6 +184,7 @@ namespace UnityEngine
         internal readonly List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
         internal readonly List<ControllerEvent> events = new List<ControllerEvent>();
         internal readonly List<ControllerTransition> transitions = new List<ControllerTransition>();
+        internal readonly List<(Type type, string property, object value)> values = new List<(Type, string, object)>();
     }
 
     internal sealed class ControllerTransition
