@@ -29,7 +29,8 @@ namespace ALSATO
             bestPreviousStars = result?.starsReached ?? 0;
             hadCompletedObjective = result != null && result.objectiveCompleted;
             starsObtained = score.GetStarsReached();
-            if (result == null && starsObtained == 0)
+            // A first shift is kept once it reached a star or completed an objective (its reward is paid once).
+            if (result == null && starsObtained == 0 && !score.HasCompletedObjective)
             {
                 return;
             }

@@ -125,6 +125,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFirstShiftWithAnObjectiveDoneButNoStarIsSaved_ItsDiamondIsNotPaidAgainOnAReplay()
+        {
+            for (int play = 0; play < 2; play++)
+            {
+                StartLevel(2);
+                Player.WaitUntil(() => LevelScheduler.Instance.IsInGamePlay());
+                CheatManager.Run("WinNextObjective");
+                Assert.True(Player.WaitUntil(() => Player.Find("MainCanvas/EndOfShiftPopup(Clone)"), 90f));
+                Assert.Equal(0, ScoreSystem.Instance.GetStarsReached());
+                Assert.Equal(1, Currency.GetAvailableAmount(Currency.eCurrency.diamond));
+            }
+        }
+
+        [Fact]
         public void GameBarShowsScoreAndClock_PauseStopsLevelTimeUntilResumed()
         {
             StartLevel(1);
