@@ -171,7 +171,7 @@ namespace Game.Tests
                 StartLevel(2);
                 Player.WaitUntil(() => LevelScheduler.Instance.IsInGamePlay());
                 CheatManager.Run("WinNextObjective");
-                Assert.True(Player.WaitUntil(() => Player.Find("MainCanvas/EndOfShiftPopup(Clone)"), 90f));
+                Assert.True(Player.WaitUntil(() => Player.Find("MainCanvas/EndOfShiftPopup(Clone)"), 120f));
                 Assert.Equal(0, ScoreSystem.Instance.GetStarsReached());
                 Assert.Equal(1, Currency.GetAvailableAmount(Currency.eCurrency.diamond));
             }

@@ -21,6 +21,7 @@ namespace Game.Tests
         /// <summary>Opens the main scene and closes the main menu that it opens over it.</summary>
         protected static void OpenMainFrameWithoutMenu()
         {
+            EndLoadingFades();
             Player.LoadScene(1);
             Player.Wait(0.3f); // the main menu's loading screen fades in
             PopupManager.stack.Last().Close();
@@ -32,6 +33,7 @@ namespace Game.Tests
         protected static void StartLevel(int number, bool skipShop = true)
         {
             PlayerPrefs.SetInt("LDSkipShop", skipShop ? 1 : 0);
+            EndLoadingFades();
             Player.LoadScene(1);
             Player.Frame();
             LevelsManifest.StartLevel(Resources.Load<Level>("Levels/Level" + number));
@@ -52,13 +54,22 @@ namespace Game.Tests
         /// <summary>Starts the program again: the engine forgets everything but the saved data.</summary>
         protected void Restart() => Reset();
 
-        // PopupManager keeps its loading screen's fade across runs, so a fade under way is ended first.
-        static void Reset()
+        // PopupManager keeps its loading screen's fades across runs and scene loads, so the fades under way are ended
+        // first (an ended fade-in may start the fade-out).
+        static void EndLoadingFades()
         {
             if (Player.Find("LoadingCanvas") is GameObject loading)
             {
-                DG.Tweening.DOTween.Kill(loading.GetComponent<UnityEngine.UI.Image>(), true);
+                var image = loading.GetComponent<UnityEngine.UI.Image>();
+                for (int i = 0; i < 3 && DG.Tweening.DOTween.Kill(image, true) > 0; i++)
+                {
+                }
             }
+        }
+
+        static void Reset()
+        {
+            EndLoadingFades();
             Player.Reset();
         }
 
