@@ -108,6 +108,8 @@ namespace Game.Tests
             Assert.True(Active("Day1/Unlocked/Star1") && Active("Day1/Unlocked/Star2") && !Active("Day1/Unlocked/Star3"));
             Assert.True(ScoreSystem.GetLevelResult(Level(1)).unlockDisplay);
             Assert.Equal("New level", Text("UnlockPopup(Clone)/Title"));
+            Player.Wait(5f);
+            Assert.Null(Player.Find("Level Level2 popup")); // nothing opens over the unlock popup
             Player.Click("UnlockPopup(Clone)/Ok");
             Player.Wait(3f);
             Assert.True(Day(2).GetComponent<Animator>().enabled);

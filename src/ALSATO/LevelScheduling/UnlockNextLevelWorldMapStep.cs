@@ -12,6 +12,12 @@ namespace ALSATO.LevelScheduling
 
             yield return null;
 
+            // The unlock popup unlocks its level once closed
+            while (GameObject.FindObjectOfType<UnlockPopup>())
+            {
+                yield return null;
+            }
+
             foreach (WorldMapDayButton_UI button in levelList)
             {
                 if (!ScoreSystem.HasLevelResult(button.level)
