@@ -167,6 +167,7 @@ namespace Game.Tests
         [Fact]
         public void Ingredients_InOrder_MakeTheCompound_AThrownProductLeavesTheTray()
         {
+            StartLevel(1, true); // the tray of a level played before lays it out the same
             StartLevel(2, true);
             var balm = Resources.Load<Product>("Scenes/Location1/Products/Balm");
             Work("Products/Herbs");
@@ -176,7 +177,9 @@ namespace Game.Tests
 
             Assert.True(Player.WaitUntil(() => Player.Find("GameBar/Objectives/Card1")?.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Closed") == true, 10f));
             Player.Wait(1f); // the missions' black fade is gone
-            Player.Tap(ScreenPoint(TrayItemOf(0).gameObject));
+            Vector2 item = ScreenPoint(TrayItemOf(0).gameObject);
+            Assert.InRange(item.y, 0f, Screen.height);
+            Player.Tap(item);
             Player.Wait(1f);
             Assert.False(Inventory.Contains(balm));
             Assert.True(Inventory.GetSlotAt(0).IsEmpty());
