@@ -452,6 +452,9 @@ namespace UnityEngine
             return true;
         }
 
+        /// <summary>Where an object is drawn on the screen (the point a click presses), so a tap can press there as a player does.</summary>
+        public static Vector2 ScreenPoint(GameObject go) => Pointer.ScreenPosition(go);
+
         public static void Click(GameObject go)
         {
             Vector2 p = Pointer.ScreenPosition(go);

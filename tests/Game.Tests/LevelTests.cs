@@ -203,13 +203,13 @@ namespace Game.Tests
             StartLevel(1);
             Player.WaitUntil(() => Player.Find(Balloon));
             Customer customer = OnlyCustomer();
-            Vector2 balloon = ScreenPoint(Player.Find(Balloon));
+            Vector2 balloon = Player.ScreenPoint(Player.Find(Balloon));
             PauseMenu.OnPauseClicked();
             Player.Frame();
             Assert.True(PointerManager.Instance.IsBlockedBy((int)PointerManager.eBlockedBy.Pause_Menu));
             Player.Tap(balloon);
             Assert.False(customer.handUp);
-            Player.Tap(ScreenPoint(Player.Find("PauseMenu(Clone)/Resume")));
+            Player.Tap(Player.ScreenPoint(Player.Find("PauseMenu(Clone)/Resume")));
 
             PopupManager.PopWindow(PopupManager.popupList.dialogPopup);
             Player.Frame();

@@ -40,17 +40,6 @@ namespace Game.Tests
             Player.Frame();
         }
 
-        /// <summary>Where an object is drawn on the screen, so a test taps there as a player does.</summary>
-        protected static Vector2 ScreenPoint(GameObject go)
-        {
-            if (!(go.transform is RectTransform rt))
-            {
-                return Camera.main.WorldToScreenPoint(go.transform.position);
-            }
-            Vector3 center = rt.TransformPoint(rt.rect.center);
-            return go.GetComponentInParent<Canvas>().rootCanvas.renderMode == RenderMode.WorldSpace ? (Vector2)Camera.main.WorldToScreenPoint(center) : (Vector2)center;
-        }
-
         /// <summary>Starts the program again: the engine forgets everything but the saved data.</summary>
         protected void Restart() => Reset();
 

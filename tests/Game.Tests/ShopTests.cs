@@ -177,7 +177,7 @@ namespace Game.Tests
 
             Assert.True(Player.WaitUntil(() => Player.Find("GameBar/Objectives/Card1")?.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Closed") == true, 10f));
             Player.Wait(1f); // the missions' black fade is gone
-            Vector2 item = ScreenPoint(TrayItemOf(0).gameObject);
+            Vector2 item = Player.ScreenPoint(TrayItemOf(0).gameObject);
             Assert.InRange(item.y, 0f, Screen.height);
             Player.Tap(item);
             Player.Wait(1f);

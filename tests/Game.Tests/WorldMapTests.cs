@@ -228,11 +228,11 @@ namespace Game.Tests
                     Player.Find("WorldMapCanvas").GetComponent<ScrollSnap_DJ>().ChangePage(1);
                     Player.Wait(2f);
                 }
-                Vector2 at = ScreenPoint(Player.Find(buttons[i]));
+                Vector2 at = Player.ScreenPoint(Player.Find(buttons[i]));
                 Assert.True(at.x > 0 && at.x < 1920 && at.y > 0 && at.y < 1080, buttons[i] + " at " + at);
                 Assert.Equal(numbers[i], Text(buttons[i] + "/Number"));
             }
-            Player.Tap(ScreenPoint(Player.Find("Challenge1")));
+            Player.Tap(Player.ScreenPoint(Player.Find("Challenge1")));
             Player.Wait(0.5f);
             Assert.True(Active("MainCanvas/Level Challenge1 popup"));
             PopupManager.stack.Last().Close();
@@ -241,15 +241,15 @@ namespace Game.Tests
             Player.Click("WorldMapCanvas/PlayIntroButton");
             Player.Wait(0.5f);
             Player.Tap(new Vector2(960, 540));
-            Player.Tap(ScreenPoint(Player.Find("DialogPopup(Clone)/Button0")));
+            Player.Tap(Player.ScreenPoint(Player.Find("DialogPopup(Clone)/Button0")));
             Player.Wait(0.5f);
             Assert.False(Active("DialogPopup(Clone)"));
             Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
-            Player.Tap(ScreenPoint(Player.Find("MetaCanvas/Achievements")));
-            Player.Tap(ScreenPoint(Player.Find("MetaCanvas/AchievementsPopup/Close")));
+            Player.Tap(Player.ScreenPoint(Player.Find("MetaCanvas/Achievements")));
+            Player.Tap(Player.ScreenPoint(Player.Find("MetaCanvas/AchievementsPopup/Close")));
             Player.Wait(0.5f);
             Assert.False(Active("MetaCanvas/AchievementsPopup") || Active("DialogPopup(Clone)"));
-            Player.Tap(ScreenPoint(Player.Find("MetaCanvas/Temple")));
+            Player.Tap(Player.ScreenPoint(Player.Find("MetaCanvas/Temple")));
             Player.Wait(0.5f);
             Assert.Equal("Temple", SceneManager.GetActiveScene().name);
         }
@@ -267,8 +267,8 @@ namespace Game.Tests
             Player.Wait(0.2f);
             Transform rows = Player.Find("ProfileWindow(Clone)/Profiles").transform;
             Assert.Equal(5, rows.childCount);
-            Assert.All(Enumerable.Range(1, 4), i => Assert.Equal(160f, ScreenPoint(rows.GetChild(i - 1).gameObject).y - ScreenPoint(rows.GetChild(i).gameObject).y));
-            Player.Tap(ScreenPoint(Player.Find("ProfileWindow(Clone)/Profiles//Select")));
+            Assert.All(Enumerable.Range(1, 4), i => Assert.Equal(160f, Player.ScreenPoint(rows.GetChild(i - 1).gameObject).y - Player.ScreenPoint(rows.GetChild(i).gameObject).y));
+            Player.Tap(Player.ScreenPoint(Player.Find("ProfileWindow(Clone)/Profiles//Select")));
             Assert.False(CreateEnabled);
             NameInput.text = "Ann";
             Assert.True(CreateEnabled);
