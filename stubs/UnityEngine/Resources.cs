@@ -209,13 +209,14 @@ namespace UnityEngine
         GameObject ReadNode(JsonElement json, Transform parent, bool inInstance = false)
         {
             GameObject go;
+            bool isInstance = json.TryGetProperty("$instance", out JsonElement inst);
             // In an instance, a child that the prefab already holds is overridden, as the editor's instance overrides are.
-            Transform held = inInstance && !json.TryGetProperty("$instance", out _) && Str(json, "name") is string n ? parent.Find(n) : null;
+            Transform held = inInstance && !isInstance && Str(json, "name") is string n ? parent.Find(n) : null;
             if (held != null)
             {
                 go = held.m_GameObject;
             }
-            else if (json.TryGetProperty("$instance", out JsonElement inst))
+            else if (isInstance)
             {
                 var source = Resources.LoadAsset(inst.GetString()) as GameObject;
                 if (source == null)
@@ -255,7 +256,7 @@ namespace UnityEngine
             {
                 ReadTransform(go.m_Transform, tr);
             }
-            if (go.m_Transform is RectTransform rt && held == null && !json.TryGetProperty("$instance", out _) && !(placed && tr.TryGetProperty("anchoredPosition", out _)))
+            if (go.m_Transform is RectTransform rt && held == null && !isInstance && !(placed && tr.TryGetProperty("anchoredPosition", out _)))
             {
                 pending.Insert(0, () => rt.anchoredPosition = Vector2.zero); // the editor's default: the pivot at the anchors
             }
@@ -269,7 +270,7 @@ namespace UnityEngine
                         Debug.LogError(path + ": unknown component " + c.GetProperty("$type").GetString());
                         continue;
                     }
-                    Component comp = json.TryGetProperty("$instance", out _) || held != null ? go.GetComponent(type) : null;
+                    Component comp = isInstance || held != null ? go.GetComponent(type) : null;
                     if (comp == null)
                     {
                         comp = (Component)Serializer.New(type);
@@ -284,7 +285,7 @@ namespace UnityEngine
             {
                 foreach (JsonElement c in children.EnumerateArray())
                 {
-                    ReadNode(c, go.m_Transform, held != null || json.TryGetProperty("$instance", out _));
+                    ReadNode(c, go.m_Transform, held != null || isInstance);
                 }
             }
             return go;

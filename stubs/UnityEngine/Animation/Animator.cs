@@ -458,11 +458,14 @@ namespace UnityEngine
         {
             AnimatorStateInfo info = Info(s);
             // Entering a state sets the properties that its clip animates.
-            foreach ((Type type, string property, object value) in s.state.values.Where(v => what == 0))
+            if (what == 0)
             {
-                foreach (Component c in GetComponents(type))
+                foreach ((Type type, string property, object value) in s.state.values)
                 {
-                    c.GetType().GetProperty(property).SetValue(c, value);
+                    foreach (Component c in GetComponents(type))
+                    {
+                        c.GetType().GetProperty(property).SetValue(c, value);
+                    }
                 }
             }
             foreach (StateMachineBehaviour b in behaviours.TryGetValue(s.state, out StateMachineBehaviour[] list) ? list : new StateMachineBehaviour[0])
