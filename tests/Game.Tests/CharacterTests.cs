@@ -85,7 +85,7 @@ namespace Game.Tests
         {
             StartLevel(2, false);
             Assert.True(Player.WaitUntil(() => Object.FindObjectsOfType<ShopButton>().Length == 2));
-            string[] standing = { "Location1/Seat1", "Location1/MassageTable", "Location1/Bathtub", "Location1/Till", "Products/Towels", "Products/Soap", "Products/Cupboard", "Products/Plant" };
+            string[] standing = { "Location1/Seat1", "Location1/MassageTable", "Location1/Bathtub", "Location1/Till", "Products/Towels", "Products/Soap", "Products/Herbs", "Products/Oil", "Products/Kettle", "Products/Teapot", "Products/Cupboard", "Products/Plant" };
             foreach (string path in standing)
             {
                 Transform t = Player.Find(path).transform;
