@@ -234,14 +234,18 @@ namespace Game.Tests
             Assert.True(Find<Animator>("Tray").GetCurrentAnimatorStateInfo(0).IsName("InventoryFull"));
         }
         [Fact]
-        public void TheTeaLeftReadyBurns_ThenTheTeapotIsEmpty()
+        public void TheTeapotShowsTheTeaCookingThenReady_TheTeaLeftReadyBurns_ThenTheTeapotIsEmpty()
         {
             StartLevel(2, true);
             var burnt = new System.Collections.Generic.List<LootObject>();
             GameEventSystem.Events.decay.AddListener(burnt.Add, this);
             Work("Products/Kettle");
+            var teapot = Find<SpriteRenderer>("Products/Teapot");
+            Assert.Equal("teapot_cooking", teapot.sprite.name);
             Player.Wait(3.5f);
             Assert.Empty(burnt); // ready, for a while
+            Assert.Equal("teapot_ready", teapot.sprite.name);
+            Assert.True(Player.WaitUntil(() => teapot.sprite.name == "teapot_burnt", 3f));
             Assert.True(Player.WaitUntil(() => burnt.Count > 0, 6f));
             Assert.Equal("Tea", burnt.Single().product.name);
             Player.Click("Products/Teapot");

@@ -140,8 +140,12 @@ namespace UnityEngine
             }
             if (json.TryGetProperty("set", out JsonElement set))
             {
-                s.values.AddRange(set.EnumerateArray().Select(v => (Serializer.FindType(v.GetProperty("type").GetString()),
-                    v.GetProperty("property").GetString(), AssetReader.ReadPlain(v.GetProperty("value")))));
+                s.values.AddRange(set.EnumerateArray().Select(v =>
+                {
+                    Type type = Serializer.FindType(v.GetProperty("type").GetString());
+                    string property = v.GetProperty("property").GetString();
+                    return (type, property, reader.Read(v.GetProperty("value"), type.GetProperty(property).PropertyType));
+                }));
             }
             return s;
         }
