@@ -68,12 +68,18 @@ namespace UnityEngine
             {
                 return;
             }
+            RectTransform[] laid = rt.GetComponentsInChildren<RectTransform>(true);
+            Vector2[] anchored = System.Array.ConvertAll(laid, c => c.anchoredPosition);
             rt.m_AnchorMin = rt.m_AnchorMax = Vector2.zero;
             rt.m_Pivot = new Vector2(0.5f, 0.5f);
             rt.m_SizeDelta = new Vector2(Screen.width, Screen.height) / m_ScaleFactor;
             rt.m_LocalPosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
             rt.m_LocalRotation = Quaternion.identity;
             rt.m_LocalScale = Vector3.one * m_ScaleFactor;
+            for (int i = 1; i < laid.Length; i++)
+            {
+                laid[i].anchoredPosition = anchored[i]; // the children keep their anchors in the new rectangle
+            }
         }
 
         public static void ForceUpdateCanvases()

@@ -40,5 +40,20 @@ namespace Game.Tests
             Assert.Equal(new Rect(0, 0, 1, 1), CameraAt("Main Camera").rect);
             Assert.Equal(7.2f, CameraAt("Main Camera").orthographicSize);
         }
+
+        [Fact]
+        public void NarrowScreen_TheMapsCornerButtonStaysInItsCorner_ATapAnswers()
+        {
+            Screen.SetResolution(1440, 1080, true);
+            ELRENOR.PlayerData.SaveInt(GameStart.PLAYED_INTRO_KEY, 1);
+            Player.LoadScene(1);
+            Player.Wait(0.5f);
+            Player.Click("MainMenuWindow(Clone)/Play");
+            Player.Wait(0.5f);
+            Vector2 intro = Player.ScreenPoint(Player.Find("WorldMapCanvas/PlayIntroButton"));
+            Assert.Equal(new Vector2(1320, 960), intro);
+            Player.Tap(intro);
+            Assert.NotNull(Player.Find("MainCanvas/DialogPopup(Clone)"));
+        }
     }
 }
