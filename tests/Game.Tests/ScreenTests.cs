@@ -1,4 +1,5 @@
 using ALSATO;
+using ALSATO.LevelScheduling;
 using UnityEngine;
 using Xunit;
 
@@ -31,7 +32,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void NarrowScreen_TheMainCanvasMatchesTheScreensWidth_AndTheCameraZoomsOut()
+        public void NarrowScreen_TheMainCanvasAndTheGameBarMatchTheScreensWidth_ATapOnPauseAnswers_AndTheCameraZoomsOut()
         {
             Screen.SetResolution(1440, 1080, true);
             StartLevel(1);
@@ -39,6 +40,11 @@ namespace Game.Tests
             Assert.Equal(new Vector2(1920, 1440), Size("MainCanvas"));
             Assert.Equal(new Rect(0, 0, 1, 1), CameraAt("Main Camera").rect);
             Assert.Equal(7.2f, CameraAt("Main Camera").orthographicSize);
+            Player.WaitUntil(() => LevelScheduler.Instance.IsInGamePlay());
+            Vector2 pause = Player.ScreenPoint(Player.Find("GameBar/Pause"));
+            Assert.Equal(new Vector2(1380, 900), pause);
+            Player.Tap(pause);
+            Assert.NotNull(Player.Find("MainCanvas/PauseMenu(Clone)"));
         }
 
         [Fact]
