@@ -134,6 +134,8 @@ namespace Game.Tests
             Assert.Equal("60", Player.Find("MainCanvas/EndOfShiftPopup(Clone)/Score").GetComponent<TMPro.TextMeshProUGUI>().text);
             Assert.NotNull(Player.Find("MainCanvas/EndOfShiftPopup(Clone)/Star1"));
             Assert.Null(Player.Find("MainCanvas/EndOfShiftPopup(Clone)/Star2"));
+            Assert.False(Player.Find("MainCanvas/EndOfShiftPopup(Clone)/MouseReward").GetComponent<UnityEngine.UI.Image>().enabled);
+            Assert.False(Player.Find("MainCanvas/EndOfShiftPopup(Clone)/ChallengeReward").GetComponent<UnityEngine.UI.Image>().enabled);
             Assert.Equal(10, Currency.GetAvailableAmount(Currency.eCurrency.coin));
             ScoreSystem.LevelResult result = ScoreSystem.GetLevelResult(Level(1));
             Assert.Equal((60, 1, true), (result.bestScore, result.starsReached, result.finished));
@@ -159,7 +161,7 @@ namespace Game.Tests
             foreach (string reward in new[] { "MouseReward", "ChallengeReward" })
             {
                 var animator = Player.Find("MainCanvas/EndOfShiftPopup(Clone)/" + reward).GetComponent<Animator>();
-                Assert.True(animator.enabled && animator.GetCurrentAnimatorStateInfo(0).IsName("Shown"));
+                Assert.True(animator.enabled && animator.GetCurrentAnimatorStateInfo(0).IsName("Shown") && animator.GetComponent<UnityEngine.UI.Image>().enabled);
             }
         }
 
