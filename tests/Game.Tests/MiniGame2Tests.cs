@@ -365,6 +365,30 @@ namespace Game.Tests
             Assert.True(Player.WaitUntil(() => AsksForTheTill(c), 10));
         }
 
+        // Level 3's customer of a massage and a decoding then asks the massage table for the circles: a loop of two turns, then the gauge.
+        [Fact]
+        public void DecodingCustomer_ThenAsksForTheLoopAndGaugeCircles_ThenTheTill()
+        {
+            StartLevel(3);
+            Customer c = null;
+            Assert.True(Player.WaitUntil(() => (c = CustomerSpawner.Instance.activeCustomers.FirstOrDefault(x => x.Parameters.orderList.Last().service.name == "CircleService")) && c.Character.HasBalloon(), 120));
+            Player.Click(c.Character.GetBalloon().gameObject);
+            Player.Click("Location1/MassageTable");
+            Assert.True(Player.WaitUntil(c.IsAskingForService));
+            Player.Click("Location1/MassageTable");
+            ServeCustomerAsking("Decoding", "Bathtub", "service_decoding");
+            Assert.True(Player.WaitUntil(() => Player.Find("MiniGameCanvas/SymbolsWindow(Clone)"), 10));
+            CheatManager.Run("FinishMiniGame");
+            ServeCustomerAsking("CircleService", "MassageTable", "service_circles");
+            Assert.True(Player.WaitUntil(() => Gesture("CircleGesture"), 10));
+            Assert.Equal(GestureType.LoopCircle, Gesture("CircleGesture").Params.gestureType);
+            Player.Drag("CircleGesture(Clone)/Cursor", Turn("CircleGesture(Clone)", 0, 720));
+            Player.Wait(0.2f);
+            Assert.Equal(GestureType.GaugeCircle, Gesture("CircleGesture").Params.gestureType);
+            Player.Drag("CircleGesture(Clone)/Cursor", Turn("CircleGesture(Clone)", 90, -990));
+            Assert.True(Player.WaitUntil(() => AsksForTheTill(c), 10));
+        }
+
         [Fact]
         public void Mouse_ShownByItsCheat_IsFoundOnceByAClick()
         {
