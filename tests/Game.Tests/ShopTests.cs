@@ -301,6 +301,27 @@ namespace Game.Tests
             Assert.Equal(8f, hint.position.x, 1);
         }
 
+        // Level 3's gesture customer, its gestures played, asks at the bathtub for a balm: the hint points at its ingredients in turn.
+        [Fact]
+        public void TheProductHintPointsAtTheHerbsThenTheOilOfTheBalmAskedInLevel3()
+        {
+            StartLevel(3, true);
+            ProductAskedHint hint = HintManager.Instance.GetHints().OfType<ProductAskedHint>().Single();
+            Assert.True(Player.WaitUntil(() => CustomerAsking("GestureService") && CustomerAsking("GestureService").Character.Balloon, 120f));
+            Customer customer = CustomerAsking("GestureService");
+            Serve(customer, "MassageTable", false);
+            Player.Click("Location1/MassageTable");
+            Assert.True(Player.WaitUntil(() => Player.Find("SwipeGesture(Clone)"), 10f));
+            Player.Drag("SwipeGesture(Clone)/Cursor", (Vector2)Player.Find("SwipeGesture(Clone)/Cursor").transform.position + new Vector2(600, 0));
+            Assert.True(Player.WaitUntil(() => Player.Find("CircleGesture(Clone)"), 1f));
+            Vector2 center = Player.Find("CircleGesture(Clone)").transform.position;
+            Player.Drag("CircleGesture(Clone)/Cursor", Enumerable.Range(1, 6).Select(i => center + 200 * new Vector2(Mathf.Cos(i * Mathf.PI / 3), Mathf.Sin(i * Mathf.PI / 3))).ToArray());
+            Serve(customer, "Bathtub", false);
+            Assert.Same(Find<IngredientButton>("Products/Herbs"), hint.GetGameButtonHint());
+            Work("Products/Herbs");
+            Assert.Same(Find<IngredientButton>("Products/Oil"), hint.GetGameButtonHint());
+        }
+
         // Two served customers wait at the till; two clicks on it check them out in a row.
         [Fact]
         public void TwoCheckoutsInARowAtTheTillScoreTheCheckoutCombo()
