@@ -204,8 +204,7 @@ namespace Game.Tests
             Player.WaitUntil(() => Player.Find(Balloon));
             Customer customer = OnlyCustomer();
             Vector2 balloon = Player.ScreenPoint(Player.Find(Balloon));
-            PauseMenu.OnPauseClicked();
-            Player.Frame();
+            Player.Tap(Player.ScreenPoint(Player.Find("GameBar/Pause")));
             Assert.True(PointerManager.Instance.IsBlockedBy((int)PointerManager.eBlockedBy.Pause_Menu));
             Player.Tap(balloon);
             Assert.False(customer.handUp);

@@ -236,7 +236,7 @@ namespace Game.Tests
             Assert.True(Player.WaitUntil(() => Player.Find(TutorialBalloon), 5f));
             Assert.Equal("Do you want to see how to serve a customer?", Player.Find(TutorialBalloon + "/Background/Text").GetComponent<TMPro.TextMeshProUGUI>().text);
 
-            Player.Click(TutorialBalloon + "/Yes");
+            Player.Tap(Player.ScreenPoint(Player.Find(TutorialBalloon + "/Yes")));
 
             Assert.Equal("Tutorial", CineDirectorController.Instance.Director.playableAsset.name);
             Assert.Equal(UnityEngine.Playables.PlayState.Playing, CineDirectorController.Instance.Director.state);

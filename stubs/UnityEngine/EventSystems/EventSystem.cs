@@ -439,8 +439,9 @@ namespace UnityEngine.EventSystems
 
         internal static GameObject Raycast(Vector2 p) => RaycastAll(p).FirstOrDefault();
 
-        /// <summary>The objects under a screen point, top first: canvas graphics by sorting order, then, as the raycasters
-        /// answer in turn, the root canvas that came first, then drawing order within it; then the world.</summary>
+        /// <summary>The objects under a screen point, top first: canvas graphics that a GraphicRaycaster on their canvas sees,
+        /// by sorting order, then, as the raycasters answer in turn, the root canvas that came first, then drawing order
+        /// within it; then the world.</summary>
         internal static List<GameObject> RaycastAll(Vector2 p)
         {
             var hits = new List<(GameObject go, int order, int root, int index)>();
@@ -459,7 +460,7 @@ namespace UnityEngine.EventSystems
                     continue;
                 }
                 Canvas canvas = g.canvas;
-                if (canvas == null || !canvas.enabled)
+                if (canvas == null || !canvas.enabled || canvas.GetComponent<UI.GraphicRaycaster>()?.enabled != true)
                 {
                     continue;
                 }
