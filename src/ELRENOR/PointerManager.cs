@@ -76,6 +76,8 @@ namespace ELRENOR
 			// While blocked, the whole update is skipped, so the hover and press lists keep their
 			// last state and no exit or release fires.
 			if(IsBlocked()) return;
+			// A pointer over a UI graphic acts on the UI only, not on the world beneath it.
+			if(UnityEngine.EventSystems.EventSystem.current && UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject()) return;
 
 			Vector3 mousePosition = Input.mousePosition;
 			if(mousePosition.x < 0 || mousePosition.y < 0 || mousePosition.x > Screen.width || mousePosition.y > Screen.height)

@@ -16,7 +16,7 @@ namespace Game.Tests
         [Fact]
         public void PointedButton_FadesItsHighlightInAndOut_ErrorBlinkTintsItForItsBlinks()
         {
-            Player.LoadScene(1);
+            OpenMainFrameWithoutMenu();
             GameObject go = Object.Instantiate(Resources.Load<GameObject>("Prefabs/GameButton"));
             var sprite = go.GetComponent<SpriteRenderer>();
             Player.Frame();

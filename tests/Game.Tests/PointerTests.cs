@@ -18,7 +18,7 @@ namespace Game.Tests
         [Fact]
         public void ClickOnAWorldButton_FiresItsClick_TheLoadingBlockerStopsIt()
         {
-            Player.LoadScene(1);
+            OpenMainFrameWithoutMenu();
             GameObject go = Button("Counter", Vector3.zero);
             Player.Frame();
             int clicks = 0;
@@ -40,7 +40,7 @@ namespace Game.Tests
         [Fact]
         public void Pointer_PicksPriorityThenNearest_ClicksOnlyWhatWasPressedAndReleasedOn()
         {
-            Player.LoadScene(1);
+            OpenMainFrameWithoutMenu();
             Pointable back = Button("Back", new Vector3(0, 0, 1)).GetComponent<Pointable>();
             Pointable front = Button("Front", new Vector3(0.5f, 0, 0)).GetComponent<Pointable>();
             Player.Frame();
@@ -67,6 +67,26 @@ namespace Game.Tests
             Assert.Throws<Exception>(() => PointerManager.AddPointableObject(front));
             Player.Click(back.gameObject);
             Assert.Equal("Back exit;Front enter;Front click;", log);
+        }
+
+        [Fact]
+        public void ATapOnAMiniGameReachesItOnly_NeitherTheClosedObjectiveCardsNorTheStationBeneath()
+        {
+            StartLevel(2);
+            Player.Wait(5f); // the shift is on: the objectives' cards stand in the middle of the game bar's canvas
+            int clicks = 0;
+            GameEventSystem.Events.gameButtonClicked.AddListener(b => clicks++, this);
+            CheatManager.Run("CheatLaunchMiniGame", "ColdReading");
+            Player.Wait(0.6f);
+            // The tutorial's markers: the second lies over the cards' place and the massage table.
+            for (int i = 0; i < 3; i++)
+            {
+                Player.Tap(Player.ScreenPoint(Player.Find("MiniGameCanvas/ColdReadingWindow(Clone)/CharacterPosition/Elements/ElementPosition(Clone)")));
+                Player.Wait(0.6f);
+            }
+            Assert.Null(Player.Find("MiniGameCanvas/ColdReadingWindow(Clone)"));
+            Assert.Equal(0, clicks);
+            GameEventSystem.UnregisterFromAllEvents(this);
         }
     }
 }

@@ -201,7 +201,8 @@ namespace UnityEngine.EventSystems
 
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) => SetSelectedGameObject(selected);
 
-        public bool IsPointerOverGameObject() => Pointer.Raycast(Input.mousePosition) != null;
+        // The scenes' raycasters are the canvases' GraphicRaycasters only: no physics raycaster reports the world.
+        public bool IsPointerOverGameObject() => Pointer.RaycastAll(Input.mousePosition, false).Count > 0;
         public bool IsPointerOverGameObject(int pointerId) => IsPointerOverGameObject();
 
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
@@ -442,7 +443,7 @@ namespace UnityEngine.EventSystems
         /// <summary>The objects under a screen point, top first: canvas graphics that a GraphicRaycaster on their canvas sees,
         /// by sorting order, then, as the raycasters answer in turn, the root canvas that came first, then drawing order
         /// within it; then the world.</summary>
-        internal static List<GameObject> RaycastAll(Vector2 p)
+        internal static List<GameObject> RaycastAll(Vector2 p, bool withWorld = true)
         {
             var hits = new List<(GameObject go, int order, int root, int index)>();
             var indexOf = new Dictionary<GameObject, int>();
@@ -487,7 +488,7 @@ namespace UnityEngine.EventSystems
                 }
             }
             var result = hits.OrderByDescending(h => h.order).ThenBy(h => h.root).ThenByDescending(h => h.index).Select(h => h.go).ToList();
-            GameObject world = WorldRaycast?.Invoke(p);
+            GameObject world = withWorld ? WorldRaycast?.Invoke(p) : null;
             if (world != null)
             {
                 result.Add(world);
