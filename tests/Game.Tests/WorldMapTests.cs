@@ -305,5 +305,17 @@ namespace Game.Tests
             Assert.Equal("Bob", Player.Find("ProfileWindow(Clone)/Profiles").transform.GetChild(0).name);
             Assert.False(Active("Profiles/Bob/Delete"));
         }
+
+        [Fact]
+        public void AMiniGameOpenedOnTheMap_LiesOverIt_ItsPieceOverADayButtonTakesTheTap()
+        {
+            StartAndPlay();
+            CheatManager.Run("CheatLaunchMiniGame", "Symbols");
+            Player.Wait(1f);
+            GameObject piece = Player.Find("SymbolsWindow(Clone)/Background/Field").transform.GetChild(0).gameObject; // a true one, over Day2
+            Player.Tap(Player.ScreenPoint(piece));
+            Player.Wait(0.5f);
+            Assert.False(piece);
+        }
     }
 }
