@@ -339,5 +339,31 @@ namespace Game.Tests
             Assert.Equal("MassageTable", d.currentStation.name);
             Assert.Same(c[2], swapped);
         }
+
+        // The player queues the table for the next customer while the massage one works: she moves on to the bathtub, the
+        // analysis one sits at the table and asks while the hero does that work; its end does not send her on unserved.
+        [Fact]
+        public void AWorkQueuedAtAStationStartsBeforeItsNextCustomerAsks_HerGameStillOpensWhenServed()
+        {
+            StartLevel(3);
+            Customer massage = null;
+            Player.WaitUntil(() => (massage = CustomerSpawner.Instance.activeCustomers.FirstOrDefault(c => c.currentOrder?.service.name == "Massage")) && massage.Character.HasBalloon());
+            Customer analysis = CustomerSpawner.Instance.activeCustomers.First(c => c.currentOrder?.service.name == "Analysis");
+            Send(massage, "MassageTable");
+            Player.WaitUntil(massage.IsAskingForService);
+            Player.Click("Location1/MassageTable");
+            Player.WaitUntil(() => massage.Character.work);
+            Player.Click("Products/Soap");
+            Player.Click("Products/Towels");
+            Player.Click("Location1/MassageTable");
+            Player.WaitUntil(() => AsksForStation(massage, "Bathtub"));
+            Send(massage, "Bathtub");
+            Send(analysis, "MassageTable");
+            Player.WaitUntil(analysis.IsAskingForService);
+            Assert.True(Hero.Instance.Character.work);
+            Player.WaitUntil(() => !Hero.Instance.Character.work);
+            Player.Click("Location1/MassageTable");
+            Assert.True(Player.WaitUntil(() => Player.Find("MiniGameCanvas/ChromatographyWindow(Clone)"), 5f));
+        }
     }
 }

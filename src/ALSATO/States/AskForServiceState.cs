@@ -182,7 +182,7 @@ namespace ALSATO.States
         protected void OnHeroFinishedWorking(GameButton button)
         {
             Station station = button as Station;
-            if (!station || station != _context.currentStation)
+            if (!station || station != _context.currentStation || !heroStartedWork)
                 return;
 
             // Consume products if needed
