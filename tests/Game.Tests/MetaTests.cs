@@ -227,6 +227,23 @@ namespace Game.Tests
             Assert.Equal(1, created);
         }
 
+        // The notice of an achievement won on the map stays over the back shelf in a level: a tap there still reaches the shelf.
+        [Fact]
+        public void ATapOnTheAchievementNoticeReachesTheShelfUnderIt()
+        {
+            OpenWorldMap();
+            Events.firstResultPlayed.Invoke(null);
+            Events.firstResultPlayed.Invoke(null);
+            PlayerPrefs.SetInt("LDSkipShop", 1);
+            LevelsManifest.StartLevel(Resources.Load<Level>("Levels/Level3"));
+            Player.Wait(1f);
+            bool worked = false;
+            Events.workFinished.AddListener(b => worked |= b.name == "Herbs", this);
+            Assert.NotNull(Player.Find("AchievementNotification(Clone)"));
+            Player.Tap(Player.ScreenPoint(Player.Find("Products/Herbs")));
+            Assert.True(Player.WaitUntil(() => worked));
+        }
+
         [Fact]
         public void AchievementsCountTheirEvents_ACompletedOnesRewardAddsArtefactsOnceAndGreysOut()
         {
