@@ -58,6 +58,21 @@ namespace Game.Tests
             Assert.Null(Player.Find(name + "Window(Clone)"));
         }
 
+        // In a level, the games that show a copy of the hero hold it in their window: no copy stays once they are over.
+        [Fact]
+        public void TheHerosCopyInAGameLeavesWithItsWindow()
+        {
+            StartLevel(3);
+            foreach (string name in new[] { "MentalPalace", "SmellSkills", "Symbols" })
+            {
+                CheatManager.Run("CheatLaunchMiniGame", name);
+                Assert.True(Player.WaitUntil(() => UnityEngine.Object.FindObjectOfType<CinematicCharacter>(), 3));
+                CheatManager.Run("FinishMiniGame");
+                Assert.True(Player.WaitUntil(() => !Player.Find(name + "Window(Clone)"), 10));
+                Assert.Null(UnityEngine.Object.FindObjectOfType<CinematicCharacter>());
+            }
+        }
+
         [Fact]
         public void LockPicking_PickTurnedToTheGoodSlot_Wins()
         {
