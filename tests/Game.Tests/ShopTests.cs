@@ -225,8 +225,9 @@ namespace Game.Tests
             Assert.Equal(0, Find<ProductButton>("Products/Towels").CurrentQuantity);
             Assert.Equal("", Find<TMPro.TextMeshPro>("Products/Towels/Stock").text);
             Assert.Equal("stock_empty", Find<SpriteRenderer>("Products/Towels/Stock").sprite.name);
-            Work("Products/Cupboard");
-            Assert.Equal(2, Find<ProductButton>("Products/Towels").CurrentQuantity);
+            // The tray's parked items stand over the cupboard's right half and take no tap.
+            Player.Tap(Player.ScreenPoint(Player.Find("Products/Cupboard")) + new Vector2(40, 0));
+            Assert.True(Player.WaitUntil(() => Find<ProductButton>("Products/Towels").CurrentQuantity == 2));
             Assert.Equal(("2", "stock_filled"), (Find<TMPro.TextMeshPro>("Products/Towels/Stock").text, Find<SpriteRenderer>("Products/Towels/Stock").sprite.name));
 
             Player.Click("Products/Soap");
