@@ -48,6 +48,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void NarrowScreen_TheShopAndTheTrayMatchTheScreensWidth_ATapOnPlayStartsTheShift()
+        {
+            Screen.SetResolution(1440, 1080, true);
+            StartLevel(2, false);
+            Player.Wait(0.5f);
+            Assert.Equal(new Vector2(1365, 180), Player.ScreenPoint(Player.Find("Tray/Day")));
+            Vector2 play = Player.ScreenPoint(Player.Find("Shop/Play"));
+            Assert.Equal(new Vector2(1320, 210), play);
+            Player.Tap(play);
+            Assert.True(Player.WaitUntil(() => LevelScheduler.Instance.IsInGamePlay()));
+        }
+
+        [Fact]
         public void NarrowScreen_TheMapsCornerButtonStaysInItsCorner_ATapAnswers()
         {
             Screen.SetResolution(1440, 1080, true);
