@@ -190,6 +190,8 @@ namespace Game.Tests
             const string window = "MiniGameCanvas/ColdReadingWindow(Clone)";
             CheatManager.Run("CheatLaunchMiniGame", "ColdReading");
             Player.Wait(0.6f);
+            float[] slots = Player.Find(window + "/Slots").GetComponentsInChildren<Minigame_Slot>().Select(s => Player.ScreenPoint(s.gameObject).y).ToArray();
+            Assert.Equal(3, slots.Length);
             foreach (string description in new[] { "A worn hat: he travels a lot.", "A silk scarf: he wants to look rich.", "Muddy shoes: he came on foot." })
             {
                 Assert.True(Player.Click(window + "/CharacterPosition/Elements/ElementPosition(Clone)"));
@@ -197,6 +199,7 @@ namespace Game.Tests
                 Player.Wait(0.6f);
             }
             Assert.Null(Player.Find(window));
+            Assert.All(slots, y => Assert.InRange(y, 100f, 1080f - 100f)); // each slot, 200 high, lies within the screen
             Assert.Equal(new[] { "started ColdReading", "completed ColdReading", "closed ColdReading", "finished ColdReading 3" }, events);
         }
 
