@@ -133,11 +133,13 @@ namespace Game.Tests
             StartAndPlay();
             Transform camera = Player.Find("WorldMapCanvas/Camera3D").transform;
             Assert.Equal(0f, camera.localPosition.x);
+            Assert.Equal(960f, Player.ScreenPoint(Player.Find("Pages/Page0/Title")).x);
             Player.Drag(Player.Find("WorldMapCanvas/Pages"), new Vector2(100, 540));
             Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying && s.clip.name == "swipe");
             Player.Wait(1f);
             Assert.Equal(1, WorldMap_UI.Instance.CurrentPage);
             Assert.Equal("Chapter 2", Player.Find("Pages/Page1/Title").GetComponent<TextMeshPro>().text);
+            Assert.Equal(960f, Player.ScreenPoint(Player.Find("Pages/Page1/Title")).x, 0);
             Assert.Equal(10f, camera.localPosition.x, 2);
         }
 
@@ -146,6 +148,7 @@ namespace Game.Tests
         {
             StartAndPlay();
             Assert.False(Active("Visitor/NextChapterTip"));
+            Assert.InRange(Player.ScreenPoint(Player.Find("Pages/Page0/Visitor")).x, 100f, 1820f);
             ScoreSystem.SaveLevelResult(Level(2), new ScoreSystem.LevelResult { starsReached = 1, finished = true });
             LevelsManifest.LoadWorldMap();
             Player.Wait(1f);
