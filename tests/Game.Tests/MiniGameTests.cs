@@ -199,7 +199,7 @@ namespace Game.Tests
                 Player.Wait(0.6f);
             }
             Assert.Null(Player.Find(window));
-            Assert.All(slots, y => Assert.InRange(y, 100f, 1080f - 100f)); // each slot, 200 high, lies within the screen
+            Assert.All(slots, y => Assert.InRange(y, 100f, Screen.height - 100f)); // each slot, 200 high, lies within the screen
             Assert.Equal(new[] { "started ColdReading", "completed ColdReading", "closed ColdReading", "finished ColdReading 3" }, events);
         }
 
