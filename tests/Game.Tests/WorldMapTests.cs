@@ -148,7 +148,7 @@ namespace Game.Tests
         {
             StartAndPlay();
             Assert.False(Active("Visitor/NextChapterTip"));
-            Assert.InRange(Player.ScreenPoint(Player.Find("Pages/Page0/Visitor")).x, 100f, 1820f);
+            Assert.InRange(Player.ScreenPoint(Player.Find("Pages/Page0/Visitor")).x, 100f, Screen.width - 100f);
             ScoreSystem.SaveLevelResult(Level(2), new ScoreSystem.LevelResult { starsReached = 1, finished = true });
             LevelsManifest.LoadWorldMap();
             Player.Wait(1f);
