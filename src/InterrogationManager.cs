@@ -149,6 +149,13 @@ public class InterrogationManager : Singleton<InterrogationManager>
         }
 
         stagingInstances = null;
+
+        if (textAnimationCoroutine != null)
+        {
+            StopCoroutine(textAnimationCoroutine);
+            textAnimationCoroutine = null;
+        }
+        requestSkipTextAnimation = false;
     }
 
     private void OnInterrogationRequested()
@@ -384,9 +391,9 @@ public class InterrogationManager : Singleton<InterrogationManager>
         
         bool thinking = false;
         
-        character = speechNode.GetCharacterAnimations()[0].character;
+        character = speechNode.GetCharacterAnimations()?.FirstOrDefault().character;
         
-        if (subtitleText.text[0] == '(')
+        if (subtitleText.text.StartsWith("("))
         {
             thinking = true;
         }

@@ -1,3 +1,4 @@
+using System.Linq;
 using ALSATO;
 using ELRENOR;
 using TMPro;
@@ -106,6 +107,17 @@ namespace Game.Tests
             Assert.Equal("Interrogation1", SceneManager.GetActiveScene().name);
             Assert.Null(Player.Find("MainCanvas/Level Interrogation1 popup"));
             Assert.Equal("Where were you on the night of the robbery?", Subtitle.text);
+        }
+
+        [Fact]
+        public void ALineWithoutCharacterAnimationsIsStillTypedAndGoesOn()
+        {
+            Resources.Load<InterrogationCanvas>("Interrogations/Interrogation1").nodes.OfType<InterrogationSpeechNode>()
+                .First(n => n.name == "Question").GetCharacterAnimations().Clear();
+            StartInterrogation();
+            Assert.InRange(Subtitle.maxVisibleCharacters, 2, 20);
+            NextLine();
+            Assert.StartsWith("Why should I tell you anything?", Subtitle.text);
         }
 
         [Fact]
