@@ -79,21 +79,18 @@ public class CineMultipleChoicePopup : CinePopupWindow
 
 	private void DisplaySubtitle(CineMultipleChoicePopupParameters.CineChoice choice)
 	{
-		var character = GameObject.Find(choice.characterName).GetComponentInChildren<ALSATO.CharacterBehaviour>();
+		var character = GameObject.Find(choice.characterName)?.GetComponentInChildren<ALSATO.CharacterBehaviour>();
 		string subtitle = Localization.Localize(choice.choiceOutcomeLocalizationID);
 		if (AutoSingleton<ALSATO.Config>.Instance.ignoreLocalizationInCinematics)
 			subtitle = choice.choiceOutcomeTextToDisplay;
-		if (character)
+		if (character && choice.overrideMouthMovementOfCharacter && choice.moveMouthDuration > 0)
 		{
-			if (choice.overrideMouthMovementOfCharacter && choice.moveMouthDuration > 0)
-			{
-				character.Character.EnableMouthMovement(choice.moveMouthDuration);
-			}
-			Singleton<ALSATO.SubtitleManager>.Instance.OpenWithText(subtitle, true, delegate
-			{
-				ALSATO.CineDirectorController.Instance.Director.Play();
-			});
+			character.Character.EnableMouthMovement(choice.moveMouthDuration);
 		}
+		Singleton<ALSATO.SubtitleManager>.Instance.OpenWithText(subtitle, true, delegate
+		{
+			ALSATO.CineDirectorController.Instance.Director.Play();
+		});
 
 		if (character && choice.clips != null && choice.clips.Count > 0)
 			character.Character.ChangeCinematicAnimation(choice.clips);

@@ -184,6 +184,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ACinematicChoiceWhoseCharacterIsNotInTheSceneStillShowsItsOutcomeThenGoesOn()
+        {
+            OpenMindResolvingFromTheMap();
+            Player.Wait(1.5f);
+            Player.Find("Cinematic/Jackie").SetActive(false);
+            Player.Click("MainCanvas/CineMultipleChoicePopup(Clone)/Choice1");
+            Player.Wait(3f);
+            Assert.Equal("You'll see that I was right.", PopupText("Subtitles/Window/Text"));
+            Player.Tap(new Vector2(100, 100));
+            Assert.Equal(PlayState.Playing, CineDirectorController.Instance.Director.state);
+        }
+
+        [Fact]
         public void OnTheBoardTheRightPairLinksIntoANewClue_AWrongOneFailsAndGoesBack_CloseReturnsToTheMap()
         {
             int linked = 0;
