@@ -242,6 +242,7 @@ public class LoadJsonConfigData : ELRENORMono
         if (_byteData == null)
         {
             Debug.Log("Can't load image data... : ");
+            yield break;
         }
         // LoadImage replaces the initial size with the decoded image's size. The sprite covers the
         // whole texture, with its pivot at the bottom-left corner (Vector2.zero).
@@ -262,13 +263,20 @@ public class LoadJsonConfigData : ELRENORMono
 
             yield return www.SendWebRequest();
 
-            _textData = www.downloadHandler.text;
+            _textData = www.result == UnityWebRequest.Result.Success ? www.downloadHandler.text : null;
             // Web results are trimmed, while file results are used as read.
-            _textData = _textData.Trim();
+            _textData = _textData?.Trim();
         }
         else
         {
-            _textData = File.ReadAllText(path);
+            try
+            {
+                _textData = File.ReadAllText(path);
+            }
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+            {
+                _textData = null;
+            }
         }
     }
 
@@ -278,11 +286,18 @@ public class LoadJsonConfigData : ELRENORMono
         {
             UnityWebRequest www = UnityWebRequest.Get(path);
             yield return www.SendWebRequest();
-            _byteData = www.downloadHandler.data;
+            _byteData = www.result == UnityWebRequest.Result.Success ? www.downloadHandler.data : null;
         }
         else
         {
-            _byteData = File.ReadAllBytes(path);
+            try
+            {
+                _byteData = File.ReadAllBytes(path);
+            }
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+            {
+                _byteData = null;
+            }
         }
     }
 

@@ -38,6 +38,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AMissingConfigSkipsTheSplashes()
+        {
+            string config = System.IO.Path.Combine(Application.streamingAssetsPath, "config.json");
+            System.IO.File.Move(config, config + ".moved");
+            try
+            {
+                Player.LoadScene(0);
+                Player.Wait(1f);
+            }
+            finally
+            {
+                System.IO.File.Move(config + ".moved", config);
+            }
+            Assert.Contains("Error: SplashScreen SKIPED", Player.Logs);
+        }
+
+        [Fact]
         public void SplashStaysForItsDurationUnlessTapped()
         {
             Player.LoadScene(0);
