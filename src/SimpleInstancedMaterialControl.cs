@@ -4,8 +4,8 @@
  * SetEmission or SetTint every frame. One fade and one emission blink are tracked, so a new one
  * replaces the old, while tint blinks are not tracked. overrideBlinking ties them together: a
  * fade-in sets it, so a running emission blink stops writing and StopHighlightBlink keeps the
- * faded value, and a fade-out clears it. Durations arrive in milliseconds and are turned into
- * seconds for the coroutines.
+ * faded value, and a fade-out or StopHighlight clears it. Durations arrive in milliseconds and are
+ * turned into seconds for the coroutines.
  */
 using System.Collections;
 using ALSATO;
@@ -35,8 +35,8 @@ public class SimpleInstancedMaterialControl : ELRENORMono
     Coroutine co_fadeEmission;
     Coroutine co_blinkEmission;
     /// <summary>
-    /// True from FadeInEmission until FadeOutEmission; while it is set, the emission blink keeps
-    /// running but skips its writes.
+    /// True from FadeInEmission until FadeOutEmission or StopHighlight; while it is set, the emission
+    /// blink keeps running but skips its writes.
     /// </summary>
     bool overrideBlinking = false;
 
@@ -88,6 +88,7 @@ public class SimpleInstancedMaterialControl : ELRENORMono
         // Stops every coroutine on this component, fades and blinks alike, before the defaults are
         // restored.
         StopAllCoroutines();
+        overrideBlinking = false;
         ResetValues();
     }
 

@@ -41,6 +41,14 @@ namespace Game.Tests
             }
             Assert.Equal(2, reds);
             Assert.True(sprite.color.g > 0.99f);
+
+            // A highlight stopped while faded in leaves later highlight blinks free to show.
+            var control = go.GetComponent<SimpleInstancedMaterialControl>();
+            Player.Click(go);
+            control.StopHighlight();
+            control.HighlightBlink();
+            Player.Wait(0.2f);
+            Assert.True(Emission(sprite) > 0f);
         }
 
         [Fact]
