@@ -78,9 +78,9 @@ public class ObjectAnalyze_Detail : Minigame_ElementToFindAndFill
             width = renderTexture.width;
             height = renderTexture.height;
 
-            Rect rect = GetCutRect(height, width, 0, 0);
+            Rect rect = GetCutRect(width, height, 0, 0);
 
-            detailfound = new Texture2D((int)rect.width, (int)rect.width);
+            detailfound = new Texture2D((int)rect.width, (int)rect.height);
             RenderTexture.active = renderTexture;
             rect.y = renderTexture.height - rect.y - rect.height;
             detailfound.ReadPixels(rect, 0, 0);
