@@ -56,12 +56,16 @@ public class AchievementsPopup : ELRENORMono
     }
 
     private IEnumerator ScrollToNextAchievement(bool immediate) {
-        yield return new WaitForSeconds (.5f);
+        if (!immediate)
+            yield return new WaitForSeconds (.5f);
         for (int i = 0; i < container.slots.Length; i++) {
             AchievementSlot slot = container.slots[i];
             if (slot.achievementDefinition.Completed && !PlayerData.HasKey (slot.achievementDefinition.titleLocaId)) {
                 float value = Mathf.Clamp (1 - (float)i/container.slots.Length - 0.0033333334f * i + 0.04f, 0, 1);
-                scroll.DOVerticalNormalizedPos (value, .5f);
+                if (immediate)
+                    scroll.verticalNormalizedPosition = value;
+                else
+                    scroll.DOVerticalNormalizedPos (value, .5f);
                 break;
             }
         }
