@@ -3,8 +3,8 @@
  * at once, when SDKs are disabled or consent was stored earlier, or shows the consent panel and
  * language button on the canvas. OnEnable sets quality by device type, hides the cheat manager,
  * subscribes to the localization event and wires the consent buttons. OnDisable drops every event
- * subscription this object owns. Accepting consent stores it in PlayerPrefs under the same key
- * HasAcceptedGDPR reads, so later launches skip the panel.
+ * subscription this object owns and unwires the consent buttons. Accepting consent stores it in
+ * PlayerPrefs under the same key HasAcceptedGDPR reads, so later launches skip the panel.
  */
 using ELRENOR;
 using System.Collections;
@@ -114,6 +114,16 @@ public class ALSATOSplashScreenManager : SplashscreenManager
     private void OnDisable()
     {
         GameEventSystem.UnregisterFromAllEvents(this);
+
+        if (_acceptGdprButton)
+        {
+            _acceptGdprButton.onClick.RemoveListener(OnAcceptButtonGdpr);
+        }
+
+        if (_privacyPolicyGdprButton)
+        {
+            _privacyPolicyGdprButton.onClick.RemoveListener(OnPrivacyPolicyLink);
+        }
     }
 
     void OnPrivacyPolicyLink()
