@@ -96,7 +96,7 @@ public class Footprint_Ground : MonoBehaviour, EventSystems.IDragHandler, EventS
 
     public void OnEndDrag(EventSystems.PointerEventData eventData)
     {
-        if (wellPlaced)
+        if (wellPlaced && !success)
         {
             context.OnGameCompleted();
             success = true;
