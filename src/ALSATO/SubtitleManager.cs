@@ -73,8 +73,9 @@ namespace ALSATO
             subtitleWindow.gameObject.SetActive(false);
             
             if (onSubtitleClose != null) {
-                onSubtitleClose();
+                Action onClose = onSubtitleClose;
                 onSubtitleClose = null;
+                onClose();
             }
         }
     }

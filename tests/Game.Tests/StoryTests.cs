@@ -172,6 +172,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASubtitleOpenedAsAnotherCloses_RunsItsOwnCloseActionOnTheNextTap()
+        {
+            var subtitles = Singleton<SubtitleManager>.Instance;
+            int closed = 0;
+            subtitles.OpenWithText("First", true, () => subtitles.OpenWithText("Second", true, () => closed++));
+            Player.Tap(new Vector2(100, 100));
+            Assert.Equal("Second", Player.Find("MainCanvas/Subtitles/Window/Text").GetComponent<TextMeshProUGUI>().text);
+            Player.Tap(new Vector2(100, 100));
+            Assert.Null(Player.Find("MainCanvas/Subtitles/Window"));
+            Assert.Equal(1, closed);
+        }
+
+        [Fact]
         public void OnTheBoardTheRightPairLinksIntoANewClue_AWrongOneFailsAndGoesBack_CloseReturnsToTheMap()
         {
             int linked = 0;
