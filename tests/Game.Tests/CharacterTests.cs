@@ -73,7 +73,8 @@ namespace Game.Tests
             Assert.Equal("hero_laurel", hat.GetComponent<MeshFilter>().sharedMesh.name);
             Assert.True(hat.GetComponent<MeshRenderer>().enabled);
             Assert.Equal(new Vector3(0, 1.6f, 0), hat.localPosition);
-            Assert.Equal(0f, outfits.outfits[0].outfitMaterial.GetFloat(Character.outlineWidthHash));
+            Assert.Equal(0f, hero.transform.Find("Outfit").GetComponent<SkinnedMeshRenderer>().sharedMaterial.GetFloat(Character.outlineWidthHash));
+            Assert.Equal(Character.outlineWidth, outfits.outfits[0].outfitMaterial.GetFloat(Character.outlineWidthHash)); // the asset stays as it was
 
             RuntimeAnimatorController controller = Resources.Load<RuntimeAnimatorController>("Characters/CharacterAnimator");
             Assert.Same(controller, hero.Character.GetAnimator().runtimeAnimatorController);
