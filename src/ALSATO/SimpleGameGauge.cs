@@ -25,7 +25,7 @@ namespace ALSATO
 		private void OnProgress( BaseGesture gesture )
 		{
 			if ( gesture != myGesture ) return;
-			gaugeFill.DOScale( gesture.TotalProgress  , 0.35f );
+			gaugeFill.DOScale( Mathf.Lerp( minScale, maxScale, gesture.TotalProgress ), 0.35f );
 			gaugeFill.localScale = Mathf.Lerp( minScale, maxScale, gesture.TotalProgress )*Vector3.one;
 		}
 

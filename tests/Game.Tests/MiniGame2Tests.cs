@@ -298,6 +298,7 @@ namespace Game.Tests
             Assert.InRange(rub.TotalProgress, 0.1f, 0.25f);
             Player.Wait(1);
             Assert.Equal(0f, rub.TotalProgress);
+            Assert.Equal(0.5f, Player.Find("SwipeGesture(Clone)/Gauge/Container/Fill").transform.localScale.x, 2); // an empty gauge keeps its least scale
             Player.Drag("SwipeGesture(Clone)/Cursor", end, start, end);
             Player.Wait(0.2f);
             Assert.NotSame(rub, Gesture("SwipeGesture"));
