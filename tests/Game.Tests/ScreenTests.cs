@@ -45,6 +45,9 @@ namespace Game.Tests
             Assert.Equal(new Vector2(1380, 900), pause);
             Player.Tap(pause);
             Assert.NotNull(Player.Find("MainCanvas/PauseMenu(Clone)"));
+            CheatManager.Run("ToggleRatio");
+            CheatManager.Run("ToggleRatio");
+            Assert.Equal(new Vector2(1440, 1080), Size("MainCanvas")); // freed, it matches the screen's height
         }
 
         [Fact]
