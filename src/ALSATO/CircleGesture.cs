@@ -20,7 +20,8 @@ namespace ALSATO {
 		
 		protected override void CreateGestureAction( GestureParameters parameters )
 		{
-			var action = cursorImage.gameObject.GetComponent<CircleGestureAction>() ?? cursorImage.gameObject.AddComponent<CircleGestureAction>();
+			var action = cursorImage.gameObject.GetComponent<CircleGestureAction>();
+			action = action ? action : cursorImage.gameObject.AddComponent<CircleGestureAction>();
 			action.InitCircle( this, parameters );
 			gestureAction = action;
 		}
@@ -115,7 +116,7 @@ namespace ALSATO {
 
 			private void FixedUpdate()
 			{
-				var targetPositionFromCenter = new Vector3( radius * Mathf.Cos( cursorAngle ), radius * Mathf.Sin( cursorAngle ), z );
+				var targetPositionFromCenter = new Vector3( radius * Mathf.Cos( cursorAngle ), radius * Mathf.Sin( cursorAngle ), 0 );
 				targetPositionFromCenter = Vector3.Slerp( HandlePosition - owner.transform.position, targetPositionFromCenter, cursorSpeed );
 				HandlePosition = owner.transform.position + targetPositionFromCenter;
 				

@@ -48,23 +48,23 @@ namespace ALSATO {
 			switch ( parameters.gestureType )
 			{
 				case GestureType.SingleSwipe:
-					singleSwipeGestureAction = singleSwipeGestureAction ?? go.AddComponent<SingleSwipeGestureAction>();
+					singleSwipeGestureAction = singleSwipeGestureAction ? singleSwipeGestureAction : go.AddComponent<SingleSwipeGestureAction>();
 					singleSwipeGestureAction.InitSwipe(this, parameters);
 					gestureAction = singleSwipeGestureAction;
 					break;
 				case GestureType.LoopSwipe:
-					loopSwipeGestureAction = loopSwipeGestureAction ?? go.AddComponent<LoopSwipeGestureAction>();
+					loopSwipeGestureAction = loopSwipeGestureAction ? loopSwipeGestureAction : go.AddComponent<LoopSwipeGestureAction>();
 					loopSwipeGestureAction.InitSwipe(this, parameters);
 					gestureAction = loopSwipeGestureAction;
 					break;
 				case GestureType.GaugeSwipe:
-					gaugeSwipeGestureAction = gaugeSwipeGestureAction ?? go.AddComponent<GaugeSwipeGestureAction>();
+					gaugeSwipeGestureAction = gaugeSwipeGestureAction ? gaugeSwipeGestureAction : go.AddComponent<GaugeSwipeGestureAction>();
 					gaugeSwipeGestureAction.InitSwipe(this, parameters);
 					gestureAction = gaugeSwipeGestureAction;
 					break;
 				
 				case GestureType.GaugeTouch:
-					gaugeTouchGestureAction = gaugeTouchGestureAction ?? go.AddComponent<GaugeTouchGestureAction>();
+					gaugeTouchGestureAction = gaugeTouchGestureAction ? gaugeTouchGestureAction : go.AddComponent<GaugeTouchGestureAction>();
 					gaugeTouchGestureAction.InitSwipe(this, parameters);
 					gestureAction = gaugeTouchGestureAction;
 					break;
@@ -130,7 +130,7 @@ namespace ALSATO {
 				if ( arrowFill ) {
 					arrowFill.fillAmount =Progress;
 				}
-				HandlePosition = startPosition + startToEnd * Progress;
+				HandlePosition = ( startPosition + startToEnd * Progress ).ToXY( z );
 			}
 			
 			protected override void OnDrag()
@@ -347,7 +347,7 @@ namespace ALSATO {
 				Progress       = swipe.initialTouchGaugeProgress;
 
 				if( swipe.circleImage )
-					swipe.circleImage.transform.localScale *= parameters.circleSize;
+					swipe.circleImage.transform.localScale = Vector3.one * parameters.circleSize;
 				
 			}
 			public override Vector3 GetAntPos( float f ) {
