@@ -127,7 +127,7 @@ namespace ALSATO
 		public Character Build(ref BuildParameters customBuild, Vector3 position, bool randomize = false) 
 		{
 			// Is the go null or is randomize true?
-			customBuild.isRebuild = customBuild.gameObject;
+			customBuild.isRebuild = customBuild.gameObject && !randomize;
 			if (randomize || !customBuild.isRebuild)
 			{
 				customBuild.SetGameObject(Instantiate(basePrefab, position, Quaternion.identity));
