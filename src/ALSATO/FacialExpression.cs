@@ -124,6 +124,10 @@ namespace ALSATO
                 skinnedMeshRenderer.SetBlendShapeWeight(eyebrowsBoredRightIndex, expressionSettings.eyebrowsBoredRight);
 
                 Material faceMaterial = Application.isPlaying ? skinnedMeshRenderer.material : skinnedMeshRenderer.sharedMaterial;
+                if (!faceMaterial)
+                {
+                    return;
+                }
                 faceMaterial.SetFloat(materialAngrinessID, expressionSettings.materialAngriness);
                 faceMaterial.SetFloat(materialTearsID, expressionSettings.materialTears);
                 faceMaterial.SetFloat(materialSmirkID, expressionSettings.materialSmirk);
@@ -167,6 +171,10 @@ namespace ALSATO
                 skinnedMeshRenderer.SetBlendShapeWeight(eyebrowsBoredRightIndex, Mathf.Lerp(expressionSettingsFrom.eyebrowsBoredRight, expressionSettingsTo.eyebrowsBoredRight, t));
 
                 Material faceMaterial = Application.isPlaying ? skinnedMeshRenderer.material : skinnedMeshRenderer.sharedMaterial;
+                if (!faceMaterial)
+                {
+                    return;
+                }
                 faceMaterial.SetFloat(materialAngrinessID, Mathf.Lerp(expressionSettingsFrom.materialAngriness, expressionSettingsTo.materialAngriness, t));
                 faceMaterial.SetFloat(materialTearsID, Mathf.Lerp(expressionSettingsFrom.materialTears, expressionSettingsTo.materialTears, t));
                 faceMaterial.SetFloat(materialSmirkID, Mathf.Lerp(expressionSettingsFrom.materialSmirk, expressionSettingsTo.materialSmirk, t));

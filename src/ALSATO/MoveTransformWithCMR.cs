@@ -73,7 +73,7 @@ public class MoveTransformWithCMR : ELRENOR.AutoSingleton<MoveTransformWithCMR>
 
 		/// <summary>
 		/// Called once per frame by Update. Example: travelDuration 500 started at time 10.0; at
-		/// 10.2 the timer is 0.2 and DoTheMove uses 0.4; the first frame after 10.5 takes the
+		/// 10.2 the timer is 0.2 and DoTheMove uses 0.4; the first frame at or after 10.5 takes the
 		/// arrival branch. After arrival, further calls do nothing.
 		/// </summary>
 		public virtual void MoveObject(float currentTime)
@@ -85,7 +85,7 @@ public class MoveTransformWithCMR : ELRENOR.AutoSingleton<MoveTransformWithCMR>
 
 			timer = currentTime - startTime;
 
-			if (timer <= travelDuration / 1000f)
+			if (timer < travelDuration / 1000f)
 			{
 				DoTheMove();
 			}

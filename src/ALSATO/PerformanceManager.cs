@@ -389,7 +389,11 @@ namespace ALSATO
         {
             try
             {
-                trackList.Add(GetTracker(objectTypeName));
+                Tracker tracker = GetTracker(objectTypeName);
+                if (tracker != null)
+                {
+                    trackList.Add(tracker);
+                }
             }
             catch (Exception e)
             {
@@ -473,7 +477,7 @@ namespace ALSATO
                 this.fetcher = fetcher;
                 if (fetcher != null)
                 {
-                    fetcher();
+                    currentValue = fetcher();
                 }
             }
 
@@ -502,6 +506,10 @@ namespace ALSATO
                 T[] objects = Resources.FindObjectsOfTypeAll<T>();
                 long total = 0L;
                 Array.Sort(objects, (x, y) => string.CompareOrdinal(x.name, y.name));
+                foreach (T obj in objects)
+                {
+                    total += Profiler.GetRuntimeMemorySizeLong(obj);
+                }
                 string folder = Application.consoleLogPath;
                 if (string.IsNullOrEmpty(folder))
                 {
@@ -515,7 +523,6 @@ namespace ALSATO
                     {
                         foreach (T obj in objects)
                         {
-                            total += Profiler.GetRuntimeMemorySizeLong(obj);
                             writer.WriteLine(obj.name);
                         }
                         Log("Saved log in" + path);
