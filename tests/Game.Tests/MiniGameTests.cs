@@ -228,6 +228,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Footprint_PresetRepeatingASole_HasTooFewSolesForTheButtons_IsRefusedWithoutFreezing()
+        {
+            var preset = UnityEngine.Object.Instantiate(Resources.Load<ALSATO.MiniGames.Footprint.FootprintMinigamePreset>("MiniGames/Footprint/FootprintLevel"));
+            preset.footprints = new[] { preset.footprints[0], preset.footprints[0], preset.footprints[1] };
+            Assert.True(System.Threading.Tasks.Task.Run(() => Game("Footprint").Run(null, false, preset)).Wait(5000), "the buttons' loop froze");
+            Assert.Contains("Error: Not enough sprites defined in the game preset", Player.Logs);
+        }
+
+        [Fact]
         public void ListeningSkills_WaveSlidAndHeldUnderTheVoiceWins()
         {
             const string window = "MiniGameCanvas/ListeningSkillsWindow(Clone)";

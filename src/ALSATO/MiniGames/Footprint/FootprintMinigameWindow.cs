@@ -5,6 +5,7 @@ using ELRENOR;
 using ELRENOR.Core;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -63,7 +64,7 @@ namespace ALSATO.MiniGames.Footprint
 
             shape.sprite = currentPreset.shape;
 
-            if (buttonsImage.Length > currentPreset.footprints.Length)
+            if (buttonsImage.Length > currentPreset.footprints.Distinct().Count())
             {
                 Debug.LogError("Not enough sprites defined in the game preset");
                 return;
