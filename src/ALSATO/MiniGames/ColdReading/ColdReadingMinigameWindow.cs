@@ -69,13 +69,13 @@ namespace ALSATO.MiniGames.ColdReading
             SetSlots();
             SetLists();
 
-            _character = Instantiate(characterData.character, characterPlace);
-            _character.transform.localPosition = new Vector3(0, currentPreset.yOffset, 0);
-            _character.transform.localScale = Vector3.one;
-            _character.transform.rotation = Quaternion.Euler(0, currentPreset.yRotation, 0);
+            _character = characterData.character ? Instantiate(characterData.character, characterPlace) : null;
 
             if (_character)
             {
+                _character.transform.localPosition = new Vector3(0, currentPreset.yOffset, 0);
+                _character.transform.localScale = Vector3.one;
+                _character.transform.rotation = Quaternion.Euler(0, currentPreset.yRotation, 0);
                 _character.AnimateInMinigames = true;
                 characterAnimation = _character.GetComponentInChildren<SimpleAnimation>();
                 characterAnimation.AddState(characterData.characterAnimation, "Idle");

@@ -25,11 +25,11 @@ namespace ALSATO.MiniGames.ListneningSkills
         {
             currentPreset = BaseInit<ListeningSkillsMinigamePreset, ListeningSkillsMinigameState, ListeningSkillsMinigameWindow>(owner, customer, preset);
 
-			_character = Instantiate(currentPreset.character, characterPlace);
-            _character.transform.localPosition = new Vector3(currentPreset.characterXOffset, 0, 0);
-			_character.transform.localScale = Vector3.one;
+			_character = currentPreset.character ? Instantiate(currentPreset.character, characterPlace) : null;
 			if (_character)
 			{
+				_character.transform.localPosition = new Vector3(currentPreset.characterXOffset, 0, 0);
+				_character.transform.localScale = Vector3.one;
 				_character.AnimateInMinigames = true;
 				if(currentPreset.facialExpression != null)
 					_character.SetCurrentFacialExpressionSettings(currentPreset.facialExpression.settings);
