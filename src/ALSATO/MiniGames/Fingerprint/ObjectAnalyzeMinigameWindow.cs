@@ -44,6 +44,7 @@ namespace ALSATO.MiniGames.Fingerprint
             if (!setup)
             {
                 Debug.LogError("No setup has the name <" + setupName + ">");
+                return;
             }
             else
             {
