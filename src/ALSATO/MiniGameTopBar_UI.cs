@@ -38,7 +38,7 @@ namespace ALSATO {
 			if (closeButton) {
 				closeButton.gameObject.SetActive (minigameWindow.manualQuit);
 			}
-			if (minigameWindow.manualQuit) {
+			if (minigameWindow.manualQuit && closeButton) {
                 //On passe au dessus des autres, contrairement au jeu en lui meme
                 closeButton.transform.SetParent(minigameWindow.GameplayAnimator.transform);
 				closeButton.transform.SetAsLastSibling ();
