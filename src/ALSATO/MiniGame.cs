@@ -102,7 +102,7 @@ namespace ALSATO
             var field = window.GetType().GetField("cheatLuggage", BindingFlags.NonPublic | BindingFlags.Instance);
             if (field == null)
             {
-                Destroy(window);
+                Destroy(window.gameObject);
                 CheatMessages.Display("Game " + gameToStart.name + " has no cheat luggage");
             }
             else
