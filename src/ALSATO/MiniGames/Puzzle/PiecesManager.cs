@@ -22,6 +22,10 @@ namespace ALSATO.MiniGames.Puzzle
             }
             var r = GetComponent<RectTransform>().rect;
             var pieces = GetComponentsInChildren<PuzzlePiece>(false).ToList();
+            if (pieces.Count == 0)
+            {
+                return;
+            }
             pieces.Sort((p1, p2) =>
             {
                 var r1 = GetRect(p1);
