@@ -36,7 +36,7 @@ namespace ALSATO.MiniGames.MentalPalace
         [SerializeField, FormerlySerializedAs("heartToSpawnOnTap")] private int refillFXCountToSpawnOnTap = 10;
         [SerializeField, FormerlySerializedAs("heartSpawnInterval")] private int refillInterval = 50;
         [SerializeField, FormerlySerializedAs("heartSpawnDuration")] private int refillDuration = 750;
-        [SerializeField, FormerlySerializedAs("heartPrefab")] private RectTransform jackieHeadTransform;
+        [SerializeField] private RectTransform jackieHeadTransform;
 
         private List<Word> goodWords;
         private List<Word> badWords;
