@@ -229,12 +229,15 @@ namespace ALSATO.MiniGames
 
                 topBar = UI_Helper.PopUIPrefabWithAnchors(prefab, topBarParent);
             }
-            topBar.InitWithTimes(heartsTimes, gameDuration, this);
+            if (topBar)
+            {
+                topBar.InitWithTimes(heartsTimes, gameDuration, this);
 
-            topBar.UpdateWithTimeLeft(timeLeft);
+                topBar.UpdateWithTimeLeft(timeLeft);
 
-            if (nodeSprite)
-                topBar.nodeImage.overrideSprite = nodeSprite;
+                if (nodeSprite)
+                    topBar.nodeImage.overrideSprite = nodeSprite;
+            }
 
             StartCoroutine(WaitForTuto());
 
@@ -270,7 +273,7 @@ namespace ALSATO.MiniGames
 
         private IEnumerator WaitForTuto()
         {
-            while (!topBar.beginMinigame)
+            while (topBar && !topBar.beginMinigame)
                 yield return null;
             FetchTutorialStatus();
 
@@ -397,7 +400,7 @@ namespace ALSATO.MiniGames
 
         protected virtual void UpdateTimeLeft(int deltaTimeMilli)
         {
-            if (!topBar.hasInit) return;
+            if (topBar && !topBar.hasInit) return;
             timeSpent += deltaTimeMilli;
             timeLeft -= deltaTimeMilli;
             UpdateTopBar();
@@ -481,7 +484,7 @@ namespace ALSATO.MiniGames
             {
                 timeLeft = (int)(timeLeft - speed * Time.deltaTime);
 
-                topBar.UpdateWithTimeLeft(timeLeft);
+                UpdateTopBar();
                 yield return null;
             }
 
