@@ -69,6 +69,7 @@ namespace ALSATO.MiniGames
 
         protected int timeLeft;
         protected int timeSpent;
+        protected float deltaMilliFraction;
 
         private MiniGamePreset.eMiniGameDifficulty selectedPresetDifficulty;
 
@@ -395,7 +396,9 @@ namespace ALSATO.MiniGames
             if (stopUpdate || IsInTutorial || moreTimeForMinigames)
                 return;
 
-            UpdateTimeLeft((int)(Time.deltaTime * 1000));
+            deltaMilliFraction += Time.deltaTime * 1000;
+            UpdateTimeLeft((int)deltaMilliFraction);
+            deltaMilliFraction -= (int)deltaMilliFraction;
         }
 
         protected virtual void UpdateTimeLeft(int deltaTimeMilli)

@@ -96,7 +96,9 @@ namespace ALSATO.MiniGames.MentalPalace
         {
             if (stopUpdate || MiniGameWindow.moreTimeForMinigames)
                 return;
-            UpdateTimeLeft((int)(Time.deltaTime * 1000));
+            deltaMilliFraction += Time.deltaTime * 1000;
+            UpdateTimeLeft((int)deltaMilliFraction);
+            deltaMilliFraction -= (int)deltaMilliFraction;
         }
 
         public override void InitMiniGameWindow(MiniGame owner, Customer customer, MiniGamePreset preset)
