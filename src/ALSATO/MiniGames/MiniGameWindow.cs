@@ -69,6 +69,7 @@ namespace ALSATO.MiniGames
 
         protected int timeLeft;
         protected int timeSpent;
+        protected float deltaMilliFraction;
 
         private MiniGamePreset.eMiniGameDifficulty selectedPresetDifficulty;
 
@@ -229,12 +230,15 @@ namespace ALSATO.MiniGames
 
                 topBar = UI_Helper.PopUIPrefabWithAnchors(prefab, topBarParent);
             }
-            topBar.InitWithTimes(heartsTimes, gameDuration, this);
+            if (topBar)
+            {
+                topBar.InitWithTimes(heartsTimes, gameDuration, this);
 
-            topBar.UpdateWithTimeLeft(timeLeft);
+                topBar.UpdateWithTimeLeft(timeLeft);
 
-            if (nodeSprite)
-                topBar.nodeImage.overrideSprite = nodeSprite;
+                if (nodeSprite)
+                    topBar.nodeImage.overrideSprite = nodeSprite;
+            }
 
             StartCoroutine(WaitForTuto());
 
@@ -270,7 +274,7 @@ namespace ALSATO.MiniGames
 
         private IEnumerator WaitForTuto()
         {
-            while (!topBar.beginMinigame)
+            while (topBar && !topBar.beginMinigame)
                 yield return null;
             FetchTutorialStatus();
 
@@ -392,12 +396,14 @@ namespace ALSATO.MiniGames
             if (stopUpdate || IsInTutorial || moreTimeForMinigames)
                 return;
 
-            UpdateTimeLeft((int)(Time.deltaTime * 1000));
+            deltaMilliFraction += Time.deltaTime * 1000;
+            UpdateTimeLeft((int)deltaMilliFraction);
+            deltaMilliFraction -= (int)deltaMilliFraction;
         }
 
         protected virtual void UpdateTimeLeft(int deltaTimeMilli)
         {
-            if (!topBar.hasInit) return;
+            if (topBar && !topBar.hasInit) return;
             timeSpent += deltaTimeMilli;
             timeLeft -= deltaTimeMilli;
             UpdateTopBar();
@@ -481,7 +487,7 @@ namespace ALSATO.MiniGames
             {
                 timeLeft = (int)(timeLeft - speed * Time.deltaTime);
 
-                topBar.UpdateWithTimeLeft(timeLeft);
+                UpdateTopBar();
                 yield return null;
             }
 

@@ -36,7 +36,7 @@ namespace ALSATO.MiniGames.MentalPalace
         [SerializeField, FormerlySerializedAs("heartToSpawnOnTap")] private int refillFXCountToSpawnOnTap = 10;
         [SerializeField, FormerlySerializedAs("heartSpawnInterval")] private int refillInterval = 50;
         [SerializeField, FormerlySerializedAs("heartSpawnDuration")] private int refillDuration = 750;
-        [SerializeField, FormerlySerializedAs("heartPrefab")] private RectTransform jackieHeadTransform;
+        [SerializeField] private RectTransform jackieHeadTransform;
 
         private List<Word> goodWords;
         private List<Word> badWords;
@@ -96,7 +96,9 @@ namespace ALSATO.MiniGames.MentalPalace
         {
             if (stopUpdate || MiniGameWindow.moreTimeForMinigames)
                 return;
-            UpdateTimeLeft((int)(Time.deltaTime * 1000));
+            deltaMilliFraction += Time.deltaTime * 1000;
+            UpdateTimeLeft((int)deltaMilliFraction);
+            deltaMilliFraction -= (int)deltaMilliFraction;
         }
 
         public override void InitMiniGameWindow(MiniGame owner, Customer customer, MiniGamePreset preset)
