@@ -315,6 +315,8 @@ public static class PopupManager
             instance = UI_Helper.PopUIPrefabWithAnchors(prefabPopup, parentCanvas.transform);
         }
 
+        if (!instance) return default(T);
+
         if (!string.IsNullOrEmpty(renameTo))
         {
             instance.name = renameTo;
@@ -433,8 +435,8 @@ public static class PopupManager
     }
 
     /// <summary>
-    /// Moves the blocker under the next window above the removed one that still needs it, makes
-    /// covered windows visible again, and closes the blocker when no such window is found.
+    /// Moves the blocker under the top remaining window that still needs it, makes covered
+    /// windows visible again, and closes the blocker when no such window is found.
     /// </summary>
     public static void RemoveFromStack(PopupBaseWindow windowToRemove)
     {
@@ -459,9 +461,9 @@ public static class PopupManager
         if (_blocker)
         {
             int i = stack.Count;
-            // Scans from the top down. A full-screen window without a blocker or reaching the
-            // removed window ends the scan, so only windows stacked above the removed one can keep
-            // the blocker open.
+            // Scans from the top down, passing over the removed window. A full-screen window
+            // without a blocker ends the scan, so windows hidden under it cannot keep the blocker
+            // open.
             while (--i >= 0)
             { 
                 var window = stack[i];
@@ -483,7 +485,8 @@ public static class PopupManager
                             }
                         }
                         _blocker.transform.SetSiblingIndex(siblingIndex);
-                        blockerIndex = i;
+                        // The window's index once the removed window and the blocker have left the stack.
+                        blockerIndex = i - stack.Take(i).Count(w => w == windowToRemove || w == _blocker);
                         break;
                     }
                     else if (window.IsFullScreen())
@@ -494,7 +497,6 @@ public static class PopupManager
                 else
                 {
                     prettyStack += "\nIndex to remove : ".InColor(Color.blue) + i;
-                    break;
                 }
             }
         }
@@ -707,14 +709,15 @@ public static class PopupManager
     }
 
     /// <summary>
-    /// Unity's Destroy takes effect at the end of the frame, after which _blocker reads as missing
-    /// and GetBlocker creates a new one.
+    /// Unity's Destroy takes effect at the end of the frame, so _blocker is dropped at once and
+    /// GetBlocker creates a new one rather than reopening the dying one.
     /// </summary>
     public static void DestroyBlocker()
     {
         if (!_blocker) return;
 
         GameObject.Destroy(_blocker.gameObject);
+        _blocker = null;
     }
 }
 }

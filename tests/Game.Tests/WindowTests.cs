@@ -55,6 +55,8 @@ namespace Game.Tests
             Player.Click("SurveyPopup(Clone)/Close");
             Assert.Null(Player.Find("SurveyPopup(Clone)"));
             Assert.True(Visible(dialog));
+            Assert.Equal(new PopupBaseWindow[] { Blocker, dialog }, PopupManager.stack);
+            Assert.True(Visible(Blocker));
             Assert.DoesNotContain(PopupManager.stack, w => w is SurveyPopup);
             Assert.Equal(new[] { "open Blocker(Clone)", "open DialogPopup(Clone)", "open SurveyPopup(Clone)", "close SurveyPopup(Clone)" },
                 events.Where(e => !e.StartsWith("close Blocker")));
