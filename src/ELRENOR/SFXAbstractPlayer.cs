@@ -3,9 +3,10 @@
  * starts, so they can later be stopped or changed. Internal_Play picks a random variant and gets a
  * source from AudioManager. It can also reroute the sound to the focus mixer group and apply the
  * sfx's snapshot. It then starts a coroutine that either replays a new variant every clip length
- * or waits one clip length and ends the sound. Every playback is stored in currentlyPlaying with
- * its source and coroutine, and the Stop methods remove entries from there. Awake creates that
- * list, so it must run before any play or set call.
+ * (over its pitch) or waits one such length and ends the sound. Every playback is stored in
+ * currentlyPlaying with its source and coroutine, and the Stop methods remove entries from there,
+ * resetting the snapshot of those that applied one. Awake creates that list, so it must run before
+ * any play or set call.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -155,8 +156,9 @@ namespace ELRENOR
 				yield break;
 			}
 
-			// Need to use unscaled time in case the game's time scale is affecting sound durations
-			yield return new WaitForSecondsRealtime(audioSource.clip.length);
+			// Need to use unscaled time in case the game's time scale is affecting sound durations;
+			// the clip lasts its length divided by its pitch.
+			yield return new WaitForSecondsRealtime(audioSource.clip.length / Mathf.Abs(audioSource.pitch));
 
 			// Resets whenever the sfx overrides the snapshot, without re-checking the volume
 			// condition that was used when applying it.
@@ -177,12 +179,12 @@ namespace ELRENOR
 		/// <param name="sfx">Sfx.</param>
 		protected virtual IEnumerator LoopingSound(AudioSource audioSource, SFX sfx)
 		{
-			// Runs until StopAll or Stop cancels it. It waits the current clip's length in real
-			// time, then applies a new random variant's clip, volume, pitch and pan to the same
-			// source and restarts it. It never resets the snapshot.
+			// Runs until StopAll or Stop cancels it. It waits the current clip's length over its
+			// pitch in real time, then applies a new random variant's clip, volume, pitch and pan
+			// to the same source and restarts it. It never resets the snapshot; StopAll and Stop do.
 			while (true)
 			{
-				yield return new WaitForSecondsRealtime(audioSource.clip.length);
+				yield return new WaitForSecondsRealtime(audioSource.clip.length / Mathf.Abs(audioSource.pitch));
 				SetupAudioSource(audioSource, sfx, sfx.GetRandomSoundIndex(), true);
 				audioSource.Play();
 			}
@@ -207,6 +209,11 @@ namespace ELRENOR
 				for (int i = currentlyPlaying.Count - 1; i >= 0; i--)
 				{
 					audioManager.Stop(currentlyPlaying[i].audioSource);
+					// The cancelled coroutine can no longer reset the snapshot at the sound's end.
+					if (currentlyPlaying[i].sfx.overrideSnapshot)
+					{
+						audioManager.ResetSnapshot(currentlyPlaying[i].sfx.transitionDuration);
+					}
 				}
 			}
 			currentlyPlaying.Clear();
@@ -236,6 +243,10 @@ namespace ELRENOR
 					// Without this, a looping coroutine would restart the stopped source after its
 					// next wait.
 					StopCoroutine(currentlyPlaying[i].coroutine);
+					if (sfx.overrideSnapshot)
+					{
+						Singleton<AudioManager>.Instance.ResetSnapshot(sfx.transitionDuration);
+					}
 					currentlyPlaying.RemoveAt(i);
 				}
 			}

@@ -30,6 +30,13 @@ namespace Game.Tests
             Assert.False(source.isPlaying);
             Assert.True(second.isPlaying);
             Assert.Null(SFXSingletonPlayer.StaticPlay(Sounds.swipeChapterSFX, null));
+
+            // The suspect's voice, a clip of 0.1 s at half pitch, lasts 0.2 s.
+            AudioSource low = SFXSingletonPlayer.StaticPlay(Resources.Load<SFX>("Audio/SFX/SuspectVoice"), Sounds.customerAMG);
+            Player.Wait(0.15f);
+            Assert.True(low.isPlaying);
+            Player.Wait(0.1f);
+            Assert.False(low.isPlaying);
         }
 
         [Fact]
