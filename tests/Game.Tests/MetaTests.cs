@@ -77,6 +77,19 @@ namespace Game.Tests
             Assert.Equal("2", Text("MetaCanvas/Temple/Count"));
         }
 
+        [Fact]
+        public void TempleShownAgain_OneClickDrawsOnce()
+        {
+            OpenTemple(12);
+            GameObject temple = Player.Find("Temple");
+            temple.SetActive(false);
+            temple.SetActive(true);
+            Player.Wait(1f);
+            Player.Click("Temple/Canvas/Activate");
+            Player.Wait(0.25f);
+            Assert.Single(Player.Find("Temple/Canvas/Counter").GetComponentsInChildren<DG.Tweening.DOTweenPath>());
+        }
+
         // The angle of a symbol around the ring's centre, in the world.
         static float WorldAngle(string god)
         {

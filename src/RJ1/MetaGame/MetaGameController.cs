@@ -235,6 +235,8 @@ namespace RJ1.MetaGame
 private void OnDisable()
         {
             GameEventSystem.UnregisterFromAllEvents(this);
+            activationButton.onClick.RemoveListener(OnActivationButton);
+            backButton.onClick.RemoveListener(ALSATO.LevelsManifest.LoadWorldMap);
         }
 
 

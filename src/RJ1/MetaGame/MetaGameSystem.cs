@@ -63,6 +63,10 @@ namespace RJ1.MetaGame
             {
                 perk.ShutDown();
             }
+            if (Instance == this)
+            {
+                Instance = null;
+            }
         }
 
         public static MetaGameSystem Instance { get; private set; }
