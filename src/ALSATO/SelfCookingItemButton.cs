@@ -192,6 +192,7 @@ namespace ALSATO {
             isCooking = false;
             isDecayed = false;
             isReady = false;
+            currentCookingProcess = null;
             
             
             using (GameEventSystem.Context(this))
@@ -309,9 +310,8 @@ namespace ALSATO {
 
             if (!CanCook())
             {
-                //Hero has put item and broke self cooking
+                //Hero has put item while this one cooks: a mistake, the cooking goes on
                 GameEventSystem.Events.heroMistake.Invoke(this);
-                currentCookingProcess = null;
             }
             else
             {

@@ -216,7 +216,11 @@ namespace Game.Tests
             var full = new System.Collections.Generic.List<Product>();
             GameEventSystem.Events.inventoryFull.AddListener(p => full.Add(p), this);
             Work("Products/Kettle");
-            Player.Wait(3.5f);
+            int mistakes = 0;
+            GameEventSystem.Events.heroMistake.AddListener(b => mistakes++, this);
+            Work("Products/Kettle"); // more leaves while the tea cooks are a mistake; the tea cooks on
+            Assert.Equal(1, mistakes);
+            Player.Wait(2f);
             Work("Products/Teapot");
             Assert.True(Inventory.Contains(Resources.Load<Product>("Scenes/Location1/Products/Tea")));
 
