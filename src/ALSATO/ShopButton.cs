@@ -59,7 +59,7 @@ namespace ALSATO
                 buttonPosition.z = planeAnchor.OffsetAnchor.WorldPosition.z;
 
             myCanvas.worldCamera = Camera.main;
-            myCanvas.sortingOrder = (int) buttonPosition.z * -10;
+            myCanvas.sortingOrder = (int) (buttonPosition.z * -10);
 
             int price = upgradable.AvailableUpgrades[upgradable.CurrentUpgradeLevel].price;
             textPrice.text = price.ToString();

@@ -41,6 +41,8 @@ namespace Game.Tests
             Assert.Equal("02", Find<TMPro.TextMeshProUGUI>("Shop/Level").text);
             Assert.Equal("15", Find<TMPro.TextMeshProUGUI>("Shop/Coins").text);
             Assert.Equal(2, Object.FindObjectsOfType<ShopButton>().Length);
+            // Ordered by tenths of their depths: the nearer plant (1.78) over the towels (2.67).
+            Assert.Equal((-17, -26), (ShopButtonOf("Plant").GetComponent<Canvas>().sortingOrder, ShopButtonOf("Towels").GetComponent<Canvas>().sortingOrder));
             Assert.False(LevelScheduler.Instance.IsInGamePlay());
 
             Player.Tap(Camera.main.WorldToScreenPoint(ShopButtonOf("Towels").upgradable.ShopPriceTagPosition)); // where the shelf's tag is drawn
