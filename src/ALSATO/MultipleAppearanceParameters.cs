@@ -149,12 +149,17 @@ namespace ALSATO
 		{
 			// Get level duration and add the event's duration
 			currentLevelEndTime = level.GetDuration();
-			currentAppearanceDuration = _appearanceDuration;
+			currentAppearanceDuration = Duration;
 			startTime = Mathf.Max(0, Delay);
 
 			bool timesValid = times != null && times.Length == appearanceCount;
 			if (manualTimes && timesValid)
+			{
+				// Each run reschedules a copy: the times set in the inspector stay as they are.
+				inspectorAppearanceTimes = inspectorAppearanceTimes ?? times;
+				times = (int[]) inspectorAppearanceTimes.Clone();
 				return;
+			}
 			
 			if (!timesValid)
 				times = new int[appearanceCount];
@@ -198,6 +203,7 @@ namespace ALSATO
 				appearanceTimes[i] = (int)(currentLevelTime + (appearanceTimes[i]-currentLevelTime) * scale);
 
 			currentAppearanceDuration = (int) (currentAppearanceDuration * scale);
+			currentLevelEndTime = (int) levelEnd;
 		}
 
 		/// <summary>

@@ -455,6 +455,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Mouse_OnHard_IsSeenForThreeQuartersOfItsTime()
+        {
+            GameDifficulty.Current = Resources.Load<GameDifficulty>("Difficulties/Hard");
+            StartLevel(2);
+            var mouse = Player.Find("Mouse").GetComponent<Animator>();
+            bool Shown() => mouse.GetCurrentAnimatorStateInfo(0).IsName("Shown");
+            Assert.True(Player.WaitUntil(Shown, 60));
+            Player.Wait(4.3f);
+            Assert.True(Shown());
+            Assert.True(Player.WaitUntil(() => !Shown(), 0.5f)); // after its 6 s shortened to 4.5 s
+        }
+
+        [Fact]
         public void NavmeshTriangulation_CutsAConcaveOutlineIntoEarsThatStayInside()
         {
             // An L, drawn clockwise (y up): the triangulation turns it round and cuts n - 2 ears.
