@@ -32,6 +32,7 @@ namespace ALSATO
 					return;
 				}
 			}
+			worldMapDayButton.OnButtonClicked();
 		}
 
 		private IEnumerator LaunchRatingPrompt(WorldMapDayButton_UI worldMapDayButtonUi)

@@ -67,6 +67,10 @@ namespace Game.Tests
         public void RatingPrompt_ShowsUntilAnswered_ThenRemembersTheAnswer()
         {
             OpenWorldMap();
+            GameEventSystem.Events.unlockedPlayed.Invoke(Day(2)); // a level that asks for no rating opens at once
+            Assert.NotNull(Player.Find("MainCanvas/Level Level2 popup"));
+            Player.Click("MainCanvas/Level Level2 popup/Close");
+            Player.Wait(0.5f);
             GameEventSystem.Events.unlockedPlayed.Invoke(Day(3));
             Player.Wait(0.9f);
             Assert.Null(Player.Find("DialogPopup(Clone)"));
