@@ -247,7 +247,7 @@ namespace ALSATO
 
         public TrayItemUI GetLastTrayItem()
         {
-            return trayItems[trayItems.Count - 2];
+            return trayItems[trayItems.Count - 1];
         }
 
 
