@@ -52,6 +52,7 @@ namespace ALSATO.LevelScheduling
 			if (persistentClientCount + normalClientCount <= 0)
 			{
 				Events.customerExit.RemoveListener(OneClient, this);
+				Events.createCustomer.RemoveListener(AddClient, this);
 			}
 		}
 		

@@ -18,6 +18,7 @@ namespace ALSATO.LevelScheduling
 
 		public override void Dispose()
 		{
+			ELRENOR.GameEventSystem.UnregisterFromAllEvents(waitForAllClientExited);
 		}
 
 		public override bool IsGamePlay => true;
