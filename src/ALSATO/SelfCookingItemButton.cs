@@ -310,8 +310,14 @@ namespace ALSATO {
 
             if (!CanCook())
             {
-                //Hero has put item while this one cooks: a mistake, the cooking goes on
+                //Hero has put item and broke self cooking
                 GameEventSystem.Events.heroMistake.Invoke(this);
+                currentCookingProcess = null;
+                StopAllCoroutines();
+                gameObject.GetComponent<SpriteRenderer>().sprite = initialSprite;
+                myAnimator.SetTrigger("reset");
+                ShowButton(false);
+                isReady = isCooking = isDecayed = false;
             }
             else
             {

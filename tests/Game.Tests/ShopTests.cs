@@ -220,9 +220,13 @@ namespace Game.Tests
             Work("Products/Kettle");
             int mistakes = 0;
             GameEventSystem.Events.heroMistake.AddListener(b => mistakes++, this);
-            Work("Products/Kettle"); // more leaves while the tea cooks are a mistake; the tea cooks on
+            Work("Products/Kettle"); // more leaves while the tea cooks are a mistake that spoils it
             Assert.Equal(1, mistakes);
-            Player.Wait(2f);
+            var teapot = Find<SelfCookingItemButton>("Products/Teapot");
+            Assert.True(teapot.CanCook());
+            Work("Products/Kettle");
+            Assert.False(teapot.CanCook());
+            Player.Wait(3.5f);
             Work("Products/Teapot");
             Assert.True(Inventory.Contains(Resources.Load<Product>("Scenes/Location1/Products/Tea")));
 
