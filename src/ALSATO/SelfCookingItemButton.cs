@@ -192,6 +192,7 @@ namespace ALSATO {
             isCooking = false;
             isDecayed = false;
             isReady = false;
+            currentCookingProcess = null;
             
             
             using (GameEventSystem.Context(this))
@@ -312,6 +313,11 @@ namespace ALSATO {
                 //Hero has put item and broke self cooking
                 GameEventSystem.Events.heroMistake.Invoke(this);
                 currentCookingProcess = null;
+                StopAllCoroutines();
+                gameObject.GetComponent<SpriteRenderer>().sprite = initialSprite;
+                myAnimator.SetTrigger("reset");
+                ShowButton(false);
+                isReady = isCooking = isDecayed = false;
             }
             else
             {

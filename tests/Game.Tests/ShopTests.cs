@@ -41,6 +41,8 @@ namespace Game.Tests
             Assert.Equal("02", Find<TMPro.TextMeshProUGUI>("Shop/Level").text);
             Assert.Equal("15", Find<TMPro.TextMeshProUGUI>("Shop/Coins").text);
             Assert.Equal(2, Object.FindObjectsOfType<ShopButton>().Length);
+            // Ordered by tenths of their depths: the nearer plant (1.78) over the towels (2.67).
+            Assert.Equal((-17, -26), (ShopButtonOf("Plant").GetComponent<Canvas>().sortingOrder, ShopButtonOf("Towels").GetComponent<Canvas>().sortingOrder));
             Assert.False(LevelScheduler.Instance.IsInGamePlay());
 
             Player.Tap(Camera.main.WorldToScreenPoint(ShopButtonOf("Towels").upgradable.ShopPriceTagPosition)); // where the shelf's tag is drawn
@@ -216,6 +218,14 @@ namespace Game.Tests
             var full = new System.Collections.Generic.List<Product>();
             GameEventSystem.Events.inventoryFull.AddListener(p => full.Add(p), this);
             Work("Products/Kettle");
+            int mistakes = 0;
+            GameEventSystem.Events.heroMistake.AddListener(b => mistakes++, this);
+            Work("Products/Kettle"); // more leaves while the tea cooks are a mistake that spoils it
+            Assert.Equal(1, mistakes);
+            var teapot = Find<SelfCookingItemButton>("Products/Teapot");
+            Assert.True(teapot.CanCook());
+            Work("Products/Kettle");
+            Assert.False(teapot.CanCook());
             Player.Wait(3.5f);
             Work("Products/Teapot");
             Assert.True(Inventory.Contains(Resources.Load<Product>("Scenes/Location1/Products/Tea")));
