@@ -4,7 +4,7 @@
  * when it has entries, and otherwise start after startDelay. A click while a request is open
  * raises objectiveClicked. The worker then runs Work, which checks the hero's inventory, consumes
  * the product, advances progressCount and may launch a tell story. In the delay-driven mode the
- * next request is issued only after a tellStoryFinished event.
+ * next request is issued after the tellStoryFinished event of the story launched, if any.
  */
 using System;
 using System.Collections;
@@ -197,7 +197,8 @@ namespace ALSATO
         
         private IEnumerator WaitForEndOfTellStory()
         {
-            yield return new WaitForEvent(GameEventSystem.Events.tellStoryFinished, this);
+            if (tellStory && !products[progressCount - 1].hasNoTellStory)
+                yield return new WaitForEvent(GameEventSystem.Events.tellStoryFinished, this);
           
             if (appearances.Count <= 0 && !IsFinished)
             {

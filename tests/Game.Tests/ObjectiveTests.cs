@@ -90,6 +90,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void BringObject_AProductWithoutATellStory_IsFollowedByTheNextRequest()
+        {
+            var guest = Resources.Load<GameObject>("Scenes/Location1/Objectives").transform.Find("Level2/Guest").GetComponent<BringObjectObjective>();
+            guest.products = new[] { guest.products[0], guest.products[0] };
+            StartLevel(2);
+            var bring = Player.Find("Objectives/Level2/Guest").GetComponent<BringObjectObjective>();
+            for (int delivery = 0; delivery < 2; delivery++)
+            {
+                Assert.True(Player.WaitUntil(() => Player.Find("Location1/BalloonManager/ServiceBalloon/ServiceBalloon(Clone)"), 5f));
+                Player.Click("Products/Towels");
+                Assert.True(Player.WaitUntil(() => Hero.Instance.Inventory.Contains(bring.products[0].product), 10f));
+                Player.Click("Objectives/Level2/Guest");
+                Assert.True(Player.WaitUntil(() => !Hero.Instance.Inventory.Contains(bring.products[0].product), 10f));
+            }
+            Assert.True(Player.WaitUntil(() => bring.IsFinished, 10f));
+            Assert.True(bring.IsSuccessfull);
+        }
+
+        [Fact]
         public void Search_ItsBalloonSendsTheHero_TheWorkGaugeFills_TheObjectiveSucceeds()
         {
             StartLevel(2);
