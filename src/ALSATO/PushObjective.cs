@@ -24,7 +24,7 @@ namespace ALSATO
 
         private Vector3 startPoint;
         /// <summary>
-        /// Hero look-at target captured on the first WorkProgress call and then shifted with the
+        /// Hero look-at target captured on the first WorkProgress call of each push and then shifted with the
         /// object, so the hero keeps facing the same relative point.
         /// </summary>
         private Vector3? startTarget;
@@ -82,8 +82,11 @@ namespace ALSATO
         
         private void NextPush()
         {
-            // Each new push starts from where the previous one left the object.
+            // Each new push starts from where the previous one left the object and its anchors.
             startPoint = objectToMove.position;
+            startHeroPoint = heroPoints[0].ScreenOffset;
+            startBalloonPoint = balloonPoint[0].ScreenOffset;
+            startTarget = null;
             StartCoroutine(DelayedStart());
         }
         
@@ -99,7 +102,7 @@ namespace ALSATO
         {
             if (!balloonReady)
                 return;
-            if (appearances.Count == 0 || workDurations.Length > 0)
+            if (appearances.Count == 0 || workDurations.Length == 0)
             {
                 if (workedTime < workDuration)
                 {
@@ -164,7 +167,7 @@ namespace ALSATO
             progressID++;
             workedTime = 0;
             // For three appearances, finishing the first push reports 1 / 3.
-            SetProgress((float)progressID / appearances.Count);
+            SetProgress((float)progressID / MaxCount);
             
             if (resultTellStory)
             {

@@ -1,3 +1,4 @@
+using System.Linq;
 using ALSATO;
 using ALSATO.LevelScheduling;
 using ELRENOR;
@@ -65,6 +66,32 @@ namespace Game.Tests
             Assert.False(push.IsSuccessfull);
             Assert.True(push.gauge.transform.Find("Failure").gameObject.activeSelf);
         }
+        [Fact]
+        public void PushObjective_WithASchedule_EachPushGoesOnFromWhereTheLastLeftTheCrate()
+        {
+            var template = Resources.Load<GameObject>("Scenes/Location1/Objectives").transform.Find("PushCrate").GetComponent<PushObjective>();
+            template.appearances.appearanceCount = 2;
+            template.destinationPoint.points.Add(new AnchorPoint { ScreenOffset = new Vector2(-4, 0) });
+            StartLevel(2);
+            var push = Object.FindObjectOfType<PushObjective>();
+            Transform crate = Player.Find("Objectives/Crate").transform;
+            Vector3 crateStart = crate.position;
+            Vector2 heroPointStart = push.heroPoints[0].ScreenOffset, balloonPointStart = push.balloonPoint[0].ScreenOffset;
+            bool Asks() => Object.FindObjectsOfType<ObjectiveBallon>().Any(b => ((Vector2)(b.transform.position - push.balloonPoint[0].WorldPosition)).magnitude < 0.01f);
+            for (int pushes = 1; pushes <= 2; pushes++)
+            {
+                Assert.True(Player.WaitUntil(Asks, 100f));
+                Player.Click("Objectives/PushCrate");
+                Assert.True(Player.WaitUntil(() => push.gauge.transform.Find("Fill").GetComponent<UnityEngine.UI.Image>().fillAmount == pushes / 2f, 20f));
+            }
+            Assert.True(push.IsFinished);
+            // The hero's and balloon's anchors went along with the crate through both pushes.
+            Vector2 moved = crate.position - crateStart;
+            Assert.True(moved.x < -3.5f);
+            Assert.Equal(heroPointStart + moved, push.heroPoints[0].ScreenOffset);
+            Assert.Equal(balloonPointStart + moved, push.balloonPoint[0].ScreenOffset);
+        }
+
             [Fact]
         public void BringObject_WithoutTheTowelIsAMistake_WithItTheGuestIsServed()
         {
