@@ -53,7 +53,7 @@ namespace ALSATO
             }
         }
 
-        public void Close()
+        public virtual void Close()
         {
             Destroy(root ? root : gameObject);
         }

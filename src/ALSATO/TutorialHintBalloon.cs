@@ -14,7 +14,7 @@ namespace ALSATO
             Events.tutorialHintBalloonOpened.Invoke(hintButtonName);
         }
 
-        private void Close()
+        public override void Close()
         {
             base.Close();
             Events.tutorialBalloonClosed.Invoke();

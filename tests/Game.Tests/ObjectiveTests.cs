@@ -310,6 +310,8 @@ namespace Game.Tests
             StartLevel(1);
             TutorialGameButton requested = null;
             GameEventSystem.Events.tutorialHintRequested.AddListener(b => requested = b as TutorialGameButton);
+            int closed = 0;
+            GameEventSystem.Events.tutorialBalloonClosed.AddListener(() => closed++);
             Assert.True(Player.WaitUntil(() => Player.Find(TutorialBalloon), 5f));
             Player.Click(TutorialBalloon + "/Yes");
             const string Hint = "Location1/BalloonManager/TutorialHintBalloon/TutorialHintBalloon(Clone)";
@@ -320,6 +322,7 @@ namespace Game.Tests
             Player.Click("Objectives/Level1/Bell");
 
             Assert.Null(Player.Find(Hint));
+            Assert.Equal(1, closed);
         }
     }
 }
