@@ -288,7 +288,7 @@ namespace ALSATO
         /// <param name="value">The amout that has to be decreased.</param>
         public void DecreaseScore(int value)
         {
-            currentScore += value;
+            currentScore -= value;
         }
 
         /// <summary>

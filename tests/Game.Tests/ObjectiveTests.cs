@@ -207,7 +207,9 @@ namespace Game.Tests
             Assert.True(Player.WaitUntil(() => search.balloons.Count == 1, 10f));
             Player.Click(search.balloons[0].gameObject);
             Assert.True(Player.WaitUntil(() => search.IsFinished, 10f));
-            AutoSingleton<ScoreSystem>.Instance.IncreaseScore(250);
+            AutoSingleton<ScoreSystem>.Instance.IncreaseScore(300);
+            AutoSingleton<ScoreSystem>.Instance.DecreaseScore(50);
+            Assert.Equal(300, AutoSingleton<ScoreSystem>.Instance.GetScore());
 
             Assert.True(Player.WaitUntil(() => Singleton<LevelScheduler>.Instance.Stopped, 100f));
 
