@@ -91,6 +91,7 @@ namespace ALSATO
             GameHint foundHint = gameHints.Find((GameHint t) => t.GetType() == typeof(TutorialHint));
             if (foundHint != null)
             {
+                RequestHideHint(gameHint: foundHint);
                 gameHints.Remove(item: foundHint);
                 foundHint.OnDisable();
             }
@@ -124,6 +125,7 @@ namespace ALSATO
                 Debug.Log(message: string.Format("Playing level {0}, disabling HintManager...", level.levelNumber));
                 gameObject.SetActive(value: false);
                 active = false;
+                return;
             }
 
             active = true;
