@@ -404,7 +404,8 @@ public abstract class BaseObjective : GameButton
 			if (!child[progress].objective.IsSuccessfull)
 			{
 				child[progress].objective.End(true);
-				child[progress].objective.gauge.End(true, true);
+				if (child[progress].objective.gauge && !child[progress].objective.gauge.gameObject.activeSelf)
+					child[progress].objective.gauge.End(true, true);
 			}
 		}
 		else
@@ -413,7 +414,8 @@ public abstract class BaseObjective : GameButton
 			if (!simpleObjective.IsSuccessfull)
 			{
 				simpleObjective.End(true);
-				simpleObjective.gauge.End(true, false);
+				if (simpleObjective.gauge && !simpleObjective.gauge.gameObject.activeSelf)
+					simpleObjective.gauge.End(true, false);
 			}
 		}
 	}

@@ -203,7 +203,7 @@ namespace ALSATO
 			// * HACK because the defaut animation has no transition
 			Hero.Instance.Character.SimpleAnimationDirty = true;
 
-			SetProgress(progressCount / (float)appearances.Count);
+			SetProgress(progressCount / (float)MaxCount);
 			storyIndex++;
 			if (storyIndex < appearances.Count || multipleStories || isFailTellStory)
 				appearances.SetPause(false);
