@@ -1,3 +1,4 @@
+using System.Linq;
 using ALSATO;
 using ALSATO.LevelScheduling;
 using ELRENOR;
@@ -65,6 +66,32 @@ namespace Game.Tests
             Assert.False(push.IsSuccessfull);
             Assert.True(push.gauge.transform.Find("Failure").gameObject.activeSelf);
         }
+        [Fact]
+        public void PushObjective_WithASchedule_EachPushGoesOnFromWhereTheLastLeftTheCrate()
+        {
+            var template = Resources.Load<GameObject>("Scenes/Location1/Objectives").transform.Find("PushCrate").GetComponent<PushObjective>();
+            template.appearances.appearanceCount = 2;
+            template.destinationPoint.points.Add(new AnchorPoint { ScreenOffset = new Vector2(-4, 0) });
+            StartLevel(2);
+            var push = Object.FindObjectOfType<PushObjective>();
+            Transform crate = Player.Find("Objectives/Crate").transform;
+            Vector3 crateStart = crate.position;
+            Vector2 heroPointStart = push.heroPoints[0].ScreenOffset, balloonPointStart = push.balloonPoint[0].ScreenOffset;
+            bool Asks() => Object.FindObjectsOfType<ObjectiveBallon>().Any(b => ((Vector2)(b.transform.position - push.balloonPoint[0].WorldPosition)).magnitude < 0.01f);
+            for (int pushes = 1; pushes <= 2; pushes++)
+            {
+                Assert.True(Player.WaitUntil(Asks, 100f));
+                Player.Click("Objectives/PushCrate");
+                Assert.True(Player.WaitUntil(() => push.gauge.transform.Find("Fill").GetComponent<UnityEngine.UI.Image>().fillAmount == pushes / 2f, 20f));
+            }
+            Assert.True(push.IsFinished);
+            // The hero's and balloon's anchors went along with the crate through both pushes.
+            Vector2 moved = crate.position - crateStart;
+            Assert.True(moved.x < -3.5f);
+            Assert.Equal(heroPointStart + moved, push.heroPoints[0].ScreenOffset);
+            Assert.Equal(balloonPointStart + moved, push.balloonPoint[0].ScreenOffset);
+        }
+
             [Fact]
         public void BringObject_WithoutTheTowelIsAMistake_WithItTheGuestIsServed()
         {
@@ -87,6 +114,25 @@ namespace Game.Tests
             Assert.True(Player.WaitUntil(() => bring.IsFinished, 10f));
             Assert.True(bring.IsSuccessfull);
             Assert.False(Hero.Instance.Inventory.Contains(bring.products[0].product));
+        }
+
+        [Fact]
+        public void BringObject_AProductWithoutATellStory_IsFollowedByTheNextRequest()
+        {
+            var guest = Resources.Load<GameObject>("Scenes/Location1/Objectives").transform.Find("Level2/Guest").GetComponent<BringObjectObjective>();
+            guest.products = new[] { guest.products[0], guest.products[0] };
+            StartLevel(2);
+            var bring = Player.Find("Objectives/Level2/Guest").GetComponent<BringObjectObjective>();
+            for (int delivery = 0; delivery < 2; delivery++)
+            {
+                Assert.True(Player.WaitUntil(() => Player.Find("Location1/BalloonManager/ServiceBalloon/ServiceBalloon(Clone)"), 5f));
+                Player.Click("Products/Towels");
+                Assert.True(Player.WaitUntil(() => Hero.Instance.Inventory.Contains(bring.products[0].product), 10f));
+                Player.Click("Objectives/Level2/Guest");
+                Assert.True(Player.WaitUntil(() => !Hero.Instance.Inventory.Contains(bring.products[0].product), 10f));
+            }
+            Assert.True(Player.WaitUntil(() => bring.IsFinished, 10f));
+            Assert.True(bring.IsSuccessfull);
         }
 
         [Fact]
@@ -161,7 +207,9 @@ namespace Game.Tests
             Assert.True(Player.WaitUntil(() => search.balloons.Count == 1, 10f));
             Player.Click(search.balloons[0].gameObject);
             Assert.True(Player.WaitUntil(() => search.IsFinished, 10f));
-            AutoSingleton<ScoreSystem>.Instance.IncreaseScore(250);
+            AutoSingleton<ScoreSystem>.Instance.IncreaseScore(300);
+            AutoSingleton<ScoreSystem>.Instance.DecreaseScore(50);
+            Assert.Equal(300, AutoSingleton<ScoreSystem>.Instance.GetScore());
 
             Assert.True(Player.WaitUntil(() => Singleton<LevelScheduler>.Instance.Stopped, 100f));
 
@@ -264,6 +312,8 @@ namespace Game.Tests
             StartLevel(1);
             TutorialGameButton requested = null;
             GameEventSystem.Events.tutorialHintRequested.AddListener(b => requested = b as TutorialGameButton);
+            int closed = 0;
+            GameEventSystem.Events.tutorialBalloonClosed.AddListener(() => closed++);
             Assert.True(Player.WaitUntil(() => Player.Find(TutorialBalloon), 5f));
             Player.Click(TutorialBalloon + "/Yes");
             const string Hint = "Location1/BalloonManager/TutorialHintBalloon/TutorialHintBalloon(Clone)";
@@ -274,6 +324,7 @@ namespace Game.Tests
             Player.Click("Objectives/Level1/Bell");
 
             Assert.Null(Player.Find(Hint));
+            Assert.Equal(1, closed);
         }
     }
 }
