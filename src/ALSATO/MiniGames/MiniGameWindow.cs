@@ -69,7 +69,7 @@ namespace ALSATO.MiniGames
 
         protected int timeLeft;
         protected int timeSpent;
-        protected float deltaMilliFraction;
+        private float deltaMilliFraction;
 
         private MiniGamePreset.eMiniGameDifficulty selectedPresetDifficulty;
 
@@ -396,6 +396,12 @@ namespace ALSATO.MiniGames
             if (stopUpdate || IsInTutorial || moreTimeForMinigames)
                 return;
 
+            UpdateTimeLeftByFrame();
+        }
+
+        // Counts the frame's time in whole milliseconds, carrying the fraction to the next frame.
+        protected void UpdateTimeLeftByFrame()
+        {
             deltaMilliFraction += Time.deltaTime * 1000;
             UpdateTimeLeft((int)deltaMilliFraction);
             deltaMilliFraction -= (int)deltaMilliFraction;

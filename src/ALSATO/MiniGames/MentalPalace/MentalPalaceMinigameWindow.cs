@@ -96,9 +96,7 @@ namespace ALSATO.MiniGames.MentalPalace
         {
             if (stopUpdate || MiniGameWindow.moreTimeForMinigames)
                 return;
-            deltaMilliFraction += Time.deltaTime * 1000;
-            UpdateTimeLeft((int)deltaMilliFraction);
-            deltaMilliFraction -= (int)deltaMilliFraction;
+            UpdateTimeLeftByFrame();
         }
 
         public override void InitMiniGameWindow(MiniGame owner, Customer customer, MiniGamePreset preset)
