@@ -418,7 +418,7 @@ public class InterrogationManager : Singleton<InterrogationManager>
                     subtitleText.text[visibleCount - 2] == '?' || 
                     subtitleText.text[visibleCount - 2] == '!' ) 
                 {
-                    yield return new WaitForMilliseconds((int)extraPauseOnFullStop);
+                    yield return new WaitForMilliseconds(extraPauseOnFullStop);
                 }
                 else 
                 {
@@ -442,7 +442,7 @@ public class InterrogationManager : Singleton<InterrogationManager>
                 shouldPlaySound = false;
             }
 
-            yield return new WaitForMilliseconds((int)timePerCharacter);
+            yield return new WaitForMilliseconds(timePerCharacter);
         }
 
         StopCoroutine(textAnimationCoroutine);
