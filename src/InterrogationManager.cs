@@ -334,10 +334,10 @@ public class InterrogationManager : Singleton<InterrogationManager>
             stageCharacter.transform.localRotation = Quaternion.identity;
             stageCharacter.lookAtTarget = null;
 
-            List<InterrogationSpeechNode.interrogationAnimation> cInteAnims = speechNode.GetCharacterAnimations();
-            if (cInteAnims != null && cInteAnims.Count > 0)
+            List<InterrogationSpeechNode.interrogationAnimation> characterAnimations = speechNode.GetCharacterAnimations();
+            if (characterAnimations != null && characterAnimations.Count > 0)
             {
-                stageCharacter.ChangeCinematicAnimation(noMouth && cInteAnims[i].clipsNoMouth.Count > 0 ? cInteAnims[i].clipsNoMouth : cInteAnims[i].clips, true);
+                stageCharacter.ChangeCinematicAnimation(noMouth && characterAnimations[i].clipsNoMouth.Count > 0 ? characterAnimations[i].clipsNoMouth : characterAnimations[i].clips, true);
             }
             
 
