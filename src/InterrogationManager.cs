@@ -168,9 +168,9 @@ public class InterrogationManager : Singleton<InterrogationManager>
         GameEventSystem.UnregisterFromAllEvents(this);
     }
 
-    private void OnLevelLoaded(ALSATO.Level arg0)
+    private void OnLevelLoaded(ALSATO.Level loadedLevel)
     {
-        level = arg0;
+        level = loadedLevel;
     }
 
     public void StartInterrogationCanvas()
