@@ -34,10 +34,8 @@ public class MultipleInstancedMaterialControl : SimpleInstancedMaterialControl
 
         foreach (var c in components)
         {
-            var cast = c as SimpleInstancedMaterialControl;
-
-            if (cast == this) continue;
-            controlled.Add(cast);
+            if (c == this) continue;
+            controlled.Add(c);
         }
     }
 
