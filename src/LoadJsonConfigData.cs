@@ -55,10 +55,10 @@ public class LoadJsonConfigData : ELRENORMono
 
             for (int i = 0; i < supportedLanguages.Length; i++)
             {
-                SystemLanguage _systemLanguagenew = ConvertStringToSystemLanguage(supportedLanguages[i]);
-                if (_systemLanguagenew != SystemLanguage.Unknown)
+                SystemLanguage systemLanguage = ConvertStringToSystemLanguage(supportedLanguages[i]);
+                if (systemLanguage != SystemLanguage.Unknown)
                 {
-                    supportedLanguagesList.Add(_systemLanguagenew);
+                    supportedLanguagesList.Add(systemLanguage);
                 }
             }
 
