@@ -71,7 +71,7 @@ public class LoadJsonConfigData : ELRENORMono
 
             if (!string.IsNullOrEmpty(_configBuildObject.gameTitle))
             {
-                ChangeNameWindowTitle.ChangeName(Application.productName.ToString(), _configBuildObject.gameTitle);
+                ChangeNameWindowTitle.ChangeName(Application.productName, _configBuildObject.gameTitle);
             }
 
             if (!string.IsNullOrEmpty(_configBuildObject.copyrightNotice))
