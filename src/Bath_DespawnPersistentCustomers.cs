@@ -8,10 +8,10 @@ public class Bath_DespawnPersistentCustomers : MonoBehaviour
 
     private void DespawnCustomers()
     {
-        var levelVisibilities = FindObjectsOfType<ALSATO.PersistentCustomer>();
-        foreach (var levelVisibility in levelVisibilities)
+        var persistentCustomers = FindObjectsOfType<ALSATO.PersistentCustomer>();
+        foreach (var customer in persistentCustomers)
         {
-            Destroy(levelVisibility.gameObject);
+            Destroy(customer.gameObject);
         }
     }
 
