@@ -80,7 +80,7 @@ public class TypewriterPopup : CinePopupWindow
 			return;
 		}
 
-		typeData = parameters as TypewriterParameters;
+		typeData = data;
 		maxTime = (float)clipLength;
 		if (maxTime > 10f)
 		{
