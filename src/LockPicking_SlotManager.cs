@@ -13,15 +13,15 @@ public class LockPicking_SlotManager : MonoBehaviour
         angles.Clear();
         foreach (var item in slots) {
 
-            bool b = false;
+            bool validAngle = false;
             int i = 0;
-            while (!b) {
+            while (!validAngle) {
                 angle = Random.Range(-180, 180);
 
                 if (Mathf.Abs(angle + 90) > 40) {
-                    b = true;
+                    validAngle = true;
                     foreach (var angle in angles) {
-                        if (AngleDistance(angle) < 40) b = false;
+                        if (AngleDistance(angle) < 40) validAngle = false;
                     }
 
                     i++;
