@@ -293,7 +293,7 @@ namespace ALSATO {
 			PointerManager pointerManager = Singleton<PointerManager>.Instance;
 			if (pointerManager)
 			{
-				pointerManager.SetBlockTo(1, false);
+				pointerManager.SetBlockTo((int)PointerManager.eBlockedBy.BaseGesture, false);
 			}
 		}
 
@@ -428,7 +428,7 @@ namespace ALSATO {
 				{
 					cursorDragged = value;
 					PointerManager pointerManager = Singleton<PointerManager>.Instance;
-					pointerManager.SetBlockTo(1, value || pointerOnCursor);
+					pointerManager.SetBlockTo((int)PointerManager.eBlockedBy.BaseGesture, value || pointerOnCursor);
 					if (autoFinishWhenStuck)
 					{
 						if (value)
@@ -473,18 +473,18 @@ namespace ALSATO {
 				CursorDraged = false;
 				transitionState = false;
 				PointerManager pointerManager = Singleton<PointerManager>.Instance;
-				pointerManager.SetBlockTo(1, pointerOnCursor);
+				pointerManager.SetBlockTo((int)PointerManager.eBlockedBy.BaseGesture, pointerOnCursor);
 			}
 
 			public void OnPointerExit(PointerEventData eventData) {
 				pointerOnCursor = false;
 				PointerManager pointerManager = Singleton<PointerManager>.Instance;
-				pointerManager.SetBlockTo(1, CursorDraged);
+				pointerManager.SetBlockTo((int)PointerManager.eBlockedBy.BaseGesture, CursorDraged);
 			}
 
 			public void OnPointerEnter(PointerEventData eventData) {
 				PointerManager pointerManager = Singleton<PointerManager>.Instance;
-				pointerManager.SetBlockTo(1, true);
+				pointerManager.SetBlockTo((int)PointerManager.eBlockedBy.BaseGesture, true);
 				pointerOnCursor = true;
 			}
 
