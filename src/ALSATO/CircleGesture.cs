@@ -51,7 +51,7 @@ namespace ALSATO {
 			{
 				AddProgress(delta * Time.deltaTime);
 				
-				var angle = startAngle + ((int)direction == 0 ? -2 : 2 ) * Mathf.PI * localProgress;
+				var angle = startAngle + (direction == CircleDirection.ClockWise ? -2 : 2 ) * Mathf.PI * localProgress;
 				HandlePosition = centerPosition + radius*new Vector2( Mathf.Cos(angle), Mathf.Sin(angle) );
 				
 				UpdateFill();
@@ -173,7 +173,7 @@ namespace ALSATO {
 				var deltaAngle = ComputeFingerPositionAndAngle();
 
 				var inniCircle = Mathf.Abs( deltaAngle )<maxAngleProgressInRadian;
-				var inProgressSide = (int)direction == 0 ?  deltaAngle < 0 : deltaAngle > 0;
+				var inProgressSide = direction == CircleDirection.ClockWise ?  deltaAngle < 0 : deltaAngle > 0;
 				if ( inniCircle & inProgressSide ) {
 					AddProgress( Mathf.Abs( deltaAngle )/PI2);
 					cursorAngle = fingerAngle;
