@@ -172,9 +172,9 @@ namespace ALSATO {
 			{
 				var deltaAngle = ComputeFingerPositionAndAngle();
 
-				var inniCircle = Mathf.Abs( deltaAngle )<maxAngleProgressInRadian;
+				var withinMaxAngle = Mathf.Abs( deltaAngle )<maxAngleProgressInRadian;
 				var inProgressSide = direction == CircleDirection.ClockWise ?  deltaAngle < 0 : deltaAngle > 0;
-				if ( inniCircle & inProgressSide ) {
+				if ( withinMaxAngle & inProgressSide ) {
 					AddProgress( Mathf.Abs( deltaAngle )/PI2);
 					cursorAngle = fingerAngle;
 				}
@@ -194,8 +194,8 @@ namespace ALSATO {
 
 			public override Vector3 GetAntPos( float f )
 			{
-				var a = (direction == CircleDirection.AntiClockWise ? ( f * PI2 ) : ( f * -PI2 )) + startAngle;
-				return new Vector3( centerPosition.x + radius * Mathf.Cos( a ), centerPosition.y + radius * Mathf.Sin( a ), z );
+				var angle = (direction == CircleDirection.AntiClockWise ? ( f * PI2 ) : ( f * -PI2 )) + startAngle;
+				return new Vector3( centerPosition.x + radius * Mathf.Cos( angle ), centerPosition.y + radius * Mathf.Sin( angle ), z );
 			}
 		}
 	}
