@@ -38,9 +38,9 @@ namespace ALSATO
     		SkinnedMeshRenderer[] skinnedMeshRenderers = GetComponentsInChildren<SkinnedMeshRenderer>();
     		foreach(SkinnedMeshRenderer smr in skinnedMeshRenderers)
     		{
-    			smr.material.SetFloat(Character.outlineWidthHash, show ? 0.03f : 0.00f);
+    			smr.material.SetFloat(Character.outlineWidthHash, show ? Character.outlineWidth : 0.00f);
     		}
-			hatMeshRenderer.material.SetFloat(Character.outlineWidthHash, show ? 0.03f : 0.00f);
+			hatMeshRenderer.material.SetFloat(Character.outlineWidthHash, show ? Character.outlineWidth : 0.00f);
     	}
     	#endregion
 
