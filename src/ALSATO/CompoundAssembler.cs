@@ -71,7 +71,7 @@ namespace ALSATO
 
         public bool HeroWantsToWorkOnIngredient(IngredientButton button)
         {
-            if (!(bool)button) return false;
+            if (!button) return false;
             if (!IsForMe(button)) return false;
 
             return true;
@@ -139,7 +139,7 @@ namespace ALSATO
 
         private void OnWorkFinished(GameButton myButton)
         {
-            if (!(bool)(myButton as IngredientButton)) return;
+            if (!(myButton as IngredientButton)) return;
             if (!IsForMe((IngredientButton)myButton)) return;
             currentWorkCompound = predictedCompounds.Count > 0 ? predictedCompounds[0] : null;
             if (currentWorkCompound != null)
@@ -246,7 +246,7 @@ namespace ALSATO
 
         public bool CanLoot(Product product)
         {
-            if (!(bool)product) return false;
+            if (!product) return false;
 
 
             if (GetRecipeThatLoots(product) != null) return true;
@@ -256,7 +256,7 @@ namespace ALSATO
 
         protected CompoundRecipe GetRecipeThatLoots(Product product)
         {
-            if (!(bool)product) return null;
+            if (!product) return null;
             for (var i = recipes.Length; --i >= 0;)
             {
                 if (recipes[i].lootResult.product == product) return recipes[i];
