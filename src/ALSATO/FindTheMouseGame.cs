@@ -78,7 +78,7 @@ namespace ALSATO
 
             using (GameEventSystem.GameEventContext context = GameEventSystem.Context(this))
             {
-                ((EventHolder)context).startOfShift.AddListener(OnStartOfShift);
+                context.startOfShift.AddListener(OnStartOfShift);
             }
         }
 
