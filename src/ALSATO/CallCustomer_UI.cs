@@ -91,9 +91,8 @@ namespace ALSATO
 		{
 			basePosition = transform.localPosition;
 			gbutton = callButton.GetComponent<ALSATOGenericButton>();
-			using (var context = Context(this))
+			using (var events = Context(this))
 			{
-				var events = (EventHolder) context;
 				events.startOfShift.AddListener(level => OnShiftStart(level));
 				events.customerLeftWaitingStation.AddListener(c => OnStationCountChange(-1));
 				events.customerSpawned.AddListener(c => OnStationCountChange(+1));
