@@ -32,10 +32,10 @@ namespace ALSATO
 		{
 			set
 			{
-				lat             = value;
+				_lookAtTarget  = value;
 				lookAtOverride = null;
 			}
-			get => lat;
+			get => _lookAtTarget;
 		}
 
 		public bool run { get; set; }
@@ -65,7 +65,7 @@ namespace ALSATO
 		public CharacterParameters characterParameters;
 		[SerializeField]
 		public bool autoEyeBlinkEnabled;
-		private Vector3? lat;
+		private Vector3? _lookAtTarget;
 		private CharacterBehaviour myBehaviour;
 
 		[SerializeField]
