@@ -79,13 +79,13 @@ namespace ALSATO
 				GetRandomIndices(ref colorIndices, characterBuilder.colors, c => c.colors);
 				GetRandomIndices(ref headIndices, characterBuilder.heads, h => h.textureSets);
 				NewIndex(ref voiceIndex, characterBuilder.voices);
-				eyeIndex += Random.Range(0, characterBuilder.eyeColumnCount * characterBuilder.eyeRawCount);
+				eyeIndex += Random.Range(0, characterBuilder.eyeColumnCount * characterBuilder.eyeRowCount);
 			}
 		}
 
 		#region Used to swap eyes
 		[SerializeField] int eyeColumnCount = 4;
-		[SerializeField] int eyeRawCount = 4;
+		[SerializeField] int eyeRowCount = 4;
 		#endregion
 
 		public CharacterAssemblage_Body[] bodies;
@@ -113,7 +113,7 @@ namespace ALSATO
 		void OnValidate()
 		{
 			// If we haven't initized this char builder yet
-			int eyeCount = eyeColumnCount * eyeRawCount;
+			int eyeCount = eyeColumnCount * eyeRowCount;
 			if (includeEyes == null)
 			{
 				includeEyes = new int[eyeCount];
@@ -239,7 +239,7 @@ namespace ALSATO
 				if (mesh)
 				{
 					var base0Uv = mesh.sharedMesh.uv[0x50]; // We could hardcode, but hey maybe they'll change the mesh.. Who knows
-					var base1Uv = new Vector2(base0Uv.x % (1f / eyeColumnCount), base0Uv.y % (1f / eyeRawCount));
+					var base1Uv = new Vector2(base0Uv.x % (1f / eyeColumnCount), base0Uv.y % (1f / eyeRowCount));
 					var diff = base1Uv - base0Uv;
 					uOffset -= diff.x;
 					vOffset -= diff.y;
@@ -270,7 +270,7 @@ namespace ALSATO
 		{
 			GetUVsForEyeIndex(eyeIndex, out int intU, out int intV);
 			u = (float)intU/eyeColumnCount;
-			v = (float)intV/eyeRawCount;
+			v = (float)intV/eyeRowCount;
 		}
 
 		void SetMaterialProperties(BuildParameters buildParameters, SkinnedMeshRenderer renderer, CharacterAssemblage.TexturesSet? texturesSet, Color? skinColor, Color? hairColor) {
