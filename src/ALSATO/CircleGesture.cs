@@ -51,7 +51,7 @@ namespace ALSATO {
 			{
 				AddProgress(delta * Time.deltaTime);
 				
-				var angle = startAngle + ((int)direction == 0 ? -2 : 2 ) * Mathf.PI * localProgress;
+				var angle = startAngle + (direction == CircleDirection.ClockWise ? -2 : 2 ) * Mathf.PI * localProgress;
 				HandlePosition = centerPosition + radius*new Vector2( Mathf.Cos(angle), Mathf.Sin(angle) );
 				
 				UpdateFill();
@@ -172,9 +172,9 @@ namespace ALSATO {
 			{
 				var deltaAngle = ComputeFingerPositionAndAngle();
 
-				var inniCircle = Mathf.Abs( deltaAngle )<maxAngleProgressInRadian;
-				var inProgressSide = (int)direction == 0 ?  deltaAngle < 0 : deltaAngle > 0;
-				if ( inniCircle & inProgressSide ) {
+				var withinMaxAngle = Mathf.Abs( deltaAngle )<maxAngleProgressInRadian;
+				var inProgressSide = direction == CircleDirection.ClockWise ?  deltaAngle < 0 : deltaAngle > 0;
+				if ( withinMaxAngle & inProgressSide ) {
 					AddProgress( Mathf.Abs( deltaAngle )/PI2);
 					cursorAngle = fingerAngle;
 				}
@@ -194,8 +194,8 @@ namespace ALSATO {
 
 			public override Vector3 GetAntPos( float f )
 			{
-				var a = (direction == CircleDirection.AntiClockWise ? ( f * PI2 ) : ( f * -PI2 )) + startAngle;
-				return new Vector3( centerPosition.x + radius * Mathf.Cos( a ), centerPosition.y + radius * Mathf.Sin( a ), z );
+				var angle = (direction == CircleDirection.AntiClockWise ? ( f * PI2 ) : ( f * -PI2 )) + startAngle;
+				return new Vector3( centerPosition.x + radius * Mathf.Cos( angle ), centerPosition.y + radius * Mathf.Sin( angle ), z );
 			}
 		}
 	}
