@@ -6,8 +6,8 @@ namespace ALSATO.LevelScheduling
 	{
 		public override IEnumerator Run(LevelScheduler scheduler, Level level)
 		{
-			var levelTime = scheduler.CurrentLevel as CustomerLevel;
-			yield return new WaitForLevelTime(levelTime ? levelTime.GetDuration() : 0);
+			var customerLevel = scheduler.CurrentLevel as CustomerLevel;
+			yield return new WaitForLevelTime(customerLevel ? customerLevel.GetDuration() : 0);
 		}
 
 		public override bool IsGamePlay => true;
