@@ -33,12 +33,12 @@ namespace ALSATO.LevelScheduling
 					}
 				}
 
-				Events.customerExit.AddListener(OneClient, this);
+				Events.customerExit.AddListener(OnCustomerExit, this);
 				Events.createCustomer.AddListener(AddClient, this);
 			}
 		}
 
-		private void OneClient(Customer client)
+		private void OnCustomerExit(Customer client)
 		{
 			if (client is PersistentCustomer || !client)
 			{
@@ -51,7 +51,7 @@ namespace ALSATO.LevelScheduling
 
 			if (persistentClientCount + normalClientCount <= 0)
 			{
-				Events.customerExit.RemoveListener(OneClient, this);
+				Events.customerExit.RemoveListener(OnCustomerExit, this);
 				Events.createCustomer.RemoveListener(AddClient, this);
 			}
 		}
