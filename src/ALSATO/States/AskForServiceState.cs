@@ -44,9 +44,9 @@ namespace ALSATO.States
 
         }
 
-        private void OnCancel(Customer arg0)
+        private void OnCancel(Customer customer)
         {
-            if (arg0 != _customer)
+            if (customer != _customer)
                 return;
             _customer.ValidateCurrentOrder();
         }
