@@ -168,9 +168,9 @@ namespace ALSATO.States
                 _customer.Character.PlaySFX(_customer.Character.voicePack.sendCustomerToStation);
             }
         }
-        private void OnCustomerUnselectRequest(Customer arg0)
+        private void OnCustomerUnselectRequest(Customer customer)
         {
-            if (arg0 == _customer)
+            if (customer == _customer)
                 OnDeselected();
         }
         #endregion
