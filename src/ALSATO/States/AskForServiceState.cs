@@ -143,7 +143,6 @@ namespace ALSATO.States
             _context.Character.work = true;
 
             // do customer work anim
-            var service = serviceAsked as HeroService;
             _customer.Character.PlaySFX(serviceAsked.onCustomerStartWorkingSFX);
             if (serviceAsked.customerWorkAnimation.duration > 0)
             {
