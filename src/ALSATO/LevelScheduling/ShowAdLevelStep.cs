@@ -25,7 +25,7 @@ namespace ALSATO.LevelScheduling
 			if (adsManager)
 			{
 				using (var context = Context(this)) {
-					((EventHolder)context).OnAdSkipped.AddListener(()=> skipped = true);
+					context.OnAdSkipped.AddListener(()=> skipped = true);
 				}
 
 				yield return adsManager.ShowAd(level, Placement);
