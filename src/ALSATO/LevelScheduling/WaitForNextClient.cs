@@ -26,8 +26,7 @@ namespace ALSATO.LevelScheduling
 			customerListCount = level.CustomerOrderList?.Count ?? 0;
 			if (customerListCount > 0)
 			{
-				using (var context = Context(this)) {
-					var events = (EventHolder)context;
+				using (var events = Context(this)) {
 					customerCaller = ScriptableObjectSingleton<GameParameters>.Instance.GetCustomerCaller();
 					if (customerCaller != null)
 					{
