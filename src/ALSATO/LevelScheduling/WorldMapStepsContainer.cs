@@ -62,12 +62,12 @@ namespace ALSATO.LevelScheduling
 				{
 					throw new Exception("Can't find any constructor for " + desc.Type.FullName);
 				}
-				var levelObject = constructor?.Invoke(CollectionsExtensions.EmptyObjects);
-				if (levelObject == null)
+				var stepObject = constructor?.Invoke(CollectionsExtensions.EmptyObjects);
+				if (stepObject == null)
 				{
 					throw new Exception("Problem while calling " + desc.Type.FullName + " 's constructor");
 				}
-				var worldMapStep = levelObject as WorldMapStep;
+				var worldMapStep = stepObject as WorldMapStep;
 				if (worldMapStep == null)
 				{
 					throw new Exception(desc.Type.FullName + " isn't a ILevelStep");
