@@ -50,8 +50,7 @@ namespace ALSATO.LevelScheduling
 			{
 				foreach (var desc in descriptions)
 				{
-					var worldMapStep = GetStepInstance(desc);
-					Add(worldMapStep);
+					Add(GetStepInstance(desc));
 				}
 			}
 
