@@ -44,9 +44,9 @@ namespace ALSATO.States
 
         }
 
-        private void OnCancel(Customer arg0)
+        private void OnCancel(Customer customer)
         {
-            if (arg0 != _customer)
+            if (customer != _customer)
                 return;
             _customer.ValidateCurrentOrder();
         }
@@ -143,7 +143,6 @@ namespace ALSATO.States
             _context.Character.work = true;
 
             // do customer work anim
-            var service = serviceAsked as HeroService;
             _customer.Character.PlaySFX(serviceAsked.onCustomerStartWorkingSFX);
             if (serviceAsked.customerWorkAnimation.duration > 0)
             {
