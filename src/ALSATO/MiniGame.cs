@@ -132,7 +132,7 @@ namespace ALSATO
             return window;
         }
 
-        private int _c = 0;
-        public int ChallengeScore { get => _c; set => _c = value; }
+        private int challengeScore = 0;
+        public int ChallengeScore { get => challengeScore; set => challengeScore = value; }
     }
 }
