@@ -14,14 +14,14 @@ namespace ALSATO
         protected Animator animator;
 
         private static string globalShowHintsKey = "ShowHints";
-        private static ProfileBool gSHO = new ProfileBool(globalShowHintsKey, defaultValue: true);
+        private static ProfileBool globalShowHints = new ProfileBool(globalShowHintsKey, defaultValue: true);
 
         public static bool GlobalShowHintsOption
         {
-            get => (bool) gSHO;
+            get => (bool) globalShowHints;
             set
             {
-                gSHO.Value = value;
+                globalShowHints.Value = value;
                 if (Instance)
                 {
                     for (int i = 0; i < Instance.spriteRenderers.Length; i++)
