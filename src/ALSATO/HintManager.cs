@@ -18,7 +18,7 @@ namespace ALSATO
 
         public static bool GlobalShowHintsOption
         {
-            get => (bool) globalShowHints;
+            get => globalShowHints;
             set
             {
                 globalShowHints.Value = value;
