@@ -100,9 +100,9 @@ namespace ALSATO
         private void OnTutorialStarted()
         {
             active = true;
-            TutorialHint tH = new TutorialHint();
-            gameHints.Add(item: tH);
-            tH.OnEnable();
+            TutorialHint tutorialHint = new TutorialHint();
+            gameHints.Add(item: tutorialHint);
+            tutorialHint.OnEnable();
         }
 
         void OnDisable()
