@@ -18,23 +18,23 @@ namespace ALSATO
             events.objectiveClicked.AddListener(callback: MissionClicked);
         }
 
-        private void MissionClicked(BaseObjective arg0)
+        private void MissionClicked(BaseObjective objective)
         {
-            if (arg0 == currentMission)
+            if (objective == currentMission)
             {
                 HintManager.Instance.RequestHideHint(gameHint: this);
                 currentMission = null;
             }
         }
 
-        private void MissionFinished(BaseObjective arg0)
+        private void MissionFinished(BaseObjective objective)
         {
             currentMission = null;
         }
 
-        private void MissionStarted(BaseObjective arg0)
+        private void MissionStarted(BaseObjective objective)
         {
-            currentMission = arg0;
+            currentMission = objective;
             showTime = Time.time + ScriptableObjectSingleton<GameParameters>.Instance.clickOnMissionObjectiveHintAppearanceDelay / 1000f;
         }
 
