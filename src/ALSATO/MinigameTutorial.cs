@@ -32,8 +32,8 @@ namespace ALSATO
 
         public void Init(MinigameTutorialInfo info, bool mouseAndFingersControls, MiniGames.MiniGameWindow context)
 		{
-			string lToDisplay = !Input.touchSupported && mouseAndFingersControls ? info.text + "_PC" : info.text;
-			this.message.text = Localization.Localize( lToDisplay );
+			string textKey = !Input.touchSupported && mouseAndFingersControls ? info.text + "_PC" : info.text;
+			this.message.text = Localization.Localize( textKey );
 			var additionalTutorials = info.additionalTutorials;
 			int l = additionalTutorials.Length;
 			if( l > 0 )
