@@ -35,10 +35,10 @@ namespace ALSATO
 			string textKey = !Input.touchSupported && mouseAndFingersControls ? info.text + "_PC" : info.text;
 			this.message.text = Localization.Localize( textKey );
 			var additionalTutorials = info.additionalTutorials;
-			int l = additionalTutorials.Length;
-			if( l > 0 )
+			int count = additionalTutorials.Length;
+			if( count > 0 )
 			{
-				for (int i = 0; i < l; i++)
+				for (int i = 0; i < count; i++)
 				{
 					var tuto = Instantiate( additionalTutorials[i], transformCached );
 					var mat = tuto.GetComponent<MinigameAdditionalTutorial>();
