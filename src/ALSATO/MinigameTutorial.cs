@@ -40,8 +40,7 @@ namespace ALSATO
 			{
 				for (int i = 0; i < count; i++)
 				{
-					var tuto = Instantiate( additionalTutorials[i], transformCached );
-					var mat = tuto.GetComponent<MinigameAdditionalTutorial>();
+					Instantiate( additionalTutorials[i], transformCached );
 				}
 			}
 			if (info.character) {
