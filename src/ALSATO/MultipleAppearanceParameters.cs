@@ -83,9 +83,8 @@ namespace ALSATO
 				currentAppearanceDuration = 0;
 
 			
-			using (var context = GameEventSystem.Context(this))
+			using (var events = GameEventSystem.Context(this))
 			{
-				var events = (EventHolder) context;
 				switch (rescheduleMethod)
 				{
 					case RescheduleMethod.Scale:
