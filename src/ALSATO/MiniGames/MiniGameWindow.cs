@@ -199,12 +199,12 @@ namespace ALSATO.MiniGames
             return levelPresets[0].presets[0] as T;
         }
 
-        private PresetType InternalInit<PresetType>(MiniGame wantedOwner, Customer customer, MiniGamePreset preset = null)
-            where PresetType : MiniGamePreset
+        private TPreset InternalInit<TPreset>(MiniGame wantedOwner, Customer customer, MiniGamePreset preset = null)
+            where TPreset : MiniGamePreset
         {
             owner = wantedOwner;
 
-            var currentPreset = preset ? preset : SelectPreset<PresetType>();
+            var currentPreset = preset ? preset : SelectPreset<TPreset>();
 
             if (preset)
             {
@@ -246,13 +246,13 @@ namespace ALSATO.MiniGames
 
             GameEventSystem.Events.miniGameStarted.Invoke(wantedOwner);
 
-            return (PresetType)currentPreset;
+            return (TPreset)currentPreset;
         }
 
-        protected PresetType BaseInit<PresetType>(MiniGame owner, Customer customer, MiniGamePreset preset = null)
-            where PresetType : MiniGamePreset
+        protected TPreset BaseInit<TPreset>(MiniGame owner, Customer customer, MiniGamePreset preset = null)
+            where TPreset : MiniGamePreset
         {
-            return InternalInit<PresetType>(owner, customer, preset);
+            return InternalInit<TPreset>(owner, customer, preset);
         }
 
         protected TPreset BaseInit<TPreset, TState, TWindow>(MiniGame owner, Customer customer, MiniGamePreset preset = null) where TPreset : MiniGamePreset where TState :
