@@ -156,15 +156,15 @@ namespace ALSATO.MiniGames
             if (levelPresets == null) return;
             for (int i = 0; i < levelPresets.Length; i++)
             {
-                var balancingTweak = levelPresets[i];
-                for (int j = 0; j < balancingTweak.presets.Length; j++)
+                var presetsOfLevel = levelPresets[i];
+                for (int j = 0; j < presetsOfLevel.presets.Length; j++)
                 {
-                    var preset = balancingTweak.presets[j];
+                    var preset = presetsOfLevel.presets[j];
                     if (preset == null) continue;
                     if (preset.GetType() != PresetType)
                     {
                         Debug.LogError("Expecting only " + PresetType.Name + " presets in " + name);
-                        balancingTweak.presets[j] = null;
+                        presetsOfLevel.presets[j] = null;
                     }
                 }
             }
