@@ -568,9 +568,9 @@ namespace ALSATO.MiniGames
             [SerializeField]
             public MiniGamePreset[] presets = null;
 
-            public LevelPresets(Level lb, MiniGamePreset[] sets)
+            public LevelPresets(Level forLevel, MiniGamePreset[] sets)
             {
-                level = lb;
+                level = forLevel;
                 presets = sets;
             }
         }
