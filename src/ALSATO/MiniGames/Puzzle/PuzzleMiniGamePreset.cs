@@ -16,7 +16,7 @@ namespace ALSATO.MiniGames.Puzzle
         [FormerlySerializedAs("availableIngredients")]
         public string[] availablePuzzlePieces;
 
-        public string GetARecipe()
+        public string GetAPuzzle()
         {
             return possiblePuzzles.GetElementAtRandomIndex();
         }

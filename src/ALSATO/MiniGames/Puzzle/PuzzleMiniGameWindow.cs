@@ -26,15 +26,15 @@ namespace ALSATO.MiniGames.Puzzle
 
             selectedGame = this.BaseInit<PuzzleMiniGamePreset, PuzzleState, PuzzleMinigameWindow>(owner, customer, preset);
 
-            var recipe = selectedGame.GetARecipe();
+            var puzzleName = selectedGame.GetAPuzzle();
 
-            selectedPuzzleTransform = puzzleTransform.FindRecursive(recipe);
+            selectedPuzzleTransform = puzzleTransform.FindRecursive(puzzleName);
             selectedPuzzleTransform.gameObject.SetActive(true);
 
             // Enable all available puzzle pieces
-            foreach (var idea in selectedGame.availablePuzzlePieces)
+            foreach (var pieceName in selectedGame.availablePuzzlePieces)
             {
-                var t = transform.FindRecursive(idea);
+                var t = transform.FindRecursive(pieceName);
                 if (!t.gameObject.activeSelf)
                 {
                     t.gameObject.SetActive(true);
