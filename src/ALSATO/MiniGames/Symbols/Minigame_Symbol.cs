@@ -71,9 +71,9 @@ namespace ALSATO.MiniGames.Symbols
             for (int i = 0; i < currentPreset.symbols.Length; i++)
             {
                 SFXSingletonPlayer.StaticPlay(SoundParameters.Instance.symbolPop, SoundParameters.Instance.miniGameAMG);
-                var newHeart = Instantiate(symbolResult, resultParent);
-                newHeart.GetComponentInChildren<Image>().overrideSprite = currentPreset.symbols[i].symbol.mainSprite;
-                newHeart.anchoredPosition = new Vector2(0 - 100 * currentPreset.symbols.Length + 200 * (i + 1) - 100, 0);
+                var newResult = Instantiate(symbolResult, resultParent);
+                newResult.GetComponentInChildren<Image>().overrideSprite = currentPreset.symbols[i].symbol.mainSprite;
+                newResult.anchoredPosition = new Vector2(0 - 100 * currentPreset.symbols.Length + 200 * (i + 1) - 100, 0);
                 yield return new WaitForSeconds(0.1f);
             }
         }
