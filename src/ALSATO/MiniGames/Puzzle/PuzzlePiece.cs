@@ -28,7 +28,7 @@ namespace ALSATO.MiniGames.Puzzle
             get => slotCount;
             set
             {
-                bool incrementation = value < slotCount;
+                bool fillIncreased = value < slotCount;
                 slotCount = value;
 
                 // If the object containing the puzzle part is disabled
@@ -42,7 +42,7 @@ namespace ALSATO.MiniGames.Puzzle
                 }
 
                 // Fill increased
-                if (incrementation)
+                if (fillIncreased)
                 {
                     OnFill.Invoke();
                 }
