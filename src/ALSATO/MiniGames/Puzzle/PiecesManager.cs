@@ -37,18 +37,18 @@ namespace ALSATO.MiniGames.Puzzle
             float columnWidth = r.width / (columnsCount + 1);
             float lineHeight = 0;
 
-            var firstPieceRect = GetRect(pieces[0]);
+            var pieceRect = GetRect(pieces[0]);
             float x = r.min.x + columnWidth;
-            float y = r.max.y - firstPieceRect.height / 2;
+            float y = r.max.y - pieceRect.height / 2;
             Vector2 pos = new Vector2(x, y);
             int pieceIdx = 0;
 
             for (int i = 0; i < pieces.Count; i++)
             {
-                firstPieceRect = GetRect(pieces[i]);
-                if (lineHeight < firstPieceRect.height)
+                pieceRect = GetRect(pieces[i]);
+                if (lineHeight < pieceRect.height)
                 {
-                    lineHeight = firstPieceRect.height;
+                    lineHeight = pieceRect.height;
                 }
                 pieces[i].transform.localPosition = pos;
 
