@@ -158,8 +158,7 @@ namespace ALSATO.MiniGames.MentalPalace
 
             while (toShow.Any())
             {
-                var watch = new WaitForSecondsRealtime(currentPreset.appearanceTimeRange.Value / 1000f);
-                yield return watch;
+                yield return new WaitForSecondsRealtime(currentPreset.appearanceTimeRange.Value / 1000f);
                 toShow.RemoveRandomElement().GetComponentInChildren<WordPosition>(true).Show();
             }
         }
