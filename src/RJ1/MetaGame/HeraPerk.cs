@@ -39,11 +39,9 @@ namespace RJ1.MetaGame
     {
       var durationFactor = CurrentEffectiveValue;
 
-      var heroService = serviceAsked;
-      ChangeAnimTiming(ref heroService.customerWorkAnimation, durationFactor);
-      if (heroService is HeroService hermes)
+      ChangeAnimTiming(ref serviceAsked.customerWorkAnimation, durationFactor);
+      if (serviceAsked is HeroService hermes)
         ChangeAnimTiming(ref hermes.heroTimedAnimation, durationFactor);
-      serviceAsked = heroService;
     }
 
     private void ConfigureStation(Station station)
