@@ -40,8 +40,8 @@ namespace RJ1.MetaGame
       var durationFactor = CurrentEffectiveValue;
 
       ChangeAnimTiming(ref serviceAsked.customerWorkAnimation, durationFactor);
-      if (serviceAsked is HeroService hermes)
-        ChangeAnimTiming(ref hermes.heroTimedAnimation, durationFactor);
+      if (serviceAsked is HeroService heroService)
+        ChangeAnimTiming(ref heroService.heroTimedAnimation, durationFactor);
     }
 
     private void ConfigureStation(Station station)
@@ -58,8 +58,8 @@ namespace RJ1.MetaGame
           var newService = Object.Instantiate(service);
           newService.name = service.name;
           ChangeAnimTiming(ref newService.customerWorkAnimation, durationFactor);
-          if (newService is HeroService hermes)
-            ChangeAnimTiming(ref hermes.heroTimedAnimation, durationFactor);
+          if (newService is HeroService heroService)
+            ChangeAnimTiming(ref heroService.heroTimedAnimation, durationFactor);
           station.parameters.services[i] = newService;
         }
 
