@@ -55,8 +55,8 @@ namespace RJ1.MetaGame
 
       if (Service.forbidQuickService) return;
 
-      var hour = Level;
-      if (hour < 1) return;
+      var perkLevel = Level;
+      if (perkLevel < 1) return;
 
       var cl = level as CustomerLevel;
       if (!cl) return;
@@ -77,14 +77,14 @@ namespace RJ1.MetaGame
 
       if (possibleCols.Count == 0) return;
 
-      var twoHourMin = 0;
-      var twoHourWidth = possibleCols.Count / hour;
+      var sliceStart = 0;
+      var sliceWidth = possibleCols.Count / perkLevel;
 
       var numberOfGuys = (int) CurrentEffectiveValue;
       for (var i = 0; i < numberOfGuys; i++)
       {
-        var indexInPossibleCols = Random.Range(twoHourMin, twoHourMin + twoHourWidth) % possibleCols.Count;
-        twoHourMin += twoHourWidth;
+        var indexInPossibleCols = Random.Range(sliceStart, sliceStart + sliceWidth) % possibleCols.Count;
+        sliceStart += sliceWidth;
 
         var selectedCol = possibleCols[indexInPossibleCols];
         selectedTimes.Add(cols[selectedCol].GetTime());
