@@ -102,23 +102,23 @@ namespace RJ1.MetaGame
     {
       var toEdit = customer.Parameters;
       var orders = toEdit.orderList;
-      var t = orders[0].station;
+      var station = orders[0].station;
       var service = orders[0].service;
 
       getOneOf.Clear();
-      for (var index = 0; index < t.services.Length; index++)
+      for (var index = 0; index < station.services.Length; index++)
       {
-        var serv = t.services[index];
+        var serv = station.services[index];
         if (serv != service && possibleServices.Contains(serv)) getOneOf.Add(serv);
       }
 
       if (getOneOf.Count == 0)
       {
         getOneOf.Add(service);
-        Debug.LogError("Only one service is currently available at station " + t.name + "... ");
+        Debug.LogError("Only one service is currently available at station " + station.name + "... ");
       }
 
-      var newOrder = new CustomerParameters.Order(t, getOneOf.GetElementAtRandomIndex());
+      var newOrder = new CustomerParameters.Order(station, getOneOf.GetElementAtRandomIndex());
       var extraService = Object.Instantiate(newOrder.service);
       extraService.name = newOrder.service.name;
       extraService.specialQuickService = true;
