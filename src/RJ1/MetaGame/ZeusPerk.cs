@@ -10,9 +10,9 @@ namespace RJ1.MetaGame
       GameEventSystem.Events.levelReady.AddListener(OnLevelReady);
     }
 
-    private void OnLevelReady(Level arg0)
+    private void OnLevelReady(Level level)
     {
-      var cl = arg0 as CustomerLevel;
+      var cl = level as CustomerLevel;
       if (!cl) return;
       if (!cl.CanCallNextCustomer) return;
 
