@@ -10,7 +10,7 @@ namespace RJ1.MetaGame
       GameEventSystem.Events.levelReady.AddListener(OnLevelReady);
     }
 
-    private void OnLevelReady(Level arg0)
+    private void OnLevelReady(Level level)
     {
       if (Level > 0 && Hero.Instance)
         Hero.Instance.Speed = CurrentEffectiveValue;
