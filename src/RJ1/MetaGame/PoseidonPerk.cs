@@ -11,7 +11,7 @@ namespace RJ1.MetaGame
       GameEventSystem.Events.levelReady.AddListener(OnLevelReady);
     }
 
-    private void OnLevelReady(Level arg0)
+    private void OnLevelReady(Level level)
     {
       if (Level < 1) return;
 
