@@ -114,9 +114,9 @@ namespace RJ1.MetaGame
       if (index < fxs.Length) fx = Object.Instantiate(fxs[index], fxTransform, false);
     }
 
-    private void OnPerkUpdated(GodPerk arg0)
+    private void OnPerkUpdated(GodPerk perk)
     {
-      if (arg0 != Perk)
+      if (perk != Perk)
         return;
 
       StartCoroutine(Upgrade());
