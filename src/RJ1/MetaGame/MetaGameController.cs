@@ -245,7 +245,7 @@ private void OnDisable()
             starsCount.SetText(metaGame.ArtefactCount.ToString());
         }
 
-        private void OnArtefactsCountChange(int arg0)
+        private void OnArtefactsCountChange(int count)
         {
             SetActivationButton();
             SetStarCountText();
