@@ -188,8 +188,7 @@ namespace RJ1.MetaGame
 
         private GodPerkInfo GetPerkInfo(GodPerk perk)
         {
-            var info = perkInfos.FirstOrDefault(info => info.godName == perk.godName);
-            return info;
+            return perkInfos.FirstOrDefault(info => info.godName == perk.godName);
         }
         
         private void OnGodPerkInfoRequested(GodPerk perk)
