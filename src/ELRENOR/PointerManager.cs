@@ -85,7 +85,7 @@ namespace ELRENOR
 
 			// The Vector2 cast drops the camera's z. The point is then tested with z at zero.
 			Vector2 pointerPosition = myCamera.ScreenToWorldPoint(mousePosition);
-			GetNewlyPointedObjects((Vector3)pointerPosition);
+			GetNewlyPointedObjects(pointerPosition);
 
 			// Removal runs first, so a changed target gets its exit before the new target gets its
 			// enter.
