@@ -1,5 +1,5 @@
 /*
- * The ELRENOR.Tutorial namespace: first-commit scripts import it and use none of its types.
+ * The ELRENOR.Tutorial namespace: scripts import it and use none of its types.
  */
 namespace ELRENOR.Tutorial
 {
