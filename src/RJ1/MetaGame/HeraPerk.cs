@@ -39,11 +39,9 @@ namespace RJ1.MetaGame
     {
       var durationFactor = CurrentEffectiveValue;
 
-      var heroService = serviceAsked;
-      ChangeAnimTiming(ref heroService.customerWorkAnimation, durationFactor);
-      if (heroService is HeroService hermes)
-        ChangeAnimTiming(ref hermes.heroTimedAnimation, durationFactor);
-      serviceAsked = heroService;
+      ChangeAnimTiming(ref serviceAsked.customerWorkAnimation, durationFactor);
+      if (serviceAsked is HeroService heroService)
+        ChangeAnimTiming(ref heroService.heroTimedAnimation, durationFactor);
     }
 
     private void ConfigureStation(Station station)
@@ -60,8 +58,8 @@ namespace RJ1.MetaGame
           var newService = Object.Instantiate(service);
           newService.name = service.name;
           ChangeAnimTiming(ref newService.customerWorkAnimation, durationFactor);
-          if (newService is HeroService hermes)
-            ChangeAnimTiming(ref hermes.heroTimedAnimation, durationFactor);
+          if (newService is HeroService heroService)
+            ChangeAnimTiming(ref heroService.heroTimedAnimation, durationFactor);
           station.parameters.services[i] = newService;
         }
 
