@@ -405,7 +405,7 @@ namespace ALSATO
         public static void RecalculateTotalStars()
         {
             int totalStars = 0;
-            int totalStars2 = 0;
+            int totalDiamonds = 0;
 
             var locations = ScriptableObjectSingleton<LevelsManifest>.Instance.GetLocations(null);
 
@@ -418,7 +418,7 @@ namespace ALSATO
                     LevelResult result = GetLevelResult(level);
                     if (result != null)
                     {
-                        level.ChangeResult(result, ref totalStars, ref totalStars2);
+                        level.ChangeResult(result, ref totalStars, ref totalDiamonds);
                     }
                 }
             }
