@@ -166,13 +166,13 @@ namespace ALSATO
             var level = scheduler.CurrentLevel as CustomerLevel;
             if (!level) return;
             int numberOfStars = level.GetStarsCount();
-            int cs = AutoSingleton<ScoreSystem>.Instance.currentScore;
+            int score = AutoSingleton<ScoreSystem>.Instance.currentScore;
             for (int i = 0; i < numberOfStars; ++i)
             {
-                int s = level.GetStarsScore(i);
-                if (cs < s)
+                int starScore = level.GetStarsScore(i);
+                if (score < starScore)
                 {
-                    AutoSingleton<ScoreSystem>.Instance.IncreaseScore((s - cs) + 1);
+                    AutoSingleton<ScoreSystem>.Instance.IncreaseScore((starScore - score) + 1);
                     break;
                 }
             }
