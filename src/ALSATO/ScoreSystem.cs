@@ -249,11 +249,11 @@ namespace ALSATO
         /// <summary>
         /// Handle the Action sent on combo streak for stationary checkout
         /// </summary>
-        /// <param name="arg0"></param>
-        protected void OnStationaryCheckoutCombo(StationaryCheckoutData arg0)
+        /// <param name="checkoutData"></param>
+        protected void OnStationaryCheckoutCombo(StationaryCheckoutData checkoutData)
         {
-            IncreaseScore(ScriptableObjectSingleton<GameParameters>.Instance.ScoreForCheckoutCombo(arg0.checkoutStreak));
-            IncreaseScore(ScriptableObjectSingleton<GameParameters>.Instance.ScoreForGoldenStationaryCheckoutCombo(arg0.goldenCheckoutStreak));
+            IncreaseScore(ScriptableObjectSingleton<GameParameters>.Instance.ScoreForCheckoutCombo(checkoutData.checkoutStreak));
+            IncreaseScore(ScriptableObjectSingleton<GameParameters>.Instance.ScoreForGoldenStationaryCheckoutCombo(checkoutData.goldenCheckoutStreak));
         }
 
         /// <summary>
