@@ -142,9 +142,9 @@ namespace ALSATO
             //initialize all
             for (int i = 0; i < inventory.GetCapacity(); i++)
             {
-                TrayItemUI uitmp = Instantiate(trayItemPrefab, goItemsContainer.transform);
-                uitmp.InitTrayItem(inventory.GetSlotAt(i));
-                trayItems.Add(uitmp);
+                TrayItemUI trayItem = Instantiate(trayItemPrefab, goItemsContainer.transform);
+                trayItem.InitTrayItem(inventory.GetSlotAt(i));
+                trayItems.Add(trayItem);
             }
 
 
