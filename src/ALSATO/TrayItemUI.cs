@@ -37,7 +37,7 @@ namespace ALSATO
 		protected bool isInVisibleTray = false;
 		protected Coroutine moveDownCoroutine = null;
 
-		protected int moveDownDuration = 0;
+		protected int moveDownElapsedTime = 0;
 		protected float moveOffset = 0f;
 
 		protected bool clicked = false;
@@ -254,7 +254,7 @@ namespace ALSATO
 				// Pushes the running loop's elapsed time below zero so the slide runs another full
 				// duration. With a 200 ms duration and 150 ms elapsed, it becomes -50, and
 				// Mathf.Max keeps the lerp progress at 0 until elapsed turns positive.
-				moveDownDuration -= ScriptableObjectSingleton<GameParameters>.Instance.trayItemUImoveDownDuration;
+				moveDownElapsedTime -= ScriptableObjectSingleton<GameParameters>.Instance.trayItemUImoveDownDuration;
 			}
 			else
 			{
@@ -269,7 +269,7 @@ namespace ALSATO
 			Vector3 pos = originalPos;	
 
 			// Elapsed time counts up from zero in milliseconds.
-			moveDownDuration = 0;
+			moveDownElapsedTime = 0;
 			SetInteractable(false);
 
 			if (withAnimation)
@@ -278,11 +278,11 @@ namespace ALSATO
 				yield return new WaitForMilliseconds(ScriptableObjectSingleton<GameParameters>.Instance.trayItemUIremoveDuration);
 			}
 
-			while (moveDownDuration < ScriptableObjectSingleton<GameParameters>.Instance.trayItemUImoveDownDuration)
+			while (moveDownElapsedTime < ScriptableObjectSingleton<GameParameters>.Instance.trayItemUImoveDownDuration)
 			{
 				// Frame time is truncated to whole milliseconds.
-				moveDownDuration += (int)(Time.deltaTime * 1000f);
-				pos.y = Mathf.Lerp(originalPos.y, originalPos.y - moveOffset, Mathf.Max(0f, moveDownDuration) / ScriptableObjectSingleton<GameParameters>.Instance.trayItemUImoveDownDuration);
+				moveDownElapsedTime += (int)(Time.deltaTime * 1000f);
+				pos.y = Mathf.Lerp(originalPos.y, originalPos.y - moveOffset, Mathf.Max(0f, moveDownElapsedTime) / ScriptableObjectSingleton<GameParameters>.Instance.trayItemUImoveDownDuration);
 				transformCached.localPosition = pos;
 
 				yield return waitForEndOfFrame;
