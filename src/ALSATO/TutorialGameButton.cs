@@ -49,9 +49,9 @@ namespace ALSATO
 		}
 		#endregion
 
-		private void OnTutorialBalloonOpened(string arg0)
+		private void OnTutorialBalloonOpened(string hintButtonName)
 		{
-			if (arg0 == gameObject.name)
+			if (hintButtonName == gameObject.name)
 			{
 				isRequested = true;
 				GameEventSystem.Events.tutorialHintRequested.Invoke(this);
