@@ -94,9 +94,9 @@ namespace ALSATO
 			GameEventSystem.UnregisterFromAllEvents(this);
 		}
 
-		void OnObjectiveClicked(BaseObjective arg0)
+		void OnObjectiveClicked(BaseObjective objective)
 		{
-			if (arg0 != this)
+			if (objective != this)
 				return;
 			SetPointerReaction(0);
 			IsAskingToTellStory = false;
