@@ -9,9 +9,9 @@ namespace ALSATO {
 
 		void OnValidate()
 		{
-			foreach (var leverParameters in gesturesParameters)
+			foreach (var gestureParameters in gesturesParameters)
 			{
-				leverParameters.gestureTolerance = Mathf.Clamp01( leverParameters.gestureTolerance );
+				gestureParameters.gestureTolerance = Mathf.Clamp01( gestureParameters.gestureTolerance );
 			}
 		} 
 
