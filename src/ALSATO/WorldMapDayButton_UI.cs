@@ -651,14 +651,14 @@ namespace ALSATO
       
             if (LevelPurchased())
             {
-                var dataString = "Level " + level.name + " popup";
+                var popupName = "Level " + level.name + " popup";
 
                 var chosenPopupPrefab =
                     (this.level is CustomerLevel)
                         ? Singleton<WorldMap_UI>.Instance.worldMapLevelPopup
                         : Singleton<WorldMap_UI>.Instance.worldMapChallengePopup;
                 
-                var popupWindow = PopupManager.PopWindow(chosenPopupPrefab, strictTypeReuse: false, wantedCanvas: null, renameTo: dataString);
+                var popupWindow = PopupManager.PopWindow(chosenPopupPrefab, strictTypeReuse: false, wantedCanvas: null, renameTo: popupName);
                 popupWindow.InitWithLevel(this.level, levelResult, isLocked);
 
                 WorldMap_UI.lastSelectedlevel = level;
