@@ -15,8 +15,7 @@ namespace ALSATO
 			{
 				using (var eventContext = ELRENOR.GameEventSystem.Context(this))
 				{
-					var events = eventContext;
-					Register(events);
+					Register(eventContext);
 				}
 			}
 		}
