@@ -61,7 +61,7 @@ namespace ALSATO
 
             RestockButton restocker = FindRestockerOfItem(itemButton: itemButton);
 
-            if ((bool) restocker)
+            if (restocker)
             {
                 Hint hint = new Hint(emptyItemButton: itemButton, restocker: restocker.restock, startedAtLevelTime: LevelScheduler.LevelTime);
                 futureHints.Add(item: hint);
