@@ -20,7 +20,7 @@ namespace ALSATO
 
         protected abstract void Enforce(bool enforce);
 
-        static string DisplayEnforceRatio() => $"RATIO :{((bool)enforceRatio ? "FORCED".InRed() : "FREE".InBlue())}";
+        static string DisplayEnforceRatio() => $"RATIO :{(enforceRatio ? "FORCED".InRed() : "FREE".InBlue())}";
 
         [CheatFunction(CheatCategory.Perf, true, CustomMenuDisplay = nameof(DisplayEnforceRatio))]
         static void ToggleRatio()
@@ -46,7 +46,7 @@ namespace ALSATO
             cheated.AddListener(onCheated = () => Enforce(enforceRatio.Value));
             using (var context = Context(this))
             {
-                EventHolder eventHolder = (EventHolder)context;
+                EventHolder eventHolder = context;
                 
 
                 //Level
