@@ -35,7 +35,7 @@ namespace ALSATO
 
         public static int CurrentQuality
         {
-            get { return (int)currentQuality; }
+            get { return currentQuality; }
             set
             {
                 currentQuality.Value = value;
@@ -48,7 +48,7 @@ namespace ALSATO
 
         public static bool IsProbing
         {
-            get { return (bool)_isProbing; }
+            get { return _isProbing; }
             set
             {
                 _isProbing.Value = value;
@@ -81,7 +81,7 @@ namespace ALSATO
             SetTargetFrameRate(1000);
             using (var context = GameEventSystem.Context(this))
             {
-                EventHolder events = (EventHolder)context;
+                EventHolder events = context;
                 events.customerSpawned.AddListener((Customer customer) =>
                 {
                     if (Singleton<CustomerSpawner>.Instance.activeCustomers.Count >= minimumCustomerToStartProbing)
