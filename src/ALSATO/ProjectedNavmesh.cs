@@ -232,7 +232,7 @@ namespace ALSATO
         {
             float DotProduct = ProjectedNavmesh.DotProduct(Ax, Ay, Bx, By, Cx, Cy);
             float length = ProjectedNavmesh.CrossProductLength(Ax, Ay, Bx, By, Cx, Cy);
-            return (float) Math.Atan2((double) length, (double) DotProduct);
+            return (float) Math.Atan2(length, DotProduct);
         }
 
         private static bool FormsEar(Vector2[] points, int A, int B, int C)
