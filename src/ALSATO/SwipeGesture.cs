@@ -171,7 +171,7 @@ namespace ALSATO {
 				if ( owner.gameplayAnimator ) {
 					animator = owner.gameplayAnimator;
 					var direction = parameters.swipeDirection;
-					animator.SetFloat("direction",(float) ( direction == SwipeDirection.Right ? 0 : 1 ));
+					animator.SetFloat("direction", direction == SwipeDirection.Right ? 0 : 1 );
 				}
 			}
 
