@@ -216,7 +216,7 @@ namespace ALSATO
 				return;
 			}
 			nameProfileDialog = PopupManager.PopWindow<TMPInputDialog>(PopupManager.popupList.inputPopup);
-			nameProfileDialog.Init(OnCreateProfileDialog, createTitle, enterName, 10, new[] { nameProfileDialog.cancel, Localization.Localize("GUI_ProfileMenu_Create") });
+			nameProfileDialog.Init(OnCreateProfileDialog, createTitle, enterName, PlayerData.MaxNameLength, new[] { nameProfileDialog.cancel, Localization.Localize("GUI_ProfileMenu_Create") });
 			nameProfileDialog.SetValidation(ValidateName);
 			nameProfileDialog.SetPlaceHolderText(enterName);
 		}
@@ -246,7 +246,7 @@ namespace ALSATO
 			}
 			nameProfileDialog = PopupManager.PopWindow<TMPInputDialog>(PopupManager.popupList.inputPopup);
 			nameProfileDialog.Text = PlayerData.GetProfileName(myProfileIndex);
-			nameProfileDialog.Init(OnEditProfileDialog, renameTitle, enterName, 10, new[] { nameProfileDialog.cancel, Localization.Localize("GUI_ProfileMenu_Rename") });
+			nameProfileDialog.Init(OnEditProfileDialog, renameTitle, enterName, PlayerData.MaxNameLength, new[] { nameProfileDialog.cancel, Localization.Localize("GUI_ProfileMenu_Rename") });
 			nameProfileDialog.SetValidation(ValidateName);
 			nameProfileDialog.SetPlaceHolderText(enterName);
 		}
