@@ -166,13 +166,13 @@ namespace ALSATO
             var level = scheduler.CurrentLevel as CustomerLevel;
             if (!level) return;
             int numberOfStars = level.GetStarsCount();
-            int cs = AutoSingleton<ScoreSystem>.Instance.currentScore;
+            int score = AutoSingleton<ScoreSystem>.Instance.currentScore;
             for (int i = 0; i < numberOfStars; ++i)
             {
-                int s = level.GetStarsScore(i);
-                if (cs < s)
+                int starScore = level.GetStarsScore(i);
+                if (score < starScore)
                 {
-                    AutoSingleton<ScoreSystem>.Instance.IncreaseScore((s - cs) + 1);
+                    AutoSingleton<ScoreSystem>.Instance.IncreaseScore((starScore - score) + 1);
                     break;
                 }
             }
@@ -249,11 +249,11 @@ namespace ALSATO
         /// <summary>
         /// Handle the Action sent on combo streak for stationary checkout
         /// </summary>
-        /// <param name="arg0"></param>
-        protected void OnStationaryCheckoutCombo(StationaryCheckoutData arg0)
+        /// <param name="checkoutData"></param>
+        protected void OnStationaryCheckoutCombo(StationaryCheckoutData checkoutData)
         {
-            IncreaseScore(ScriptableObjectSingleton<GameParameters>.Instance.ScoreForCheckoutCombo(arg0.checkoutStreak));
-            IncreaseScore(ScriptableObjectSingleton<GameParameters>.Instance.ScoreForGoldenStationaryCheckoutCombo(arg0.goldenCheckoutStreak));
+            IncreaseScore(ScriptableObjectSingleton<GameParameters>.Instance.ScoreForCheckoutCombo(checkoutData.checkoutStreak));
+            IncreaseScore(ScriptableObjectSingleton<GameParameters>.Instance.ScoreForGoldenStationaryCheckoutCombo(checkoutData.goldenCheckoutStreak));
         }
 
         /// <summary>
@@ -405,7 +405,7 @@ namespace ALSATO
         public static void RecalculateTotalStars()
         {
             int totalStars = 0;
-            int totalStars2 = 0;
+            int totalDiamonds = 0;
 
             var locations = ScriptableObjectSingleton<LevelsManifest>.Instance.GetLocations(null);
 
@@ -418,7 +418,7 @@ namespace ALSATO
                     LevelResult result = GetLevelResult(level);
                     if (result != null)
                     {
-                        level.ChangeResult(result, ref totalStars, ref totalStars2);
+                        level.ChangeResult(result, ref totalStars, ref totalDiamonds);
                     }
                 }
             }
