@@ -62,7 +62,7 @@ namespace ALSATO
         /// </summary>
         public void InitShop()
         {
-            Singleton<PointerManager>.Instance.SetBlockTo(16, true);
+            Singleton<PointerManager>.Instance.SetBlockTo((int)ALSATOPointerManager.eALSATOBlockedBy.Shop, true);
             Singleton<MusicManager>.Instance.Play(ScriptableObjectSingleton<SoundParameters>.Instance.enteringShopMusic, true);
 
             FindPurchasableUpgradables();
@@ -199,7 +199,7 @@ namespace ALSATO
             shopCanvas.enabled = false;
             DestroyAllShopButtons();
 
-            Singleton<PointerManager>.Instance.SetBlockTo(16, false);
+            Singleton<PointerManager>.Instance.SetBlockTo((int)ALSATOPointerManager.eALSATOBlockedBy.Shop, false);
 
 
             GameEventSystem.Events.shoppingFinished.Invoke();
