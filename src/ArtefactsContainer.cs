@@ -150,8 +150,7 @@ public class ArtefactsContainer : MonoBehaviour {
             notificationMeta.SetActive(true);
         }
         slots = FindObjectsOfType<AchievementSlot> ().OrderBy (m => m.transform.GetSiblingIndex ()).ToArray ();
-        using (var context = GameEventSystem.Context (this)) {
-            var events = ((EventHolder)context) ;
+        using (var events = GameEventSystem.Context (this)) {
 
             events.onArtefactsUnlocked.AddListener (UnlockArtefactWithStar);
             events.artefactUnlockedID.AddListener (SetArtefactID);
