@@ -175,8 +175,7 @@ namespace RJ1.MetaGame
                 godButton.Init();
             }
             
-            using var gameEventContext = GameEventSystem.Context(this);
-            var events = (EventHolder) gameEventContext;
+            using var events = GameEventSystem.Context(this);
             
             events.onArtefactsCountChanged.AddListener(OnArtefactsCountChange);
             events.godPerkUpdateFxFinished.AddListener(OnGodPerkUpdated);
